@@ -1,0 +1,8 @@
+namespace AVAIL.Infrastructure.Enums
+{
+    public enum JobType
+    {
+        Publish,
+        Thumbnail
+    }
+}

@@ -1,0 +1,10 @@
+namespace AVAIL.Infrastructure
+{
+    /// <summary>
+    /// Loads an assembly from a file path so its types can be resolved.
+    /// </summary>
+    public interface IAssemblyResolver
+    {
+        void LoadAssemblyFrom(string assemblyFilePath);
+    }
+}

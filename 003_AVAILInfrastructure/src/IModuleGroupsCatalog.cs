@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace AVAIL.Infrastructure
+{
+    public interface IModuleGroupsCatalog
+    {
+        List<IModuleCatalogItem> Items { get; }
+    }
+}

@@ -1,0 +1,17 @@
+namespace AVAIL.Infrastructure.Interfaces
+{
+    /// <summary>
+    /// None means no prompt is shown.
+    /// </summary>
+    public enum AlertTypes
+    {
+        None,
+        CreateAnAccount,
+        UpgradeToProfessional,
+        UpgradeToEnterprise,
+        PermissionTemplate,
+        PlanExpired,
+        DownloadContent,
+        NotAuthorized
+    }
+}

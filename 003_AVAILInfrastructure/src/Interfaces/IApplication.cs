@@ -1,0 +1,11 @@
+using System;
+
+namespace AVAIL.Infrastructure.Interfaces
+{
+    public interface IApplication
+    {
+        string ApplicationVersion { get; set; }
+        Guid Id { get; set; }
+        string Name { get; set; }
+    }
+}

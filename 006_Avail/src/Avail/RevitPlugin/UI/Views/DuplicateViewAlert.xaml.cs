@@ -1,0 +1,35 @@
+using AVAIL.UI.Core.Controls;
+using System.Windows;
+
+namespace Avail.RevitPlugin.UI.Views
+{
+    /// <summary>
+    /// Interaction logic for DuplicateViewAlert.xaml
+    /// </summary>
+    public partial class DuplicateViewAlert : DialogBase
+    {
+        private string _viewName;
+        public string ViewName { get => _viewName; set => Set(ref _viewName, value); }
+        private bool _isDrag;
+        public bool IsDrag { get => _isDrag; set => Set(ref _isDrag, value); }
+
+        /// <summary>
+        /// isDrag defaults to false, so callers that do not pass it get the non-drag form of the
+        /// alert.
+        /// </summary>
+        public DuplicateViewAlert(string viewName, bool isDrag = false)
+        {
+            InitializeComponent();
+
+            _viewName = viewName;
+            _isDrag = isDrag;
+            DataContext = this;
+
+            Topmost = true;
+        }
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+using Priravio.UI.Controls;
+using Priravio.UI.Interfaces;
+using MaterialDesignThemes.Wpf;
+
+namespace Priravio.UI.Views
+{
+    /// <summary>
+    /// Interaction logic for ContentAddedView.xaml
+    /// </summary>
+    public partial class ContentAddedView : DialogBase, IView
+    {
+        /// <summary>
+        /// Message and progress bar only; this dialog has no buttons or close logic.
+        /// </summary>
+        public ContentAddedView() : base()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace AVAIL.Infrastructure.Interfaces;
+
+public interface IAddinService
+{
+    bool Drag(string file);
+    bool Load(string file);
+    bool CanLoad(string file);
+
+    /// <summary>
+    /// Receives both the content item and the path of its downloaded file.
+    /// </summary>
+    bool DownloadFinished(IContent content, string downloadedFile);
+
+    IEnumerable<System.Tuple<string, string>> GetFailedAddins();
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace AVAIL.Infrastructure.Interfaces
+{
+    /// <summary>
+    /// One stored location of a content item; an item can hold several through IContent.Locations.
+    /// </summary>
+    public interface ILocation : IDomainModel<Guid>
+    {
+        IContent Content { get; set; }
+
+        string Value { get; set; }
+    }
+}

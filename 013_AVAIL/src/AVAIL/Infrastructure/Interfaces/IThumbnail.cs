@@ -1,0 +1,20 @@
+using System;
+
+using Newtonsoft.Json;
+
+namespace AVAIL.Infrastructure.Interfaces
+{
+    public interface IThumbnail : IDomainModel<Guid>
+    {
+        /// <summary>
+        /// Ignored in JSON because IContent.Thumbnail is serialized, and this back-reference would
+        /// otherwise loop.
+        /// </summary>
+        [JsonIgnore]
+        IContent Content { get; set; }
+
+        string LargePreview { get; set; }
+
+        string SmallPreview { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using Avail.Plugin.Events;
+using System;
+
+namespace Hydrogen.Net.Core.Events
+{
+    /// <summary>
+    /// Carries no data; the event itself is the signal.
+    /// </summary>
+    public class ApplicationExitingEventArgs : EventArgs
+    {
+        public ApplicationExitingEventArgs()
+        {
+
+        }
+    }
+
+    public class ApplicationExitingEvent : PubSubEvent<ApplicationExitingEventArgs> { }
+}

@@ -1,0 +1,135 @@
+using System.IO;
+
+using System.Drawing;
+using Microsoft.WindowsAPICodePack.Shell;
+using System.Drawing.Imaging;
+
+
+
+namespace BaseThumbnailRetriever
+{
+	public static class BaseThumbnailGetter
+	{
+		private static string getThumbnailFromTemp(string inFilePath)
+		{
+			// Files are copied into a fixed temp folder so the shell can be asked again on a local
+			// copy.
+			string text = Path.Combine(Path.GetTempPath(), "shell-thumbnails", "tmp");
+			if (!Directory.Exists(text))
+			{
+				Directory.CreateDirectory(text);
+			}
+			string text2 = Path.Combine(text, Path.GetFileName(inFilePath));
+			// An existing copy is reused, not overwritten. Files with the same name from different
+			// folders share one copy.
+			if (!File.Exists(text2))
+			{
+				File.Copy(inFilePath, text2);
+			}
+			return text2;
+		}
+
+		/// <summary>
+		/// Pure black pixels are redrawn as white onto the same bitmap.
+		/// </summary>
+		public static Image FromIconToBitmap(Icon icon)
+		{
+			Image image = null;
+			using (Bitmap bitmap = icon.ToBitmap())
+			{
+				Graphics graphics = Graphics.FromImage(bitmap);
+				ColorMap[] map = new ColorMap[]
+				{
+					new ColorMap
+					{
+						OldColor = Color.FromArgb(0, 0, 0),
+						NewColor = Color.White
+					}
+				};
+				ImageAttributes imageAttributes = new ImageAttributes();
+				imageAttributes.SetRemapTable(map);
+				Rectangle destRect = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
+				graphics.DrawImage(bitmap, destRect, 0, 0, destRect.Width, destRect.Height, GraphicsUnit.Pixel, imageAttributes);
+				// FromHbitmap makes a separate GDI copy, so the result stays valid after the
+				// bitmap is disposed.
+				image = Image.FromHbitmap(bitmap.GetHbitmap());
+			}
+			return image;
+		}
+
+		private static void filePullDown(string filePath)
+		{
+			FileStream input = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+			BinaryReader reader = new BinaryReader(input);
+			// This reads the first 20 bytes and then waits two seconds. It only runs when pulldown
+			// is true.
+			for (int i = 0; i < 5; i++)
+			{
+				reader.ReadInt32();
+			}
+			reader.Close();
+			input.Close();
+			System.Threading.Thread.Sleep(2000);
+		}
+
+		public static Image GetThumbnail(string filePath, bool pulldown = false)
+		{
+			if (pulldown)
+			{
+				BaseThumbnailGetter.filePullDown(filePath);
+			}
+			ShellFile file = ShellFile.FromFilePath(filePath);
+			// ThumbnailOnly makes the Bitmap getter throw when no real thumbnail exists. The catch
+			// below turns that into null.
+			file.Thumbnail.FormatOption = ShellThumbnailFormatOption.ThumbnailOnly;
+            Bitmap bmp = null;
+
+            // Try, according to description; might not exist, so just ignore exception
+            try
+            {
+                bmp = file.Thumbnail.Bitmap;
+            }
+            catch
+			{
+            }
+
+			if (bmp == null)
+			{
+				// The temp copy is tried when the original path gives no thumbnail.
+				string tempThumbnail = getThumbnailFromTemp(filePath);
+                var file2 = ShellFile.FromFilePath(tempThumbnail);
+                file2.Thumbnail.FormatOption = ShellThumbnailFormatOption.ThumbnailOnly;
+
+                Bitmap tempBmp = null;
+				// try, no Bitmap for 3ds max
+				try
+				{
+					tempBmp = file2.Thumbnail.Bitmap;
+
+				}
+				catch
+				{
+
+				}
+
+				if (tempBmp == null)
+				{
+					// When the copy also gives nothing, the icon of the original file is used. The
+					// temp copy is deleted on both paths.
+					file2.Thumbnail.FormatOption = ShellThumbnailFormatOption.IconOnly;
+					file.Thumbnail.FormatOption = ShellThumbnailFormatOption.IconOnly;
+					Image image = BaseThumbnailGetter.FromIconToBitmap(file.Thumbnail.Icon);
+					File.Delete(tempThumbnail);
+					return image;
+
+				}
+				else
+				{
+					File.Delete(tempThumbnail);
+					return Image.FromHbitmap(tempBmp.GetHbitmap());
+				}
+			}
+			return bmp;
+		}
+	}
+}

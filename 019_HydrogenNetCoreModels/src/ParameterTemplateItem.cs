@@ -1,0 +1,26 @@
+using AVAIL.Infrastructure.Interfaces;
+
+namespace Hydrogen.Net.Core.Models
+{
+    /// <summary>
+    /// Copy returns an independent instance; all fields are value types or strings.
+    /// </summary>
+    public class ParameterTemplateItem : IParameterTemplateItem
+    {
+        public string Key { get; set; }
+
+        public int SortOrder { get; set; }
+
+        public bool IsShared { get; set; }
+
+        public IParameterTemplateItem Copy()
+        {
+            return new ParameterTemplateItem
+            {
+                Key = this.Key,
+                SortOrder = this.SortOrder,
+                IsShared = this.IsShared
+            };
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Hydrogen.Net.Core.Models
+{
+	public class PluginTokenResponse
+	{
+		public Guid PluginId { get; set; }
+	}
+}

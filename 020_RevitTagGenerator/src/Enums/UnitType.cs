@@ -1,0 +1,88 @@
+namespace RevitTagGenerator.Enums
+{
+    /// <summary>
+    /// Members have no explicit values, so each takes its position in the list, counting from zero.
+    /// Inserting, removing or reordering members shifts the numbers of every later member, so any
+    /// stored or cast integer would then name a different unit type.
+    /// </summary>
+    public enum UnitType
+    {
+        /// <summary>
+        /// Being first, this member is zero and is the value of any unassigned UnitType field or
+        /// default(UnitType).
+        /// </summary>
+        UT_Undefined,
+        UT_Acceleration,
+        UT_AngleRotation,
+        UT_Area,
+        UT_ClimateTemperature,
+        UT_Currency,
+        UT_DecimalDegrees,
+        UT_ElectricalApparentPower,
+        UT_ElectricalCurrency,
+        UT_ElectricalLuminousFlux,
+        UT_ColorTemperature,
+        UT_ElectricalPotential,
+        UT_ElectricalPower,
+        UT_ElectricalResistivity,
+        UT_ElectricalVoltage,
+        UT_Energy,
+        UT_ForcePerLength,
+        UT_Force,
+        UT_Frequency,
+        UT_Illuminance,
+        UT_Length,
+        UT_LinearMomentOfInertia,
+        UT_LinearForce,
+        UT_Luminance,
+        UT_Mass,
+        UT_MassDensity,
+        UT_MassPerUnitArea,
+        UT_PerUnit,
+        UT_Pipe_DN,
+        UT_Piping_RoughnessSize,
+        UT_Piping_Velocity,
+        UT_Piping_Viscosity,
+        UT_Piping_Volume,
+        UT_PipingDensity,
+        UT_PipingFlow,
+        UT_PipingMomentOfInertia,
+        UT_PipingPressure,
+        UT_PipingTemperature,
+        UT_PulsationFrequency,
+        UT_Slope,
+        UT_RebarSpacing,
+        UT_ReinforcementArea,
+        UT_ReinforcementLength,
+        UT_ReinforcementMass,
+        UT_ReinforcementVolume,
+        UT_ReinforcementCount,
+        UT_Revolutions, 
+        UT_Rotation_Angle,
+        UT_Section_Dimension, 
+        UT_Section_Property_PerUnitLength,
+        UT_Section_Property,
+        UT_Stationing,
+        UT_Stress,
+        UT_Structural_Length,
+        UT_Structural_Section_Area,
+        UT_Structural_Section_Area_Per_Unit_Length,
+        UT_Structural_Stiffness,
+        UT_Structural_Stiffness_Per_Unit_Length,
+        UT_Structural_Velocity_Squared,
+        UT_TableLength,
+        UT_TableSpacing,
+        UT_Temperature,
+        UT_TemperatureGradient,
+        UT_ThermalConductivity,
+        UT_ThermalExpansionCoefficient,
+        UT_ThermalResistance,
+        UT_TimeInterval,
+        UT_Weight,
+        UT_WeightPerLength,
+        UT_WeightPerUnitArea,
+        UT_WeightPerUnitVolume,
+        UT_WireSize,
+        UT_VectorComponent
+    }   
+}
