@@ -54,11 +54,11 @@ namespace AVAIL.Infrastructure.Analytics
         {
             get
             {
-                Wrapper container = CallContext.LogicalGetData(name) as Wrapper;
+                Wrapper container = CallContext.GetData(name) as Wrapper;
                 if (container == null)
                 {
                     container = new Wrapper();
-                    CallContext.LogicalSetData(name, container);
+                    CallContext.SetData(name, container);
                 }
                 return container.Value;
             }

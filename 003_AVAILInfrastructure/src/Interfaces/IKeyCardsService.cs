@@ -1,4 +1,3 @@
-using AVAIL.Infrastructure.Models.Keycards;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;

@@ -18,6 +18,7 @@ namespace Avail.Sync
 		protected readonly ILog LOG = LogManager.GetLogger("Avail.Sync");
 
 		private static DataSyncController instance;
+		private static readonly object instanceLock = new object();
 		private bool mShouldSync;
 
 		private InboundMessageListener mListener;
@@ -97,11 +98,15 @@ namespace Avail.Sync
 			mListener = new InboundMessageListener(this.mIsClient, mListenInterval);
 		}
 
+		/// <summary>
+		/// The one controller of the process, made on first use from the appSettings IsClient,
+		/// ListenInterval (seconds) and Sync.
+		/// </summary>
 		public static IDataSync Instance
 		{
 			get
 			{
-				return instance;
+				return InstanceIntern;
 			}
 		}
 
@@ -109,6 +114,13 @@ namespace Avail.Sync
 		{
 			get
 			{
+				lock (instanceLock)
+				{
+					if (instance == null)
+					{
+						new DataSyncController();
+					}
+				}
 				return instance;
 			}
 		}

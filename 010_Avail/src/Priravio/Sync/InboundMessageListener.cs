@@ -1,17 +1,17 @@
-namespace Priravio.Sync
+namespace Avail.Sync
 {
-    using Priravio.Sync.ChangeSegments;
-    using Priravio.Sync.DataStore.RefData;
+    using Avail.Sync.ChangeSegments;
+    using Avail.Sync.DataStore.RefData;
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Timers;
-    using Priravio.Sync.InventorySegments;
-    using Priravio.Sync.Extensions;
+    using Avail.Sync.InventorySegments;
+    using Avail.Sync.Extensions;
     using System.Diagnostics;
-    using Priravio.Sync.Strategies.MessageSegmentProcessing;
+    using Avail.Sync.Strategies.MessageSegmentProcessing;
     using Common.Logging;
-    using Priravio.Sync.PostingStrategy;
+    using Avail.Sync.PostingStrategy;
 
     #region InboundMessageListener
 

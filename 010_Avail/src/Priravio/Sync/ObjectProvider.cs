@@ -1,7 +1,7 @@
-using Priravio.Sync.Serializers;
+using Avail.Sync.Serializers;
 using System;
 
-namespace Priravio.Sync
+namespace Avail.Sync
 {
     /// <summary>
     /// Interface for implementing the needed Object providers for the desired objects to be sync'd

@@ -89,21 +89,21 @@ namespace Avail.Sync.Packaging
             // Set allowable state transitions
             ps1.AllowedTransitions = new List<IState>() {ps2, pse, pss};
             // Each list names the only states reachable from that state. Error can resume into
-            // Receiving or Transmitting, or restart at Init.
+            // Receiving or Transmitting, or restart at Init or Startup.
             ps2.AllowedTransitions = new List<IState>() {ps3, pss};
             // EnumJobs can go straight into the middle of a receive or transmit cycle (Receiving,
             // ReceiveEnd, Transmitting, TransmitEnd), or back to Startup.
             ps3.AllowedTransitions = new List<IState>() {ps2, ps4, ps8, ps7, ps11, ps10, pse, pss};
             ps4.AllowedTransitions = new List<IState>() {ps5, pss};
             ps5.AllowedTransitions = new List<IState>() {ps2, ps6, pse, pss};
-            ps6.AllowedTransitions = new List<IState>() {ps8, ps9, pss, pse};
+            ps6.AllowedTransitions = new List<IState>() {ps8, ps9, ps2, pss, pse};
             ps8.AllowedTransitions = new List<IState>() {ps7   , pse, pss};
-            ps7.AllowedTransitions = new List<IState>() {pse   , ps1, pss };
-            ps9.AllowedTransitions = new List<IState>() {ps11     , ps1, pss, pse};
+            ps7.AllowedTransitions = new List<IState>() {pse   , ps1, ps2, pss };
+            ps9.AllowedTransitions = new List<IState>() {ps11     , ps1, ps2, pss, pse};
             // From Transmitting the only exits are TransmitEnd and Error.
             ps11.AllowedTransitions = new List<IState>() {ps10, pse };
-            ps10.AllowedTransitions = new List<IState>() {pse   , ps1, pss };
-            pse.AllowedTransitions = new List<IState>() {ps8 , ps11 , ps1, pss };
+            ps10.AllowedTransitions = new List<IState>() {pse   , ps1, ps2, pss };
+            pse.AllowedTransitions = new List<IState>() {ps8 , ps11 , ps1, ps2, pss };
 
             mStartState = ps1;
         }

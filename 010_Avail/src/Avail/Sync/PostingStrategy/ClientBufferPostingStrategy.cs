@@ -141,12 +141,10 @@ namespace Avail.Sync.PostingStrategy
 
         private string BuildFilePath()
         {
-            string dataRoot = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
-
             string fileName = $"{Guid.NewGuid()}.{FILE_EXTENSION}";
 
-
-            return Path.Combine(dataRoot, "Avail", "Outbound", fileName);
+            // The packager reads the outbound queue from MessageSegment's folder.
+            return Path.Combine(MessageSegment.BuildDirectory(MessageSegment.DIR_OUTBOUND_CHANGES), fileName);
         }
 
         private void WriteToFile(IEnumerable<MessageSegment> segments)

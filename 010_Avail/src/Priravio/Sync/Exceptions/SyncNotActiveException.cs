@@ -1,4 +1,4 @@
-namespace Priravio.Sync.Exceptions
+namespace Avail.Sync.Exceptions
 {
 	using System;
 
@@ -16,7 +16,7 @@ namespace Priravio.Sync.Exceptions
 
 		/// <exclude />
 		/// <summary>
-		/// Initializes a new instance of the <see cref="T:Priravio.Sync.Exceptions.SyncNotActiveException" /> 
+		/// Initializes a new instance of the <see cref="T:Avail.Sync.Exceptions.SyncNotActiveException" /> 
 		/// class with a specified error message.
 		/// </summary>
 		/// <param name="message">Fault message</param>
@@ -24,7 +24,7 @@ namespace Priravio.Sync.Exceptions
 
 		/// <exclude />
 		/// <summary>
-		/// Initializes a new instance of the <see cref="T:Priravio.Sync.Exceptions.SyncNotActiveException" /> 
+		/// Initializes a new instance of the <see cref="T:Avail.Sync.Exceptions.SyncNotActiveException" /> 
 		/// class with a specified error message and a reference to the 
 		/// inner exception that is the cause of this exception.
 		/// </summary>

@@ -1,10 +1,8 @@
-using PRIRAVIO.DCS.Exceptions;
-using PRIRAVIO.DCS.Helpers;
 using System;
 using System.Configuration;
 using System.Linq;
 
-namespace Priravio.Sync.Packaging
+namespace Avail.Sync.Packaging
 {
     //is a singleton; private constructure;
     public class DCSFileMgr

@@ -1,10 +1,8 @@
-using PRIRAVIO.DCS.Exceptions;
-using PRIRAVIO.DCS.Helpers;
 using System;
 using System.IO;
 using System.Text;
 
-namespace Priravio.Sync.Packaging
+namespace Avail.Sync.Packaging
 {
     /// <summary>
     /// Each record is a 4-byte length in machine byte order, then the UTF-16 bytes of the encrypted

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
 
-namespace Priravio.Sync.Packaging
+namespace Avail.Sync.Packaging
 {
     /// <summary>
     /// Progress of one transfer job, with BytesSent counted against BytesTotal.

@@ -1,9 +1,8 @@
-using Priravio.Sync.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Priravio.Sync.Packaging
+namespace Avail.Sync.Packaging
 {
 	/// <summary>
 	///		State object implementation

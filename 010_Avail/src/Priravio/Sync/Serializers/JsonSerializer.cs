@@ -1,4 +1,4 @@
-namespace Priravio.Sync.Serializers
+namespace Avail.Sync.Serializers
 {
     using Newtonsoft.Json;
 

@@ -1,4 +1,4 @@
-namespace Priravio.Sync.Session
+namespace Avail.Sync.Session
 {
     using System;
     using System.Collections.Generic;

@@ -1,19 +1,19 @@
-namespace Priravio.Sync.Utlities
+namespace Avail.Sync.Utlities
 {
-    using Priravio.Sync.Configuration.Attributes;
-    using Priravio.Sync.DataStore.RefData;
-    using Priravio.Sync.Extensions;
+    using Avail.Sync.Configuration.Attributes;
+    using Avail.Sync.DataStore.RefData;
+    using Avail.Sync.Extensions;
     using System;
     using System.Collections.Generic;
     using System.Linq;
 
-    public class DataSyncUtilities
+    public static class DataSyncUtilities
     {
         /// <summary>
         /// A conflict is reported when some change in mainChanges that is not also in
         /// conflictChanges shares its Key with a change in conflictChanges.
         /// </summary>
-        public static bool FindConflict(HashSet<Change> mainChanges, HashSet<Change> conflictChanges)
+        public static bool FindConflict(this HashSet<Change> mainChanges, HashSet<Change> conflictChanges)
         {
             bool hasConflict = false;
             // Except uses the set's equality, while the Intersect overload compares by Key, so an

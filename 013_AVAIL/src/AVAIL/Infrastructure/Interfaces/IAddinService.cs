@@ -4,6 +4,10 @@ namespace AVAIL.Infrastructure.Interfaces;
 
 public interface IAddinService
 {
+    IPluginService PluginService { get; set; }
+
+    void StartAddins();
+
     bool Drag(string file);
     bool Load(string file);
     bool CanLoad(string file);

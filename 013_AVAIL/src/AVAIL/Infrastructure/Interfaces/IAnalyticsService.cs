@@ -68,4 +68,13 @@ public interface IAnalyticsService
     /// The signature fits a handler for the application-exiting event args.
     /// </summary>
     void OnShutdown(ApplicationExitingEventArgs arg);
+
+    /// <summary>
+    /// The user and account ids are optional, so tracking can start before sign-in.
+    /// </summary>
+    void ManualInit(string analyticsTrackingId, Guid? availUserId, Guid? accountId = null);
+
+    string Version { get; set; }
+
+    string VersionYear { get; set; }
 }

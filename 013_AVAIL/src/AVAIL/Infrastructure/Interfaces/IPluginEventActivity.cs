@@ -1,5 +1,3 @@
-using AVAIL.Analytics;
-
 namespace AVAIL.Infrastructure.Interfaces
 {
     /// <summary>

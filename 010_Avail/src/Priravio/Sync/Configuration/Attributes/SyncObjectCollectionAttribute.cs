@@ -1,4 +1,4 @@
-namespace Priravio.Sync.Configuration.Attributes
+namespace Avail.Sync.Configuration.Attributes
 {
 	using System;
 

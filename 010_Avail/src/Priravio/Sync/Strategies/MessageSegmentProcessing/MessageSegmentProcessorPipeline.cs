@@ -1,12 +1,12 @@
-using Priravio.Sync.ChangeSegments;
-using Priravio.Sync.DataStore.RefData;
-using Priravio.Sync.Extensions;
+using Avail.Sync.ChangeSegments;
+using Avail.Sync.DataStore.RefData;
+using Avail.Sync.Extensions;
 using Common.Logging;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks.Dataflow;
 
-namespace Priravio.Sync.Strategies.MessageSegmentProcessing
+namespace Avail.Sync.Strategies.MessageSegmentProcessing
 {
     // Bootstrapper
     internal class MessageSegmentProcessorPipeline

@@ -1,7 +1,7 @@
-using Priravio.Sync.DataStore.RefData;
+using Avail.Sync.DataStore.RefData;
 using System.Threading.Tasks.Dataflow;
 
-namespace Priravio.Sync.Strategies.MessageSegmentProcessing
+namespace Avail.Sync.Strategies.MessageSegmentProcessing
 {
     internal class PipelineInput
     {

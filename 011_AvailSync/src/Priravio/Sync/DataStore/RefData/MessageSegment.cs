@@ -6,10 +6,10 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using System.Xml;
-using Priravio.Sync.Extensions;
+using Avail.Sync.Extensions;
 using Common.Logging;
 
-namespace Priravio.Sync.DataStore.RefData
+namespace Avail.Sync.DataStore.RefData
 {
 	[DataContract]
 	public class MessageSegment
@@ -250,6 +250,17 @@ namespace Priravio.Sync.DataStore.RefData
 				 removeOnTransmit, version, changes, changeType, transactionID, sequence, transactionCount);
 		}
 
+		/// <summary>
+		/// A segment without object or changes, e.g. a registration. One that asks for an
+		/// acknowledgement is kept after it is transmitted.
+		/// </summary>
+		public MessageSegment(string userID, string agentID, RefData<SegmentType> segmentType, RefData<SegmentStatus> segmentStatus,
+			Guid? transactionID, bool ackRequested, bool outbound, int transactionCount)
+			: this(userID, agentID, segmentType, segmentStatus, null, outbound, !ackRequested, DEFAULT_SOURCE_VERSION, null,
+				ActionType.Unknown, transactionID, DEFAULT_SEQUENCE, transactionCount)
+		{
+		}
+
 		public MessageSegment(string agentID, string userID, RefData<SegmentType> segmentType, RefData<SegmentStatus> segmentStatus, 
 			Guid? objectKey, bool isOutbound, bool removeOnTransmit, int version, HashSet<Change> changes,
 			RefData<ActionType> changeType, Guid? transactionID, int sequence, int transactionCount, DateTime created)
@@ -317,9 +328,28 @@ namespace Priravio.Sync.DataStore.RefData
 
 		#region Query Segment Methods
 
-		public static List<MessageSegment> GetSegments(bool? direction, Guid? objectKey, List<RefData<SegmentType>> segTypes, List<RefData<SegmentStatus>> statusCodes)
+		/// <summary>
+		/// serverRespond is the direction: true for outbound segments, false for inbound ones.
+		/// </summary>
+		public static List<MessageSegment> GetSegments(bool? serverRespond, Guid? objectKey = null, List<RefData<SegmentType>> segmentTypes = null, List<RefData<SegmentStatus>> segStatus = null)
 		{
-			return GetSegments(null, null, objectKey, direction, segTypes, statusCodes, null, null);
+			return GetSegments(null, null, objectKey, serverRespond, segmentTypes, segStatus, null, null);
+		}
+
+		/// <summary>
+		/// isInbound false asks for outbound segments.
+		/// </summary>
+		public static List<MessageSegment> GetSegments(List<RefData<SegmentType>> types, List<RefData<SegmentStatus>> statuses, bool isInbound)
+		{
+			return GetSegments(null, null, null, !isInbound, types, statuses, null, null);
+		}
+
+		/// <summary>
+		/// Same as the one above, for callers naming the lists segmentTypes and statusList.
+		/// </summary>
+		public static List<MessageSegment> GetSegments(List<RefData<SegmentStatus>> statusList, List<RefData<SegmentType>> segmentTypes, bool isInbound)
+		{
+			return GetSegments(null, null, null, !isInbound, segmentTypes, statusList, null, null);
 		}
 
 		public static List<MessageSegment> GetSegments(List<RefData<SegmentType>> segTypes)

@@ -1,4 +1,4 @@
-using Avail.Plugin.Events;
+using AVAIL.Infrastructure.Events;
 using System;
 
 namespace Hydrogen.Net.Core.Events

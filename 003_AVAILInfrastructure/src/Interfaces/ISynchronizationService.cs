@@ -1,0 +1,9 @@
+namespace AVAIL.Infrastructure.Interfaces
+{
+    /// <summary>
+    /// Synchronization service an index content service works with.
+    /// </summary>
+    public interface ISynchronizationService
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace AVAIL.Infrastructure.Interfaces
+{
+    public enum MemberType
+    {
+        Member,
+        Owner
+    }
+}

@@ -1,0 +1,9 @@
+namespace AVAIL.Infrastructure.Interfaces
+{
+    public enum ShareStatus
+    {
+        Awaiting,
+        Invited,
+        Added
+    }
+}

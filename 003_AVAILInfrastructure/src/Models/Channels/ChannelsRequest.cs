@@ -1,0 +1,9 @@
+namespace AVAIL.Infrastructure.Models.Channels
+{
+    /// <summary>
+    /// Request for IChannelService.GetChannels.
+    /// </summary>
+    public class ChannelsRequest
+    {
+    }
+}

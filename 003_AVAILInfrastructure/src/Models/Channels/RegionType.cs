@@ -1,0 +1,9 @@
+namespace AVAIL.Infrastructure.Models.Channels
+{
+    public enum RegionType
+    {
+        Lens,
+        ContentPreview,
+        Details
+    }
+}

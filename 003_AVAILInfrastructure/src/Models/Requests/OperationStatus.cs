@@ -1,0 +1,9 @@
+namespace AVAIL.Infrastructure.Models.Requests
+{
+    /// <summary>
+    /// Outcome of one element of a bulk content request (ElementStatus.Status).
+    /// </summary>
+    public enum OperationStatus
+    {
+    }
+}

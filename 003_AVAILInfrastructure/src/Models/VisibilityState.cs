@@ -1,0 +1,9 @@
+namespace AVAIL.Infrastructure.Models
+{
+    public enum VisibilityState
+    {
+        All,
+        Active,
+        Hidden
+    }
+}

@@ -1,0 +1,174 @@
+// Plain stand-in for the CAD host's API (namespace Autodesk.Revit.DB.Events): only the event arguments
+// the project's handlers read. Each carries plain values given when it is raised.
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.DB.Events
+{
+    public enum RevitAPIEventStatus { Succeeded, Failed, Cancelled }
+
+    public abstract class RevitAPIEventArgs : EventArgs
+    {
+        public bool Cancellable { get; protected set; }
+        public bool IsCancelled() => Cancelled;
+        internal bool Cancelled { get; set; }
+    }
+
+    public abstract class RevitAPIPreEventArgs : RevitAPIEventArgs
+    {
+        public void Cancel() => Cancelled = true;
+    }
+
+    public abstract class RevitAPIPostEventArgs : RevitAPIEventArgs
+    {
+        public RevitAPIEventStatus Status { get; protected set; } = RevitAPIEventStatus.Succeeded;
+    }
+
+    public class DocumentOpeningEventArgs : RevitAPIPreEventArgs
+    {
+        public DocumentOpeningEventArgs(string pathName, DocumentType documentType)
+        {
+            PathName = pathName;
+            DocumentType = documentType;
+        }
+
+        public string PathName { get; }
+        public DocumentType DocumentType { get; }
+    }
+
+    public class DocumentOpenedEventArgs : RevitAPIPostEventArgs
+    {
+        public DocumentOpenedEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
+    }
+
+    public class DocumentClosingEventArgs : RevitAPIPreEventArgs
+    {
+        public DocumentClosingEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
+    }
+
+    public class DocumentClosedEventArgs : RevitAPIPostEventArgs
+    {
+        public DocumentClosedEventArgs(int documentId) { DocumentId = documentId; }
+        public int DocumentId { get; }
+    }
+
+    public class DocumentCreatingEventArgs : RevitAPIPreEventArgs
+    {
+        public DocumentCreatingEventArgs(DocumentType documentType, string template)
+        {
+            DocumentType = documentType;
+            Template = template;
+        }
+
+        public DocumentType DocumentType { get; }
+        public string Template { get; }
+    }
+
+    public class DocumentCreatedEventArgs : RevitAPIPostEventArgs
+    {
+        public DocumentCreatedEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
+    }
+
+    public class DocumentSavedEventArgs : RevitAPIPostEventArgs
+    {
+        public DocumentSavedEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
+    }
+
+    public class DocumentSavingAsEventArgs : RevitAPIPreEventArgs
+    {
+        public DocumentSavingAsEventArgs(Document document, string pathName)
+        {
+            Document = document;
+            PathName = pathName;
+        }
+
+        public Document Document { get; }
+        public string PathName { get; }
+    }
+
+    public class DocumentSavedAsEventArgs : RevitAPIPostEventArgs
+    {
+        public DocumentSavedAsEventArgs(Document document, string originalPath)
+        {
+            Document = document;
+            OriginalPath = originalPath;
+        }
+
+        public Document Document { get; }
+        public string OriginalPath { get; }
+    }
+
+    public class DocumentSynchronizingWithCentralEventArgs : RevitAPIPreEventArgs
+    {
+        public DocumentSynchronizingWithCentralEventArgs(Document document, string comments)
+        {
+            Document = document;
+            Comments = comments;
+        }
+
+        public Document Document { get; }
+        public string Comments { get; }
+    }
+
+    public class DocumentSynchronizedWithCentralEventArgs : RevitAPIPostEventArgs
+    {
+        public DocumentSynchronizedWithCentralEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
+    }
+
+    public class DocumentChangedEventArgs : RevitAPIEventArgs
+    {
+        private readonly ICollection<ElementId> _added;
+        private readonly ICollection<ElementId> _modified;
+        private readonly ICollection<ElementId> _deleted;
+
+        public DocumentChangedEventArgs(Document document, ICollection<ElementId> added, ICollection<ElementId> modified, ICollection<ElementId> deleted)
+        {
+            Document = document;
+            _added = added ?? new List<ElementId>();
+            _modified = modified ?? new List<ElementId>();
+            _deleted = deleted ?? new List<ElementId>();
+        }
+
+        public Document GetDocument() => Document;
+        internal Document Document { get; }
+        public ICollection<ElementId> GetAddedElementIds() => _added;
+        public ICollection<ElementId> GetModifiedElementIds() => _modified;
+        public ICollection<ElementId> GetDeletedElementIds() => _deleted;
+        public ICollection<string> GetTransactionNames() => new List<string>();
+    }
+
+    public class FailuresProcessingEventArgs : RevitAPIEventArgs
+    {
+        private FailureProcessingResult _result = FailureProcessingResult.Continue;
+        private readonly FailuresAccessor _accessor;
+
+        public FailuresProcessingEventArgs(FailuresAccessor accessor) { _accessor = accessor; }
+
+        public FailuresAccessor GetFailuresAccessor() => _accessor;
+        public FailureProcessingResult GetProcessingResult() => _result;
+        public void SetProcessingResult(FailureProcessingResult result) => _result = result;
+    }
+
+    public class ProgressChangedEventArgs : RevitAPIEventArgs
+    {
+        public ProgressChangedEventArgs(string caption, int position, int upperRange)
+        {
+            Caption = caption;
+            Position = position;
+            UpperRange = upperRange;
+        }
+
+        public string Caption { get; }
+        public int Position { get; }
+        public int UpperRange { get; }
+        public void Cancel() => Cancelled = true;
+    }
+
+    public class ApplicationInitializedEventArgs : RevitAPIEventArgs { }
+}

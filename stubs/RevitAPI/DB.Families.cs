@@ -1,0 +1,110 @@
+// Plain stand-in for the CAD host's API (namespace Autodesk.Revit.DB, family editing and loading):
+// only what the project's code calls. A family document's FamilyManager holds its types and
+// parameters as plain values.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class FamilyManager
+    {
+        private readonly Document _document;
+        private readonly List<FamilyType> _types = new List<FamilyType>();
+        private readonly List<FamilyParameter> _parameters = new List<FamilyParameter>();
+
+        internal FamilyManager(Document document) { _document = document; }
+
+        public FamilyType CurrentType { get; set; }
+        public FamilyTypeSet Types => new FamilyTypeSet(_types);
+        public FamilyParameterSet Parameters => new FamilyParameterSet(_parameters);
+
+        public FamilyType NewType(string typeName)
+        {
+            var type = new FamilyType(typeName);
+            _types.Add(type);
+            CurrentType = type;
+            return type;
+        }
+
+        public void RenameCurrentType(string typeName) => CurrentType.Name = typeName;
+
+        public void DeleteCurrentType()
+        {
+            _types.Remove(CurrentType);
+            CurrentType = _types.FirstOrDefault();
+        }
+
+        public FamilyParameter get_Parameter(string name) => _parameters.FirstOrDefault(p => p.Definition.Name == name);
+
+        public IList<FamilyParameter> GetParameters() => _parameters.ToList();
+
+        public void Set(FamilyParameter familyParameter, string value) => CurrentType?.SetValue(familyParameter, value);
+        public void Set(FamilyParameter familyParameter, int value) => CurrentType?.SetValue(familyParameter, value);
+        public void Set(FamilyParameter familyParameter, double value) => CurrentType?.SetValue(familyParameter, value);
+        public void Set(FamilyParameter familyParameter, ElementId value) => CurrentType?.SetValue(familyParameter, value);
+    }
+
+    public class FamilyType
+    {
+        private readonly Dictionary<FamilyParameter, object> _values = new Dictionary<FamilyParameter, object>();
+
+        internal FamilyType(string name) { Name = name; }
+
+        public string Name { get; internal set; }
+
+        internal void SetValue(FamilyParameter parameter, object value) => _values[parameter] = value;
+
+        public bool HasValue(FamilyParameter familyParameter) => _values.ContainsKey(familyParameter);
+        public string AsString(FamilyParameter familyParameter) => _values.TryGetValue(familyParameter, out var v) ? v as string : null;
+        public string AsValueString(FamilyParameter familyParameter) => _values.TryGetValue(familyParameter, out var v) ? v?.ToString() : null;
+        public int? AsInteger(FamilyParameter familyParameter) => _values.TryGetValue(familyParameter, out var v) && v is int i ? i : (int?)null;
+        public double? AsDouble(FamilyParameter familyParameter) => _values.TryGetValue(familyParameter, out var v) && v is double d ? d : (double?)null;
+        public ElementId AsElementId(FamilyParameter familyParameter) => _values.TryGetValue(familyParameter, out var v) ? v as ElementId : null;
+    }
+
+    public class FamilyTypeSet : IEnumerable
+    {
+        private readonly List<FamilyType> _items;
+        internal FamilyTypeSet(IEnumerable<FamilyType> items) { _items = items.ToList(); }
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public IEnumerator GetEnumerator() => _items.GetEnumerator();
+    }
+
+    public class FamilyParameter
+    {
+        internal FamilyParameter(Definition definition, StorageType storageType, bool isInstance)
+        {
+            Definition = definition;
+            StorageType = storageType;
+            IsInstance = isInstance;
+        }
+
+        public Definition Definition { get; }
+        public StorageType StorageType { get; }
+        public bool IsInstance { get; }
+        public bool IsShared => Definition is ExternalDefinition;
+        public bool IsReadOnly { get; set; }
+        public System.Guid GUID => Definition is ExternalDefinition d ? d.GUID : System.Guid.Empty;
+        public ElementId Id => new ElementId(System.Math.Abs(Definition.Name.GetHashCode()));
+        public string Formula { get; set; }
+    }
+
+    public class FamilyParameterSet : IEnumerable
+    {
+        private readonly List<FamilyParameter> _items;
+        internal FamilyParameterSet(IEnumerable<FamilyParameter> items) { _items = items.ToList(); }
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public IEnumerator GetEnumerator() => _items.GetEnumerator();
+    }
+
+    public interface IFamilyLoadOptions
+    {
+        bool OnFamilyFound(bool familyInUse, out bool overwriteParameterValues);
+        bool OnSharedFamilyFound(Family sharedFamily, bool familyInUse, out FamilySource source, out bool overwriteParameterValues);
+    }
+
+    public enum FamilySource { Project, Family }
+}

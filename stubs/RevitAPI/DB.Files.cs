@@ -1,0 +1,114 @@
+// Plain stand-in for the CAD host's API (namespace Autodesk.Revit.DB, model paths and file options):
+// only what the project's code calls. No file format is read or written: paths and options are
+// plain values.
+using System;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public class ModelPath
+    {
+        internal ModelPath(string path) { UserVisiblePath = path ?? string.Empty; }
+        internal static ModelPath EmptyPath => new ModelPath(string.Empty);
+        internal string UserVisiblePath { get; }
+        public bool Empty => UserVisiblePath.Length == 0;
+        public bool ServerPath => UserVisiblePath.StartsWith("RSN://", StringComparison.OrdinalIgnoreCase);
+        public bool CloudPath => UserVisiblePath.StartsWith("BIM 360://", StringComparison.OrdinalIgnoreCase);
+    }
+
+    public class FilePath : ModelPath
+    {
+        public FilePath(string path) : base(path) { }
+    }
+
+    public static class ModelPathUtils
+    {
+        public static string ConvertModelPathToUserVisiblePath(ModelPath path) => path?.UserVisiblePath ?? string.Empty;
+        public static ModelPath ConvertUserVisiblePathToModelPath(string strPath) => new ModelPath(strPath);
+    }
+
+    public class SaveOptions
+    {
+        public bool Compact { get; set; }
+    }
+
+    public class SaveAsOptions
+    {
+        private WorksharingSaveAsOptions _worksharingOptions;
+        public bool OverwriteExistingFile { get; set; }
+        public bool Compact { get; set; }
+        public int MaximumBackups { get; set; } = 3;
+        public ElementId PreviewViewId { get; set; } = ElementId.InvalidElementId;
+        public void SetWorksharingOptions(WorksharingSaveAsOptions worksharingOptions) => _worksharingOptions = worksharingOptions;
+        public WorksharingSaveAsOptions GetWorksharingOptions() => _worksharingOptions;
+    }
+
+    public class WorksharingSaveAsOptions
+    {
+        public bool SaveAsCentral { get; set; }
+        public SimpleWorksetConfiguration OpenWorksetsDefault { get; set; }
+    }
+
+    public class OpenOptions
+    {
+        private WorksetConfiguration _worksetConfiguration;
+        public DetachFromCentralOption DetachFromCentralOption { get; set; }
+        public bool Audit { get; set; }
+        public bool AllowOpeningLocalByWrongUser { get; set; }
+        public void SetOpenWorksetsConfiguration(WorksetConfiguration config) => _worksetConfiguration = config;
+        public WorksetConfiguration GetOpenWorksetsConfiguration() => _worksetConfiguration;
+    }
+
+    public class WorksetConfiguration
+    {
+        public WorksetConfiguration() : this(WorksetConfigurationOption.OpenAllWorksets) { }
+        public WorksetConfiguration(WorksetConfigurationOption option) { Option = option; }
+        internal WorksetConfigurationOption Option { get; }
+    }
+
+    public enum DetachFromCentralOption { DoNotDetach, DetachAndPreserveWorksets, DetachAndDiscardWorksets, ClearTransmittedSaveAsNewCentral }
+
+    public class ImageExportOptions
+    {
+        public string FilePath { get; set; } = string.Empty;
+        public ImageFileType HLRandWFViewsFileType { get; set; }
+        public ImageFileType ShadowViewsFileType { get; set; }
+        public ImageResolution ImageResolution { get; set; }
+        public ExportRange ExportRange { get; set; }
+        public FitDirectionType FitDirection { get; set; }
+        public ZoomFitType ZoomType { get; set; }
+        public int PixelSize { get; set; }
+        public int Zoom { get; set; }
+        public bool ShouldCreateWebSite { get; set; }
+        public void SetViewsAndSheets(IList<ElementId> viewsAndSheets) => ViewsAndSheets = viewsAndSheets;
+        public IList<ElementId> GetViewsAndSheets() => ViewsAndSheets;
+        internal IList<ElementId> ViewsAndSheets { get; private set; } = new List<ElementId>();
+        public static bool IsValidFileName(string fileName) => !string.IsNullOrEmpty(fileName) && fileName.IndexOfAny(System.IO.Path.GetInvalidPathChars()) < 0;
+    }
+
+    /// <summary>Basic facts about a model file; without a file format, they are what the caller set or read from the name.</summary>
+    public class BasicFileInfo
+    {
+        public string Format { get; set; } = string.Empty;
+        public bool IsWorkshared { get; set; }
+        public bool IsCentral { get; set; }
+        public bool IsLocal { get; set; }
+        public string CentralPath { get; set; } = string.Empty;
+        public string Username { get; set; } = string.Empty;
+        public bool IsSavedInCurrentVersion { get; set; } = true;
+
+        public static BasicFileInfo Extract(string file)
+        {
+            if (!System.IO.File.Exists(file)) throw new System.IO.FileNotFoundException(file);
+            return new BasicFileInfo();
+        }
+
+        public static bool IsValidURL(string url) => Uri.TryCreate(url, UriKind.Absolute, out _);
+    }
+
+    public class Units
+    {
+        public Units(UnitSystem unitSystem) { UnitSystem = unitSystem; }
+        internal UnitSystem UnitSystem { get; }
+    }
+}

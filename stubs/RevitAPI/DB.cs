@@ -1,0 +1,1046 @@
+// Plain stand-in for the CAD host's API (namespace Autodesk.Revit.DB): only what the project's code
+// calls. No rendering and no file format: a Document is an in-memory store of elements keyed by
+// ElementId, FilteredElementCollector filters that store, and transactions start, commit and roll
+// back. Elements, categories and parameters hold plain values. Members whose result the code only
+// passes on return a plain value. Document.AddElement is the one addition: it puts an element into
+// the store, the way the host does when it creates or loads one.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class ElementId : IEquatable<ElementId>, IComparable<ElementId>
+    {
+        public ElementId(int id) { Value = id; }
+        public ElementId(long id) { Value = id; }
+        public ElementId(BuiltInParameter parameterId) { Value = (int)parameterId; }
+        public ElementId(BuiltInCategory categoryId) { Value = (int)categoryId; }
+
+        public static ElementId InvalidElementId => new ElementId(-1);
+
+        public long Value { get; }
+        public int IntegerValue => (int)Value;
+
+        public bool Equals(ElementId other) => !(other is null) && other.Value == Value;
+        public override bool Equals(object obj) => Equals(obj as ElementId);
+        public override int GetHashCode() => Value.GetHashCode();
+        public int CompareTo(ElementId other) => other is null ? 1 : Value.CompareTo(other.Value);
+        public override string ToString() => Value.ToString();
+
+        public static bool operator ==(ElementId a, ElementId b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(ElementId a, ElementId b) => !(a == b);
+        public static bool operator <(ElementId a, ElementId b) => a.CompareTo(b) < 0;
+        public static bool operator >(ElementId a, ElementId b) => a.CompareTo(b) > 0;
+    }
+
+    public class Element : IDisposable
+    {
+        private readonly List<Parameter> _parameters = new List<Parameter>();
+        private string _name = string.Empty;
+
+        public Document Document { get; internal set; }
+        public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
+        public string UniqueId { get; internal set; } = string.Empty;
+        public Guid VersionGuid { get; set; } = Guid.NewGuid();
+        public virtual string Name { get => _name; set => _name = value; }
+        public Category Category { get; set; }
+        public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
+        public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;
+        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
+        public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
+        public ElementId AssemblyInstanceId { get; set; } = ElementId.InvalidElementId;
+        public DesignOption DesignOption { get; set; }
+        public WorksetId WorksetId { get; set; } = WorksetId.InvalidWorksetId;
+        public bool Pinned { get; set; }
+        public Location Location { get; set; }
+        public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
+        public bool IsValidObject => Document == null || Document.GetElement(Id) == this;
+        public ParameterSet Parameters => new ParameterSet(_parameters);
+
+        public ElementId GetTypeId() => TypeId;
+        public virtual ElementId ChangeTypeId(ElementId typeId)
+        {
+            TypeId = typeId;
+            return typeId;
+        }
+
+        public Parameter get_Parameter(BuiltInParameter parameterId)
+        {
+            var parameter = _parameters.FirstOrDefault(x => x.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
+            if (parameter == null)
+            {
+                parameter = new Parameter(this, new InternalDefinition(parameterId.ToString(), parameterId), StorageType.String);
+                _parameters.Add(parameter);
+            }
+            return parameter;
+        }
+
+        public Parameter get_Parameter(Guid guid) => _parameters.FirstOrDefault(x => x.GUID == guid);
+        public Parameter LookupParameter(string name) => _parameters.FirstOrDefault(x => x.Definition.Name == name);
+        public IList<Parameter> GetParameters(string name) => _parameters.Where(x => x.Definition.Name == name).ToList();
+        public IList<Parameter> GetOrderedParameters() => _parameters.ToList();
+
+        /// <summary>Adds a parameter to this element (as the host does when it binds one).</summary>
+        public Parameter AddParameter(string name, StorageType storageType)
+        {
+            var parameter = new Parameter(this, new InternalDefinition(name, BuiltInParameter.INVALID), storageType);
+            _parameters.Add(parameter);
+            return parameter;
+        }
+
+        public virtual BoundingBoxXYZ get_BoundingBox(View view) => null;
+        public ICollection<ElementId> GetDependentElements(ElementFilter filter)
+            => Document?.Elements.Where(e => e.OwnerViewId == Id || e.GroupId == Id || e.TypeId == Id)
+                   .Where(e => filter == null || filter.PassesFilter(e)).Select(e => e.Id).ToList()
+               ?? new List<ElementId>();
+        public IList<ElementId> GetMaterialIds(bool returnPaintMaterials) => new List<ElementId>();
+        public ICollection<ElementId> GetMonitoredLinkElementIds() => new List<ElementId>();
+        public void Dispose() { }
+    }
+
+    public class ElementType : Element
+    {
+        public virtual string FamilyName { get; set; } = string.Empty;
+        public virtual bool CanBeDeleted => true;
+        public virtual bool CanBeCopied => true;
+        public virtual bool CanBeRenamed => true;
+
+        public virtual ElementType Duplicate(string name)
+        {
+            var copy = (ElementType)MemberwiseClone();
+            copy.Name = name;
+            return Document.AddElement(copy);
+        }
+
+        public System.Drawing.Bitmap GetPreviewImage(System.Drawing.Size size) => new System.Drawing.Bitmap(Math.Max(1, size.Width), Math.Max(1, size.Height));
+        public ICollection<ElementId> GetSimilarTypes() => Document.Elements.Where(e => e.GetType() == GetType() && e.Category?.Id == Category?.Id).Select(e => e.Id).ToList();
+    }
+
+    public abstract class Location
+    {
+        public virtual bool Move(XYZ translation) => true;
+        public virtual bool Rotate(Line axis, double angle) => true;
+    }
+
+    public class LocationPoint : Location
+    {
+        public XYZ Point { get; set; } = XYZ.Zero;
+        public double Rotation { get; set; }
+    }
+
+    public class LocationCurve : Location
+    {
+        public Curve Curve { get; set; }
+    }
+
+    public class WorksetId
+    {
+        public WorksetId(int id) { IntegerValue = id; }
+        public static WorksetId InvalidWorksetId => new WorksetId(-1);
+        public int IntegerValue { get; }
+        public override bool Equals(object obj) => obj is WorksetId w && w.IntegerValue == IntegerValue;
+        public override int GetHashCode() => IntegerValue;
+    }
+
+    /// <summary>The in-memory model: elements keyed by ElementId.</summary>
+    public class Document : IDisposable
+    {
+        private readonly Dictionary<long, Element> _elements = new Dictionary<long, Element>();
+        private Dictionary<long, Element> _snapshot;
+        private long _nextId = 1;
+
+        public Document() : this(null) { }
+
+        public Document(ApplicationServices.Application application)
+        {
+            Application = application;
+            Settings = new Settings(this);
+            FamilyManager = new FamilyManager(this);
+            Create = new Creation.Document(this);
+            
+            application?.Documents.Insert(this);
+        }
+
+        internal IEnumerable<Element> Elements => _elements.Values.ToList();
+        internal Transaction OpenTransaction { get; set; }
+
+        public ApplicationServices.Application Application { get; }
+        public Settings Settings { get; }
+        public FamilyManager FamilyManager { get; }
+        public Creation.Document Create { get; }
+        public string Title { get; set; } = string.Empty;
+        public string PathName { get; set; } = string.Empty;
+        public bool IsFamilyDocument { get; set; }
+        public bool IsWorkshared { get; set; }
+        public bool IsDetached { get; set; }
+        public bool IsLinked { get; set; }
+        public bool IsModelInCloud { get; set; }
+        public bool IsReadOnly { get; set; }
+        public bool IsModified { get; set; }
+        public bool IsModifiable => OpenTransaction != null;
+        public bool IsValidObject { get; private set; } = true;
+        public Guid CreationGUID { get; } = Guid.NewGuid();
+        public View ActiveView { get; set; }
+        public Family OwnerFamily { get; set; }
+        public ProjectInfo ProjectInformation { get; set; }
+        public ModelPath CloudModelPath { get; set; } = ModelPath.EmptyPath;
+        public ModelPath CentralModelPath { get; set; } = ModelPath.EmptyPath;
+
+        /// <summary>Puts an element into the store and gives it an id, as the host does when it creates or loads one.</summary>
+        public T AddElement<T>(T element) where T : Element
+        {
+            element.Document = this;
+            element.Id = new ElementId(_nextId++);
+            element.UniqueId = Guid.NewGuid().ToString() + "-" + element.Id.Value.ToString("x8");
+            _elements[element.Id.Value] = element;
+            IsModified = true;
+            return element;
+        }
+
+        public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id.Value, out var element) ? element : null;
+        public Element GetElement(string uniqueId) => _elements.Values.FirstOrDefault(x => x.UniqueId == uniqueId);
+        public Element GetElement(Reference reference) => reference == null ? null : GetElement(reference.ElementId);
+
+        public ICollection<ElementId> Delete(ElementId id)
+        {
+            var deleted = new List<ElementId>();
+            if (id != null && _elements.Remove(id.Value))
+            {
+                deleted.Add(id);
+                foreach (var dependent in _elements.Values.Where(x => x.OwnerViewId == id || x.TypeId == id).Select(x => x.Id).ToList())
+                {
+                    deleted.AddRange(Delete(dependent));
+                }
+                IsModified = true;
+            }
+            return deleted;
+        }
+
+        public ICollection<ElementId> Delete(ICollection<ElementId> ids)
+        {
+            var deleted = new List<ElementId>();
+            foreach (var id in ids.ToList()) deleted.AddRange(Delete(id));
+            return deleted;
+        }
+
+        public ModelPath GetWorksharingCentralModelPath() => CentralModelPath;
+        public ModelPath GetCloudModelPath() => CloudModelPath;
+        public Units GetUnits() => new Units(UnitSystem.Imperial);
+        public void Regenerate() { }
+        public bool Equals(Document other) => ReferenceEquals(this, other);
+
+        public bool Close() => Close(true);
+        public bool Close(bool saveModified)
+        {
+            if (saveModified && IsModified) Save();
+            Application?.OnDocumentClosing(this);
+            IsValidObject = false;
+            Application?.Documents.Erase(this);
+            Application?.OnDocumentClosed(this);
+            return true;
+        }
+
+        public void Save() { IsModified = false; }
+        public void Save(SaveOptions options) => Save();
+        public void SaveAs(string filepath) => SaveAs(filepath, new SaveAsOptions());
+        public void SaveAs(ModelPath path, SaveAsOptions options) => SaveAs(ModelPathUtils.ConvertModelPathToUserVisiblePath(path), options);
+        public void SaveAs(string filepath, SaveAsOptions options)
+        {
+            PathName = filepath;
+            Title = System.IO.Path.GetFileNameWithoutExtension(filepath);
+            IsModified = false;
+        }
+
+        public Document EditFamily(Family family)
+        {
+            var familyDocument = new Document(Application)
+            {
+                IsFamilyDocument = true,
+                Title = family.Name,
+                PathName = family.Name + ".rfa",
+                OwnerFamily = family
+            };
+            return familyDocument;
+        }
+
+        public bool LoadFamily(string filename) => LoadFamily(filename, null, out _);
+        public bool LoadFamily(string filename, out Family family) => LoadFamily(filename, null, out family);
+        public bool LoadFamily(string filename, IFamilyLoadOptions familyLoadOptions, out Family family)
+        {
+            var name = System.IO.Path.GetFileNameWithoutExtension(filename);
+            family = _elements.Values.OfType<Family>().FirstOrDefault(x => x.Name == name);
+            if (family != null)
+            {
+                var overwrite = false;
+                if (familyLoadOptions == null || !familyLoadOptions.OnFamilyFound(true, out overwrite)) return false;
+                return true;
+            }
+            family = AddElement(new Family { Name = name });
+            AddElement(new FamilySymbol { Name = name, Family = family });
+            return true;
+        }
+
+        public Family LoadFamily(Document targetDocument) => LoadFamily(targetDocument, null);
+        public Family LoadFamily(Document targetDocument, IFamilyLoadOptions familyLoadOptions)
+        {
+            var name = OwnerFamily?.Name ?? Title;
+            var family = targetDocument._elements.Values.OfType<Family>().FirstOrDefault(x => x.Name == name);
+            if (family == null)
+            {
+                family = targetDocument.AddElement(new Family { Name = name, FamilyCategory = OwnerFamily?.FamilyCategory });
+                foreach (var type in FamilyManager.Types.Cast<FamilyType>())
+                    targetDocument.AddElement(new FamilySymbol { Name = type.Name, Family = family, Category = family.FamilyCategory });
+            }
+            else if (familyLoadOptions != null)
+            {
+                familyLoadOptions.OnFamilyFound(true, out _);
+            }
+            return family;
+        }
+
+        public bool LoadFamilySymbol(string filename, string name) => LoadFamilySymbol(filename, name, null, out _);
+        public bool LoadFamilySymbol(string filename, string name, out FamilySymbol symbol) => LoadFamilySymbol(filename, name, null, out symbol);
+        public bool LoadFamilySymbol(string filename, string name, IFamilyLoadOptions familyLoadOptions, out FamilySymbol symbol)
+        {
+            LoadFamily(filename, familyLoadOptions, out var family);
+            symbol = null;
+            if (family == null) return false;
+            symbol = _elements.Values.OfType<FamilySymbol>().FirstOrDefault(x => x.Family == family && x.Name == name)
+                     ?? AddElement(new FamilySymbol { Name = name, Family = family, Category = family.FamilyCategory });
+            return true;
+        }
+
+        public void ExportImage(ImageExportOptions options)
+        {
+            if (options == null) throw new ArgumentNullException(nameof(options));
+        }
+
+        public bool IsValidElementId(ElementId id) => GetElement(id) != null;
+
+        internal void BeginTransaction(Transaction transaction)
+        {
+            if (OpenTransaction != null && !(transaction is SubTransaction))
+                throw new Exceptions.InvalidOperationException("A transaction is already open in this document.");
+            OpenTransaction = OpenTransaction ?? transaction;
+            _snapshot = _snapshot ?? new Dictionary<long, Element>(_elements);
+        }
+
+        internal void EndTransaction(Transaction transaction, bool commit)
+        {
+            if (OpenTransaction != transaction) return;
+            if (!commit && _snapshot != null)
+            {
+                _elements.Clear();
+                foreach (var pair in _snapshot) _elements[pair.Key] = pair.Value;
+            }
+            _snapshot = null;
+            OpenTransaction = null;
+        }
+
+        public void Dispose() { }
+    }
+
+    public class Settings
+    {
+        internal Settings(Document document) { Categories = new Categories(document); }
+        public Categories Categories { get; }
+    }
+
+    /// <summary>The categories of a document, made on first use from BuiltInCategory (the id is the enum value).</summary>
+    public class Categories : IEnumerable
+    {
+        private readonly Dictionary<BuiltInCategory, Category> _categories = new Dictionary<BuiltInCategory, Category>();
+
+        internal Categories(Document document) { }
+
+        public int Size => _categories.Count;
+        public bool IsEmpty => _categories.Count == 0;
+
+        public Category get_Item(BuiltInCategory category)
+        {
+            if (!_categories.TryGetValue(category, out var result))
+            {
+                result = new Category(category);
+                _categories[category] = result;
+            }
+            return result;
+        }
+
+        public Category get_Item(string name) => _categories.Values.FirstOrDefault(x => x.Name == name);
+
+        public IEnumerator GetEnumerator() => _categories.Values.ToList().GetEnumerator();
+    }
+
+    public class Category
+    {
+        public Category(BuiltInCategory builtInCategory)
+        {
+            BuiltInCategory = builtInCategory;
+            Id = new ElementId(builtInCategory);
+            Name = builtInCategory.ToString().StartsWith("OST_") ? builtInCategory.ToString().Substring(4) : builtInCategory.ToString();
+        }
+
+        public BuiltInCategory BuiltInCategory { get; }
+        public ElementId Id { get; }
+        public string Name { get; set; }
+        public Category Parent { get; set; }
+        public CategoryType CategoryType { get; set; } = CategoryType.Model;
+        public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
+        public bool AllowsBoundParameters { get; set; } = true;
+        public bool IsTagCategory => Name.EndsWith("Tags");
+        public bool CanAddSubcategory => true;
+
+        public static Category GetCategory(Document document, BuiltInCategory categoryId) => document.Settings.Categories.get_Item(categoryId);
+        public static Category GetCategory(Document document, ElementId categoryId) => document.Settings.Categories.get_Item((BuiltInCategory)categoryId.IntegerValue);
+    }
+
+    public class CategoryNameMap : IEnumerable
+    {
+        private readonly Dictionary<string, Category> _map = new Dictionary<string, Category>();
+        public int Size => _map.Count;
+        public bool IsEmpty => _map.Count == 0;
+        public bool Contains(string name) => _map.ContainsKey(name);
+        public Category get_Item(string name) => _map.TryGetValue(name, out var c) ? c : null;
+        public void Insert(string name, Category category) => _map[name] = category;
+        public IEnumerator GetEnumerator() => _map.Values.ToList().GetEnumerator();
+    }
+
+    public class CategorySet : IEnumerable
+    {
+        private readonly List<Category> _items = new List<Category>();
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public bool Insert(Category category)
+        {
+            if (_items.Contains(category)) return false;
+            _items.Add(category);
+            return true;
+        }
+        public bool Contains(Category category) => _items.Contains(category);
+        public IEnumerator GetEnumerator() => _items.GetEnumerator();
+    }
+
+    public class DocumentSet : IEnumerable
+    {
+        private readonly List<Document> _items = new List<Document>();
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public bool Insert(Document document)
+        {
+            if (_items.Contains(document)) return false;
+            _items.Add(document);
+            return true;
+        }
+        public int Erase(Document document) => _items.Remove(document) ? 1 : 0;
+        public bool Contains(Document document) => _items.Contains(document);
+        public IEnumerator GetEnumerator() => _items.ToList().GetEnumerator();
+    }
+
+    public class ElementSet : IEnumerable
+    {
+        private readonly List<Element> _items = new List<Element>();
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public bool Insert(Element element)
+        {
+            if (_items.Contains(element)) return false;
+            _items.Add(element);
+            return true;
+        }
+        public bool Contains(Element element) => _items.Contains(element);
+        public void Clear() => _items.Clear();
+        public IEnumerator GetEnumerator() => _items.GetEnumerator();
+    }
+
+    #region Parameters
+
+    public abstract class Definition
+    {
+        protected Definition(string name) { Name = name; }
+        public string Name { get; }
+        public ParameterType ParameterType { get; set; }
+        public BuiltInParameterGroup ParameterGroup { get; set; }
+        public ForgeTypeId GetDataType() => DataType ?? new ForgeTypeId();
+        public ForgeTypeId GetGroupTypeId() => GroupTypeId ?? new ForgeTypeId();
+        public ForgeTypeId DataType { get; set; }
+        public ForgeTypeId GroupTypeId { get; set; }
+    }
+
+    public class InternalDefinition : Definition
+    {
+        public InternalDefinition(string name, BuiltInParameter builtInParameter) : base(name) { BuiltInParameter = builtInParameter; }
+        public BuiltInParameter BuiltInParameter { get; }
+        public bool Visible { get; set; } = true;
+        public ElementId Id => new ElementId(BuiltInParameter);
+    }
+
+    public class ExternalDefinition : Definition
+    {
+        public ExternalDefinition(string name, Guid guid) : base(name) { GUID = guid; }
+        public Guid GUID { get; }
+    }
+
+    /// <summary>A parameter holding one plain value.</summary>
+    public class Parameter
+    {
+        private object _value;
+
+        public Parameter(Element element, Definition definition, StorageType storageType)
+        {
+            Element = element;
+            Definition = definition;
+            StorageType = storageType;
+        }
+
+        public Element Element { get; }
+        public Definition Definition { get; }
+        public StorageType StorageType { get; set; }
+        public ElementId Id => Definition is InternalDefinition d ? d.Id : new ElementId(Math.Abs(Definition.Name.GetHashCode()));
+        public Guid GUID => Definition is ExternalDefinition d ? d.GUID : Guid.Empty;
+        public bool IsShared => Definition is ExternalDefinition;
+        public bool IsReadOnly { get; set; }
+        public bool HasValue => _value != null;
+        public bool UserModifiable => !IsReadOnly;
+
+        public string AsString() => _value as string ?? (StorageType == StorageType.String ? _value?.ToString() : null);
+        public string AsValueString() => _value?.ToString() ?? string.Empty;
+        public int AsInteger() => _value is int i ? i : _value is ElementId id ? id.IntegerValue : 0;
+        public double AsDouble() => _value is double d ? d : _value is int i ? i : 0.0;
+        public ElementId AsElementId() => _value as ElementId ?? ElementId.InvalidElementId;
+
+        public bool Set(string value) { _value = value; return !IsReadOnly; }
+        public bool Set(int value) { _value = value; return !IsReadOnly; }
+        public bool Set(double value) { _value = value; return !IsReadOnly; }
+        public bool Set(ElementId value) { _value = value; return !IsReadOnly; }
+        public bool SetValueString(string value) { _value = value; return !IsReadOnly; }
+    }
+
+    public class ParameterSet : IEnumerable
+    {
+        private readonly List<Parameter> _items;
+        public ParameterSet() { _items = new List<Parameter>(); }
+        internal ParameterSet(IEnumerable<Parameter> items) { _items = items.ToList(); }
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public IEnumerator GetEnumerator() => _items.GetEnumerator();
+        public ParameterSetIterator ForwardIterator() => new ParameterSetIterator(_items);
+    }
+
+    public class ParameterSetIterator : IEnumerator
+    {
+        private readonly IEnumerator _inner;
+        internal ParameterSetIterator(IEnumerable items) { _inner = items.GetEnumerator(); }
+        public object Current => _inner.Current;
+        public bool MoveNext() => _inner.MoveNext();
+        public void Reset() => _inner.Reset();
+    }
+
+    public class ForgeTypeId : IEquatable<ForgeTypeId>
+    {
+        public ForgeTypeId() : this(string.Empty) { }
+        public ForgeTypeId(string typeId) { TypeId = typeId ?? string.Empty; }
+        public string TypeId { get; }
+        public bool Empty() => TypeId.Length == 0;
+        public bool Equals(ForgeTypeId other) => !(other is null) && other.TypeId == TypeId;
+        public override bool Equals(object obj) => Equals(obj as ForgeTypeId);
+        public override int GetHashCode() => TypeId.GetHashCode();
+        public override string ToString() => TypeId;
+        public static bool operator ==(ForgeTypeId a, ForgeTypeId b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(ForgeTypeId a, ForgeTypeId b) => !(a == b);
+    }
+
+    #endregion
+
+    #region Collector and filters
+
+    /// <summary>Collects the document's elements that pass every filter added to it.</summary>
+    public class FilteredElementCollector : IEnumerable<Element>
+    {
+        private readonly Document _document;
+        private readonly List<Func<Element, bool>> _filters = new List<Func<Element, bool>>();
+        private readonly ICollection<ElementId> _scope;
+        private readonly ElementId _viewId;
+
+        public FilteredElementCollector(Document document)
+        {
+            _document = document ?? throw new ArgumentNullException(nameof(document));
+        }
+
+        public FilteredElementCollector(Document document, ElementId viewId) : this(document)
+        {
+            _viewId = viewId;
+            // Elements visible in a view: those it owns and the model elements (not owned by another view).
+            _filters.Add(e => !(e is ElementType) && (e.OwnerViewId == viewId || !e.ViewSpecific) && e.Id != viewId);
+        }
+
+        public FilteredElementCollector(Document document, ICollection<ElementId> elementIds) : this(document)
+        {
+            _scope = elementIds;
+        }
+
+        private FilteredElementCollector Add(Func<Element, bool> filter)
+        {
+            _filters.Add(filter);
+            return this;
+        }
+
+        public FilteredElementCollector OfClass(Type type) => Add(e => type.IsInstanceOfType(e));
+        public FilteredElementCollector OfCategory(BuiltInCategory category) => Add(e => e.Category != null && e.Category.Id == new ElementId(category));
+        public FilteredElementCollector OfCategoryId(ElementId categoryId) => Add(e => e.Category != null && e.Category.Id == categoryId);
+        public FilteredElementCollector WhereElementIsElementType() => Add(e => e is ElementType);
+        public FilteredElementCollector WhereElementIsNotElementType() => Add(e => !(e is ElementType));
+        public FilteredElementCollector WhereElementIsViewIndependent() => Add(e => !e.ViewSpecific);
+        public FilteredElementCollector WhereElementIsCurveDriven() => Add(e => e.Location is LocationCurve);
+        public FilteredElementCollector WherePasses(ElementFilter filter) => Add(filter.PassesFilter);
+        public FilteredElementCollector Excluding(ICollection<ElementId> idsToExclude) => Add(e => !idsToExclude.Contains(e.Id));
+        public FilteredElementCollector OwnedByView(ElementId viewId) => Add(e => e.OwnerViewId == viewId);
+
+        public FilteredElementCollector UnionWith(FilteredElementCollector other)
+        {
+            var mine = this.ToList();
+            var ids = new HashSet<ElementId>(mine.Select(x => x.Id).Concat(other.Select(x => x.Id)));
+            _filters.Clear();
+            return Add(e => ids.Contains(e.Id));
+        }
+
+        public FilteredElementCollector IntersectWith(FilteredElementCollector other)
+        {
+            var ids = new HashSet<ElementId>(other.Select(x => x.Id));
+            return Add(e => ids.Contains(e.Id));
+        }
+
+        public IList<Element> ToElements() => this.ToList();
+        public ICollection<ElementId> ToElementIds() => this.Select(x => x.Id).ToList();
+        public Element FirstElement() => this.FirstOrDefault();
+        public ElementId FirstElementId() => FirstElement()?.Id ?? ElementId.InvalidElementId;
+        public int GetElementCount() => this.Count();
+        public FilteredElementIdIterator GetElementIdIterator() => new FilteredElementIdIterator(ToElementIds());
+        public FilteredElementIterator GetElementIterator() => new FilteredElementIterator(ToElements());
+
+        public IEnumerator<Element> GetEnumerator()
+        {
+            IEnumerable<Element> elements = _document.Elements;
+            if (_scope != null) elements = elements.Where(e => _scope.Contains(e.Id));
+            return elements.Where(e => _filters.All(f => f(e))).OrderBy(e => e.Id.Value).GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class FilteredElementIdIterator : IEnumerator<ElementId>
+    {
+        private readonly IEnumerator<ElementId> _inner;
+        internal FilteredElementIdIterator(IEnumerable<ElementId> ids) { _inner = ids.GetEnumerator(); }
+        public ElementId Current => _inner.Current;
+        object IEnumerator.Current => Current;
+        public bool MoveNext() => _inner.MoveNext();
+        public void Reset() => _inner.Reset();
+        public void Dispose() => _inner.Dispose();
+    }
+
+    public class FilteredElementIterator : IEnumerator<Element>
+    {
+        private readonly IEnumerator<Element> _inner;
+        internal FilteredElementIterator(IEnumerable<Element> elements) { _inner = elements.GetEnumerator(); }
+        public Element Current => _inner.Current;
+        object IEnumerator.Current => Current;
+        public bool MoveNext() => _inner.MoveNext();
+        public void Reset() => _inner.Reset();
+        public void Dispose() => _inner.Dispose();
+    }
+
+    public abstract class ElementFilter
+    {
+        protected ElementFilter(bool inverted) { Inverted = inverted; }
+        public bool Inverted { get; }
+        protected abstract bool Matches(Element element);
+        public bool PassesFilter(Element element) => Matches(element) != Inverted;
+        public bool PassesFilter(Document document, ElementId id) => PassesFilter(document.GetElement(id));
+    }
+
+    public abstract class ElementQuickFilter : ElementFilter
+    {
+        protected ElementQuickFilter(bool inverted) : base(inverted) { }
+    }
+
+    public abstract class ElementSlowFilter : ElementFilter
+    {
+        protected ElementSlowFilter(bool inverted) : base(inverted) { }
+    }
+
+    public class ElementClassFilter : ElementQuickFilter
+    {
+        private readonly Type _type;
+        public ElementClassFilter(Type type) : this(type, false) { }
+        public ElementClassFilter(Type type, bool inverted) : base(inverted) { _type = type; }
+        protected override bool Matches(Element element) => _type.IsInstanceOfType(element);
+    }
+
+    public class ElementMulticlassFilter : ElementQuickFilter
+    {
+        private readonly List<Type> _types;
+        public ElementMulticlassFilter(IList<Type> types) : this(types, false) { }
+        public ElementMulticlassFilter(IList<Type> types, bool inverted) : base(inverted) { _types = types.ToList(); }
+        protected override bool Matches(Element element) => _types.Any(t => t.IsInstanceOfType(element));
+    }
+
+    public class ElementCategoryFilter : ElementQuickFilter
+    {
+        private readonly ElementId _categoryId;
+        public ElementCategoryFilter(BuiltInCategory category) : this(new ElementId(category), false) { }
+        public ElementCategoryFilter(BuiltInCategory category, bool inverted) : this(new ElementId(category), inverted) { }
+        public ElementCategoryFilter(ElementId categoryId) : this(categoryId, false) { }
+        public ElementCategoryFilter(ElementId categoryId, bool inverted) : base(inverted) { _categoryId = categoryId; }
+        protected override bool Matches(Element element) => (element.Category?.Id ?? ElementId.InvalidElementId) == _categoryId;
+    }
+
+    public class ElementMulticategoryFilter : ElementQuickFilter
+    {
+        private readonly List<ElementId> _categoryIds;
+        public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories) : this(categories, false) { }
+        public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories, bool inverted) : base(inverted) { _categoryIds = categories.Select(c => new ElementId(c)).ToList(); }
+        public ElementMulticategoryFilter(ICollection<ElementId> categoryIds) : this(categoryIds, false) { }
+        public ElementMulticategoryFilter(ICollection<ElementId> categoryIds, bool inverted) : base(inverted) { _categoryIds = categoryIds.ToList(); }
+        protected override bool Matches(Element element) => element.Category != null && _categoryIds.Contains(element.Category.Id);
+    }
+
+    public class ElementIsElementTypeFilter : ElementQuickFilter
+    {
+        public ElementIsElementTypeFilter() : this(false) { }
+        public ElementIsElementTypeFilter(bool inverted) : base(inverted) { }
+        protected override bool Matches(Element element) => element is ElementType;
+    }
+
+    public class ExclusionFilter : ElementQuickFilter
+    {
+        private readonly ICollection<ElementId> _ids;
+        public ExclusionFilter(ICollection<ElementId> idsToExclude) : base(false) { _ids = idsToExclude; }
+        protected override bool Matches(Element element) => !_ids.Contains(element.Id);
+    }
+
+    public class ElementOwnerViewFilter : ElementQuickFilter
+    {
+        private readonly ElementId _viewId;
+        public ElementOwnerViewFilter(ElementId viewId) : this(viewId, false) { }
+        public ElementOwnerViewFilter(ElementId viewId, bool inverted) : base(inverted) { _viewId = viewId; }
+        protected override bool Matches(Element element) => element.OwnerViewId == _viewId;
+    }
+
+    public class ElementDesignOptionFilter : ElementQuickFilter
+    {
+        private readonly ElementId _designOptionId;
+        public ElementDesignOptionFilter(ElementId designOptionId) : this(designOptionId, false) { }
+        public ElementDesignOptionFilter(ElementId designOptionId, bool inverted) : base(inverted) { _designOptionId = designOptionId; }
+        protected override bool Matches(Element element) => (element.DesignOption?.Id ?? ElementId.InvalidElementId) == _designOptionId;
+    }
+
+    public class FamilySymbolFilter : ElementQuickFilter
+    {
+        private readonly ElementId _familyId;
+        public FamilySymbolFilter(ElementId familyId) : base(false) { _familyId = familyId; }
+        protected override bool Matches(Element element) => element is FamilySymbol s && s.Family?.Id == _familyId;
+    }
+
+    public class FamilyInstanceFilter : ElementSlowFilter
+    {
+        private readonly ElementId _symbolId;
+        public FamilyInstanceFilter(Document document, ElementId familySymbolId) : base(false) { _symbolId = familySymbolId; }
+        protected override bool Matches(Element element) => element is FamilyInstance i && i.GetTypeId() == _symbolId;
+    }
+
+    public class LogicalOrFilter : ElementLogicalFilter
+    {
+        public LogicalOrFilter(ElementFilter filter1, ElementFilter filter2) : this(new List<ElementFilter> { filter1, filter2 }) { }
+        public LogicalOrFilter(IList<ElementFilter> filters) : base(filters) { }
+        protected override bool Matches(Element element) => Filters.Any(f => f.PassesFilter(element));
+    }
+
+    public class LogicalAndFilter : ElementLogicalFilter
+    {
+        public LogicalAndFilter(ElementFilter filter1, ElementFilter filter2) : this(new List<ElementFilter> { filter1, filter2 }) { }
+        public LogicalAndFilter(IList<ElementFilter> filters) : base(filters) { }
+        protected override bool Matches(Element element) => Filters.All(f => f.PassesFilter(element));
+    }
+
+    public abstract class ElementLogicalFilter : ElementFilter
+    {
+        protected ElementLogicalFilter(IList<ElementFilter> filters) : base(false) { Filters = filters.ToList(); }
+        protected List<ElementFilter> Filters { get; }
+    }
+
+    public class ElementParameterFilter : ElementSlowFilter
+    {
+        private readonly List<FilterRule> _rules;
+        public ElementParameterFilter(FilterRule rule) : this(rule, false) { }
+        public ElementParameterFilter(FilterRule rule, bool inverted) : this(new List<FilterRule> { rule }, inverted) { }
+        public ElementParameterFilter(IList<FilterRule> rules) : this(rules, false) { }
+        public ElementParameterFilter(IList<FilterRule> rules, bool inverted) : base(inverted) { _rules = rules.ToList(); }
+        protected override bool Matches(Element element) => _rules.All(r => r.Matches(element));
+    }
+
+    public abstract class FilterRule
+    {
+        internal abstract bool Matches(Element element);
+    }
+
+    public class ParameterValueProvider
+    {
+        public ParameterValueProvider(ElementId parameter) { Parameter = parameter; }
+        public ElementId Parameter { get; }
+
+        internal Parameter Find(Element element)
+            => element.Parameters.Cast<Parameter>().FirstOrDefault(p => p.Id == Parameter);
+    }
+
+    public abstract class FilterNumericRuleEvaluator { internal abstract bool Compare(int result); }
+    public class FilterNumericEquals : FilterNumericRuleEvaluator { internal override bool Compare(int result) => result == 0; }
+    public class FilterNumericGreater : FilterNumericRuleEvaluator { internal override bool Compare(int result) => result > 0; }
+    public class FilterNumericLess : FilterNumericRuleEvaluator { internal override bool Compare(int result) => result < 0; }
+
+    public abstract class FilterStringRuleEvaluator { internal abstract bool Compare(string value, string ruleString); }
+    public class FilterStringEquals : FilterStringRuleEvaluator { internal override bool Compare(string value, string ruleString) => string.Equals(value, ruleString, StringComparison.OrdinalIgnoreCase); }
+    public class FilterStringContains : FilterStringRuleEvaluator { internal override bool Compare(string value, string ruleString) => value != null && value.IndexOf(ruleString, StringComparison.OrdinalIgnoreCase) >= 0; }
+    public class FilterStringBeginsWith : FilterStringRuleEvaluator { internal override bool Compare(string value, string ruleString) => value != null && value.StartsWith(ruleString, StringComparison.OrdinalIgnoreCase); }
+
+    public class FilterElementIdRule : FilterRule
+    {
+        private readonly ParameterValueProvider _provider;
+        private readonly FilterNumericRuleEvaluator _evaluator;
+        private readonly ElementId _value;
+
+        public FilterElementIdRule(ParameterValueProvider valueProvider, FilterNumericRuleEvaluator evaluator, ElementId ruleValue)
+        {
+            _provider = valueProvider;
+            _evaluator = evaluator;
+            _value = ruleValue;
+        }
+
+        internal override bool Matches(Element element)
+        {
+            ElementId actual;
+            if (_provider.Parameter == new ElementId(BuiltInParameter.ELEM_TYPE_PARAM)) actual = element.GetTypeId();
+            else actual = _provider.Find(element)?.AsElementId();
+            return actual != null && _evaluator.Compare(actual.CompareTo(_value));
+        }
+    }
+
+    public class FilterStringRule : FilterRule
+    {
+        private readonly ParameterValueProvider _provider;
+        private readonly FilterStringRuleEvaluator _evaluator;
+        private readonly string _value;
+
+        public FilterStringRule(ParameterValueProvider valueProvider, FilterStringRuleEvaluator evaluator, string ruleString)
+        {
+            _provider = valueProvider;
+            _evaluator = evaluator;
+            _value = ruleString;
+        }
+
+        public FilterStringRule(ParameterValueProvider valueProvider, FilterStringRuleEvaluator evaluator, string ruleString, bool caseSensitive)
+            : this(valueProvider, evaluator, ruleString) { }
+
+        internal override bool Matches(Element element) => _evaluator.Compare(_provider.Find(element)?.AsString(), _value);
+    }
+
+    public static class ParameterFilterRuleFactory
+    {
+        public static FilterRule CreateEqualsRule(ElementId parameter, ElementId value)
+            => new FilterElementIdRule(new ParameterValueProvider(parameter), new FilterNumericEquals(), value);
+        public static FilterRule CreateEqualsRule(ElementId parameter, string value, bool caseSensitive)
+            => new FilterStringRule(new ParameterValueProvider(parameter), new FilterStringEquals(), value);
+        public static FilterRule CreateEqualsRule(ElementId parameter, string value)
+            => new FilterStringRule(new ParameterValueProvider(parameter), new FilterStringEquals(), value);
+        public static FilterRule CreateContainsRule(ElementId parameter, string value, bool caseSensitive)
+            => new FilterStringRule(new ParameterValueProvider(parameter), new FilterStringContains(), value);
+    }
+
+    #endregion
+
+    #region Transactions
+
+    public class Transaction : IDisposable
+    {
+        private FailureHandlingOptions _failureHandlingOptions = new FailureHandlingOptions();
+        private TransactionStatus _status = TransactionStatus.Uninitialized;
+
+        public Transaction(Document document) : this(document, string.Empty) { }
+
+        public Transaction(Document document, string name)
+        {
+            Document = document;
+            Name = name;
+        }
+
+        protected Document Document { get; }
+        public string Name { get; private set; }
+        public bool IsValidObject => true;
+
+        public void SetName(string name) => Name = name;
+        public string GetName() => Name;
+        public TransactionStatus GetStatus() => _status;
+        public bool HasStarted() => _status == TransactionStatus.Started;
+        public bool HasEnded() => _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack;
+
+        public TransactionStatus Start() => Start(Name);
+
+        public TransactionStatus Start(string name)
+        {
+            if (_status == TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The transaction has already been started.");
+            Name = name;
+            Document.BeginTransaction(this);
+            _status = TransactionStatus.Started;
+            return _status;
+        }
+
+        public TransactionStatus Commit() => Commit(_failureHandlingOptions);
+
+        public TransactionStatus Commit(FailureHandlingOptions options)
+        {
+            if (_status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The transaction has not been started.");
+            var result = FailureProcessingResult.Continue;
+            var accessor = new FailuresAccessor(Document, this);
+            if (options.Preprocessor != null) result = options.Preprocessor.PreprocessFailures(accessor);
+            if (result == FailureProcessingResult.ProceedWithRollBack)
+            {
+                return RollBack(options);
+            }
+            Document.EndTransaction(this, true);
+            _status = TransactionStatus.Committed;
+            options.Finalizer?.OnCommitted(Document, Name);
+            return _status;
+        }
+
+        public TransactionStatus RollBack() => RollBack(_failureHandlingOptions);
+
+        public TransactionStatus RollBack(FailureHandlingOptions options)
+        {
+            if (_status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The transaction has not been started.");
+            Document.EndTransaction(this, false);
+            _status = TransactionStatus.RolledBack;
+            options.Finalizer?.OnRolledBack(Document, Name);
+            return _status;
+        }
+
+        public FailureHandlingOptions GetFailureHandlingOptions() => _failureHandlingOptions;
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) => _failureHandlingOptions = options;
+
+        public void Dispose()
+        {
+            if (_status == TransactionStatus.Started) RollBack();
+        }
+    }
+
+    public class SubTransaction : Transaction
+    {
+        public SubTransaction(Document document) : base(document) { }
+    }
+
+    public class TransactionGroup : IDisposable
+    {
+        private readonly Document _document;
+        private TransactionStatus _status = TransactionStatus.Uninitialized;
+
+        public TransactionGroup(Document document) : this(document, string.Empty) { }
+        public TransactionGroup(Document document, string name)
+        {
+            _document = document;
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+        public bool IsValidObject => true;
+        public TransactionStatus GetStatus() => _status;
+        public bool HasStarted() => _status == TransactionStatus.Started;
+        public bool HasEnded() => _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack;
+        public TransactionStatus Start() { _status = TransactionStatus.Started; return _status; }
+        public TransactionStatus Start(string name) { Name = name; return Start(); }
+        public TransactionStatus Assimilate() { _status = TransactionStatus.Committed; return _status; }
+        public TransactionStatus Commit() { _status = TransactionStatus.Committed; return _status; }
+        public TransactionStatus RollBack() { _status = TransactionStatus.RolledBack; return _status; }
+        public void Dispose() { }
+    }
+
+    public class FailureHandlingOptions
+    {
+        internal IFailuresPreprocessor Preprocessor { get; private set; }
+        internal ITransactionFinalizer Finalizer { get; private set; }
+        public bool ForcedModalHandling { get; private set; } = true;
+        public bool ClearAfterRollback { get; private set; }
+        public bool DelayedMiniWarnings { get; private set; }
+
+        public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor) { Preprocessor = preprocessor; return this; }
+        public FailureHandlingOptions SetTransactionFinalizer(ITransactionFinalizer finalizer) { Finalizer = finalizer; return this; }
+        public FailureHandlingOptions SetForcedModalHandling(bool value) { ForcedModalHandling = value; return this; }
+        public FailureHandlingOptions SetClearAfterRollback(bool value) { ClearAfterRollback = value; return this; }
+        public FailureHandlingOptions SetDelayedMiniWarnings(bool value) { DelayedMiniWarnings = value; return this; }
+        public IFailuresPreprocessor GetFailuresPreprocessor() => Preprocessor;
+        public ITransactionFinalizer GetTransactionFinalizer() => Finalizer;
+    }
+
+    public interface IFailuresPreprocessor
+    {
+        FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor);
+    }
+
+    public interface ITransactionFinalizer
+    {
+        void OnCommitted(Document document, string strTransactionName);
+        void OnRolledBack(Document document, string strTransactionName);
+    }
+
+    /// <summary>The failures of a transaction being committed; the in-memory model raises none.</summary>
+    public class FailuresAccessor
+    {
+        private readonly List<FailureMessageAccessor> _messages = new List<FailureMessageAccessor>();
+
+        internal FailuresAccessor(Document document, Transaction transaction)
+        {
+            Document = document;
+            TransactionName = transaction.Name;
+        }
+
+        public Document GetDocument() => Document;
+        internal Document Document { get; }
+        public string GetTransactionName() => TransactionName;
+        internal string TransactionName { get; }
+        public IList<FailureMessageAccessor> GetFailureMessages() => _messages.ToList();
+        public IList<FailureMessageAccessor> GetFailureMessages(FailureSeverity severity) => _messages.Where(m => m.GetSeverity() == severity).ToList();
+        public FailureSeverity GetSeverity() => _messages.Count == 0 ? FailureSeverity.None : _messages.Max(m => m.GetSeverity());
+        public void DeleteAllWarnings() => _messages.RemoveAll(m => m.GetSeverity() == FailureSeverity.Warning);
+        public void DeleteWarning(FailureMessageAccessor message) => _messages.Remove(message);
+        public void ResolveFailure(FailureMessageAccessor failure) => _messages.Remove(failure);
+        public FailureHandlingOptions GetFailureHandlingOptions() => new FailureHandlingOptions();
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) { }
+    }
+
+    public class FailureMessageAccessor
+    {
+        private readonly FailureSeverity _severity;
+        private readonly string _description;
+
+        public FailureMessageAccessor(FailureSeverity severity, string description)
+        {
+            _severity = severity;
+            _description = description;
+        }
+
+        public FailureSeverity GetSeverity() => _severity;
+        public string GetDescriptionText() => _description;
+        public ICollection<ElementId> GetFailingElementIds() => new List<ElementId>();
+        public FailureDefinitionId GetFailureDefinitionId() => new FailureDefinitionId(Guid.Empty);
+        public bool HasResolutions() => false;
+    }
+
+    public class FailureDefinitionId
+    {
+        public FailureDefinitionId(Guid guid) { Guid = guid; }
+        public Guid Guid { get; }
+    }
+
+    public class FailuresProcessor { }
+
+    #endregion
+}

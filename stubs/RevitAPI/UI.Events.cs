@@ -1,0 +1,93 @@
+// Plain stand-in for the CAD host's API (namespace Autodesk.Revit.UI.Events): only the event arguments
+// the project's handlers read. Each carries plain values given when it is raised.
+using System;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Events;
+
+namespace Autodesk.Revit.UI.Events
+{
+    public class IdlingEventArgs : RevitAPIEventArgs
+    {
+        public void SetRaiseWithoutDelay() => RaiseWithoutDelay = true;
+        internal bool RaiseWithoutDelay { get; private set; }
+    }
+
+    public class ViewActivatedEventArgs : RevitAPIPostEventArgs
+    {
+        public ViewActivatedEventArgs(Document document, DB.View previousActiveView, DB.View currentActiveView)
+        {
+            Document = document;
+            PreviousActiveView = previousActiveView;
+            CurrentActiveView = currentActiveView;
+        }
+
+        public Document Document { get; }
+        public DB.View PreviousActiveView { get; }
+        public DB.View CurrentActiveView { get; }
+    }
+
+    public class ViewActivatingEventArgs : RevitAPIPreEventArgs
+    {
+        public ViewActivatingEventArgs(Document document, DB.View currentActiveView, DB.View newActiveView)
+        {
+            Document = document;
+            CurrentActiveView = currentActiveView;
+            NewActiveView = newActiveView;
+        }
+
+        public Document Document { get; }
+        public DB.View CurrentActiveView { get; }
+        public DB.View NewActiveView { get; }
+    }
+
+    public class ApplicationClosingEventArgs : RevitAPIPreEventArgs { }
+
+    public class DockableFrameFocusChangedEventArgs : RevitAPIEventArgs
+    {
+        public DockableFrameFocusChangedEventArgs(DockablePaneId paneId, bool focusGained)
+        {
+            PaneId = paneId;
+            FocusGained = focusGained;
+        }
+
+        public DockablePaneId PaneId { get; }
+        public bool FocusGained { get; }
+    }
+
+    public class DockableFrameVisibilityChangedEventArgs : RevitAPIEventArgs
+    {
+        public DockableFrameVisibilityChangedEventArgs(DockablePaneId paneId, bool dockableFrameShown)
+        {
+            PaneId = paneId;
+            DockableFrameShown = dockableFrameShown;
+        }
+
+        public DockablePaneId PaneId { get; }
+        public bool DockableFrameShown { get; }
+    }
+
+    public class BeforeExecutedEventArgs : RevitAPIPreEventArgs
+    {
+        public BeforeExecutedEventArgs(Document activeDocument, RevitCommandId commandId)
+        {
+            ActiveDocument = activeDocument;
+            CommandId = commandId;
+        }
+
+        public Document ActiveDocument { get; }
+        public RevitCommandId CommandId { get; }
+        public bool UsingCommandData { get; set; }
+    }
+
+    public class ExecutedEventArgs : RevitAPIPostEventArgs
+    {
+        public ExecutedEventArgs(Document activeDocument, RevitCommandId commandId)
+        {
+            ActiveDocument = activeDocument;
+            CommandId = commandId;
+        }
+
+        public Document ActiveDocument { get; }
+        public RevitCommandId CommandId { get; }
+    }
+}

@@ -1,0 +1,703 @@
+// Plain stand-in for the CAD host's API (namespace Autodesk.Revit.UI): only what the project's code
+// calls. Nothing is drawn: ribbon panels and buttons, dockable panes, context menus, posted commands,
+// drag-and-drop requests and event subscriptions are recorded on the application objects so a caller
+// can see what was asked. ExternalEvent.Raise calls its handler's Execute straight away with the
+// session's UIApplication.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Events;
+using Application = Autodesk.Revit.ApplicationServices.Application;
+using ControlledApplication = Autodesk.Revit.ApplicationServices.ControlledApplication;
+
+namespace Autodesk.Revit.UI
+{
+    public enum Result { Succeeded, Failed, Cancelled }
+
+    public enum Tab { AddIns }
+
+    #region Add-in interfaces
+
+    public interface IExternalApplication
+    {
+        Result OnStartup(UIControlledApplication application);
+        Result OnShutdown(UIControlledApplication application);
+    }
+
+    public interface IExternalCommand
+    {
+        Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements);
+    }
+
+    public interface IExternalCommandAvailability
+    {
+        bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories);
+    }
+
+    public interface IExternalEventHandler
+    {
+        void Execute(UIApplication app);
+        string GetName();
+    }
+
+    public interface IDropHandler
+    {
+        void Execute(UIDocument document, object data);
+    }
+
+    public interface IControllableDropHandler : IDropHandler
+    {
+        bool CanExecute(UIDocument document, object data, ElementId dropViewId);
+    }
+
+    public interface IDockablePaneProvider
+    {
+        void SetupDockablePane(DockablePaneProviderData data);
+    }
+
+    public interface IContextMenuCreator
+    {
+        void BuildContextMenu(ContextMenu menu);
+    }
+
+    public class ExternalCommandData
+    {
+        public ExternalCommandData(UIApplication application) { Application = application; }
+        public UIApplication Application { get; }
+        public IDictionary<string, string> JournalData { get; } = new Dictionary<string, string>();
+        public DB.View View => Application.ActiveUIDocument?.ActiveView;
+    }
+
+    #endregion
+
+    #region Applications
+
+    /// <summary>The application an add-in sees at start-up; records ribbon, pane and context-menu registrations.</summary>
+    public class UIControlledApplication
+    {
+        private readonly List<RibbonPanel> _ribbonPanels = new List<RibbonPanel>();
+
+        public UIControlledApplication() : this(new Application()) { }
+
+        public UIControlledApplication(Application application)
+        {
+            Application = application;
+            ControlledApplication = new ControlledApplication(application);
+        }
+
+        internal Application Application { get; }
+        public ControlledApplication ControlledApplication { get; }
+        public IDictionary<DockablePaneId, DockablePaneRegistration> RegisteredDockablePanes { get; } = new Dictionary<DockablePaneId, DockablePaneRegistration>();
+        public IDictionary<string, IContextMenuCreator> RegisteredContextMenus { get; } = new Dictionary<string, IContextMenuCreator>();
+        public IList<string> RibbonTabs { get; } = new List<string>();
+
+        public event EventHandler<IdlingEventArgs> Idling;
+        public event EventHandler<ViewActivatedEventArgs> ViewActivated;
+        public event EventHandler<ViewActivatingEventArgs> ViewActivating;
+        public event EventHandler<ApplicationClosingEventArgs> ApplicationClosing;
+        public event EventHandler<DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged;
+        public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;
+
+        public RibbonPanel CreateRibbonPanel(string panelName) => CreateRibbonPanel(Tab.AddIns.ToString(), panelName);
+
+        public RibbonPanel CreateRibbonPanel(string tabName, string panelName)
+        {
+            var panel = new RibbonPanel(panelName, tabName);
+            _ribbonPanels.Add(panel);
+            return panel;
+        }
+
+        public void CreateRibbonTab(string tabName) => RibbonTabs.Add(tabName);
+
+        public List<RibbonPanel> GetRibbonPanels() => GetRibbonPanels(Tab.AddIns);
+        public List<RibbonPanel> GetRibbonPanels(Tab tab) => _ribbonPanels.Where(p => p.TabName == tab.ToString()).ToList();
+        public List<RibbonPanel> GetRibbonPanels(string tabName) => _ribbonPanels.Where(p => p.TabName == tabName).ToList();
+
+        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)
+        {
+            if (RegisteredDockablePanes.ContainsKey(id)) throw new Exceptions.InvalidOperationException("A dockable pane with this id is already registered.");
+            var data = new DockablePaneProviderData();
+            provider.SetupDockablePane(data);
+            RegisteredDockablePanes[id] = new DockablePaneRegistration(id, title, provider, data);
+        }
+
+        public DockablePane GetDockablePane(DockablePaneId id) => DockablePane.For(RegisteredDockablePanes, id);
+
+        public void RegisterContextMenu(string applicationName, IContextMenuCreator creator) => RegisteredContextMenus[applicationName] = creator;
+
+        /// <summary>Raises Idling as the host does when it has nothing to do; the sender is the session's UIApplication.</summary>
+        public void RaiseIdling() => Idling?.Invoke(UIApplication.Session(Application, this), new IdlingEventArgs());
+
+        internal void OnViewActivated(ViewActivatedEventArgs args) => ViewActivated?.Invoke(UIApplication.Session(Application, this), args);
+        internal void OnViewActivating(ViewActivatingEventArgs args) => ViewActivating?.Invoke(UIApplication.Session(Application, this), args);
+        internal void OnApplicationClosing(ApplicationClosingEventArgs args) => ApplicationClosing?.Invoke(UIApplication.Session(Application, this), args);
+        internal void OnDockableFrameFocusChanged(DockableFrameFocusChangedEventArgs args) => DockableFrameFocusChanged?.Invoke(this, args);
+        internal void OnDockableFrameVisibilityChanged(DockableFrameVisibilityChangedEventArgs args) => DockableFrameVisibilityChanged?.Invoke(this, args);
+    }
+
+    /// <summary>The running session: active document, ribbon, panes, posted commands and drags.</summary>
+    public class UIApplication
+    {
+        private static UIApplication _session;
+        private readonly UIControlledApplication _controlled;
+
+        public UIApplication(Application application) : this(application, new UIControlledApplication(application)) { }
+
+        private UIApplication(Application application, UIControlledApplication controlled)
+        {
+            Application = application;
+            _controlled = controlled;
+            _session = this;
+        }
+
+        internal static UIApplication Session(Application application, UIControlledApplication controlled)
+        {
+            if (_session == null || _session.Application != application) _session = new UIApplication(application, controlled);
+            return _session;
+        }
+
+        internal static UIApplication Current => _session ?? new UIApplication(new Application());
+
+        public Application Application { get; }
+        public UIDocument ActiveUIDocument { get; private set; }
+        public IntPtr MainWindowHandle { get; set; } = IntPtr.Zero;
+        public IList<RevitCommandId> PostedCommands { get; } = new List<RevitCommandId>();
+        public IDictionary<RevitCommandId, AddInCommandBinding> CommandBindings { get; } = new Dictionary<RevitCommandId, AddInCommandBinding>();
+
+        /// <summary>The data and handler of every DoDragDrop call, in order.</summary>
+        public static IList<KeyValuePair<object, IDropHandler>> DragDropRequests { get; } = new List<KeyValuePair<object, IDropHandler>>();
+
+        public event EventHandler<IdlingEventArgs> Idling
+        {
+            add => _controlled.Idling += value;
+            remove => _controlled.Idling -= value;
+        }
+
+        public event EventHandler<ViewActivatedEventArgs> ViewActivated
+        {
+            add => _controlled.ViewActivated += value;
+            remove => _controlled.ViewActivated -= value;
+        }
+
+        public event EventHandler<ViewActivatingEventArgs> ViewActivating
+        {
+            add => _controlled.ViewActivating += value;
+            remove => _controlled.ViewActivating -= value;
+        }
+
+        public event EventHandler<ApplicationClosingEventArgs> ApplicationClosing
+        {
+            add => _controlled.ApplicationClosing += value;
+            remove => _controlled.ApplicationClosing -= value;
+        }
+
+        public UIDocument OpenAndActivateDocument(string fileName)
+        {
+            var document = Application.OpenDocumentFile(fileName);
+            return Activate(document);
+        }
+
+        public UIDocument OpenAndActivateDocument(ModelPath modelPath, OpenOptions openOptions, bool detachAndPrompt)
+        {
+            var document = Application.OpenDocumentFile(modelPath, openOptions);
+            return Activate(document);
+        }
+
+        /// <summary>Makes the document the active one, as opening it in the host does.</summary>
+        public UIDocument Activate(Document document)
+        {
+            var previous = ActiveUIDocument?.Document;
+            ActiveUIDocument = new UIDocument(document);
+            if (document.ActiveView != null)
+                _controlled.OnViewActivated(new ViewActivatedEventArgs(document, previous?.ActiveView, document.ActiveView));
+            return ActiveUIDocument;
+        }
+
+        public static void DoDragDrop(object data, IDropHandler handler) => DragDropRequests.Add(new KeyValuePair<object, IDropHandler>(data, handler));
+
+        public static void DoDragDrop(ICollection<string> files) => DragDropRequests.Add(new KeyValuePair<object, IDropHandler>(files, null));
+
+        public bool CanPostCommand(RevitCommandId commandId) => commandId != null;
+
+        public void PostCommand(RevitCommandId commandId) => PostedCommands.Add(commandId);
+
+        public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId)
+        {
+            if (CommandBindings.ContainsKey(revitCommandId)) throw new Exceptions.InvalidOperationException("The command is already bound.");
+            var binding = new AddInCommandBinding(revitCommandId);
+            CommandBindings[revitCommandId] = binding;
+            return binding;
+        }
+
+        public void RemoveAddInCommandBinding(RevitCommandId revitCommandId) => CommandBindings.Remove(revitCommandId);
+
+        public List<RibbonPanel> GetRibbonPanels(Tab tab) => _controlled.GetRibbonPanels(tab);
+
+        public RibbonPanel CreateRibbonPanel(string panelName) => _controlled.CreateRibbonPanel(panelName);
+
+        public DockablePane GetDockablePane(DockablePaneId id) => _controlled.GetDockablePane(id);
+
+        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => _controlled.RegisterDockablePane(id, title, provider);
+    }
+
+    public class UIDocument
+    {
+        private readonly List<UIView> _views = new List<UIView>();
+
+        public UIDocument(Document document) { Document = document; }
+
+        public Document Document { get; }
+        public UIApplication Application => UIApplication.Current;
+        public Selection.Selection Selection { get; } = new Selection.Selection();
+        public IList<ElementId> ShownElements { get; } = new List<ElementId>();
+        public IList<ElementType> PlacementRequests { get; } = new List<ElementType>();
+
+        public DB.View ActiveView
+        {
+            get => Document.ActiveView;
+            set => RequestViewChange(value);
+        }
+
+        public void RequestViewChange(DB.View view)
+        {
+            Document.ActiveView = view;
+            if (!_views.Any(v => v.ViewId == view.Id)) _views.Add(new UIView(view.Id));
+        }
+
+        public IList<UIView> GetOpenUIViews()
+        {
+            if (Document.ActiveView != null && !_views.Any(v => v.ViewId == Document.ActiveView.Id)) _views.Add(new UIView(Document.ActiveView.Id));
+            return _views.ToList();
+        }
+
+        public void ShowElements(ElementId elementId) => ShownElements.Add(elementId);
+
+        public void ShowElements(ICollection<ElementId> elementIds)
+        {
+            foreach (var id in elementIds) ShownElements.Add(id);
+        }
+
+        public void ShowElements(Element element) => ShownElements.Add(element.Id);
+
+        public void RefreshActiveView() { }
+
+        public bool CanPlaceElementType(ElementType type) => type != null && type.Document == Document;
+
+        public void PostRequestForElementTypePlacement(ElementType elementType) => PlacementRequests.Add(elementType);
+
+        public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol) => PlacementRequests.Add(familySymbol);
+
+        public void PromptToPlaceViewOnSheet(DB.View view, bool allowReplaceExistingSheetViewport) => ShownElements.Add(view.Id);
+
+        public IFamilyLoadOptions GetRevitUIFamilyLoadOptions() => new OverwritingFamilyLoadOptions();
+
+        private class OverwritingFamilyLoadOptions : IFamilyLoadOptions
+        {
+            public bool OnFamilyFound(bool familyInUse, out bool overwriteParameterValues)
+            {
+                overwriteParameterValues = true;
+                return true;
+            }
+
+            public bool OnSharedFamilyFound(Family sharedFamily, bool familyInUse, out FamilySource source, out bool overwriteParameterValues)
+            {
+                source = FamilySource.Family;
+                overwriteParameterValues = true;
+                return true;
+            }
+        }
+    }
+
+    public class UIView
+    {
+        public UIView(ElementId viewId) { ViewId = viewId; }
+        public ElementId ViewId { get; }
+        public void Close() { }
+        public void ZoomToFit() { }
+    }
+
+    #endregion
+
+    #region External events
+
+    public enum ExternalEventRequest { Accepted, Pending, Denied, TimedOut }
+
+    /// <summary>Raise calls the handler's Execute straight away with the session's UIApplication.</summary>
+    public class ExternalEvent : IDisposable
+    {
+        private readonly IExternalEventHandler _handler;
+
+        private ExternalEvent(IExternalEventHandler handler) { _handler = handler; }
+
+        public static ExternalEvent Create(IExternalEventHandler handler)
+        {
+            if (handler == null) throw new Exceptions.ArgumentException("handler");
+            return new ExternalEvent(handler);
+        }
+
+        public bool IsPending => false;
+
+        public ExternalEventRequest Raise()
+        {
+            _handler.Execute(UIApplication.Current);
+            return ExternalEventRequest.Accepted;
+        }
+
+        public void Dispose() { }
+    }
+
+    #endregion
+
+    #region Ribbon
+
+    public class RibbonPanel
+    {
+        private readonly List<RibbonItem> _items = new List<RibbonItem>();
+
+        internal RibbonPanel(string name, string tabName)
+        {
+            Name = name;
+            TabName = tabName;
+        }
+
+        public string Name { get; set; }
+        internal string TabName { get; }
+        public string Title { get; set; }
+        public bool Enabled { get; set; } = true;
+        public bool Visible { get; set; } = true;
+
+        public RibbonItem AddItem(RibbonItemData itemData)
+        {
+            var item = itemData.CreateItem();
+            _items.Add(item);
+            return item;
+        }
+
+        public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2) => new List<RibbonItem> { AddItem(item1), AddItem(item2) };
+
+        public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2, RibbonItemData item3) => new List<RibbonItem> { AddItem(item1), AddItem(item2), AddItem(item3) };
+
+        public void AddSeparator() { }
+
+        public IList<RibbonItem> GetItems() => _items.ToList();
+    }
+
+    public abstract class RibbonItemData
+    {
+        protected RibbonItemData(string name) { Name = name; }
+        public string Name { get; }
+        public string Text { get; set; }
+        public string ToolTip { get; set; }
+        public string LongDescription { get; set; }
+        internal abstract RibbonItem CreateItem();
+    }
+
+    public class ButtonData : RibbonItemData
+    {
+        protected ButtonData(string name, string text) : base(name) { Text = text; }
+        public ImageSource Image { get; set; }
+        public ImageSource LargeImage { get; set; }
+        public ImageSource ToolTipImage { get; set; }
+        internal override RibbonItem CreateItem() => new RibbonItem(Name);
+    }
+
+    public class PushButtonData : ButtonData
+    {
+        public PushButtonData(string name, string text, string assemblyName, string className) : base(name, text)
+        {
+            AssemblyName = assemblyName;
+            ClassName = className;
+        }
+
+        public string AssemblyName { get; set; }
+        public string ClassName { get; set; }
+        public string AvailabilityClassName { get; set; }
+
+        internal override RibbonItem CreateItem() => new PushButton(this);
+    }
+
+    public class RibbonItem
+    {
+        internal RibbonItem(string name) { Name = name; }
+        public string Name { get; }
+        public string ItemText { get; set; }
+        public string ToolTip { get; set; }
+        public bool Enabled { get; set; } = true;
+        public bool Visible { get; set; } = true;
+    }
+
+    public class RibbonButton : RibbonItem
+    {
+        internal RibbonButton(string name) : base(name) { }
+        public ImageSource Image { get; set; }
+        public ImageSource LargeImage { get; set; }
+    }
+
+    public class PushButton : RibbonButton
+    {
+        internal PushButton(PushButtonData data) : base(data.Name)
+        {
+            ItemText = data.Text;
+            ToolTip = data.ToolTip;
+            Image = data.Image;
+            LargeImage = data.LargeImage;
+            AssemblyName = data.AssemblyName;
+            ClassName = data.ClassName;
+            AvailabilityClassName = data.AvailabilityClassName;
+        }
+
+        public string AssemblyName { get; }
+        public string ClassName { get; }
+        public string AvailabilityClassName { get; set; }
+    }
+
+    #endregion
+
+    #region Context menu
+
+    public class ContextMenu
+    {
+        public IList<MenuItem> Items { get; } = new List<MenuItem>();
+        public void AddItem(MenuItem menuItem) => Items.Add(menuItem);
+    }
+
+    public abstract class MenuItem { }
+
+    public class SeparatorItem : MenuItem { }
+
+    public class CommandMenuItem : MenuItem
+    {
+        public CommandMenuItem(string name, string className, string assemblyName)
+        {
+            Name = name;
+            ClassName = className;
+            AssemblyName = assemblyName;
+        }
+
+        public string Name { get; }
+        public string ClassName { get; }
+        public string AssemblyName { get; }
+        public string AvailabilityClassName { get; private set; }
+        public void SetAvailabilityClassName(string availabilityClassName) => AvailabilityClassName = availabilityClassName;
+    }
+
+    #endregion
+
+    #region Dockable panes
+
+    public class DockablePaneId : IEquatable<DockablePaneId>
+    {
+        public DockablePaneId(Guid value) { Guid = value; }
+        public Guid Guid { get; }
+        public bool Equals(DockablePaneId other) => !(other is null) && other.Guid == Guid;
+        public override bool Equals(object obj) => Equals(obj as DockablePaneId);
+        public override int GetHashCode() => Guid.GetHashCode();
+        public static bool operator ==(DockablePaneId a, DockablePaneId b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(DockablePaneId a, DockablePaneId b) => !(a == b);
+    }
+
+    public static class DockablePanes
+    {
+        public static class BuiltInDockablePanes
+        {
+            public static DockablePaneId ProjectBrowser { get; } = new DockablePaneId(new Guid("B3C9A1D6-5C30-4B8E-9D3E-0D9E5A7B1C01"));
+        }
+    }
+
+    public enum DockPosition { Tabbed, Left, Right, Top, Bottom, Floating }
+
+    public class DockablePaneState
+    {
+        public DockPosition DockPosition { get; set; }
+        public DockablePaneId TabBehind { get; set; }
+        public Rect FloatingRectangle { get; set; }
+    }
+
+    public class DockablePaneProviderData
+    {
+        public FrameworkElement FrameworkElement { get; set; }
+        public DockablePaneState InitialState { get; set; } = new DockablePaneState();
+        public bool VisibleByDefault { get; set; } = true;
+    }
+
+    /// <summary>What a RegisterDockablePane call asked for.</summary>
+    public class DockablePaneRegistration
+    {
+        internal DockablePaneRegistration(DockablePaneId id, string title, IDockablePaneProvider provider, DockablePaneProviderData data)
+        {
+            Id = id;
+            Title = title;
+            Provider = provider;
+            Data = data;
+            IsShown = data.VisibleByDefault;
+        }
+
+        public DockablePaneId Id { get; }
+        public string Title { get; }
+        public IDockablePaneProvider Provider { get; }
+        public DockablePaneProviderData Data { get; }
+        public bool IsShown { get; internal set; }
+    }
+
+    public class DockablePane
+    {
+        private readonly DockablePaneRegistration _registration;
+        private bool _builtInShown = true;
+
+        private DockablePane(DockablePaneId id, DockablePaneRegistration registration)
+        {
+            Id = id;
+            _registration = registration;
+        }
+
+        internal static DockablePane For(IDictionary<DockablePaneId, DockablePaneRegistration> registered, DockablePaneId id)
+        {
+            if (registered.TryGetValue(id, out var registration)) return new DockablePane(id, registration);
+            if (id == DockablePanes.BuiltInDockablePanes.ProjectBrowser) return new DockablePane(id, null);
+            throw new Exceptions.InvalidOperationException("No dockable pane is registered with this id.");
+        }
+
+        public DockablePaneId Id { get; }
+        public string GetTitle() => _registration?.Title ?? "Project Browser";
+        public bool IsShown() => _registration?.IsShown ?? _builtInShown;
+
+        public void Show()
+        {
+            if (_registration != null) _registration.IsShown = true;
+            else _builtInShown = true;
+        }
+
+        public void Hide()
+        {
+            if (_registration != null) _registration.IsShown = false;
+            else _builtInShown = false;
+        }
+
+        public static bool PaneExists(DockablePaneId id) => id != null;
+        public static bool PaneIsRegistered(DockablePaneId id) => id != null;
+    }
+
+    #endregion
+
+    #region Commands
+
+    public enum PostableCommand { CloseInactiveViews, InsertViewsFromFile, LoadAsGroup, LoadFamily }
+
+    public class RevitCommandId : IEquatable<RevitCommandId>
+    {
+        private RevitCommandId(string name, int id)
+        {
+            Name = name;
+            Id = id;
+        }
+
+        public string Name { get; }
+        public int Id { get; }
+
+        public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand) => new RevitCommandId("ID_" + postableCommand, (int)postableCommand);
+        public static RevitCommandId LookupCommandId(string name) => new RevitCommandId(name, name.GetHashCode());
+
+        public bool Equals(RevitCommandId other) => !(other is null) && other.Name == Name;
+        public override bool Equals(object obj) => Equals(obj as RevitCommandId);
+        public override int GetHashCode() => Name.GetHashCode();
+    }
+
+    /// <summary>Binds an add-in to a host command; RaiseBeforeExecuted runs the handlers as the host does before the command.</summary>
+    public class AddInCommandBinding
+    {
+        internal AddInCommandBinding(RevitCommandId commandId) { RevitCommandId = commandId; }
+
+        public RevitCommandId RevitCommandId { get; }
+
+        public event EventHandler<BeforeExecutedEventArgs> BeforeExecuted;
+        public event EventHandler<ExecutedEventArgs> Executed;
+
+        public void RaiseBeforeExecuted(Document document) => BeforeExecuted?.Invoke(this, new BeforeExecutedEventArgs(document, RevitCommandId));
+    }
+
+    #endregion
+
+    #region Dialogs and preview
+
+    public enum TaskDialogResult { None, Ok, Cancel, Retry, Yes, No, Close, CommandLink1, CommandLink2, CommandLink3, CommandLink4 }
+
+    [Flags]
+    public enum TaskDialogCommonButtons { None = 0, Ok = 1, Yes = 2, No = 4, Cancel = 8, Retry = 16, Close = 32 }
+
+    public enum TaskDialogCommandLinkId { CommandLink1 = 1001, CommandLink2, CommandLink3, CommandLink4 }
+
+    /// <summary>A dialog that is never drawn: Show returns the default button and records the dialog.</summary>
+    public class TaskDialog
+    {
+        private readonly Dictionary<TaskDialogCommandLinkId, string> _commandLinks = new Dictionary<TaskDialogCommandLinkId, string>();
+
+        public TaskDialog(string title) { Title = title; }
+
+        public static IList<TaskDialog> Shown { get; } = new List<TaskDialog>();
+
+        public string Title { get; }
+        public string MainInstruction { get; set; }
+        public string MainContent { get; set; }
+        public string FooterText { get; set; }
+        public string ExpandedContent { get; set; }
+        public TaskDialogCommonButtons CommonButtons { get; set; }
+        public TaskDialogResult DefaultButton { get; set; }
+        public bool AllowCancellation { get; set; } = true;
+        public TaskDialogIcon MainIcon { get; set; }
+
+        public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => _commandLinks[id] = mainContent;
+
+        public TaskDialogResult Show()
+        {
+            Shown.Add(this);
+            return DefaultButton;
+        }
+
+        public static TaskDialogResult Show(string title, string mainInstruction)
+            => new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = TaskDialogCommonButtons.Close, DefaultButton = TaskDialogResult.Close }.Show();
+
+        public static TaskDialogResult Show(string title, string mainInstruction, TaskDialogCommonButtons buttons)
+            => new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = buttons }.Show();
+    }
+
+    public enum TaskDialogIcon { TaskDialogIconNone, TaskDialogIconWarning, TaskDialogIconError, TaskDialogIconInformation, TaskDialogIconShield }
+
+    /// <summary>A preview of a view; a plain WPF control that shows nothing.</summary>
+    public class PreviewControl : System.Windows.Controls.ContentControl, IDisposable
+    {
+        public PreviewControl(Document document, ElementId viewId)
+        {
+            PreviewDocument = document;
+            ViewId = viewId;
+        }
+
+        public Document PreviewDocument { get; }
+        public ElementId ViewId { get; }
+        public UIView UIView => new UIView(ViewId);
+
+        public void Dispose() { }
+    }
+
+    #endregion
+}
+
+namespace Autodesk.Revit.UI.Selection
+{
+    public enum ObjectType { Nothing, Element, PointOnElement, Edge, Face, LinkedElement, Subelement }
+
+    /// <summary>The current selection: a plain list of element ids.</summary>
+    public class Selection
+    {
+        private List<ElementId> _ids = new List<ElementId>();
+
+        public ICollection<ElementId> GetElementIds() => _ids.ToList();
+        public void SetElementIds(ICollection<ElementId> elementIds) => _ids = elementIds.ToList();
+
+        /// <summary>Picking needs a user; the stand-in has none, so it is cancelled.</summary>
+        public XYZ PickPoint() => throw new Exceptions.OperationCanceledException();
+        public XYZ PickPoint(string statusPrompt) => throw new Exceptions.OperationCanceledException();
+    }
+}
