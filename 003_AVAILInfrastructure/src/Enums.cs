@@ -29,7 +29,10 @@ namespace AVAIL.Infrastructure
     {
         NONE,
         AND,
-        OR
+        OR,
+        None = NONE,
+        And = AND,
+        Or = OR
     }
 
     public enum FilterFunction
@@ -168,6 +171,7 @@ namespace AVAIL.Infrastructure
         AddTag,
         EditTag,
         RemoveTag,
+        Modify,
     }
 
     public enum ChannelPermissionEnum

@@ -1,5 +1,4 @@
 using System;
-using AVAIL.Infrastructure.Extensions;
 using AVAIL.Infrastructure.Interfaces;
 using Newtonsoft.Json;
 using Avail.Sync.Configuration.Attributes;

@@ -128,6 +128,18 @@ namespace AvailWebApi
             Stop();
         }
 
+        private void RegisterRoutes()
+        {
+            RegisterLoginRoutes();
+            RegisterChannelRoutes();
+            RegisterContentRoutes();
+            RegisterSearchRoutes();
+            RegisterAccountRoutes();
+            RegisterGroupRoutes();
+            RegisterStreamRoutes();
+            RegisterDownloadRoutes();
+        }
+
         private static int FindFreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);

@@ -21,6 +21,7 @@ namespace Autodesk.Revit.ApplicationServices
         public string Username { get; set; } = Environment.UserName;
         public string RecordingJournalFilename { get; set; } = string.Empty;
         public DocumentSet Documents { get; }
+        internal UI.UISession UISession { get; set; }
 
         public event EventHandler<FailuresProcessingEventArgs> FailuresProcessing;
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
@@ -29,7 +30,14 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<DocumentClosingEventArgs> DocumentClosing;
         public event EventHandler<DocumentClosedEventArgs> DocumentClosed;
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
+        public event EventHandler<DocumentCreatingEventArgs> DocumentCreating;
         public event EventHandler<DocumentCreatedEventArgs> DocumentCreated;
+        public event EventHandler<DocumentSavedEventArgs> DocumentSaved;
+        public event EventHandler<DocumentSavingAsEventArgs> DocumentSavingAs;
+        public event EventHandler<DocumentSavedAsEventArgs> DocumentSavedAs;
+        public event EventHandler<DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral;
+        public event EventHandler<DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral;
+        public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized;
 
         public Document OpenDocumentFile(string fileName)
         {
@@ -56,6 +64,7 @@ namespace Autodesk.Revit.ApplicationServices
 
         public Document NewProjectDocument(string templateFileName)
         {
+            DocumentCreating?.Invoke(this, new DocumentCreatingEventArgs(DocumentType.Project, templateFileName));
             var document = new Document(this) { Title = "Project" + (Documents.Size) };
             DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(document));
             return document;
@@ -65,10 +74,32 @@ namespace Autodesk.Revit.ApplicationServices
 
         public Document NewFamilyDocument(string templateFileName)
         {
+            DocumentCreating?.Invoke(this, new DocumentCreatingEventArgs(DocumentType.Family, templateFileName));
             var document = new Document(this) { Title = "Family" + (Documents.Size), IsFamilyDocument = true };
             document.OwnerFamily = new Family { Name = document.Title };
             DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(document));
             return document;
+        }
+
+        /// <summary>Raises ApplicationInitialized as the host does once start-up is over.</summary>
+        public void RaiseApplicationInitialized() => ApplicationInitialized?.Invoke(this, new ApplicationInitializedEventArgs());
+
+        /// <summary>Synchronizes a workshared document with its central model (nothing to send in memory) and raises the two events.</summary>
+        public void SynchronizeWithCentral(Document document, string comments)
+        {
+            DocumentSynchronizingWithCentral?.Invoke(this, new DocumentSynchronizingWithCentralEventArgs(document, comments));
+            DocumentSynchronizedWithCentral?.Invoke(this, new DocumentSynchronizedWithCentralEventArgs(document));
+        }
+
+        internal void OnDocumentSaved(Document document) => DocumentSaved?.Invoke(this, new DocumentSavedEventArgs(document));
+        internal void OnDocumentSavingAs(Document document, string path) => DocumentSavingAs?.Invoke(this, new DocumentSavingAsEventArgs(document, path));
+        internal void OnDocumentSavedAs(Document document, string originalPath) => DocumentSavedAs?.Invoke(this, new DocumentSavedAsEventArgs(document, originalPath));
+        internal void OnDocumentChanged(DocumentChangedEventArgs args) => DocumentChanged?.Invoke(this, args);
+        internal FailureProcessingResult OnFailuresProcessing(FailuresAccessor accessor)
+        {
+            var args = new FailuresProcessingEventArgs(accessor);
+            FailuresProcessing?.Invoke(this, args);
+            return args.GetProcessingResult();
         }
 
         internal void OnDocumentClosing(Document document) => DocumentClosing?.Invoke(this, new DocumentClosingEventArgs(document));
@@ -98,22 +129,19 @@ namespace Autodesk.Revit.ApplicationServices
         public string VersionBuild => _application.VersionBuild;
         public string RecordingJournalFilename => _application.RecordingJournalFilename;
 
-        public event EventHandler<FailuresProcessingEventArgs> FailuresProcessing
-        {
-            add => _application.FailuresProcessing += value;
-            remove => _application.FailuresProcessing -= value;
-        }
-
-        public event EventHandler<DocumentOpenedEventArgs> DocumentOpened
-        {
-            add => _application.DocumentOpened += value;
-            remove => _application.DocumentOpened -= value;
-        }
-
-        public event EventHandler<DocumentClosingEventArgs> DocumentClosing
-        {
-            add => _application.DocumentClosing += value;
-            remove => _application.DocumentClosing -= value;
-        }
+        public event EventHandler<FailuresProcessingEventArgs> FailuresProcessing { add => _application.FailuresProcessing += value; remove => _application.FailuresProcessing -= value; }
+        public event EventHandler<DocumentOpeningEventArgs> DocumentOpening { add => _application.DocumentOpening += value; remove => _application.DocumentOpening -= value; }
+        public event EventHandler<DocumentOpenedEventArgs> DocumentOpened { add => _application.DocumentOpened += value; remove => _application.DocumentOpened -= value; }
+        public event EventHandler<DocumentClosingEventArgs> DocumentClosing { add => _application.DocumentClosing += value; remove => _application.DocumentClosing -= value; }
+        public event EventHandler<DocumentClosedEventArgs> DocumentClosed { add => _application.DocumentClosed += value; remove => _application.DocumentClosed -= value; }
+        public event EventHandler<DocumentChangedEventArgs> DocumentChanged { add => _application.DocumentChanged += value; remove => _application.DocumentChanged -= value; }
+        public event EventHandler<DocumentCreatingEventArgs> DocumentCreating { add => _application.DocumentCreating += value; remove => _application.DocumentCreating -= value; }
+        public event EventHandler<DocumentCreatedEventArgs> DocumentCreated { add => _application.DocumentCreated += value; remove => _application.DocumentCreated -= value; }
+        public event EventHandler<DocumentSavedEventArgs> DocumentSaved { add => _application.DocumentSaved += value; remove => _application.DocumentSaved -= value; }
+        public event EventHandler<DocumentSavingAsEventArgs> DocumentSavingAs { add => _application.DocumentSavingAs += value; remove => _application.DocumentSavingAs -= value; }
+        public event EventHandler<DocumentSavedAsEventArgs> DocumentSavedAs { add => _application.DocumentSavedAs += value; remove => _application.DocumentSavedAs -= value; }
+        public event EventHandler<DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral { add => _application.DocumentSynchronizingWithCentral += value; remove => _application.DocumentSynchronizingWithCentral -= value; }
+        public event EventHandler<DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral { add => _application.DocumentSynchronizedWithCentral += value; remove => _application.DocumentSynchronizedWithCentral -= value; }
+        public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized { add => _application.ApplicationInitialized += value; remove => _application.ApplicationInitialized -= value; }
     }
 }

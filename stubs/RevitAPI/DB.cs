@@ -8,6 +8,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Autodesk.Revit.DB.Events;
 
 namespace Autodesk.Revit.DB
 {
@@ -242,15 +243,22 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
-        public void Save() { IsModified = false; }
+        public void Save()
+        {
+            IsModified = false;
+            Application?.OnDocumentSaved(this);
+        }
         public void Save(SaveOptions options) => Save();
         public void SaveAs(string filepath) => SaveAs(filepath, new SaveAsOptions());
         public void SaveAs(ModelPath path, SaveAsOptions options) => SaveAs(ModelPathUtils.ConvertModelPathToUserVisiblePath(path), options);
         public void SaveAs(string filepath, SaveAsOptions options)
         {
+            Application?.OnDocumentSavingAs(this, filepath);
+            var originalPath = PathName;
             PathName = filepath;
             Title = System.IO.Path.GetFileNameWithoutExtension(filepath);
             IsModified = false;
+            Application?.OnDocumentSavedAs(this, originalPath);
         }
 
         public Document EditFamily(Family family)
@@ -327,16 +335,27 @@ namespace Autodesk.Revit.DB
             _snapshot = _snapshot ?? new Dictionary<long, Element>(_elements);
         }
 
-        internal void EndTransaction(Transaction transaction, bool commit)
+        internal DocumentChangedEventArgs EndTransaction(Transaction transaction, bool commit)
         {
-            if (OpenTransaction != transaction) return;
-            if (!commit && _snapshot != null)
+            if (OpenTransaction != transaction) return null;
+            DocumentChangedEventArgs changes = null;
+            if (_snapshot != null)
             {
-                _elements.Clear();
-                foreach (var pair in _snapshot) _elements[pair.Key] = pair.Value;
+                if (commit)
+                {
+                    var added = _elements.Keys.Where(k => !_snapshot.ContainsKey(k)).Select(k => new ElementId(k)).ToList();
+                    var deleted = _snapshot.Keys.Where(k => !_elements.ContainsKey(k)).Select(k => new ElementId(k)).ToList();
+                    changes = new DocumentChangedEventArgs(this, added, new List<ElementId>(), deleted);
+                }
+                else
+                {
+                    _elements.Clear();
+                    foreach (var pair in _snapshot) _elements[pair.Key] = pair.Value;
+                }
             }
             _snapshot = null;
             OpenTransaction = null;
+            return changes;
         }
 
         public void Dispose() { }
@@ -900,16 +919,18 @@ namespace Autodesk.Revit.DB
         public TransactionStatus Commit(FailureHandlingOptions options)
         {
             if (_status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The transaction has not been started.");
-            var result = FailureProcessingResult.Continue;
             var accessor = new FailuresAccessor(Document, this);
-            if (options.Preprocessor != null) result = options.Preprocessor.PreprocessFailures(accessor);
+            var result = options.Preprocessor?.PreprocessFailures(accessor) ?? FailureProcessingResult.Continue;
+            if (result != FailureProcessingResult.ProceedWithRollBack && Document.Application != null)
+                result = Document.Application.OnFailuresProcessing(accessor);
             if (result == FailureProcessingResult.ProceedWithRollBack)
             {
                 return RollBack(options);
             }
-            Document.EndTransaction(this, true);
+            var changes = Document.EndTransaction(this, true);
             _status = TransactionStatus.Committed;
             options.Finalizer?.OnCommitted(Document, Name);
+            if (changes != null) Document.Application?.OnDocumentChanged(changes);
             return _status;
         }
 

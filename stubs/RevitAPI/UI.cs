@@ -75,145 +75,159 @@ namespace Autodesk.Revit.UI
 
     #region Applications
 
+    /// <summary>
+    /// What the host keeps for one running Application: ribbon, panes, context menus, commands, the
+    /// active document and the UI event subscriptions. UIApplication and UIControlledApplication are
+    /// views of it, so a new UIApplication made from the same Application sees the same state.
+    /// </summary>
+    internal sealed class UISession
+    {
+        internal static UISession Current { get; private set; }
+
+        internal UISession(Application application)
+        {
+            Application = application;
+            Current = this;
+        }
+
+        internal static UISession Of(Application application)
+        {
+            if (application.UISession == null) application.UISession = new UISession(application);
+            return application.UISession;
+        }
+
+        internal Application Application { get; }
+        internal List<RibbonPanel> RibbonPanels { get; } = new List<RibbonPanel>();
+        internal IList<string> RibbonTabs { get; } = new List<string>();
+        internal IDictionary<DockablePaneId, DockablePaneRegistration> DockablePanes { get; } = new Dictionary<DockablePaneId, DockablePaneRegistration>();
+        internal IDictionary<string, IContextMenuCreator> ContextMenus { get; } = new Dictionary<string, IContextMenuCreator>();
+        internal IList<RevitCommandId> PostedCommands { get; } = new List<RevitCommandId>();
+        internal IDictionary<RevitCommandId, AddInCommandBinding> CommandBindings { get; } = new Dictionary<RevitCommandId, AddInCommandBinding>();
+        internal UIDocument ActiveUIDocument { get; set; }
+        internal IntPtr MainWindowHandle { get; set; } = IntPtr.Zero;
+        internal ApplicationSet LoadedApplications { get; } = new ApplicationSet();
+
+        internal EventHandler<IdlingEventArgs> Idling;
+        internal EventHandler<ViewActivatedEventArgs> ViewActivated;
+        internal EventHandler<ViewActivatingEventArgs> ViewActivating;
+        internal EventHandler<ApplicationClosingEventArgs> ApplicationClosing;
+        internal EventHandler<DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged;
+        internal EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;
+
+        internal RibbonPanel CreateRibbonPanel(string tabName, string panelName)
+        {
+            var panel = new RibbonPanel(panelName, tabName);
+            RibbonPanels.Add(panel);
+            return panel;
+        }
+
+        internal void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)
+        {
+            if (DockablePanes.ContainsKey(id)) throw new Exceptions.InvalidOperationException("A dockable pane with this id is already registered.");
+            var data = new DockablePaneProviderData();
+            provider.SetupDockablePane(data);
+            DockablePanes[id] = new DockablePaneRegistration(id, title, provider, data);
+        }
+    }
+
     /// <summary>The application an add-in sees at start-up; records ribbon, pane and context-menu registrations.</summary>
     public class UIControlledApplication
     {
-        private readonly List<RibbonPanel> _ribbonPanels = new List<RibbonPanel>();
+        private readonly UISession _session;
 
         public UIControlledApplication() : this(new Application()) { }
 
         public UIControlledApplication(Application application)
         {
-            Application = application;
+            _session = UISession.Of(application);
             ControlledApplication = new ControlledApplication(application);
         }
 
-        internal Application Application { get; }
         public ControlledApplication ControlledApplication { get; }
-        public IDictionary<DockablePaneId, DockablePaneRegistration> RegisteredDockablePanes { get; } = new Dictionary<DockablePaneId, DockablePaneRegistration>();
-        public IDictionary<string, IContextMenuCreator> RegisteredContextMenus { get; } = new Dictionary<string, IContextMenuCreator>();
-        public IList<string> RibbonTabs { get; } = new List<string>();
+        public ApplicationSet LoadedApplications => _session.LoadedApplications;
+        public IDictionary<DockablePaneId, DockablePaneRegistration> RegisteredDockablePanes => _session.DockablePanes;
+        public IDictionary<string, IContextMenuCreator> RegisteredContextMenus => _session.ContextMenus;
+        public IList<string> RibbonTabs => _session.RibbonTabs;
 
-        public event EventHandler<IdlingEventArgs> Idling;
-        public event EventHandler<ViewActivatedEventArgs> ViewActivated;
-        public event EventHandler<ViewActivatingEventArgs> ViewActivating;
-        public event EventHandler<ApplicationClosingEventArgs> ApplicationClosing;
-        public event EventHandler<DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged;
-        public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;
+        public event EventHandler<IdlingEventArgs> Idling { add => _session.Idling += value; remove => _session.Idling -= value; }
+        public event EventHandler<ViewActivatedEventArgs> ViewActivated { add => _session.ViewActivated += value; remove => _session.ViewActivated -= value; }
+        public event EventHandler<ViewActivatingEventArgs> ViewActivating { add => _session.ViewActivating += value; remove => _session.ViewActivating -= value; }
+        public event EventHandler<ApplicationClosingEventArgs> ApplicationClosing { add => _session.ApplicationClosing += value; remove => _session.ApplicationClosing -= value; }
+        public event EventHandler<DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged { add => _session.DockableFrameFocusChanged += value; remove => _session.DockableFrameFocusChanged -= value; }
+        public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged { add => _session.DockableFrameVisibilityChanged += value; remove => _session.DockableFrameVisibilityChanged -= value; }
 
-        public RibbonPanel CreateRibbonPanel(string panelName) => CreateRibbonPanel(Tab.AddIns.ToString(), panelName);
+        public RibbonPanel CreateRibbonPanel(string panelName) => _session.CreateRibbonPanel(Tab.AddIns.ToString(), panelName);
+        public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => _session.CreateRibbonPanel(tabName, panelName);
+        public void CreateRibbonTab(string tabName) => _session.RibbonTabs.Add(tabName);
+        public List<RibbonPanel> GetRibbonPanels(Tab tab) => _session.RibbonPanels.Where(p => p.TabName == tab.ToString()).ToList();
+        public List<RibbonPanel> GetRibbonPanels(string tabName) => _session.RibbonPanels.Where(p => p.TabName == tabName).ToList();
 
-        public RibbonPanel CreateRibbonPanel(string tabName, string panelName)
-        {
-            var panel = new RibbonPanel(panelName, tabName);
-            _ribbonPanels.Add(panel);
-            return panel;
-        }
+        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => _session.RegisterDockablePane(id, title, provider);
+        public DockablePane GetDockablePane(DockablePaneId id) => DockablePane.For(_session.DockablePanes, id);
+        public void RegisterContextMenu(string applicationName, IContextMenuCreator creator) => _session.ContextMenus[applicationName] = creator;
 
-        public void CreateRibbonTab(string tabName) => RibbonTabs.Add(tabName);
+        /// <summary>Raises Idling as the host does when it has nothing to do; the sender is a UIApplication of this session.</summary>
+        public void RaiseIdling() => _session.Idling?.Invoke(new UIApplication(_session.Application), new IdlingEventArgs());
 
-        public List<RibbonPanel> GetRibbonPanels() => GetRibbonPanels(Tab.AddIns);
-        public List<RibbonPanel> GetRibbonPanels(Tab tab) => _ribbonPanels.Where(p => p.TabName == tab.ToString()).ToList();
-        public List<RibbonPanel> GetRibbonPanels(string tabName) => _ribbonPanels.Where(p => p.TabName == tabName).ToList();
+        /// <summary>Raises DockableFrameFocusChanged as the host does when a pane gains or loses focus.</summary>
+        public void RaiseDockableFrameFocusChanged(DockablePaneId paneId, bool focusGained)
+            => _session.DockableFrameFocusChanged?.Invoke(this, new DockableFrameFocusChangedEventArgs(paneId, focusGained));
 
-        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)
-        {
-            if (RegisteredDockablePanes.ContainsKey(id)) throw new Exceptions.InvalidOperationException("A dockable pane with this id is already registered.");
-            var data = new DockablePaneProviderData();
-            provider.SetupDockablePane(data);
-            RegisteredDockablePanes[id] = new DockablePaneRegistration(id, title, provider, data);
-        }
+        /// <summary>Raises DockableFrameVisibilityChanged as the host does when a pane is shown or hidden.</summary>
+        public void RaiseDockableFrameVisibilityChanged(DockablePaneId paneId, bool shown)
+            => _session.DockableFrameVisibilityChanged?.Invoke(this, new DockableFrameVisibilityChangedEventArgs(paneId, shown));
 
-        public DockablePane GetDockablePane(DockablePaneId id) => DockablePane.For(RegisteredDockablePanes, id);
-
-        public void RegisterContextMenu(string applicationName, IContextMenuCreator creator) => RegisteredContextMenus[applicationName] = creator;
-
-        /// <summary>Raises Idling as the host does when it has nothing to do; the sender is the session's UIApplication.</summary>
-        public void RaiseIdling() => Idling?.Invoke(UIApplication.Session(Application, this), new IdlingEventArgs());
-
-        internal void OnViewActivated(ViewActivatedEventArgs args) => ViewActivated?.Invoke(UIApplication.Session(Application, this), args);
-        internal void OnViewActivating(ViewActivatingEventArgs args) => ViewActivating?.Invoke(UIApplication.Session(Application, this), args);
-        internal void OnApplicationClosing(ApplicationClosingEventArgs args) => ApplicationClosing?.Invoke(UIApplication.Session(Application, this), args);
-        internal void OnDockableFrameFocusChanged(DockableFrameFocusChangedEventArgs args) => DockableFrameFocusChanged?.Invoke(this, args);
-        internal void OnDockableFrameVisibilityChanged(DockableFrameVisibilityChangedEventArgs args) => DockableFrameVisibilityChanged?.Invoke(this, args);
+        /// <summary>Raises ApplicationClosing as the host does before it exits.</summary>
+        public void RaiseApplicationClosing() => _session.ApplicationClosing?.Invoke(new UIApplication(_session.Application), new ApplicationClosingEventArgs());
     }
 
     /// <summary>The running session: active document, ribbon, panes, posted commands and drags.</summary>
     public class UIApplication
     {
-        private static UIApplication _session;
-        private readonly UIControlledApplication _controlled;
+        private readonly UISession _session;
 
-        public UIApplication(Application application) : this(application, new UIControlledApplication(application)) { }
-
-        private UIApplication(Application application, UIControlledApplication controlled)
+        public UIApplication(Application application)
         {
             Application = application;
-            _controlled = controlled;
-            _session = this;
+            _session = UISession.Of(application);
         }
 
-        internal static UIApplication Session(Application application, UIControlledApplication controlled)
-        {
-            if (_session == null || _session.Application != application) _session = new UIApplication(application, controlled);
-            return _session;
-        }
-
-        internal static UIApplication Current => _session ?? new UIApplication(new Application());
+        internal static UIApplication Current => new UIApplication(UISession.Current?.Application ?? new Application());
 
         public Application Application { get; }
-        public UIDocument ActiveUIDocument { get; private set; }
-        public IntPtr MainWindowHandle { get; set; } = IntPtr.Zero;
-        public IList<RevitCommandId> PostedCommands { get; } = new List<RevitCommandId>();
-        public IDictionary<RevitCommandId, AddInCommandBinding> CommandBindings { get; } = new Dictionary<RevitCommandId, AddInCommandBinding>();
+        public UIDocument ActiveUIDocument => _session.ActiveUIDocument;
+        public IntPtr MainWindowHandle { get => _session.MainWindowHandle; set => _session.MainWindowHandle = value; }
+        public IList<RevitCommandId> PostedCommands => _session.PostedCommands;
+        public IDictionary<RevitCommandId, AddInCommandBinding> CommandBindings => _session.CommandBindings;
+        public ApplicationSet LoadedApplications => _session.LoadedApplications;
 
         /// <summary>The data and handler of every DoDragDrop call, in order.</summary>
         public static IList<KeyValuePair<object, IDropHandler>> DragDropRequests { get; } = new List<KeyValuePair<object, IDropHandler>>();
 
-        public event EventHandler<IdlingEventArgs> Idling
-        {
-            add => _controlled.Idling += value;
-            remove => _controlled.Idling -= value;
-        }
+        public event EventHandler<IdlingEventArgs> Idling { add => _session.Idling += value; remove => _session.Idling -= value; }
+        public event EventHandler<ViewActivatedEventArgs> ViewActivated { add => _session.ViewActivated += value; remove => _session.ViewActivated -= value; }
+        public event EventHandler<ViewActivatingEventArgs> ViewActivating { add => _session.ViewActivating += value; remove => _session.ViewActivating -= value; }
+        public event EventHandler<ApplicationClosingEventArgs> ApplicationClosing { add => _session.ApplicationClosing += value; remove => _session.ApplicationClosing -= value; }
+        public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged { add => _session.DockableFrameVisibilityChanged += value; remove => _session.DockableFrameVisibilityChanged -= value; }
 
-        public event EventHandler<ViewActivatedEventArgs> ViewActivated
-        {
-            add => _controlled.ViewActivated += value;
-            remove => _controlled.ViewActivated -= value;
-        }
-
-        public event EventHandler<ViewActivatingEventArgs> ViewActivating
-        {
-            add => _controlled.ViewActivating += value;
-            remove => _controlled.ViewActivating -= value;
-        }
-
-        public event EventHandler<ApplicationClosingEventArgs> ApplicationClosing
-        {
-            add => _controlled.ApplicationClosing += value;
-            remove => _controlled.ApplicationClosing -= value;
-        }
-
-        public UIDocument OpenAndActivateDocument(string fileName)
-        {
-            var document = Application.OpenDocumentFile(fileName);
-            return Activate(document);
-        }
+        public UIDocument OpenAndActivateDocument(string fileName) => Activate(Application.OpenDocumentFile(fileName));
 
         public UIDocument OpenAndActivateDocument(ModelPath modelPath, OpenOptions openOptions, bool detachAndPrompt)
-        {
-            var document = Application.OpenDocumentFile(modelPath, openOptions);
-            return Activate(document);
-        }
+            => Activate(Application.OpenDocumentFile(modelPath, openOptions));
 
-        /// <summary>Makes the document the active one, as opening it in the host does.</summary>
+        public UIDocument OpenAndActivateDocument(string fileName, OpenOptions openOptions, bool detachAndPrompt)
+            => Activate(Application.OpenDocumentFile(ModelPathUtils.ConvertUserVisiblePathToModelPath(fileName), openOptions));
+
+        /// <summary>Makes the document the active one, as opening or switching to it in the host does; raises ViewActivating and ViewActivated.</summary>
         public UIDocument Activate(Document document)
         {
-            var previous = ActiveUIDocument?.Document;
-            ActiveUIDocument = new UIDocument(document);
+            var previousView = _session.ActiveUIDocument?.Document.ActiveView;
+            if (previousView != null || document.ActiveView != null)
+                _session.ViewActivating?.Invoke(this, new ViewActivatingEventArgs(document, previousView, document.ActiveView));
+            _session.ActiveUIDocument = new UIDocument(document);
             if (document.ActiveView != null)
-                _controlled.OnViewActivated(new ViewActivatedEventArgs(document, previous?.ActiveView, document.ActiveView));
-            return ActiveUIDocument;
+                _session.ViewActivated?.Invoke(this, new ViewActivatedEventArgs(document, previousView, document.ActiveView));
+            return _session.ActiveUIDocument;
         }
 
         public static void DoDragDrop(object data, IDropHandler handler) => DragDropRequests.Add(new KeyValuePair<object, IDropHandler>(data, handler));
@@ -222,25 +236,46 @@ namespace Autodesk.Revit.UI
 
         public bool CanPostCommand(RevitCommandId commandId) => commandId != null;
 
-        public void PostCommand(RevitCommandId commandId) => PostedCommands.Add(commandId);
+        public void PostCommand(RevitCommandId commandId) => _session.PostedCommands.Add(commandId);
 
         public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId)
         {
-            if (CommandBindings.ContainsKey(revitCommandId)) throw new Exceptions.InvalidOperationException("The command is already bound.");
+            if (_session.CommandBindings.ContainsKey(revitCommandId)) throw new Exceptions.InvalidOperationException("The command is already bound.");
             var binding = new AddInCommandBinding(revitCommandId);
-            CommandBindings[revitCommandId] = binding;
+            _session.CommandBindings[revitCommandId] = binding;
             return binding;
         }
 
-        public void RemoveAddInCommandBinding(RevitCommandId revitCommandId) => CommandBindings.Remove(revitCommandId);
+        public void RemoveAddInCommandBinding(RevitCommandId revitCommandId) => _session.CommandBindings.Remove(revitCommandId);
 
-        public List<RibbonPanel> GetRibbonPanels(Tab tab) => _controlled.GetRibbonPanels(tab);
+        public List<RibbonPanel> GetRibbonPanels(Tab tab) => _session.RibbonPanels.Where(p => p.TabName == tab.ToString()).ToList();
 
-        public RibbonPanel CreateRibbonPanel(string panelName) => _controlled.CreateRibbonPanel(panelName);
+        public RibbonPanel CreateRibbonPanel(string panelName) => _session.CreateRibbonPanel(Tab.AddIns.ToString(), panelName);
 
-        public DockablePane GetDockablePane(DockablePaneId id) => _controlled.GetDockablePane(id);
+        public DockablePane GetDockablePane(DockablePaneId id) => DockablePane.For(_session.DockablePanes, id);
 
-        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => _controlled.RegisterDockablePane(id, title, provider);
+        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => _session.RegisterDockablePane(id, title, provider);
+    }
+
+    /// <summary>The add-in applications the host has loaded.</summary>
+    public class ApplicationSet : System.Collections.IEnumerable
+    {
+        private readonly List<object> _items = new List<object>();
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public void Insert(object application) => _items.Add(application);
+        public ApplicationSetIterator ForwardIterator() => new ApplicationSetIterator(_items);
+        public System.Collections.IEnumerator GetEnumerator() => _items.GetEnumerator();
+    }
+
+    public class ApplicationSetIterator : System.Collections.IEnumerator
+    {
+        private readonly List<object> _items;
+        private int _index = -1;
+        internal ApplicationSetIterator(List<object> items) { _items = items; }
+        public object Current => _items[_index];
+        public bool MoveNext() => ++_index < _items.Count;
+        public void Reset() => _index = -1;
     }
 
     public class UIDocument
@@ -250,7 +285,7 @@ namespace Autodesk.Revit.UI
         public UIDocument(Document document) { Document = document; }
 
         public Document Document { get; }
-        public UIApplication Application => UIApplication.Current;
+        public UIApplication Application => Document.Application != null ? new UIApplication(Document.Application) : UIApplication.Current;
         public Selection.Selection Selection { get; } = new Selection.Selection();
         public IList<ElementId> ShownElements { get; } = new List<ElementId>();
         public IList<ElementType> PlacementRequests { get; } = new List<ElementType>();

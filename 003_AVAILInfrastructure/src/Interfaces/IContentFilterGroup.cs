@@ -11,6 +11,15 @@ namespace AVAIL.Infrastructure.Interfaces
         /// Filters in the order they are applied, since each one names how it joins the one before
         /// it.
         /// </summary>
-        List<IIndexFilter> Filters { get; set; }
+        IEnumerable<IIndexFilter> Filters { get; }
+
+        /// <summary>
+        /// Tells how this group combines with the one before it. NONE fits the first group.
+        /// </summary>
+        FilterAssociation PreviousGroupAssociation { get; set; }
+
+        FilterType Type { get; }
+
+        bool IsEmpty { get; }
     }
 }

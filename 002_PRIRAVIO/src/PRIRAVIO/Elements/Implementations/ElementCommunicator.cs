@@ -1,7 +1,7 @@
-using PRIRAVIO.Elements.Infrastructure;
-using PRIRAVIO.Elements.Interfaces;
-using PRIRAVIO.Elements.Models;
-using PRIRAVIO.Elements.SDK;
+using AVAIL.Elements.Infrastructure;
+using AVAIL.Elements.Interfaces;
+using AVAIL.Elements.Models;
+using AVAIL.Elements.SDK;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-namespace PRIRAVIO.Elements.Implementations {
+namespace AVAIL.Elements.Implementations {
     public class ElementCommunicator : IElementCommunicator, IDisposable {
         private readonly IFileStorage _fileSystem;
         private readonly ConcurrentDictionary<Func<ElementsRecievedArgs, CancellationToken, Task>, byte> _callbacks;

@@ -1,8 +1,8 @@
-using PRIRAVIO.Elements.Models;
+using AVAIL.Elements.Models;
 using System;
 using System.Collections.Generic;
 
-namespace PRIRAVIO.Elements.Interfaces
+namespace AVAIL.Elements.Interfaces
 {
     /// <summary>
     /// Persists projects with their plugin data, elements and instances to disk and reports file

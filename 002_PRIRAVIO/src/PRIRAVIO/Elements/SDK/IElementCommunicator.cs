@@ -1,10 +1,10 @@
-using PRIRAVIO.Elements.Models;
+using AVAIL.Elements.Models;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace PRIRAVIO.Elements.SDK
+namespace AVAIL.Elements.SDK
 {
     /// <summary>
     /// Exchanges projects with their elements and instances between applications; disposing ends

@@ -1,5 +1,5 @@
 using AVAIL.Infrastructure.Interfaces;
-using Avail.Plugin.Events;
+using AVAIL.Infrastructure.Events;
 using System;
 using System.Collections.Generic;
 using System.Windows;

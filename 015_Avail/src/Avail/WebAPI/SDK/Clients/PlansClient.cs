@@ -6,7 +6,6 @@ using AVAIL.Infrastructure.Interfaces;
 using AVAIL.Infrastructure.Models.Requests;
 using Avail.WebAPI.SDK.Clients.Internal;
 using Avail.WebAPI.SDK.Extensions;
-using Hydrogen.Net.Core.Dtos;
 using Hydrogen.Net.Core.Models;
 
 namespace Avail.WebAPI.SDK.Clients

@@ -1,6 +1,6 @@
-using Priravio.WebAPI.SDK.Clients.Internal;
-using Priravio.WebAPI.SDK.Paths;
-using PRIRAVIO.Infrastructure;
+using Avail.WebAPI.SDK.Clients.Internal;
+using Avail.WebAPI.SDK.Paths;
+using AVAIL.Infrastructure;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
@@ -8,13 +8,13 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Priravio.WebAPI.SDK.Clients
+namespace Avail.WebAPI.SDK.Clients
 {
     /// <summary>
     /// Client for add-in applications and their channel groups, addressed under the V2 base
     /// address.
     /// </summary>
-    public class ApplicationsClient : PriravioClient
+    public class ApplicationsClient : AvailClient
     {
         /// <summary>
         /// Writes the V2 base address into the shared context as well as the HttpClient, like the

@@ -1,8 +1,8 @@
-using Priravio.WebAPI.SDK.Clients.Internal;
-using PRIRAVIO.Infrastructure;
-using PRIRAVIO.Infrastructure.Interfaces;
-using PRIRAVIO.Infrastructure.Models;
-using PRIRAVIO.Infrastructure.Models.Requests;
+using Avail.WebAPI.SDK.Clients.Internal;
+using AVAIL.Infrastructure;
+using AVAIL.Infrastructure.Interfaces;
+using AVAIL.Infrastructure.Models;
+using AVAIL.Infrastructure.Models.Requests;
 using Hydrogen.Net.Core.Models;
 using System;
 using System.Collections.Generic;
@@ -11,25 +11,25 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Priravio.WebAPI.SDK.Clients
+namespace Avail.WebAPI.SDK.Clients
 {
     /// <summary>
     /// Facade over the versioned content clients: each call is forwarded unchanged to either the V1
     /// or the V2 client, so the choice of version per operation is made here.
     /// </summary>
-    public class ContentClient : PriravioClient
+    public class ContentClient : AvailClient
     {
         /// <summary>
         /// A new V1 client is built on every access, sharing only the request context; nothing is
         /// cached between calls.
         /// </summary>
-        public Priravio.WebAPI.SDK.Clients.V1.ContentClient V1Content => new Priravio.WebAPI.SDK.Clients.V1.ContentClient(_requestContext);
+        public Avail.WebAPI.SDK.Clients.V1.ContentClient V1Content => new Avail.WebAPI.SDK.Clients.V1.ContentClient(_requestContext);
 
         /// <summary>
         /// A new V2 client is built on every access from the same request context, like the V1
         /// property.
         /// </summary>
-        public Priravio.WebAPI.SDK.Clients.V2.ContentClient V2Content => new Priravio.WebAPI.SDK.Clients.V2.ContentClient(_requestContext);
+        public Avail.WebAPI.SDK.Clients.V2.ContentClient V2Content => new Avail.WebAPI.SDK.Clients.V2.ContentClient(_requestContext);
 
         /// <summary>
         /// Unlike the other clients in this file, no base address is set on the HttpClient or
@@ -155,7 +155,7 @@ namespace Priravio.WebAPI.SDK.Clients
             return V2Content.UpdateThumbnailAsync(request, ct);
         }
 
-        public Task<ContentSearchResultDTO> SearchAsync(PRIRAVIO.Infrastructure.Models.SearchRequest searchRequest, CancellationToken ct = default)
+        public Task<ContentSearchResultDTO> SearchAsync(AVAIL.Infrastructure.Models.SearchRequest searchRequest, CancellationToken ct = default)
         {
             return V2Content.SearchAsync(searchRequest, ct);
         }
@@ -209,7 +209,7 @@ namespace Priravio.WebAPI.SDK.Clients
     /// <summary>
     /// Client for projects, their elements and instances, addressed under the V2 base address.
     /// </summary>
-    public class ElementClient : PriravioClient
+    public class ElementClient : AvailClient
     {
         /// <summary>
         /// The same V2 base address is set on the HttpClient and written into the shared context.
@@ -290,7 +290,7 @@ namespace Priravio.WebAPI.SDK.Clients
     /// Client for related-content categories; every call targets the same categories path, and
     /// delete appends a category id.
     /// </summary>
-    public class CategoriesClient : PriravioClient
+    public class CategoriesClient : AvailClient
     {
         /// <summary>
         /// Same V2 base-address setup as ElementClient, including the write into the shared
@@ -301,40 +301,40 @@ namespace Priravio.WebAPI.SDK.Clients
             context.BaseAddress = Configuration.GetV2BaseAddress();
         }
 
-        public async Task<PRIRAVIO.Infrastructure.Models.GetCategoriesResponse> GetRelatedContentCategoriesAsync(CancellationToken ct = default)
+        public async Task<AVAIL.Infrastructure.Models.GetCategoriesResponse> GetRelatedContentCategoriesAsync(CancellationToken ct = default)
         {
             var request = new V2HttpRequest
             {
                 Uri = RelatedContentPaths.RelatedContentCategoriesPath()
             };
-            return await GetAsync<PRIRAVIO.Infrastructure.Models.GetCategoriesResponse>(request, ct);
+            return await GetAsync<AVAIL.Infrastructure.Models.GetCategoriesResponse>(request, ct);
         }
 
-        public async Task<PRIRAVIO.Infrastructure.Models.CreateCategoriesResponse> CreateRelatedContentCategoryAsync(IEnumerable<PRIRAVIO.Infrastructure.Models.Category> categories, CancellationToken ct = default)
+        public async Task<AVAIL.Infrastructure.Models.CreateCategoriesResponse> CreateRelatedContentCategoryAsync(IEnumerable<AVAIL.Infrastructure.Models.Category> categories, CancellationToken ct = default)
         {
             var request = new V2HttpRequest
             {
                 Uri = RelatedContentPaths.RelatedContentCategoriesPath(),
                 Payload = categories
             };
-            return await PostAsync<PRIRAVIO.Infrastructure.Models.CreateCategoriesResponse>(request, ct);
+            return await PostAsync<AVAIL.Infrastructure.Models.CreateCategoriesResponse>(request, ct);
         }
 
-        public async Task<PRIRAVIO.Infrastructure.Models.UpdateCategoriesResponse> UpdateRelatedContentCategoriesAsync(IEnumerable<PRIRAVIO.Infrastructure.Models.UpdateCategoryRequest> categories, CancellationToken ct = default)
+        public async Task<AVAIL.Infrastructure.Models.UpdateCategoriesResponse> UpdateRelatedContentCategoriesAsync(IEnumerable<AVAIL.Infrastructure.Models.UpdateCategoryRequest> categories, CancellationToken ct = default)
         {
             var request = new V2HttpRequest
             {
                 Uri = RelatedContentPaths.RelatedContentCategoriesPath(),
                 Payload = categories
             };
-            return await PutAsync<PRIRAVIO.Infrastructure.Models.UpdateCategoriesResponse>(request, ct);
+            return await PutAsync<AVAIL.Infrastructure.Models.UpdateCategoriesResponse>(request, ct);
         }
 
         /// <summary>
         /// category must be non-null, because its Id is read to build the path before any request
         /// is sent.
         /// </summary>
-        public async Task DeleteRelatedContentCategoryAsync(PRIRAVIO.Infrastructure.Models.Category category, CancellationToken ct = default)
+        public async Task DeleteRelatedContentCategoryAsync(AVAIL.Infrastructure.Models.Category category, CancellationToken ct = default)
         {
             var request = new V2HttpRequest
             {

@@ -1,15 +1,15 @@
-using Priravio.WebAPI.SDK.Clients.Internal;
-using Priravio.WebAPI.SDK.Paths;
-using PRIRAVIO.Infrastructure.Models;
+using Avail.WebAPI.SDK.Clients.Internal;
+using Avail.WebAPI.SDK.Paths;
+using AVAIL.Infrastructure.Models;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Priravio.WebAPI.SDK.Clients
+namespace Avail.WebAPI.SDK.Clients
 {
     /// <summary>
     /// Client for palettes, their content and their users, addressed under the V2 base address.
     /// </summary>
-    public class PaletteClient : PriravioClient
+    public class PaletteClient : AvailClient
     {
         /// <summary>
         /// Sets the V2 base address on both the HttpClient and the shared context, so other clients

@@ -1,5 +1,5 @@
-using Priravio.WebAPI.SDK.Clients.Internal;
-using Priravio.WebAPI.SDK.Exceptions;
+using Avail.WebAPI.SDK.Clients.Internal;
+using Avail.WebAPI.SDK.Exceptions;
 using Common.Logging;
 using Newtonsoft.Json;
 using System;
@@ -13,15 +13,15 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRAVIO.Infrastructure.Exceptions;
-using PRIRAVIO.Infrastructure.Interfaces;
+using AVAIL.Infrastructure.Exceptions;
+using AVAIL.Infrastructure.Interfaces;
 
-namespace Priravio.WebAPI.SDK.Clients
+namespace Avail.WebAPI.SDK.Clients
 {
     /// <summary>
     /// Generic HTTP client base that wraps an HTTP client with convenience methods for consuming web service resources.
     /// </summary>
-    public class PriravioClientBase : IPriravioClient
+    public class AvailClientBase : IAvailClient
     {
         protected static readonly ILog LOG = LogManager.GetLogger("Priravio.WebAPI.SDK");
         private readonly HttpClient _client;
@@ -33,13 +33,13 @@ namespace Priravio.WebAPI.SDK.Clients
         /// Constructor for client using safe session with a RequestContext built with LoginService
         ///  and allow anonymous refresh tokens
         /// </summary>
-        public PriravioClientBase(ILoginService loginService)
+        public AvailClientBase(ILoginService loginService)
         {
             // This constructor leaves _client null, so any send from an instance built this way
             // throws NullReferenceException.
             _requestContext = new RequestContext()
             {
-                BaseAddress = Configuration.PRIRAVIO_WEB_SERVICE,
+                BaseAddress = Configuration.AVAIL_WEB_SERVICE,
                 AllowAnonymous = true,
                 LoginService = loginService
             };
@@ -49,7 +49,7 @@ namespace Priravio.WebAPI.SDK.Clients
         /// Constructor for client using available ClaimsIdentity when user has been authenticated in API
         /// </summary>
         /// <param name="claimsIdentity"></param>
-        public PriravioClientBase(ILoginService loginService, System.Security.Claims.ClaimsIdentity claimsIdentity, bool allowAnonymous = false)
+        public AvailClientBase(ILoginService loginService, System.Security.Claims.ClaimsIdentity claimsIdentity, bool allowAnonymous = false)
         {
             var accessToken = claimsIdentity?.FindFirst("AccessToken")?.Value;
             if (accessToken == null && !allowAnonymous)
@@ -61,7 +61,7 @@ namespace Priravio.WebAPI.SDK.Clients
             _requestContext = new RequestContext()
             {
                 AccessToken = accessToken,
-                BaseAddress = Configuration.PRIRAVIO_WEB_SERVICE,
+                BaseAddress = Configuration.AVAIL_WEB_SERVICE,
                 Email = claimsIdentity?.FindFirst("email")?.Value,
                 ExternalId = claimsIdentity?.FindFirst("sub")?.Value,
                 AllowAnonymous = allowAnonymous,
@@ -69,7 +69,7 @@ namespace Priravio.WebAPI.SDK.Clients
             };
         }
 
-        protected PriravioClientBase(HttpClient client, RequestContext requestContext)
+        protected AvailClientBase(HttpClient client, RequestContext requestContext)
         {
             _client = client;
             _requestContext = requestContext;
@@ -229,7 +229,7 @@ namespace Priravio.WebAPI.SDK.Clients
             switch (response.StatusCode)
             {
                 // Only 200 is treated as success with a body. Other 2xx codes, such as 201, fall
-                // to the default branch and throw PriravioWebException.
+                // to the default branch and throw AvailWebException.
                 case HttpStatusCode.OK:
                     if (response.Content != null)
                     {
@@ -280,7 +280,7 @@ namespace Priravio.WebAPI.SDK.Clients
                 default:
                     var json = await response.Content.ReadAsStringAsync();
                     LOG.Debug(json);
-                    throw new PriravioWebException(response);
+                    throw new AvailWebException(response);
             }
             return resource;
         }

@@ -9,8 +9,6 @@ using AVAIL.Infrastructure.Models;
 using AVAIL.Infrastructure.Models.Requests;
 using Avail.WebAPI.SDK.Clients.Internal;
 using Avail.WebAPI.SDK.Extensions;
-using Avail.WebAPI.SDK.Helper;
-using Hydrogen.Net.Core.Dtos;
 using Hydrogen.Net.Core.Models;
 using Newtonsoft.Json;
 

@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Avail.Sync.DataStore.RefData;
+using Xunit;
+
+namespace Avail.Tests.Sync
+{
+    public class DcsFileTests : IDisposable
+    {
+        private readonly SyncDomain mDomain;
+
+        public DcsFileTests()
+        {
+            mDomain = new SyncDomain();
+            // The packager's local folders sit under ProgramData.
+            Environment.SetEnvironmentVariable("ProgramData", mDomain.Folder);
+        }
+
+        public void Dispose()
+        {
+            mDomain.Dispose();
+        }
+
+        [Fact]
+        public void WrittenTransmitFileIsReadBack()
+        {
+            var user = Guid.NewGuid().ToString();
+            var account = Guid.NewGuid();
+            var written = Enumerable.Range(1, 3).Select(i => new MessageSegment(user, "Content", SegmentType.Change, SegmentStatus.New,
+                Guid.NewGuid(), true, true, i, new HashSet<Change> { new Change("Name", "Chair " + i) })).ToList();
+
+            var path = mDomain.Runner.WriteTransmitFile(Guid.NewGuid() + ".dcs", written.Select(MessageSegment.Serialize).ToArray());
+            var read = mDomain.Runner.UnpackFile(path, account).Select(MessageSegment.Deserialize).ToList();
+
+            Assert.Equal(written.Select(s => s.DatabaseKey), read.Select(s => s.DatabaseKey));
+            Assert.Equal(written.Select(s => s.Changes.Single()), read.Select(s => s.Changes.Single()));
+            Assert.All(read, s => Assert.Equal(account, s.AccountId));
+            Assert.All(read, s => Assert.False(s.IsOutbound));
+        }
+    }
+}
