@@ -67,7 +67,12 @@ namespace AVAIL.Infrastructure
 
         [System.ComponentModel.DataAnnotations.Display(Name = "File Size")]
         [Description("File size")]
-        FileSize
+        FileSize,
+
+        /// <summary>
+        /// The previous function of a filter that no function comes before.
+        /// </summary>
+        Not
     }
 
     public enum FilterType

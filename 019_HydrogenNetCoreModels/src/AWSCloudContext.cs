@@ -12,7 +12,7 @@ namespace Hydrogen.Net.Core.Models
 
         public AWSCloudContext(string cloudEndpoint) : base() 
         {
-            this.JobContextType = JobContexts.AWSCloud;
+            this.JobContextType = JobContexts.AWS;
             this.CloudEndpoint = cloudEndpoint;
             // Stored under "CloudEndpoint" as string, so GetValue<string> finds it.
             this.Add(CLOUD_ENDPOINT, cloudEndpoint);

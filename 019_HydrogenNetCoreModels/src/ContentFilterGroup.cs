@@ -49,7 +49,7 @@ namespace Hydrogen.Net.Core.Models
     {
       this.Filters = new List<IndexFilter>();
       this.PreviousGroupAssociation = FilterAssociation.None;
-      this.Type = FilterType.Inclusion;
+      this.Type = FilterType.Include;
     }
 
     public virtual bool Equals(ContentFilterGroup other)

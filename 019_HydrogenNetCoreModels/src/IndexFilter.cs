@@ -29,9 +29,9 @@ namespace Hydrogen.Net.Core.Models
     /// </summary>
     public IndexFilter()
     {
-      mType = FilterType.Exclusion;
-      mAppliesTo = FilterAppliesTo.Name;
-      mFunction = FilterFunction.Like;
+      mType = FilterType.Exclude;
+      mAppliesTo = FilterAppliesTo.Filenames;
+      mFunction = FilterFunction.Containing;
       mParameter = string.Empty;
       PreviousAssociation = FilterAssociation.None;
       PreviousFunction = FilterFunction.Not;

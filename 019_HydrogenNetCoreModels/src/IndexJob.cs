@@ -118,7 +118,7 @@ namespace Hydrogen.Net.Core.Models
     /// </summary>
     public string TempPath
     {
-      get { return Path.Combine(Path.GetTempPath(), "avail-thumbnails", ID.ToString()); }
+      get { return System.IO.Path.Combine(System.IO.Path.GetTempPath(), "avail-thumbnails", ID.ToString()); }
     }
 
     /// <summary>

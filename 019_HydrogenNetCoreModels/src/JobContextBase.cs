@@ -14,7 +14,7 @@ namespace Hydrogen.Net.Core.Models
 
         public JobContextBase()
         {
-            this.JobContextType = JobContexts.Unknown;
+            this.JobContextType = JobContexts.BaseContext;
         }
 
         public JobContexts JobContextType { get; set; }

@@ -38,7 +38,7 @@ namespace Hydrogen.Net.Core.Models
         /// <summary>
         /// Per-job folder under the user temp path, named by JobId.
         /// </summary>
-        public string TempPath { get { return Path.Combine(Path.GetTempPath(), "avail-thumbnails", this.JobId.ToString()); } }
+        public string TempPath { get { return System.IO.Path.Combine(System.IO.Path.GetTempPath(), "avail-thumbnails", this.JobId.ToString()); } }
 
         public Task ProcessJob() => this.CloudService.PerformPublishJobUpload(this);
 

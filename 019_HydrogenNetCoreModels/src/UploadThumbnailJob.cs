@@ -34,7 +34,7 @@ namespace Hydrogen.Net.Core.Models
         /// <summary>
         /// Same folder layout as PublishJob, one folder per JobId.
         /// </summary>
-        public string TempPath { get { return Path.Combine(Path.GetTempPath(), "avail-thumbnails", this.JobId.ToString()); } }
+        public string TempPath { get { return System.IO.Path.Combine(System.IO.Path.GetTempPath(), "avail-thumbnails", this.JobId.ToString()); } }
 
         public string PayloadType { get; set; }
 

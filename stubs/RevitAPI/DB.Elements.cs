@@ -9,6 +9,18 @@ namespace Autodesk.Revit.DB
 {
     public class View : Element
     {
+        private Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
+        private HashSet<ElementId> _hidden = new HashSet<ElementId>();
+
+        internal override Element Copy()
+        {
+            var copy = (View)base.Copy();
+            copy._overrides = new Dictionary<ElementId, OverrideGraphicSettings>(_overrides);
+            copy._hidden = new HashSet<ElementId>(_hidden);
+            return copy;
+        }
+        private ViewDisplayModel _displayModel = new ViewDisplayModel();
+
         public ViewType ViewType { get; set; }
         public bool IsTemplate { get; set; }
         public bool IsAssemblyView { get; set; }
@@ -16,7 +28,71 @@ namespace Autodesk.Revit.DB
         public int Scale { get; set; } = 100;
         public string Title => Name;
         public ElementId ViewTemplateId { get; set; } = ElementId.InvalidElementId;
-        public ElementId GenLevel { get; set; }
+        public Level GenLevel { get; set; }
+        public ElementId PrimaryViewId { get; set; } = ElementId.InvalidElementId;
+
+        /// <summary>For a reference view (callout, elevation or section marker): the view it refers to.</summary>
+        internal ElementId ReferencedViewId { get; set; } = ElementId.InvalidElementId;
+        internal ReferenceKind? ReferenceKind { get; set; }
+
+        public bool CanModifyDisplayStyle() => !IsTemplate;
+        public ViewDisplayModel GetViewDisplayModel() => _displayModel;
+        public void SetViewDisplayModel(ViewDisplayModel viewDisplayModel) => _displayModel = viewDisplayModel;
+
+        public OverrideGraphicSettings GetElementOverrides(ElementId elementId)
+            => _overrides.TryGetValue(elementId, out var settings) ? settings : new OverrideGraphicSettings();
+
+        public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) => _overrides[elementId] = overrideGraphicSettings;
+
+        public void HideElements(ICollection<ElementId> elementIdSet) => _hidden.UnionWith(elementIdSet);
+        public void HideCategoriesTemporary(ICollection<ElementId> elementIds) => _hidden.UnionWith(elementIds);
+        public bool IsElementVisibleInView(ElementId elementId) => !_hidden.Contains(elementId) && Document.GetElement(elementId) is Element e && (!e.ViewSpecific || e.OwnerViewId == Id);
+
+        public IList<ElementId> GetReferenceCallouts() => ReferenceViews(DB.ReferenceKind.Callout);
+        public IList<ElementId> GetReferenceElevations() => ReferenceViews(DB.ReferenceKind.Elevation);
+        public IList<ElementId> GetReferenceSections() => ReferenceViews(DB.ReferenceKind.Section);
+
+        private IList<ElementId> ReferenceViews(ReferenceKind kind)
+            => Document.Elements.OfType<View>().Where(v => v.OwnerViewId == Id && v.ReferenceKind == kind).Select(v => v.Id).ToList();
+
+        public ICollection<ElementId> GetDependentViewIds() => Document.Elements.OfType<View>().Where(v => v.PrimaryViewId == Id).Select(v => v.Id).ToList();
+
+        /// <summary>Copies the view; WithDetailing also copies the elements the view owns.</summary>
+        public ElementId Duplicate(ViewDuplicateOption duplicateOption)
+        {
+            var copy = (View)Copy();
+            copy.Name = Name + " Copy 1";
+            Document.AddElement(copy);
+            if (duplicateOption == ViewDuplicateOption.WithDetailing)
+            {
+                var owned = Document.Elements.Where(e => e.OwnerViewId == Id && !(e is View)).Select(e => e.Id).ToList();
+                ElementTransformUtils.CopyElements(this, owned, copy, Transform.Identity, new CopyPasteOptions());
+            }
+            return copy.Id;
+        }
+    }
+
+    internal enum ReferenceKind { Callout, Elevation, Section }
+
+    public class ViewDisplayModel
+    {
+        public ElementId SilhouetteEdgesGStyleId { get; set; } = ElementId.InvalidElementId;
+        public bool SmoothEdges { get; set; }
+    }
+
+    public class OverrideGraphicSettings
+    {
+        public bool Halftone { get; private set; }
+        public OverrideGraphicSettings SetHalftone(bool halftone)
+        {
+            Halftone = halftone;
+            return this;
+        }
+    }
+
+    public class DocumentPreviewSettings
+    {
+        public ElementId PreviewViewId { get; set; } = ElementId.InvalidElementId;
     }
 
     public class TableView : View { }
@@ -27,15 +103,56 @@ namespace Autodesk.Revit.DB
     {
         public string SheetNumber { get; set; } = string.Empty;
         public bool IsPlaceholder { get; set; }
+
+        public static ViewSheet Create(Document document, ElementId titleBlockTypeId)
+        {
+            var sheet = document.AddElement(new ViewSheet { ViewType = ViewType.DrawingSheet, Name = "Unnamed" });
+            if (document.GetElement(titleBlockTypeId) is FamilySymbol titleBlock)
+            {
+                document.AddElement(new FamilyInstance { Symbol = titleBlock, Category = titleBlock.Category, OwnerViewId = sheet.Id, Name = titleBlock.Name });
+            }
+            return sheet;
+        }
+
+        public static ViewSheet CreatePlaceholder(Document document)
+            => document.AddElement(new ViewSheet { ViewType = ViewType.DrawingSheet, IsPlaceholder = true, Name = "Unnamed" });
+
+        public ICollection<ElementId> GetAllViewports() => Document.Elements.OfType<Viewport>().Where(v => v.SheetId == Id).Select(v => v.Id).ToList();
+
+        public ISet<ElementId> GetAllPlacedViews() => new HashSet<ElementId>(Document.Elements.OfType<Viewport>().Where(v => v.SheetId == Id).Select(v => v.ViewId));
     }
 
-    public class ViewDrafting : View { }
+    public class ViewDrafting : View
+    {
+        public static ViewDrafting Create(Document document, ElementId viewFamilyTypeId)
+            => document.AddElement(new ViewDrafting { ViewType = ViewType.DraftingView, TypeId = viewFamilyTypeId, Name = "Drafting 1" });
+    }
 
-    public class View3D : View { }
+    public class View3D : View
+    {
+        public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
+            => document.AddElement(new View3D { ViewType = ViewType.ThreeD, TypeId = viewFamilyTypeId, Name = "{3D}" });
+    }
 
     public class ViewPlan : View { }
 
-    public class ViewSection : View { }
+    public class ViewSection : View
+    {
+        public static void CreateReferenceCallout(Document document, ElementId parentViewId, ElementId viewIdToReference, XYZ point1, XYZ point2)
+            => CreateReference(document, parentViewId, viewIdToReference, DB.ReferenceKind.Callout);
+
+        public static void CreateReferenceSection(Document document, ElementId parentViewId, ElementId viewIdToReference, XYZ headPoint, XYZ tailPoint)
+            => CreateReference(document, parentViewId, viewIdToReference, DB.ReferenceKind.Section);
+
+        private static void CreateReference(Document document, ElementId parentViewId, ElementId viewIdToReference, ReferenceKind kind)
+            => document.AddElement(new ViewSection { ViewType = ViewType.Section, OwnerViewId = parentViewId, ReferencedViewId = viewIdToReference, ReferenceKind = kind, Name = document.GetElement(viewIdToReference)?.Name ?? string.Empty });
+    }
+
+    public static class ReferenceableViewUtils
+    {
+        public static ElementId GetReferencedViewId(Document document, ElementId referenceId)
+            => (document.GetElement(referenceId) as View)?.ReferencedViewId ?? ElementId.InvalidElementId;
+    }
 
     public class ViewFamilyType : ElementType
     {
@@ -80,6 +197,7 @@ namespace Autodesk.Revit.DB
         }
 
         public Element Host { get; set; }
+        public bool HasSpatialElementCalculationPoint { get; set; }
         public Element SuperComponent { get; set; }
         public Mechanical.Space Space { get; set; }
         public Architecture.Room Room { get; set; }
@@ -87,6 +205,9 @@ namespace Autodesk.Revit.DB
 
     public class GroupType : ElementType
     {
+        /// <summary>The detail group types attached to this model group type.</summary>
+        public ISet<ElementId> AttachedDetailGroupTypeIds { get; } = new HashSet<ElementId>();
+        public ISet<ElementId> GetAvailableAttachedDetailGroupTypeIds() => new HashSet<ElementId>(AttachedDetailGroupTypeIds);
         public GroupSet Groups => new GroupSet(Document.Elements.OfType<Group>().Where(g => g.GroupType == this));
     }
 
@@ -114,6 +235,8 @@ namespace Autodesk.Revit.DB
 
     public class AssemblyInstance : Element
     {
+        public string AssemblyTypeName { get; set; } = string.Empty;
+        public Transform GetTransform() => Transform.Identity;
         public ICollection<ElementId> GetMemberIds() => Document.Elements.Where(e => e.AssemblyInstanceId == Id).Select(e => e.Id).ToList();
     }
 
@@ -152,6 +275,7 @@ namespace Autodesk.Revit.DB
     public class ImageType : ElementType
     {
         public string Path { get; set; } = string.Empty;
+        public System.Drawing.Bitmap GetImage() => new System.Drawing.Bitmap(1, 1);
     }
 
     public class ImageInstance : Element { }
@@ -161,9 +285,30 @@ namespace Autodesk.Revit.DB
     public class RevitLinkType : ElementType
     {
         public bool IsNestedLink { get; set; }
-        public static bool IsLoaded(Document document, ElementId typeId) => (document.GetElement(typeId) as RevitLinkType)?.Loaded ?? false;
         public bool Loaded { get; set; } = true;
+        public static bool IsLoaded(Document document, ElementId typeId) => (document.GetElement(typeId) as RevitLinkType)?.Loaded ?? false;
+
+        public LinkLoadResult Reload()
+        {
+            Loaded = true;
+            return new LinkLoadResult(LinkLoadResultType.LinkLoaded);
+        }
+
+        public void Unload(ISaveSharedCoordinatesCallback callback) => Loaded = false;
+        public void UnloadLocally(ISaveSharedCoordinatesCallbackForUnloadLocally callback) => Loaded = false;
     }
+
+    public enum LinkLoadResultType { LinkLoaded, LinkNotFound }
+
+    public class LinkLoadResult
+    {
+        public LinkLoadResult(LinkLoadResultType loadResult) { LoadResult = loadResult; }
+        public LinkLoadResultType LoadResult { get; }
+    }
+
+    public interface ISaveSharedCoordinatesCallback { }
+
+    public interface ISaveSharedCoordinatesCallbackForUnloadLocally { }
 
     public class RevitLinkInstance : Element
     {
@@ -175,18 +320,73 @@ namespace Autodesk.Revit.DB
     {
         public string MaterialClass { get; set; } = string.Empty;
         public string MaterialCategory { get; set; } = string.Empty;
+        public Color Color { get; set; } = new Color(0, 0, 0);
+        public int Shininess { get; set; }
+        public int Smoothness { get; set; }
+        public int Transparency { get; set; }
+        public bool UseRenderAppearanceForShading { get; set; }
+        public ElementId AppearanceAssetId { get; set; } = ElementId.InvalidElementId;
+        public ElementId StructuralAssetId { get; set; } = ElementId.InvalidElementId;
+        public ElementId ThermalAssetId { get; set; } = ElementId.InvalidElementId;
+        public ElementId CutBackgroundPatternId { get; set; } = ElementId.InvalidElementId;
+        public ElementId CutForegroundPatternId { get; set; } = ElementId.InvalidElementId;
+        public ElementId SurfaceBackgroundPatternId { get; set; } = ElementId.InvalidElementId;
+        public ElementId SurfaceForegroundPatternId { get; set; } = ElementId.InvalidElementId;
+        public Color CutBackgroundPatternColor { get; set; } = new Color(0, 0, 0);
+        public Color CutForegroundPatternColor { get; set; } = new Color(0, 0, 0);
+        public Color SurfaceBackgroundPatternColor { get; set; } = new Color(0, 0, 0);
+        public Color SurfaceForegroundPatternColor { get; set; } = new Color(0, 0, 0);
     }
+
+    public class Color
+    {
+        public Color(byte red, byte green, byte blue)
+        {
+            Red = red;
+            Green = green;
+            Blue = blue;
+        }
+
+        public byte Red { get; }
+        public byte Green { get; }
+        public byte Blue { get; }
+        public bool IsValid => true;
+    }
+
+    public class AppearanceAssetElement : Element
+    {
+        public AppearanceAssetElement Duplicate(string name)
+        {
+            var copy = (AppearanceAssetElement)Copy();
+            copy.Name = name;
+            return Document.AddElement(copy);
+        }
+    }
+
+    public class FillPatternElement : Element { }
+
+    public class LinePatternElement : Element { }
+
+    public class FilledRegionType : ElementType { }
+
+    public class SunAndShadowSettings : Element { }
+
+    public class AnnotationSymbol : FamilyInstance { }
 
     public class Phase : Element { }
 
     public class Level : Element
     {
         public double Elevation { get; set; }
+
+        public ElementId FindAssociatedPlanViewId()
+            => Document.Elements.OfType<ViewPlan>().FirstOrDefault(v => v.GenLevel == this && !v.IsTemplate)?.Id ?? ElementId.InvalidElementId;
     }
 
     public class IndependentTag : Element
     {
         public ElementId TaggedLocalElementId { get; set; } = ElementId.InvalidElementId;
+        public string TagText { get; set; } = string.Empty;
     }
 
     public class DirectShapeType : ElementType { }

@@ -526,6 +526,146 @@ namespace Autodesk.Revit.DB
         WireSize,
     }
 
+    public enum UnitType
+    {
+        UT_Undefined,
+        UT_Acceleration,
+        UT_Angle,
+        UT_AngleRotation,
+        UT_Area,
+        UT_AreaForce,
+        UT_AreaForcePerLength,
+        UT_AreaForceScale,
+        UT_Bar_Diameter,
+        UT_Color_Temperature,
+        UT_Crack_Width,
+        UT_Currency,
+        UT_DecSheetLength,
+        UT_DecimalDegrees,
+        UT_Displacement_Deflection,
+        UT_Electrical_Apparent_Power,
+        UT_Electrical_CableTraySize,
+        UT_Electrical_ConduitSize,
+        UT_Electrical_Current,
+        UT_Electrical_Demand_Factor,
+        UT_Electrical_Efficacy,
+        UT_Electrical_Frequency,
+        UT_Electrical_Illuminance,
+        UT_Electrical_Luminance,
+        UT_Electrical_Luminous_Flux,
+        UT_Electrical_Luminous_Intensity,
+        UT_Electrical_Potential,
+        UT_Electrical_Power,
+        UT_Electrical_Power_Density,
+        UT_Electrical_Resistivity,
+        UT_Electrical_Temperature,
+        UT_Electrical_TemperatureDifference,
+        UT_Electrical_Wattage,
+        UT_Energy,
+        UT_Force,
+        UT_ForceLengthPerAngle,
+        UT_ForcePerLength,
+        UT_ForceScale,
+        UT_HVAC_Airflow,
+        UT_HVAC_Airflow_Density,
+        UT_HVAC_Airflow_Divided_By_Cooling_Load,
+        UT_HVAC_Airflow_Divided_By_Volume,
+        UT_HVAC_Area_Divided_By_Cooling_Load,
+        UT_HVAC_Area_Divided_By_Heating_Load,
+        UT_HVAC_CoefficientOfHeatTransfer,
+        UT_HVAC_Cooling_Load,
+        UT_HVAC_Cooling_Load_Divided_By_Area,
+        UT_HVAC_Cooling_Load_Divided_By_Volume,
+        UT_HVAC_CrossSection,
+        UT_HVAC_Density,
+        UT_HVAC_DuctInsulationThickness,
+        UT_HVAC_DuctLiningThickness,
+        UT_HVAC_DuctSize,
+        UT_HVAC_Energy,
+        UT_HVAC_Factor,
+        UT_HVAC_Friction,
+        UT_HVAC_HeatGain,
+        UT_HVAC_Heating_Load,
+        UT_HVAC_Heating_Load_Divided_By_Area,
+        UT_HVAC_Heating_Load_Divided_By_Volume,
+        UT_HVAC_Permeability,
+        UT_HVAC_Power,
+        UT_HVAC_Power_Density,
+        UT_HVAC_Pressure,
+        UT_HVAC_Roughness,
+        UT_HVAC_Slope,
+        UT_HVAC_SpecificHeat,
+        UT_HVAC_SpecificHeatOfVaporization,
+        UT_HVAC_Temperature,
+        UT_HVAC_TemperatureDifference,
+        UT_HVAC_ThermalConductivity,
+        UT_HVAC_ThermalMass,
+        UT_HVAC_ThermalResistance,
+        UT_HVAC_Velocity,
+        UT_HVAC_Viscosity,
+        UT_Length,
+        UT_LinearForce,
+        UT_LinearForceLengthPerAngle,
+        UT_LinearForcePerLength,
+        UT_LinearForceScale,
+        UT_LinearMoment,
+        UT_LinearMomentScale,
+        UT_Mass,
+        UT_MassDensity,
+        UT_MassPerUnitArea,
+        UT_Mass_per_Unit_Length,
+        UT_Moment,
+        UT_MomentScale,
+        UT_Moment_of_Inertia,
+        UT_Number,
+        UT_Period,
+        UT_PipeInsulationThickness,
+        UT_PipeMass,
+        UT_PipeMassPerUnitLength,
+        UT_PipeSize,
+        UT_Pipe_DN,
+        UT_Pipe_Dimension,
+        UT_Piping_Density,
+        UT_Piping_Flow,
+        UT_Piping_Friction,
+        UT_Piping_Pressure,
+        UT_Piping_Roughness,
+        UT_Piping_Slope,
+        UT_Piping_Temperature,
+        UT_Piping_TemperatureDifference,
+        UT_Piping_Velocity,
+        UT_Piping_Viscosity,
+        UT_Piping_Volume,
+        UT_Pulsation,
+        UT_Reinforcement_Area,
+        UT_Reinforcement_Area_per_Unit_Length,
+        UT_Reinforcement_Cover,
+        UT_Reinforcement_Length,
+        UT_Reinforcement_Spacing,
+        UT_Reinforcement_Volume,
+        UT_Rotation,
+        UT_Rotation_Angle,
+        UT_Section_Area,
+        UT_Section_Dimension,
+        UT_Section_Modulus,
+        UT_Section_Property,
+        UT_SheetLength,
+        UT_SiteAngle,
+        UT_Slope,
+        UT_Stationing,
+        UT_Stress,
+        UT_Structural_Frequency,
+        UT_Structural_Velocity,
+        UT_Surface_Area,
+        UT_ThermalExpansion,
+        UT_UnitWeight,
+        UT_Volume,
+        UT_Warping_Constant,
+        UT_Weight,
+        UT_Weight_per_Unit_Length,
+        UT_WireSize,
+    }
+
     public enum UnitGroup
     {
         Common,
@@ -572,4 +712,26 @@ namespace Autodesk.Revit.DB
     public enum BuiltInParameterGroup { INVALID }
 
     public enum UnitSystem { Metric, Imperial }
+
+    public enum UndoOperation { TransactionCommitted, TransactionUndone }
+
+    public enum FailureResolutionType { DetachElements }
+
+    /// <summary>The code only casts numbers to this (e.g. (ElementTypeGroup)69) to use as a key.</summary>
+    public enum ElementTypeGroup { }
+
+    /// <summary>The code only casts a number to this and prints it.</summary>
+    public enum FamilyHostingBehavior { }
+
+    /// <summary>Named by a using alias only.</summary>
+    public enum ApplicationType { }
+
+    /// <summary>Parameter data types (the newer unit API): only the ones the code compares against.</summary>
+    public static class SpecTypeId
+    {
+        public static class Boolean
+        {
+            public static ForgeTypeId YesNo { get; } = new ForgeTypeId("spec.bool-1.0.0");
+        }
+    }
 }

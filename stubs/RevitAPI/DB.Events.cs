@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB.Events
 
     public abstract class RevitAPIEventArgs : EventArgs
     {
+        public bool IsValidObject => true;
         public bool Cancellable { get; protected set; }
         public bool IsCancelled() => Cancelled;
         internal bool Cancelled { get; set; }
@@ -127,14 +128,16 @@ namespace Autodesk.Revit.DB.Events
         private readonly ICollection<ElementId> _modified;
         private readonly ICollection<ElementId> _deleted;
 
-        public DocumentChangedEventArgs(Document document, ICollection<ElementId> added, ICollection<ElementId> modified, ICollection<ElementId> deleted)
+        public DocumentChangedEventArgs(Document document, ICollection<ElementId> added, ICollection<ElementId> modified, ICollection<ElementId> deleted, UndoOperation operation)
         {
+            Operation = operation;
             Document = document;
             _added = added ?? new List<ElementId>();
             _modified = modified ?? new List<ElementId>();
             _deleted = deleted ?? new List<ElementId>();
         }
 
+        public UndoOperation Operation { get; }
         public Document GetDocument() => Document;
         internal Document Document { get; }
         public ICollection<ElementId> GetAddedElementIds() => _added;

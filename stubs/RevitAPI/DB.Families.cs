@@ -70,6 +70,17 @@ namespace Autodesk.Revit.DB
         public int Size => _items.Count;
         public bool IsEmpty => _items.Count == 0;
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
+        public FamilyTypeSetIterator ForwardIterator() => new FamilyTypeSetIterator(_items);
+    }
+
+    public class FamilyTypeSetIterator : IEnumerator
+    {
+        private readonly List<FamilyType> _items;
+        private int _index = -1;
+        internal FamilyTypeSetIterator(List<FamilyType> items) { _items = items; }
+        public object Current => _items[_index];
+        public bool MoveNext() => ++_index < _items.Count;
+        public void Reset() => _index = -1;
     }
 
     public class FamilyParameter

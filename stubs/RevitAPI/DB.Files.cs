@@ -11,6 +11,8 @@ namespace Autodesk.Revit.DB
         internal ModelPath(string path) { UserVisiblePath = path ?? string.Empty; }
         internal static ModelPath EmptyPath => new ModelPath(string.Empty);
         internal string UserVisiblePath { get; }
+        internal Guid ModelGuid { get; set; }
+        public Guid GetModelGUID() => ModelGuid;
         public bool Empty => UserVisiblePath.Length == 0;
         public bool ServerPath => UserVisiblePath.StartsWith("RSN://", StringComparison.OrdinalIgnoreCase);
         public bool CloudPath => UserVisiblePath.StartsWith("BIM 360://", StringComparison.OrdinalIgnoreCase);
@@ -64,6 +66,40 @@ namespace Autodesk.Revit.DB
         public WorksetConfiguration() : this(WorksetConfigurationOption.OpenAllWorksets) { }
         public WorksetConfiguration(WorksetConfigurationOption option) { Option = option; }
         internal WorksetConfigurationOption Option { get; }
+        internal List<WorksetId> OpenWorksets { get; } = new List<WorksetId>();
+        public void Open(IList<WorksetId> worksetsToOpen) => OpenWorksets.AddRange(worksetsToOpen);
+    }
+
+    public class WorksetPreview
+    {
+        public WorksetPreview(WorksetId id, string name)
+        {
+            Id = id;
+            Name = name;
+        }
+
+        public WorksetId Id { get; }
+        public string Name { get; }
+    }
+
+    /// <summary>Local copies of a central model: a file copy, and the worksets recorded for a path.</summary>
+    public static class WorksharingUtils
+    {
+        private static readonly Dictionary<string, IList<WorksetPreview>> Worksets = new Dictionary<string, IList<WorksetPreview>>(StringComparer.OrdinalIgnoreCase);
+
+        public static void CreateNewLocal(ModelPath sourcePath, ModelPath targetPath)
+        {
+            var source = ModelPathUtils.ConvertModelPathToUserVisiblePath(sourcePath);
+            var target = ModelPathUtils.ConvertModelPathToUserVisiblePath(targetPath);
+            System.IO.File.Copy(source, target, true);
+            if (Worksets.TryGetValue(source, out var worksets)) Worksets[target] = worksets;
+        }
+
+        public static IList<WorksetPreview> GetUserWorksetInfo(ModelPath path)
+            => Worksets.TryGetValue(ModelPathUtils.ConvertModelPathToUserVisiblePath(path), out var worksets) ? worksets : new List<WorksetPreview>();
+
+        /// <summary>Records the worksets a model file has (the host reads them from the file).</summary>
+        public static void SetUserWorksetInfo(ModelPath path, IList<WorksetPreview> worksets) => Worksets[ModelPathUtils.ConvertModelPathToUserVisiblePath(path)] = worksets;
     }
 
     public enum DetachFromCentralOption { DoNotDetach, DetachAndPreserveWorksets, DetachAndDiscardWorksets, ClearTransmittedSaveAsNewCentral }

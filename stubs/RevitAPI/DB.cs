@@ -38,7 +38,7 @@ namespace Autodesk.Revit.DB
 
     public class Element : IDisposable
     {
-        private readonly List<Parameter> _parameters = new List<Parameter>();
+        private List<Parameter> _parameters = new List<Parameter>();
         private string _name = string.Empty;
 
         public Document Document { get; internal set; }
@@ -59,6 +59,7 @@ namespace Autodesk.Revit.DB
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
         public bool IsValidObject => Document == null || Document.GetElement(Id) == this;
         public ParameterSet Parameters => new ParameterSet(_parameters);
+        public ParameterMap ParametersMap => new ParameterMap(_parameters);
 
         public ElementId GetTypeId() => TypeId;
         public virtual ElementId ChangeTypeId(ElementId typeId)
@@ -92,12 +93,28 @@ namespace Autodesk.Revit.DB
         }
 
         public virtual BoundingBoxXYZ get_BoundingBox(View view) => null;
-        public ICollection<ElementId> GetDependentElements(ElementFilter filter)
+        public ICollection<ElementId> GetValidTypes()
+        {
+            var type = Document?.GetElement(TypeId);
+            return type == null ? new List<ElementId>() : Document.Elements.Where(e => e.GetType() == type.GetType()).Select(e => e.Id).ToList();
+        }
+
+        public IList<ElementId> GetDependentElements(ElementFilter filter)
             => Document?.Elements.Where(e => e.OwnerViewId == Id || e.GroupId == Id || e.TypeId == Id)
                    .Where(e => filter == null || filter.PassesFilter(e)).Select(e => e.Id).ToList()
                ?? new List<ElementId>();
         public IList<ElementId> GetMaterialIds(bool returnPaintMaterials) => new List<ElementId>();
-        public ICollection<ElementId> GetMonitoredLinkElementIds() => new List<ElementId>();
+        public IList<ElementId> GetMonitoredLinkElementIds() => new List<ElementId>();
+        /// <summary>A detached copy of this element with its own parameters (what copying between documents starts from).</summary>
+        internal virtual Element Copy()
+        {
+            var copy = (Element)MemberwiseClone();
+            copy.Document = null;
+            copy.Id = ElementId.InvalidElementId;
+            copy._parameters = _parameters.Select(p => p.CopyFor(copy)).ToList();
+            return copy;
+        }
+
         public void Dispose() { }
     }
 
@@ -110,7 +127,7 @@ namespace Autodesk.Revit.DB
 
         public virtual ElementType Duplicate(string name)
         {
-            var copy = (ElementType)MemberwiseClone();
+            var copy = (ElementType)Copy();
             copy.Name = name;
             return Document.AddElement(copy);
         }
@@ -225,6 +242,13 @@ namespace Autodesk.Revit.DB
             foreach (var id in ids.ToList()) deleted.AddRange(Delete(id));
             return deleted;
         }
+
+        private readonly Dictionary<ElementTypeGroup, ElementId> _defaultTypes = new Dictionary<ElementTypeGroup, ElementId>();
+
+        public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) => _defaultTypes.TryGetValue(defaultTypeId, out var id) ? id : ElementId.InvalidElementId;
+        public void SetDefaultElementTypeId(ElementTypeGroup defaultTypeId, ElementId typeId) => _defaultTypes[defaultTypeId] = typeId;
+        public DocumentPreviewSettings GetDocumentPreviewSettings() => PreviewSettings;
+        internal DocumentPreviewSettings PreviewSettings { get; } = new DocumentPreviewSettings();
 
         public ModelPath GetWorksharingCentralModelPath() => CentralModelPath;
         public ModelPath GetCloudModelPath() => CloudModelPath;
@@ -345,7 +369,7 @@ namespace Autodesk.Revit.DB
                 {
                     var added = _elements.Keys.Where(k => !_snapshot.ContainsKey(k)).Select(k => new ElementId(k)).ToList();
                     var deleted = _snapshot.Keys.Where(k => !_elements.ContainsKey(k)).Select(k => new ElementId(k)).ToList();
-                    changes = new DocumentChangedEventArgs(this, added, new List<ElementId>(), deleted);
+                    changes = new DocumentChangedEventArgs(this, added, new List<ElementId>(), deleted, UndoOperation.TransactionCommitted);
                 }
                 else
                 {
@@ -513,6 +537,8 @@ namespace Autodesk.Revit.DB
             StorageType = storageType;
         }
 
+        internal Parameter CopyFor(Element element) => new Parameter(element, Definition, StorageType) { _value = _value, IsReadOnly = IsReadOnly };
+
         public Element Element { get; }
         public Definition Definition { get; }
         public StorageType StorageType { get; set; }
@@ -547,6 +573,18 @@ namespace Autodesk.Revit.DB
         public ParameterSetIterator ForwardIterator() => new ParameterSetIterator(_items);
     }
 
+    /// <summary>The element's parameters by name.</summary>
+    public class ParameterMap : IEnumerable
+    {
+        private readonly List<Parameter> _items;
+        internal ParameterMap(IEnumerable<Parameter> items) { _items = items.ToList(); }
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public bool Contains(string key) => _items.Any(p => p.Definition.Name == key);
+        public Parameter get_Item(string key) => _items.FirstOrDefault(p => p.Definition.Name == key);
+        public IEnumerator GetEnumerator() => _items.GetEnumerator();
+    }
+
     public class ParameterSetIterator : IEnumerator
     {
         private readonly IEnumerator _inner;
@@ -575,7 +613,7 @@ namespace Autodesk.Revit.DB
     #region Collector and filters
 
     /// <summary>Collects the document's elements that pass every filter added to it.</summary>
-    public class FilteredElementCollector : IEnumerable<Element>
+    public class FilteredElementCollector : IEnumerable<Element>, IDisposable
     {
         private readonly Document _document;
         private readonly List<Func<Element, bool>> _filters = new List<Func<Element, bool>>();
@@ -646,6 +684,8 @@ namespace Autodesk.Revit.DB
         }
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        public void Dispose() { }
     }
 
     public class FilteredElementIdIterator : IEnumerator<ElementId>
@@ -972,6 +1012,8 @@ namespace Autodesk.Revit.DB
         }
 
         public string Name { get; private set; }
+        public string GetName() => Name;
+        public bool IsFailureHandlingForcedModal { get; set; } = true;
         public bool IsValidObject => true;
         public TransactionStatus GetStatus() => _status;
         public bool HasStarted() => _status == TransactionStatus.Started;
@@ -989,6 +1031,7 @@ namespace Autodesk.Revit.DB
         internal IFailuresPreprocessor Preprocessor { get; private set; }
         internal ITransactionFinalizer Finalizer { get; private set; }
         public bool ForcedModalHandling { get; private set; } = true;
+        public bool GetForcedModalHandling() => ForcedModalHandling;
         public bool ClearAfterRollback { get; private set; }
         public bool DelayedMiniWarnings { get; private set; }
 
@@ -1052,6 +1095,8 @@ namespace Autodesk.Revit.DB
         public string GetDescriptionText() => _description;
         public ICollection<ElementId> GetFailingElementIds() => new List<ElementId>();
         public FailureDefinitionId GetFailureDefinitionId() => new FailureDefinitionId(Guid.Empty);
+        public FailureResolutionType CurrentResolutionType { get; private set; }
+        public void SetCurrentResolutionType(FailureResolutionType resolutionType) => CurrentResolutionType = resolutionType;
         public bool HasResolutions() => false;
     }
 

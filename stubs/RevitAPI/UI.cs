@@ -327,7 +327,7 @@ namespace Autodesk.Revit.UI
 
         public void PromptToPlaceViewOnSheet(DB.View view, bool allowReplaceExistingSheetViewport) => ShownElements.Add(view.Id);
 
-        public IFamilyLoadOptions GetRevitUIFamilyLoadOptions() => new OverwritingFamilyLoadOptions();
+        public static IFamilyLoadOptions GetRevitUIFamilyLoadOptions() => new OverwritingFamilyLoadOptions();
 
         private class OverwritingFamilyLoadOptions : IFamilyLoadOptions
         {
@@ -348,10 +348,27 @@ namespace Autodesk.Revit.UI
 
     public class UIView
     {
+        private IList<XYZ> _zoomCorners = new List<XYZ> { XYZ.Zero, XYZ.Zero };
+
         public UIView(ElementId viewId) { ViewId = viewId; }
         public ElementId ViewId { get; }
         public void Close() { }
-        public void ZoomToFit() { }
+        public IList<XYZ> GetZoomCorners() => _zoomCorners.ToList();
+        public void ZoomAndCenterRectangle(XYZ viewCorner1, XYZ viewCorner2) => _zoomCorners = new List<XYZ> { viewCorner1, viewCorner2 };
+    }
+
+    public enum ContextualHelpType { Url }
+
+    public class ContextualHelp
+    {
+        public ContextualHelp(ContextualHelpType helpType, string helpPath)
+        {
+            HelpType = helpType;
+            HelpPath = helpPath;
+        }
+
+        public ContextualHelpType HelpType { get; }
+        public string HelpPath { get; }
     }
 
     #endregion
@@ -415,7 +432,8 @@ namespace Autodesk.Revit.UI
 
         public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2, RibbonItemData item3) => new List<RibbonItem> { AddItem(item1), AddItem(item2), AddItem(item3) };
 
-        public void AddSeparator() { }
+        public void AddSeparator() => _items.Add(new RibbonItem("Separator"));
+        public void AddSlideOut() => _items.Add(new RibbonItem("SlideOut"));
 
         public IList<RibbonItem> GetItems() => _items.ToList();
     }
@@ -450,6 +468,8 @@ namespace Autodesk.Revit.UI
         public string AssemblyName { get; set; }
         public string ClassName { get; set; }
         public string AvailabilityClassName { get; set; }
+        public ContextualHelp ContextualHelp { get; private set; }
+        public void SetContextualHelp(ContextualHelp contextualHelp) => ContextualHelp = contextualHelp;
 
         internal override RibbonItem CreateItem() => new PushButton(this);
     }

@@ -55,7 +55,7 @@ namespace Hydrogen.Net.Core.Models.Path
                 {
                     System.Threading.Tasks.Task.Run(async () => {
                         ret = await (System.Threading.Tasks.Task<object>)_content.ThumbnailProvider
-                            .HandleAsync(_content, ThumbnailType.Large, CancellationToken.None); }).GetAwaiter().GetResult();
+                            .HandleAsync(_content, ThumbnailType.LargePreview, CancellationToken.None); }).GetAwaiter().GetResult();
                 }
             }
             catch

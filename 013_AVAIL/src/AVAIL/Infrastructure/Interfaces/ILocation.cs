@@ -10,5 +10,10 @@ namespace AVAIL.Infrastructure.Interfaces
         IContent Content { get; set; }
 
         string Value { get; set; }
+
+        /// <summary>
+        /// Returns a new location with the same Value under the given content.
+        /// </summary>
+        ILocation Copy(IContent content);
     }
 }

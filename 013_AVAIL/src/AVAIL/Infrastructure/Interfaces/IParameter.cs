@@ -19,5 +19,10 @@ namespace AVAIL.Infrastructure.Interfaces
         IParameterNamespace Namespace { get; set; }
 
         int ContentCount { get; set; }
+
+        /// <summary>
+        /// Returns a new parameter with the same values and a copy of the namespace.
+        /// </summary>
+        IParameter Copy();
     }
 }

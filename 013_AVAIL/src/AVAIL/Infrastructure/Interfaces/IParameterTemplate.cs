@@ -17,5 +17,10 @@ namespace AVAIL.Infrastructure.Interfaces
         /// Gets or sets a value indicating wheather this `SearchParameterTemplate` should be used by all the search providers.
         /// </summary>
         bool IsAll { get; set; }
+
+        /// <summary>
+        /// Returns a new template holding copies of the items.
+        /// </summary>
+        IParameterTemplate Copy();
     }
 }

@@ -19,5 +19,10 @@ namespace AVAIL.Infrastructure.Interfaces
         /// Gets a value indicating whether this is a local or remote parameter.
         /// </summary>
         bool IsShared { get; set; }
+
+        /// <summary>
+        /// Returns a new item with the same values.
+        /// </summary>
+        IParameterTemplateItem Copy();
     }
 }

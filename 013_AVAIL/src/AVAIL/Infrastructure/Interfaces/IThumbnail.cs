@@ -16,5 +16,15 @@ namespace AVAIL.Infrastructure.Interfaces
         string LargePreview { get; set; }
 
         string SmallPreview { get; set; }
+
+        /// <summary>
+        /// Returns a new thumbnail with the same previews under the given content.
+        /// </summary>
+        IThumbnail Copy(IContent content);
+
+        /// <summary>
+        /// Takes over the previews of the given thumbnail.
+        /// </summary>
+        void Merge(IThumbnail thumbnail);
     }
 }

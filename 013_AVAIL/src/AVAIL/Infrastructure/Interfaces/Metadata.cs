@@ -32,6 +32,14 @@ public class Metadata : ICollection<OwnersMetadata>
         }
     }
 
+    /// <summary>
+    /// A deep copy, as the copy constructor makes.
+    /// </summary>
+    public Metadata Copy()
+    {
+        return new Metadata(this);
+    }
+
     public OwnersMetadata ByOwner(string owner)
     {
         return _metadata.FirstOrDefault(x => x.Owner == owner);

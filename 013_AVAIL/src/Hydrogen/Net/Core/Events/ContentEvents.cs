@@ -15,7 +15,30 @@ namespace Hydrogen.Net.Core.Events
         /// The payload holds the selected content and the current channel.
         /// </summary>
         public class SelectionChange : PubSubEvent<ContentSelectionArgs> { }
-        public class Updated : PubSubEvent { }
+        public class Updated : PubSubEvent<ContentUpdatedArgs> { }
+
+        /// <summary>
+        /// The content as the server now holds it.
+        /// </summary>
+        public class ContentUpdatedArgs : EventArgs
+        {
+            public IContent Content { get; set; }
+        }
+
+        /// <summary>
+        /// Published before the selection changes; carries no payload.
+        /// </summary>
+        public class PreSelectionChange : PubSubEvent { }
+
+        /// <summary>
+        /// The payload holds the content selected for preview and the current channel.
+        /// </summary>
+        public class PreviewSelection : PubSubEvent<ContentSelectionArgs> { }
+
+        /// <summary>
+        /// Asks for the current selection to be sent to the plug-in again; carries no payload.
+        /// </summary>
+        public class ResendPluginMessage : PubSubEvent { }
         /// <summary>
         /// Keeps the sequence reference as passed, without copying it. A lazy sequence is evaluated
         /// again each time a subscriber enumerates it.
@@ -133,6 +156,8 @@ namespace Hydrogen.Net.Core.Events
             public DownloadFinishedEventArgs(IContent content, string location, IChannel destinationChannel = null)
             {
                 this.Cancelled = false;
+                this.Status = DownloadStatus.Complete;
+                this.RequestId = content?.Id.ToString();
                 this.Content = content;
                 this.DestinationChannel = destinationChannel;
                 DownloadLocation = location;
@@ -148,6 +173,8 @@ namespace Hydrogen.Net.Core.Events
             public DownloadFinishedEventArgs(bool cancelled, Exception error, IContent content, IChannel destinationChannel = null)
             {
                 this.Cancelled = cancelled;
+                this.Status = cancelled ? DownloadStatus.Cancelled : error != null ? DownloadStatus.Failed : DownloadStatus.Complete;
+                this.RequestId = content?.Id.ToString();
                 this.Error = error;
                 this.Content = content;
                 this.DestinationChannel = destinationChannel;
@@ -192,6 +219,25 @@ namespace Hydrogen.Net.Core.Events
             /// The download location.
             /// </value>
             public string DownloadLocation { get; internal set; }
+
+            /// <summary>
+            /// The string form of the downloaded content's Id.
+            /// </summary>
+            public string RequestId { get; set; }
+
+            public DownloadStatus Status { get; set; }
+
+            /// <summary>
+            /// The downloaded file's path.
+            /// </summary>
+            public string File { get; set; }
+        }
+
+        public enum DownloadStatus
+        {
+            Complete,
+            Cancelled,
+            Failed
         }
 
         public class DownloadFinished : PubSubEvent<DownloadFinishedEventArgs> { }

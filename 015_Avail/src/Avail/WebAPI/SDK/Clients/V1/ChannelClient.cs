@@ -173,7 +173,7 @@ namespace Avail.WebAPI.SDK.Clients.V1
         public Task<List<Parameter>> GetParametersAsync(IChannel channel, Guid contentId, CancellationToken ct = default)
         {
             // assets:false asks for the content's own parameters, not those of its assets.
-            var path = ChannelPaths.GetContentParametersPath(channel.Id.ToString(), contentId.ToString(), assets:false);
+            var path = ChannelPaths.GetContentParametersPath(channel.Id.ToString(), contentId.ToString(), restricted:false);
 
             var req = new V1HttpRequest { Uri = path };
 

@@ -1,0 +1,18 @@
+using AVAIL.UI.Core.Interfaces;
+
+namespace AVAIL.UI.Core.ViewModels
+{
+    /// <summary>
+    /// Base for view models shown in lists that need a bindable selection flag.
+    /// </summary>
+    public class ListableViewModelBase : ViewModelBase, ISelectable
+    {
+        private bool _isSelected;
+
+        public bool IsSelected
+        {
+            get => _isSelected;
+            set => Set(ref _isSelected, value);
+        }
+    }
+}
