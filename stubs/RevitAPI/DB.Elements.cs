@@ -24,7 +24,6 @@ namespace Autodesk.Revit.DB
         public ViewType ViewType { get; set; }
         public bool IsTemplate { get; set; }
         public bool IsAssemblyView { get; set; }
-        public bool CanBePrinted { get; set; } = true;
         public int Scale { get; set; } = 100;
         public string Title => Name;
         public ElementId ViewTemplateId { get; set; } = ElementId.InvalidElementId;
@@ -82,12 +81,6 @@ namespace Autodesk.Revit.DB
 
     public class OverrideGraphicSettings
     {
-        public bool Halftone { get; private set; }
-        public OverrideGraphicSettings SetHalftone(bool halftone)
-        {
-            Halftone = halftone;
-            return this;
-        }
     }
 
     public class DocumentPreviewSettings
@@ -95,9 +88,7 @@ namespace Autodesk.Revit.DB
         public ElementId PreviewViewId { get; set; } = ElementId.InvalidElementId;
     }
 
-    public class TableView : View { }
-
-    public class ViewSchedule : TableView { }
+    public class ViewSchedule : View { }
 
     public class ViewSheet : View
     {
@@ -198,7 +189,6 @@ namespace Autodesk.Revit.DB
 
         public Element Host { get; set; }
         public bool HasSpatialElementCalculationPoint { get; set; }
-        public Element SuperComponent { get; set; }
         public Mechanical.Space Space { get; set; }
         public Architecture.Room Room { get; set; }
     }
@@ -206,7 +196,7 @@ namespace Autodesk.Revit.DB
     public class GroupType : ElementType
     {
         /// <summary>The detail group types attached to this model group type.</summary>
-        public ISet<ElementId> AttachedDetailGroupTypeIds { get; } = new HashSet<ElementId>();
+        internal ISet<ElementId> AttachedDetailGroupTypeIds { get; } = new HashSet<ElementId>();
         public ISet<ElementId> GetAvailableAttachedDetailGroupTypeIds() => new HashSet<ElementId>(AttachedDetailGroupTypeIds);
         public GroupSet Groups => new GroupSet(Document.Elements.OfType<Group>().Where(g => g.GroupType == this));
     }
@@ -228,7 +218,6 @@ namespace Autodesk.Revit.DB
             set => TypeId = value?.Id ?? ElementId.InvalidElementId;
         }
 
-        public IList<ElementId> GetMemberIds() => Document.Elements.Where(e => e.GroupId == Id).Select(e => e.Id).ToList();
     }
 
     public class AssemblyType : ElementType { }
@@ -237,14 +226,12 @@ namespace Autodesk.Revit.DB
     {
         public string AssemblyTypeName { get; set; } = string.Empty;
         public Transform GetTransform() => Transform.Identity;
-        public ICollection<ElementId> GetMemberIds() => Document.Elements.Where(e => e.AssemblyInstanceId == Id).Select(e => e.Id).ToList();
     }
 
     public class ScheduleSheetInstance : Element
     {
         public ElementId ScheduleId { get; set; } = ElementId.InvalidElementId;
         public XYZ Point { get; set; } = XYZ.Zero;
-        public bool IsTitleblockRevisionSchedule { get; set; }
 
         public static ScheduleSheetInstance Create(Document document, ElementId viewSheetId, ElementId scheduleId, XYZ origin)
             => document.AddElement(new ScheduleSheetInstance { OwnerViewId = viewSheetId, ScheduleId = scheduleId, Point = origin, Name = document.GetElement(scheduleId)?.Name ?? string.Empty });
@@ -263,8 +250,6 @@ namespace Autodesk.Revit.DB
 
         public XYZ Center { get; set; } = XYZ.Zero;
         public XYZ GetBoxCenter() => Center;
-        public void SetBoxCenter(XYZ center) => Center = center;
-        public ElementId GetTypeIdOrInvalid() => GetTypeId();
     }
 
     public class ImportInstance : Element
@@ -284,7 +269,6 @@ namespace Autodesk.Revit.DB
 
     public class RevitLinkType : ElementType
     {
-        public bool IsNestedLink { get; set; }
         public bool Loaded { get; set; } = true;
         public static bool IsLoaded(Document document, ElementId typeId) => (document.GetElement(typeId) as RevitLinkType)?.Loaded ?? false;
 
@@ -309,12 +293,6 @@ namespace Autodesk.Revit.DB
     public interface ISaveSharedCoordinatesCallback { }
 
     public interface ISaveSharedCoordinatesCallbackForUnloadLocally { }
-
-    public class RevitLinkInstance : Element
-    {
-        public Document GetLinkDocument() => LinkDocument;
-        public Document LinkDocument { get; set; }
-    }
 
     public class Material : Element
     {
@@ -350,7 +328,6 @@ namespace Autodesk.Revit.DB
         public byte Red { get; }
         public byte Green { get; }
         public byte Blue { get; }
-        public bool IsValid => true;
     }
 
     public class AppearanceAssetElement : Element
@@ -385,7 +362,6 @@ namespace Autodesk.Revit.DB
 
     public class IndependentTag : Element
     {
-        public ElementId TaggedLocalElementId { get; set; } = ElementId.InvalidElementId;
         public string TagText { get; set; } = string.Empty;
     }
 
@@ -401,8 +377,6 @@ namespace Autodesk.Revit.DB
     public class ProjectInfo : Element
     {
         public string Number { get; set; } = string.Empty;
-        public string ClientName { get; set; } = string.Empty;
-        public string Address { get; set; } = string.Empty;
         public string Status { get; set; } = string.Empty;
     }
 
@@ -417,64 +391,17 @@ namespace Autodesk.Revit.DB
         public XYZ() : this(0, 0, 0) { }
         public XYZ(double x, double y, double z) { X = x; Y = y; Z = z; }
         public static XYZ Zero => new XYZ(0, 0, 0);
-        public static XYZ BasisX => new XYZ(1, 0, 0);
-        public static XYZ BasisY => new XYZ(0, 1, 0);
-        public static XYZ BasisZ => new XYZ(0, 0, 1);
         public double X { get; }
         public double Y { get; }
         public double Z { get; }
         public XYZ Add(XYZ other) => new XYZ(X + other.X, Y + other.Y, Z + other.Z);
-        public XYZ Subtract(XYZ other) => new XYZ(X - other.X, Y - other.Y, Z - other.Z);
-        public XYZ Multiply(double value) => new XYZ(X * value, Y * value, Z * value);
-        public XYZ Divide(double value) => new XYZ(X / value, Y / value, Z / value);
-        public double DistanceTo(XYZ other) => Math.Sqrt(Math.Pow(X - other.X, 2) + Math.Pow(Y - other.Y, 2) + Math.Pow(Z - other.Z, 2));
         public static XYZ operator +(XYZ a, XYZ b) => a.Add(b);
-        public static XYZ operator -(XYZ a, XYZ b) => a.Subtract(b);
-        public static XYZ operator *(XYZ a, double b) => a.Multiply(b);
-        public static XYZ operator /(XYZ a, double b) => a.Divide(b);
         public override string ToString() => $"({X}, {Y}, {Z})";
-    }
-
-    public class UV
-    {
-        public UV(double u, double v) { U = u; V = v; }
-        public double U { get; }
-        public double V { get; }
-    }
-
-    public abstract class Curve
-    {
-        public abstract XYZ GetEndPoint(int index);
-    }
-
-    public class Line : Curve
-    {
-        private readonly XYZ _start;
-        private readonly XYZ _end;
-        private Line(XYZ start, XYZ end) { _start = start; _end = end; }
-        public static Line CreateBound(XYZ endpoint1, XYZ endpoint2) => new Line(endpoint1, endpoint2);
-        public override XYZ GetEndPoint(int index) => index == 0 ? _start : _end;
-    }
-
-    public class BoundingBoxXYZ
-    {
-        public XYZ Min { get; set; } = XYZ.Zero;
-        public XYZ Max { get; set; } = XYZ.Zero;
-        public Transform Transform { get; set; } = Transform.Identity;
-        public bool Enabled { get; set; } = true;
-    }
-
-    public class Outline
-    {
-        public Outline(XYZ minimumPoint, XYZ maximumPoint) { MinimumPoint = minimumPoint; MaximumPoint = maximumPoint; }
-        public XYZ MinimumPoint { get; set; }
-        public XYZ MaximumPoint { get; set; }
     }
 
     public class Transform
     {
         public static Transform Identity => new Transform { Origin = XYZ.Zero };
-        public static Transform CreateTranslation(XYZ vector) => new Transform { Origin = vector };
         public XYZ Origin { get; set; }
     }
 

@@ -27,14 +27,6 @@ namespace Autodesk.Revit.DB
             return type;
         }
 
-        public void RenameCurrentType(string typeName) => CurrentType.Name = typeName;
-
-        public void DeleteCurrentType()
-        {
-            _types.Remove(CurrentType);
-            CurrentType = _types.FirstOrDefault();
-        }
-
         public FamilyParameter get_Parameter(string name) => _parameters.FirstOrDefault(p => p.Definition.Name == name);
 
         public IList<FamilyParameter> GetParameters() => _parameters.ToList();
@@ -85,21 +77,16 @@ namespace Autodesk.Revit.DB
 
     public class FamilyParameter
     {
-        internal FamilyParameter(Definition definition, StorageType storageType, bool isInstance)
+        internal FamilyParameter(Definition definition, StorageType storageType)
         {
             Definition = definition;
             StorageType = storageType;
-            IsInstance = isInstance;
         }
 
         public Definition Definition { get; }
         public StorageType StorageType { get; }
-        public bool IsInstance { get; }
-        public bool IsShared => Definition is ExternalDefinition;
         public bool IsReadOnly { get; set; }
-        public System.Guid GUID => Definition is ExternalDefinition d ? d.GUID : System.Guid.Empty;
         public ElementId Id => new ElementId(System.Math.Abs(Definition.Name.GetHashCode()));
-        public string Formula { get; set; }
     }
 
     public class FamilyParameterSet : IEnumerable

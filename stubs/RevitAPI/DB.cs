@@ -44,17 +44,13 @@ namespace Autodesk.Revit.DB
         public Document Document { get; internal set; }
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
         public string UniqueId { get; internal set; } = string.Empty;
-        public Guid VersionGuid { get; set; } = Guid.NewGuid();
         public virtual string Name { get => _name; set => _name = value; }
         public Category Category { get; set; }
         public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
         public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;
         public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
         public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
-        public ElementId AssemblyInstanceId { get; set; } = ElementId.InvalidElementId;
         public DesignOption DesignOption { get; set; }
-        public WorksetId WorksetId { get; set; } = WorksetId.InvalidWorksetId;
-        public bool Pinned { get; set; }
         public Location Location { get; set; }
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
         public bool IsValidObject => Document == null || Document.GetElement(Id) == this;
@@ -79,10 +75,7 @@ namespace Autodesk.Revit.DB
             return parameter;
         }
 
-        public Parameter get_Parameter(Guid guid) => _parameters.FirstOrDefault(x => x.GUID == guid);
         public Parameter LookupParameter(string name) => _parameters.FirstOrDefault(x => x.Definition.Name == name);
-        public IList<Parameter> GetParameters(string name) => _parameters.Where(x => x.Definition.Name == name).ToList();
-        public IList<Parameter> GetOrderedParameters() => _parameters.ToList();
 
         /// <summary>Adds a parameter to this element (as the host does when it binds one).</summary>
         public Parameter AddParameter(string name, StorageType storageType)
@@ -92,7 +85,6 @@ namespace Autodesk.Revit.DB
             return parameter;
         }
 
-        public virtual BoundingBoxXYZ get_BoundingBox(View view) => null;
         public ICollection<ElementId> GetValidTypes()
         {
             var type = Document?.GetElement(TypeId);
@@ -103,7 +95,6 @@ namespace Autodesk.Revit.DB
             => Document?.Elements.Where(e => e.OwnerViewId == Id || e.GroupId == Id || e.TypeId == Id)
                    .Where(e => filter == null || filter.PassesFilter(e)).Select(e => e.Id).ToList()
                ?? new List<ElementId>();
-        public IList<ElementId> GetMaterialIds(bool returnPaintMaterials) => new List<ElementId>();
         public IList<ElementId> GetMonitoredLinkElementIds() => new List<ElementId>();
         /// <summary>A detached copy of this element with its own parameters (what copying between documents starts from).</summary>
         internal virtual Element Copy()
@@ -121,9 +112,7 @@ namespace Autodesk.Revit.DB
     public class ElementType : Element
     {
         public virtual string FamilyName { get; set; } = string.Empty;
-        public virtual bool CanBeDeleted => true;
         public virtual bool CanBeCopied => true;
-        public virtual bool CanBeRenamed => true;
 
         public virtual ElementType Duplicate(string name)
         {
@@ -133,13 +122,11 @@ namespace Autodesk.Revit.DB
         }
 
         public System.Drawing.Bitmap GetPreviewImage(System.Drawing.Size size) => new System.Drawing.Bitmap(Math.Max(1, size.Width), Math.Max(1, size.Height));
-        public ICollection<ElementId> GetSimilarTypes() => Document.Elements.Where(e => e.GetType() == GetType() && e.Category?.Id == Category?.Id).Select(e => e.Id).ToList();
     }
 
     public abstract class Location
     {
         public virtual bool Move(XYZ translation) => true;
-        public virtual bool Rotate(Line axis, double angle) => true;
     }
 
     public class LocationPoint : Location
@@ -148,15 +135,9 @@ namespace Autodesk.Revit.DB
         public double Rotation { get; set; }
     }
 
-    public class LocationCurve : Location
-    {
-        public Curve Curve { get; set; }
-    }
-
     public class WorksetId
     {
         public WorksetId(int id) { IntegerValue = id; }
-        public static WorksetId InvalidWorksetId => new WorksetId(-1);
         public int IntegerValue { get; }
         public override bool Equals(object obj) => obj is WorksetId w && w.IntegerValue == IntegerValue;
         public override int GetHashCode() => IntegerValue;
@@ -252,7 +233,6 @@ namespace Autodesk.Revit.DB
 
         public ModelPath GetWorksharingCentralModelPath() => CentralModelPath;
         public ModelPath GetCloudModelPath() => CloudModelPath;
-        public Units GetUnits() => new Units(UnitSystem.Imperial);
         public void Regenerate() { }
         public bool Equals(Document other) => ReferenceEquals(this, other);
 
@@ -272,7 +252,6 @@ namespace Autodesk.Revit.DB
             IsModified = false;
             Application?.OnDocumentSaved(this);
         }
-        public void Save(SaveOptions options) => Save();
         public void SaveAs(string filepath) => SaveAs(filepath, new SaveAsOptions());
         public void SaveAs(ModelPath path, SaveAsOptions options) => SaveAs(ModelPathUtils.ConvertModelPathToUserVisiblePath(path), options);
         public void SaveAs(string filepath, SaveAsOptions options)
@@ -349,13 +328,11 @@ namespace Autodesk.Revit.DB
             if (options == null) throw new ArgumentNullException(nameof(options));
         }
 
-        public bool IsValidElementId(ElementId id) => GetElement(id) != null;
-
         internal void BeginTransaction(Transaction transaction)
         {
-            if (OpenTransaction != null && !(transaction is SubTransaction))
+            if (OpenTransaction != null)
                 throw new Exceptions.InvalidOperationException("A transaction is already open in this document.");
-            OpenTransaction = OpenTransaction ?? transaction;
+            OpenTransaction = transaction;
             _snapshot = _snapshot ?? new Dictionary<long, Element>(_elements);
         }
 
@@ -411,8 +388,6 @@ namespace Autodesk.Revit.DB
             return result;
         }
 
-        public Category get_Item(string name) => _categories.Values.FirstOrDefault(x => x.Name == name);
-
         public IEnumerator GetEnumerator() => _categories.Values.ToList().GetEnumerator();
     }
 
@@ -430,24 +405,8 @@ namespace Autodesk.Revit.DB
         public string Name { get; set; }
         public Category Parent { get; set; }
         public CategoryType CategoryType { get; set; } = CategoryType.Model;
-        public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
-        public bool AllowsBoundParameters { get; set; } = true;
         public bool IsTagCategory => Name.EndsWith("Tags");
-        public bool CanAddSubcategory => true;
 
-        public static Category GetCategory(Document document, BuiltInCategory categoryId) => document.Settings.Categories.get_Item(categoryId);
-        public static Category GetCategory(Document document, ElementId categoryId) => document.Settings.Categories.get_Item((BuiltInCategory)categoryId.IntegerValue);
-    }
-
-    public class CategoryNameMap : IEnumerable
-    {
-        private readonly Dictionary<string, Category> _map = new Dictionary<string, Category>();
-        public int Size => _map.Count;
-        public bool IsEmpty => _map.Count == 0;
-        public bool Contains(string name) => _map.ContainsKey(name);
-        public Category get_Item(string name) => _map.TryGetValue(name, out var c) ? c : null;
-        public void Insert(string name, Category category) => _map[name] = category;
-        public IEnumerator GetEnumerator() => _map.Values.ToList().GetEnumerator();
     }
 
     public class CategorySet : IEnumerable
@@ -504,25 +463,15 @@ namespace Autodesk.Revit.DB
         protected Definition(string name) { Name = name; }
         public string Name { get; }
         public ParameterType ParameterType { get; set; }
-        public BuiltInParameterGroup ParameterGroup { get; set; }
         public ForgeTypeId GetDataType() => DataType ?? new ForgeTypeId();
-        public ForgeTypeId GetGroupTypeId() => GroupTypeId ?? new ForgeTypeId();
         public ForgeTypeId DataType { get; set; }
-        public ForgeTypeId GroupTypeId { get; set; }
     }
 
     public class InternalDefinition : Definition
     {
         public InternalDefinition(string name, BuiltInParameter builtInParameter) : base(name) { BuiltInParameter = builtInParameter; }
         public BuiltInParameter BuiltInParameter { get; }
-        public bool Visible { get; set; } = true;
         public ElementId Id => new ElementId(BuiltInParameter);
-    }
-
-    public class ExternalDefinition : Definition
-    {
-        public ExternalDefinition(string name, Guid guid) : base(name) { GUID = guid; }
-        public Guid GUID { get; }
     }
 
     /// <summary>A parameter holding one plain value.</summary>
@@ -543,11 +492,8 @@ namespace Autodesk.Revit.DB
         public Definition Definition { get; }
         public StorageType StorageType { get; set; }
         public ElementId Id => Definition is InternalDefinition d ? d.Id : new ElementId(Math.Abs(Definition.Name.GetHashCode()));
-        public Guid GUID => Definition is ExternalDefinition d ? d.GUID : Guid.Empty;
-        public bool IsShared => Definition is ExternalDefinition;
         public bool IsReadOnly { get; set; }
         public bool HasValue => _value != null;
-        public bool UserModifiable => !IsReadOnly;
 
         public string AsString() => _value as string ?? (StorageType == StorageType.String ? _value?.ToString() : null);
         public string AsValueString() => _value?.ToString() ?? string.Empty;
@@ -559,7 +505,6 @@ namespace Autodesk.Revit.DB
         public bool Set(int value) { _value = value; return !IsReadOnly; }
         public bool Set(double value) { _value = value; return !IsReadOnly; }
         public bool Set(ElementId value) { _value = value; return !IsReadOnly; }
-        public bool SetValueString(string value) { _value = value; return !IsReadOnly; }
     }
 
     public class ParameterSet : IEnumerable
@@ -570,7 +515,6 @@ namespace Autodesk.Revit.DB
         public int Size => _items.Count;
         public bool IsEmpty => _items.Count == 0;
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
-        public ParameterSetIterator ForwardIterator() => new ParameterSetIterator(_items);
     }
 
     /// <summary>The element's parameters by name.</summary>
@@ -581,17 +525,7 @@ namespace Autodesk.Revit.DB
         public int Size => _items.Count;
         public bool IsEmpty => _items.Count == 0;
         public bool Contains(string key) => _items.Any(p => p.Definition.Name == key);
-        public Parameter get_Item(string key) => _items.FirstOrDefault(p => p.Definition.Name == key);
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
-    }
-
-    public class ParameterSetIterator : IEnumerator
-    {
-        private readonly IEnumerator _inner;
-        internal ParameterSetIterator(IEnumerable items) { _inner = items.GetEnumerator(); }
-        public object Current => _inner.Current;
-        public bool MoveNext() => _inner.MoveNext();
-        public void Reset() => _inner.Reset();
     }
 
     public class ForgeTypeId : IEquatable<ForgeTypeId>
@@ -645,13 +579,10 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfClass(Type type) => Add(e => type.IsInstanceOfType(e));
         public FilteredElementCollector OfCategory(BuiltInCategory category) => Add(e => e.Category != null && e.Category.Id == new ElementId(category));
-        public FilteredElementCollector OfCategoryId(ElementId categoryId) => Add(e => e.Category != null && e.Category.Id == categoryId);
         public FilteredElementCollector WhereElementIsElementType() => Add(e => e is ElementType);
         public FilteredElementCollector WhereElementIsNotElementType() => Add(e => !(e is ElementType));
         public FilteredElementCollector WhereElementIsViewIndependent() => Add(e => !e.ViewSpecific);
-        public FilteredElementCollector WhereElementIsCurveDriven() => Add(e => e.Location is LocationCurve);
         public FilteredElementCollector WherePasses(ElementFilter filter) => Add(filter.PassesFilter);
-        public FilteredElementCollector Excluding(ICollection<ElementId> idsToExclude) => Add(e => !idsToExclude.Contains(e.Id));
         public FilteredElementCollector OwnedByView(ElementId viewId) => Add(e => e.OwnerViewId == viewId);
 
         public FilteredElementCollector UnionWith(FilteredElementCollector other)
@@ -662,19 +593,8 @@ namespace Autodesk.Revit.DB
             return Add(e => ids.Contains(e.Id));
         }
 
-        public FilteredElementCollector IntersectWith(FilteredElementCollector other)
-        {
-            var ids = new HashSet<ElementId>(other.Select(x => x.Id));
-            return Add(e => ids.Contains(e.Id));
-        }
-
         public IList<Element> ToElements() => this.ToList();
         public ICollection<ElementId> ToElementIds() => this.Select(x => x.Id).ToList();
-        public Element FirstElement() => this.FirstOrDefault();
-        public ElementId FirstElementId() => FirstElement()?.Id ?? ElementId.InvalidElementId;
-        public int GetElementCount() => this.Count();
-        public FilteredElementIdIterator GetElementIdIterator() => new FilteredElementIdIterator(ToElementIds());
-        public FilteredElementIterator GetElementIterator() => new FilteredElementIterator(ToElements());
 
         public IEnumerator<Element> GetEnumerator()
         {
@@ -688,34 +608,12 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
     }
 
-    public class FilteredElementIdIterator : IEnumerator<ElementId>
-    {
-        private readonly IEnumerator<ElementId> _inner;
-        internal FilteredElementIdIterator(IEnumerable<ElementId> ids) { _inner = ids.GetEnumerator(); }
-        public ElementId Current => _inner.Current;
-        object IEnumerator.Current => Current;
-        public bool MoveNext() => _inner.MoveNext();
-        public void Reset() => _inner.Reset();
-        public void Dispose() => _inner.Dispose();
-    }
-
-    public class FilteredElementIterator : IEnumerator<Element>
-    {
-        private readonly IEnumerator<Element> _inner;
-        internal FilteredElementIterator(IEnumerable<Element> elements) { _inner = elements.GetEnumerator(); }
-        public Element Current => _inner.Current;
-        object IEnumerator.Current => Current;
-        public bool MoveNext() => _inner.MoveNext();
-        public void Reset() => _inner.Reset();
-        public void Dispose() => _inner.Dispose();
-    }
-
     public abstract class ElementFilter
     {
-        protected ElementFilter(bool inverted) { Inverted = inverted; }
-        public bool Inverted { get; }
+        private readonly bool _inverted;
+        protected ElementFilter(bool inverted) { _inverted = inverted; }
         protected abstract bool Matches(Element element);
-        public bool PassesFilter(Element element) => Matches(element) != Inverted;
+        public bool PassesFilter(Element element) => Matches(element) != _inverted;
         public bool PassesFilter(Document document, ElementId id) => PassesFilter(document.GetElement(id));
     }
 
@@ -765,48 +663,12 @@ namespace Autodesk.Revit.DB
         protected override bool Matches(Element element) => element.Category != null && _categoryIds.Contains(element.Category.Id);
     }
 
-    public class ElementIsElementTypeFilter : ElementQuickFilter
-    {
-        public ElementIsElementTypeFilter() : this(false) { }
-        public ElementIsElementTypeFilter(bool inverted) : base(inverted) { }
-        protected override bool Matches(Element element) => element is ElementType;
-    }
-
-    public class ExclusionFilter : ElementQuickFilter
-    {
-        private readonly ICollection<ElementId> _ids;
-        public ExclusionFilter(ICollection<ElementId> idsToExclude) : base(false) { _ids = idsToExclude; }
-        protected override bool Matches(Element element) => !_ids.Contains(element.Id);
-    }
-
     public class ElementOwnerViewFilter : ElementQuickFilter
     {
         private readonly ElementId _viewId;
         public ElementOwnerViewFilter(ElementId viewId) : this(viewId, false) { }
         public ElementOwnerViewFilter(ElementId viewId, bool inverted) : base(inverted) { _viewId = viewId; }
         protected override bool Matches(Element element) => element.OwnerViewId == _viewId;
-    }
-
-    public class ElementDesignOptionFilter : ElementQuickFilter
-    {
-        private readonly ElementId _designOptionId;
-        public ElementDesignOptionFilter(ElementId designOptionId) : this(designOptionId, false) { }
-        public ElementDesignOptionFilter(ElementId designOptionId, bool inverted) : base(inverted) { _designOptionId = designOptionId; }
-        protected override bool Matches(Element element) => (element.DesignOption?.Id ?? ElementId.InvalidElementId) == _designOptionId;
-    }
-
-    public class FamilySymbolFilter : ElementQuickFilter
-    {
-        private readonly ElementId _familyId;
-        public FamilySymbolFilter(ElementId familyId) : base(false) { _familyId = familyId; }
-        protected override bool Matches(Element element) => element is FamilySymbol s && s.Family?.Id == _familyId;
-    }
-
-    public class FamilyInstanceFilter : ElementSlowFilter
-    {
-        private readonly ElementId _symbolId;
-        public FamilyInstanceFilter(Document document, ElementId familySymbolId) : base(false) { _symbolId = familySymbolId; }
-        protected override bool Matches(Element element) => element is FamilyInstance i && i.GetTypeId() == _symbolId;
     }
 
     public class LogicalOrFilter : ElementLogicalFilter
@@ -855,13 +717,9 @@ namespace Autodesk.Revit.DB
 
     public abstract class FilterNumericRuleEvaluator { internal abstract bool Compare(int result); }
     public class FilterNumericEquals : FilterNumericRuleEvaluator { internal override bool Compare(int result) => result == 0; }
-    public class FilterNumericGreater : FilterNumericRuleEvaluator { internal override bool Compare(int result) => result > 0; }
-    public class FilterNumericLess : FilterNumericRuleEvaluator { internal override bool Compare(int result) => result < 0; }
 
     public abstract class FilterStringRuleEvaluator { internal abstract bool Compare(string value, string ruleString); }
     public class FilterStringEquals : FilterStringRuleEvaluator { internal override bool Compare(string value, string ruleString) => string.Equals(value, ruleString, StringComparison.OrdinalIgnoreCase); }
-    public class FilterStringContains : FilterStringRuleEvaluator { internal override bool Compare(string value, string ruleString) => value != null && value.IndexOf(ruleString, StringComparison.OrdinalIgnoreCase) >= 0; }
-    public class FilterStringBeginsWith : FilterStringRuleEvaluator { internal override bool Compare(string value, string ruleString) => value != null && value.StartsWith(ruleString, StringComparison.OrdinalIgnoreCase); }
 
     public class FilterElementIdRule : FilterRule
     {
@@ -912,8 +770,6 @@ namespace Autodesk.Revit.DB
             => new FilterStringRule(new ParameterValueProvider(parameter), new FilterStringEquals(), value);
         public static FilterRule CreateEqualsRule(ElementId parameter, string value)
             => new FilterStringRule(new ParameterValueProvider(parameter), new FilterStringEquals(), value);
-        public static FilterRule CreateContainsRule(ElementId parameter, string value, bool caseSensitive)
-            => new FilterStringRule(new ParameterValueProvider(parameter), new FilterStringContains(), value);
     }
 
     #endregion
@@ -937,10 +793,8 @@ namespace Autodesk.Revit.DB
         public string Name { get; private set; }
         public bool IsValidObject => true;
 
-        public void SetName(string name) => Name = name;
         public string GetName() => Name;
         public TransactionStatus GetStatus() => _status;
-        public bool HasStarted() => _status == TransactionStatus.Started;
         public bool HasEnded() => _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack;
 
         public TransactionStatus Start() => Start(Name);
@@ -994,11 +848,6 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class SubTransaction : Transaction
-    {
-        public SubTransaction(Document document) : base(document) { }
-    }
-
     public class TransactionGroup : IDisposable
     {
         private readonly Document _document;
@@ -1016,7 +865,6 @@ namespace Autodesk.Revit.DB
         public bool IsFailureHandlingForcedModal { get; set; } = true;
         public bool IsValidObject => true;
         public TransactionStatus GetStatus() => _status;
-        public bool HasStarted() => _status == TransactionStatus.Started;
         public bool HasEnded() => _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack;
         public TransactionStatus Start() { _status = TransactionStatus.Started; return _status; }
         public TransactionStatus Start(string name) { Name = name; return Start(); }
@@ -1030,18 +878,17 @@ namespace Autodesk.Revit.DB
     {
         internal IFailuresPreprocessor Preprocessor { get; private set; }
         internal ITransactionFinalizer Finalizer { get; private set; }
-        public bool ForcedModalHandling { get; private set; } = true;
+        internal bool ForcedModalHandling { get; private set; } = true;
+        internal bool ClearAfterRollback { get; private set; }
+        internal bool DelayedMiniWarnings { get; private set; }
+
         public bool GetForcedModalHandling() => ForcedModalHandling;
-        public bool ClearAfterRollback { get; private set; }
-        public bool DelayedMiniWarnings { get; private set; }
 
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor) { Preprocessor = preprocessor; return this; }
         public FailureHandlingOptions SetTransactionFinalizer(ITransactionFinalizer finalizer) { Finalizer = finalizer; return this; }
         public FailureHandlingOptions SetForcedModalHandling(bool value) { ForcedModalHandling = value; return this; }
         public FailureHandlingOptions SetClearAfterRollback(bool value) { ClearAfterRollback = value; return this; }
         public FailureHandlingOptions SetDelayedMiniWarnings(bool value) { DelayedMiniWarnings = value; return this; }
-        public IFailuresPreprocessor GetFailuresPreprocessor() => Preprocessor;
-        public ITransactionFinalizer GetTransactionFinalizer() => Finalizer;
     }
 
     public interface IFailuresPreprocessor
@@ -1060,24 +907,23 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<FailureMessageAccessor> _messages = new List<FailureMessageAccessor>();
 
+        private readonly FailureHandlingOptions _options;
+
         internal FailuresAccessor(Document document, Transaction transaction)
         {
             Document = document;
-            TransactionName = transaction.Name;
+            Transaction = transaction;
+            _options = transaction.GetFailureHandlingOptions();
         }
 
         public Document GetDocument() => Document;
         internal Document Document { get; }
-        public string GetTransactionName() => TransactionName;
-        internal string TransactionName { get; }
         public IList<FailureMessageAccessor> GetFailureMessages() => _messages.ToList();
-        public IList<FailureMessageAccessor> GetFailureMessages(FailureSeverity severity) => _messages.Where(m => m.GetSeverity() == severity).ToList();
-        public FailureSeverity GetSeverity() => _messages.Count == 0 ? FailureSeverity.None : _messages.Max(m => m.GetSeverity());
         public void DeleteAllWarnings() => _messages.RemoveAll(m => m.GetSeverity() == FailureSeverity.Warning);
-        public void DeleteWarning(FailureMessageAccessor message) => _messages.Remove(message);
         public void ResolveFailure(FailureMessageAccessor failure) => _messages.Remove(failure);
-        public FailureHandlingOptions GetFailureHandlingOptions() => new FailureHandlingOptions();
-        public void SetFailureHandlingOptions(FailureHandlingOptions options) { }
+        public FailureHandlingOptions GetFailureHandlingOptions() => _options;
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) => Transaction.SetFailureHandlingOptions(options);
+        private Transaction Transaction { get; }
     }
 
     public class FailureMessageAccessor
@@ -1093,20 +939,9 @@ namespace Autodesk.Revit.DB
 
         public FailureSeverity GetSeverity() => _severity;
         public string GetDescriptionText() => _description;
-        public ICollection<ElementId> GetFailingElementIds() => new List<ElementId>();
-        public FailureDefinitionId GetFailureDefinitionId() => new FailureDefinitionId(Guid.Empty);
         public FailureResolutionType CurrentResolutionType { get; private set; }
         public void SetCurrentResolutionType(FailureResolutionType resolutionType) => CurrentResolutionType = resolutionType;
-        public bool HasResolutions() => false;
     }
-
-    public class FailureDefinitionId
-    {
-        public FailureDefinitionId(Guid guid) { Guid = guid; }
-        public Guid Guid { get; }
-    }
-
-    public class FailuresProcessor { }
 
     #endregion
 }
