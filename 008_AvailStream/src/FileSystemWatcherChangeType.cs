@@ -10,16 +10,16 @@ namespace Avail.Stream
         //
         // Summary:
         //     The creation of a file or folder.
-        Create = 0,
+        Created = 0,
         //
         // Summary:
         //     The deletion of a file or folder.
-        Delete = 1,
+        Deleted = 1,
         //
         // Summary:
         //     The change of a file or folder. The types of changes include: changes to size,
         //     attributes, security settings, last write, and last access time.
-        Modify = 2,
+        Changed = 2,
         //
         // Summary:
         //     The renaming of a file or folder.

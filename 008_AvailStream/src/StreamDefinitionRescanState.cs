@@ -8,6 +8,7 @@ namespace Avail.Stream
         Initialized,
         InProgress,
         Complete,
-        Cancelled
+        Cancelled,
+        StartRescanNow
     }
 }

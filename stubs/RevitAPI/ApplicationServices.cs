@@ -48,7 +48,7 @@ namespace Autodesk.Revit.ApplicationServices
             var document = new Document(this)
             {
                 PathName = fileName,
-                Title = System.IO.Path.GetFileNameWithoutExtension(fileName),
+                Title = ModelPathUtils.FileTitle(fileName),
                 IsFamilyDocument = DocumentTypeOf(fileName) == DocumentType.Family
             };
             DocumentOpened?.Invoke(this, new DocumentOpenedEventArgs(document));
@@ -70,8 +70,6 @@ namespace Autodesk.Revit.ApplicationServices
             return document;
         }
 
-        public Document NewProjectDocument(UnitSystem unitSystem) => NewProjectDocument(string.Empty);
-
         public Document NewFamilyDocument(string templateFileName)
         {
             DocumentCreating?.Invoke(this, new DocumentCreatingEventArgs(DocumentType.Family, templateFileName));
@@ -85,15 +83,15 @@ namespace Autodesk.Revit.ApplicationServices
         public void RaiseApplicationInitialized() => ApplicationInitialized?.Invoke(this, new ApplicationInitializedEventArgs());
 
         /// <summary>Synchronizes a workshared document with its central model (nothing to send in memory) and raises the two events.</summary>
-        public void SynchronizeWithCentral(Document document, string comments)
+        public void SynchronizeWithCentral(Document document)
         {
-            DocumentSynchronizingWithCentral?.Invoke(this, new DocumentSynchronizingWithCentralEventArgs(document, comments));
+            DocumentSynchronizingWithCentral?.Invoke(this, new DocumentSynchronizingWithCentralEventArgs(document));
             DocumentSynchronizedWithCentral?.Invoke(this, new DocumentSynchronizedWithCentralEventArgs(document));
         }
 
         internal void OnDocumentSaved(Document document) => DocumentSaved?.Invoke(this, new DocumentSavedEventArgs(document));
         internal void OnDocumentSavingAs(Document document, string path) => DocumentSavingAs?.Invoke(this, new DocumentSavingAsEventArgs(document, path));
-        internal void OnDocumentSavedAs(Document document, string originalPath) => DocumentSavedAs?.Invoke(this, new DocumentSavedAsEventArgs(document, originalPath));
+        internal void OnDocumentSavedAs(Document document) => DocumentSavedAs?.Invoke(this, new DocumentSavedAsEventArgs(document));
         internal void OnDocumentChanged(DocumentChangedEventArgs args) => DocumentChanged?.Invoke(this, args);
         internal FailureProcessingResult OnFailuresProcessing(FailuresAccessor accessor)
         {

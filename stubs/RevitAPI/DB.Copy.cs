@@ -25,7 +25,6 @@ namespace Autodesk.Revit.DB
     {
         internal IDuplicateTypeNamesHandler Handler { get; private set; }
         public void SetDuplicateTypeNamesHandler(IDuplicateTypeNamesHandler handler) => Handler = handler;
-        public IDuplicateTypeNamesHandler GetDuplicateTypeNamesHandler() => Handler;
     }
 
     public static class ElementTransformUtils

@@ -11,14 +11,6 @@ namespace Autodesk.Revit.DB
     {
         private Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
         private HashSet<ElementId> _hidden = new HashSet<ElementId>();
-
-        internal override Element Copy()
-        {
-            var copy = (View)base.Copy();
-            copy._overrides = new Dictionary<ElementId, OverrideGraphicSettings>(_overrides);
-            copy._hidden = new HashSet<ElementId>(_hidden);
-            return copy;
-        }
         private ViewDisplayModel _displayModel = new ViewDisplayModel();
 
         public ViewType ViewType { get; set; }
@@ -53,6 +45,14 @@ namespace Autodesk.Revit.DB
 
         private IList<ElementId> ReferenceViews(ReferenceKind kind)
             => Document.Elements.OfType<View>().Where(v => v.OwnerViewId == Id && v.ReferenceKind == kind).Select(v => v.Id).ToList();
+
+        internal override Element Copy()
+        {
+            var copy = (View)base.Copy();
+            copy._overrides = new Dictionary<ElementId, OverrideGraphicSettings>(_overrides);
+            copy._hidden = new HashSet<ElementId>(_hidden);
+            return copy;
+        }
 
         public ICollection<ElementId> GetDependentViewIds() => Document.Elements.OfType<View>().Where(v => v.PrimaryViewId == Id).Select(v => v.Id).ToList();
 
@@ -217,7 +217,6 @@ namespace Autodesk.Revit.DB
             get => Document?.GetElement(GetTypeId()) as GroupType;
             set => TypeId = value?.Id ?? ElementId.InvalidElementId;
         }
-
     }
 
     public class AssemblyType : ElementType { }
@@ -275,20 +274,14 @@ namespace Autodesk.Revit.DB
         public LinkLoadResult Reload()
         {
             Loaded = true;
-            return new LinkLoadResult(LinkLoadResultType.LinkLoaded);
+            return new LinkLoadResult();
         }
 
         public void Unload(ISaveSharedCoordinatesCallback callback) => Loaded = false;
         public void UnloadLocally(ISaveSharedCoordinatesCallbackForUnloadLocally callback) => Loaded = false;
     }
 
-    public enum LinkLoadResultType { LinkLoaded, LinkNotFound }
-
-    public class LinkLoadResult
-    {
-        public LinkLoadResult(LinkLoadResultType loadResult) { LoadResult = loadResult; }
-        public LinkLoadResultType LoadResult { get; }
-    }
+    public class LinkLoadResult { }
 
     public interface ISaveSharedCoordinatesCallback { }
 

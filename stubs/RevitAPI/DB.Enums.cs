@@ -679,9 +679,9 @@ namespace Autodesk.Revit.DB
 
     public enum ViewType { Undefined, FloorPlan, EngineeringPlan, Elevation, Section, ThreeD, Schedule, DrawingSheet, DraftingView, Legend, Report, CostReport, LoadsReport, PresureLossReport, PanelSchedule, ProjectBrowser, SystemBrowser, Walkthrough, Internal }
 
-    public enum ViewFamily { Invalid, ThreeDimensional, ImageView }
+    public enum ViewFamily { ThreeDimensional, ImageView }
 
-    public enum StorageType { None, Integer, Double, String, ElementId }
+    public enum StorageType { Integer, Double, String, ElementId }
 
     public enum DocumentType { Undefined, Project, Template, Family, Other, NotALoadableType, Unknown }
 
@@ -689,29 +689,25 @@ namespace Autodesk.Revit.DB
 
     public enum ImageFileType { PNG }
 
-    public enum ImageResolution { DPI_72, DPI_150, DPI_300, DPI_600 }
+    public enum ImageResolution { DPI_300, DPI_600 }
 
-    public enum ExportRange { CurrentView, VisibleRegionOfCurrentView, SetOfViews }
+    public enum ExportRange { SetOfViews }
 
     public enum FitDirectionType { Horizontal, Vertical }
 
     public enum ZoomFitType { FitToPage, Zoom }
 
-    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error }
+    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed }
 
-    public enum FailureProcessingResult { Continue, ProceedWithRollBack, ProceedWithCommit, WaitForUserInput }
+    public enum FailureProcessingResult { Continue, ProceedWithRollBack, ProceedWithCommit }
 
-    public enum FailureSeverity { None, Warning, Error, DocumentCorruption }
+    public enum FailureSeverity { Warning, Error }
 
-    public enum ViewDuplicateOption { Duplicate, AsDependent, WithDetailing }
+    public enum ViewDuplicateOption { Duplicate, WithDetailing }
 
-    public enum SimpleWorksetConfiguration { AllWorksets, LastViewed, AskUserToSpecify }
+    public enum SimpleWorksetConfiguration { LastViewed }
 
     public enum WorksetConfigurationOption { OpenAllWorksets, CloseAllWorksets, OpenLastViewed }
-
-    public enum BuiltInParameterGroup { INVALID }
-
-    public enum UnitSystem { Metric, Imperial }
 
     public enum UndoOperation { TransactionCommitted, TransactionUndone }
 

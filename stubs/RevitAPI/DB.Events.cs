@@ -6,7 +6,7 @@ using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.DB.Events
 {
-    public enum RevitAPIEventStatus { Succeeded, Failed, Cancelled }
+    public enum RevitAPIEventStatus { Succeeded }
 
     public abstract class RevitAPIEventArgs : EventArgs
     {
@@ -94,26 +94,22 @@ namespace Autodesk.Revit.DB.Events
 
     public class DocumentSavedAsEventArgs : RevitAPIPostEventArgs
     {
-        public DocumentSavedAsEventArgs(Document document, string originalPath)
+        public DocumentSavedAsEventArgs(Document document)
         {
             Document = document;
-            OriginalPath = originalPath;
         }
 
         public Document Document { get; }
-        public string OriginalPath { get; }
     }
 
     public class DocumentSynchronizingWithCentralEventArgs : RevitAPIPreEventArgs
     {
-        public DocumentSynchronizingWithCentralEventArgs(Document document, string comments)
+        public DocumentSynchronizingWithCentralEventArgs(Document document)
         {
             Document = document;
-            Comments = comments;
         }
 
         public Document Document { get; }
-        public string Comments { get; }
     }
 
     public class DocumentSynchronizedWithCentralEventArgs : RevitAPIPostEventArgs
@@ -143,7 +139,6 @@ namespace Autodesk.Revit.DB.Events
         public ICollection<ElementId> GetAddedElementIds() => _added;
         public ICollection<ElementId> GetModifiedElementIds() => _modified;
         public ICollection<ElementId> GetDeletedElementIds() => _deleted;
-        public ICollection<string> GetTransactionNames() => new List<string>();
     }
 
     public class FailuresProcessingEventArgs : RevitAPIEventArgs

@@ -29,8 +29,6 @@ namespace Autodesk.Revit.DB
 
         public FamilyParameter get_Parameter(string name) => _parameters.FirstOrDefault(p => p.Definition.Name == name);
 
-        public IList<FamilyParameter> GetParameters() => _parameters.ToList();
-
         public void Set(FamilyParameter familyParameter, string value) => CurrentType?.SetValue(familyParameter, value);
         public void Set(FamilyParameter familyParameter, int value) => CurrentType?.SetValue(familyParameter, value);
         public void Set(FamilyParameter familyParameter, double value) => CurrentType?.SetValue(familyParameter, value);

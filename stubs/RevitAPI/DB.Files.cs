@@ -14,8 +14,6 @@ namespace Autodesk.Revit.DB
         internal Guid ModelGuid { get; set; }
         public Guid GetModelGUID() => ModelGuid;
         public bool Empty => UserVisiblePath.Length == 0;
-        public bool ServerPath => UserVisiblePath.StartsWith("RSN://", StringComparison.OrdinalIgnoreCase);
-        public bool CloudPath => UserVisiblePath.StartsWith("BIM 360://", StringComparison.OrdinalIgnoreCase);
     }
 
     public class FilePath : ModelPath
@@ -27,22 +25,23 @@ namespace Autodesk.Revit.DB
     {
         public static string ConvertModelPathToUserVisiblePath(ModelPath path) => path?.UserVisiblePath ?? string.Empty;
         public static ModelPath ConvertUserVisiblePathToModelPath(string strPath) => new ModelPath(strPath);
-    }
 
-    public class SaveOptions
-    {
-        public bool Compact { get; set; }
+        /// <summary>The file name without folder and extension; both separators count, as model paths are written with backslashes.</summary>
+        internal static string FileTitle(string path)
+        {
+            path = path ?? string.Empty;
+            var name = path.Substring(path.LastIndexOfAny(new[] { '\\', '/' }) + 1);
+            var dot = name.LastIndexOf('.');
+            return dot > 0 ? name.Substring(0, dot) : name;
+        }
     }
 
     public class SaveAsOptions
     {
         private WorksharingSaveAsOptions _worksharingOptions;
         public bool OverwriteExistingFile { get; set; }
-        public bool Compact { get; set; }
-        public int MaximumBackups { get; set; } = 3;
         public ElementId PreviewViewId { get; set; } = ElementId.InvalidElementId;
         public void SetWorksharingOptions(WorksharingSaveAsOptions worksharingOptions) => _worksharingOptions = worksharingOptions;
-        public WorksharingSaveAsOptions GetWorksharingOptions() => _worksharingOptions;
     }
 
     public class WorksharingSaveAsOptions
@@ -58,7 +57,6 @@ namespace Autodesk.Revit.DB
         public bool Audit { get; set; }
         public bool AllowOpeningLocalByWrongUser { get; set; }
         public void SetOpenWorksetsConfiguration(WorksetConfiguration config) => _worksetConfiguration = config;
-        public WorksetConfiguration GetOpenWorksetsConfiguration() => _worksetConfiguration;
     }
 
     public class WorksetConfiguration
@@ -102,7 +100,7 @@ namespace Autodesk.Revit.DB
         public static void SetUserWorksetInfo(ModelPath path, IList<WorksetPreview> worksets) => Worksets[ModelPathUtils.ConvertModelPathToUserVisiblePath(path)] = worksets;
     }
 
-    public enum DetachFromCentralOption { DoNotDetach, DetachAndPreserveWorksets, DetachAndDiscardWorksets, ClearTransmittedSaveAsNewCentral }
+    public enum DetachFromCentralOption { DoNotDetach, DetachAndPreserveWorksets, DetachAndDiscardWorksets }
 
     public class ImageExportOptions
     {
@@ -117,7 +115,6 @@ namespace Autodesk.Revit.DB
         public int Zoom { get; set; }
         public bool ShouldCreateWebSite { get; set; }
         public void SetViewsAndSheets(IList<ElementId> viewsAndSheets) => ViewsAndSheets = viewsAndSheets;
-        public IList<ElementId> GetViewsAndSheets() => ViewsAndSheets;
         internal IList<ElementId> ViewsAndSheets { get; private set; } = new List<ElementId>();
         public static bool IsValidFileName(string fileName) => !string.IsNullOrEmpty(fileName) && fileName.IndexOfAny(System.IO.Path.GetInvalidPathChars()) < 0;
     }
@@ -127,11 +124,6 @@ namespace Autodesk.Revit.DB
     {
         public string Format { get; set; } = string.Empty;
         public bool IsWorkshared { get; set; }
-        public bool IsCentral { get; set; }
-        public bool IsLocal { get; set; }
-        public string CentralPath { get; set; } = string.Empty;
-        public string Username { get; set; } = string.Empty;
-        public bool IsSavedInCurrentVersion { get; set; } = true;
 
         public static BasicFileInfo Extract(string file)
         {
@@ -142,9 +134,4 @@ namespace Autodesk.Revit.DB
         public static bool IsValidURL(string url) => Uri.TryCreate(url, UriKind.Absolute, out _);
     }
 
-    public class Units
-    {
-        public Units(UnitSystem unitSystem) { UnitSystem = unitSystem; }
-        internal UnitSystem UnitSystem { get; }
-    }
 }

@@ -1,5 +1,6 @@
 // Plain stand-in for the CAD host's API (the smaller namespaces under Autodesk.Revit.DB): only what
-// the project's code calls.
+// the project's code calls. IFC identifiers are 22-character texts derived from the element's or
+// document's GUID, the same every time for the same element.
 using System;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -64,6 +65,7 @@ namespace Autodesk.Revit.DB.IFC
     }
 }
 
+// The code imports these namespaces but names no type from them; a marker keeps each namespace.
 namespace Autodesk.Revit.DB.Analysis { internal static class NamespaceMarker { } }
 namespace Autodesk.Revit.DB.Electrical { internal static class NamespaceMarker { } }
 namespace Autodesk.Revit.DB.Lighting { internal static class NamespaceMarker { } }

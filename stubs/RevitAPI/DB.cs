@@ -1,9 +1,10 @@
 // Plain stand-in for the CAD host's API (namespace Autodesk.Revit.DB): only what the project's code
 // calls. No rendering and no file format: a Document is an in-memory store of elements keyed by
 // ElementId, FilteredElementCollector filters that store, and transactions start, commit and roll
-// back. Elements, categories and parameters hold plain values. Members whose result the code only
-// passes on return a plain value. Document.AddElement is the one addition: it puts an element into
-// the store, the way the host does when it creates or loads one.
+// back (a roll-back restores the set of elements). Elements, categories and parameters hold plain
+// values; members whose result the code only passes on return a plain value. Additions for setting
+// up a model the way the host would: public constructors and setters, Document.AddElement (puts an
+// element into the store and gives it an id) and Element.AddParameter.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -96,6 +97,7 @@ namespace Autodesk.Revit.DB
                    .Where(e => filter == null || filter.PassesFilter(e)).Select(e => e.Id).ToList()
                ?? new List<ElementId>();
         public IList<ElementId> GetMonitoredLinkElementIds() => new List<ElementId>();
+
         /// <summary>A detached copy of this element with its own parameters (what copying between documents starts from).</summary>
         internal virtual Element Copy()
         {
@@ -158,7 +160,8 @@ namespace Autodesk.Revit.DB
             Settings = new Settings(this);
             FamilyManager = new FamilyManager(this);
             Create = new Creation.Document(this);
-            
+            ProjectInformation = AddElement(new ProjectInfo { Name = "Project Information" });
+            IsModified = false;
             application?.Documents.Insert(this);
         }
 
@@ -178,12 +181,11 @@ namespace Autodesk.Revit.DB
         public bool IsModelInCloud { get; set; }
         public bool IsReadOnly { get; set; }
         public bool IsModified { get; set; }
-        public bool IsModifiable => OpenTransaction != null;
         public bool IsValidObject { get; private set; } = true;
         public Guid CreationGUID { get; } = Guid.NewGuid();
         public View ActiveView { get; set; }
         public Family OwnerFamily { get; set; }
-        public ProjectInfo ProjectInformation { get; set; }
+        public ProjectInfo ProjectInformation { get; }
         public ModelPath CloudModelPath { get; set; } = ModelPath.EmptyPath;
         public ModelPath CentralModelPath { get; set; } = ModelPath.EmptyPath;
 
@@ -257,11 +259,10 @@ namespace Autodesk.Revit.DB
         public void SaveAs(string filepath, SaveAsOptions options)
         {
             Application?.OnDocumentSavingAs(this, filepath);
-            var originalPath = PathName;
             PathName = filepath;
-            Title = System.IO.Path.GetFileNameWithoutExtension(filepath);
+            Title = ModelPathUtils.FileTitle(filepath);
             IsModified = false;
-            Application?.OnDocumentSavedAs(this, originalPath);
+            Application?.OnDocumentSavedAs(this);
         }
 
         public Document EditFamily(Family family)
@@ -280,13 +281,12 @@ namespace Autodesk.Revit.DB
         public bool LoadFamily(string filename, out Family family) => LoadFamily(filename, null, out family);
         public bool LoadFamily(string filename, IFamilyLoadOptions familyLoadOptions, out Family family)
         {
-            var name = System.IO.Path.GetFileNameWithoutExtension(filename);
+            var name = ModelPathUtils.FileTitle(filename);
             family = _elements.Values.OfType<Family>().FirstOrDefault(x => x.Name == name);
             if (family != null)
             {
-                var overwrite = false;
-                if (familyLoadOptions == null || !familyLoadOptions.OnFamilyFound(true, out overwrite)) return false;
-                return true;
+                // Already loaded: loaded again only when the options say so.
+                return familyLoadOptions != null && familyLoadOptions.OnFamilyFound(true, out _);
             }
             family = AddElement(new Family { Name = name });
             AddElement(new FamilySymbol { Name = name, Family = family });
@@ -406,7 +406,6 @@ namespace Autodesk.Revit.DB
         public Category Parent { get; set; }
         public CategoryType CategoryType { get; set; } = CategoryType.Model;
         public bool IsTagCategory => Name.EndsWith("Tags");
-
     }
 
     public class CategorySet : IEnumerable
@@ -939,6 +938,7 @@ namespace Autodesk.Revit.DB
 
         public FailureSeverity GetSeverity() => _severity;
         public string GetDescriptionText() => _description;
+        public bool HasResolutions() => false;
         public FailureResolutionType CurrentResolutionType { get; private set; }
         public void SetCurrentResolutionType(FailureResolutionType resolutionType) => CurrentResolutionType = resolutionType;
     }

@@ -8,8 +8,6 @@ namespace Autodesk.Revit.UI.Events
 {
     public class IdlingEventArgs : RevitAPIEventArgs
     {
-        public void SetRaiseWithoutDelay() => RaiseWithoutDelay = true;
-        internal bool RaiseWithoutDelay { get; private set; }
     }
 
     public class ViewActivatedEventArgs : RevitAPIPostEventArgs
@@ -66,28 +64,6 @@ namespace Autodesk.Revit.UI.Events
         public bool DockableFrameShown { get; }
     }
 
-    public class BeforeExecutedEventArgs : RevitAPIPreEventArgs
-    {
-        public BeforeExecutedEventArgs(Document activeDocument, RevitCommandId commandId)
-        {
-            ActiveDocument = activeDocument;
-            CommandId = commandId;
-        }
+    public class BeforeExecutedEventArgs : RevitAPIPreEventArgs { }
 
-        public Document ActiveDocument { get; }
-        public RevitCommandId CommandId { get; }
-        public bool UsingCommandData { get; set; }
-    }
-
-    public class ExecutedEventArgs : RevitAPIPostEventArgs
-    {
-        public ExecutedEventArgs(Document activeDocument, RevitCommandId commandId)
-        {
-            ActiveDocument = activeDocument;
-            CommandId = commandId;
-        }
-
-        public Document ActiveDocument { get; }
-        public RevitCommandId CommandId { get; }
-    }
 }

@@ -1,8 +1,10 @@
 // Plain stand-in for the CAD host's API (namespace Autodesk.Revit.UI): only what the project's code
 // calls. Nothing is drawn: ribbon panels and buttons, dockable panes, context menus, posted commands,
 // drag-and-drop requests and event subscriptions are recorded on the application objects so a caller
-// can see what was asked. ExternalEvent.Raise calls its handler's Execute straight away with the
-// session's UIApplication.
+// can see what was asked (RegisteredDockablePanes, PostedCommands, DragDropRequests, ...). The host
+// raises its events by itself; here the Raise... methods do it. ExternalEvent.Raise calls its
+// handler's Execute straight away with the session's UIApplication. TaskDialog.Show returns the
+// default button: nobody is there to click.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +17,7 @@ using ControlledApplication = Autodesk.Revit.ApplicationServices.ControlledAppli
 
 namespace Autodesk.Revit.UI
 {
-    public enum Result { Succeeded, Failed, Cancelled }
+    public enum Result { Succeeded, Failed }
 
     public enum Tab { AddIns }
 
@@ -67,8 +69,6 @@ namespace Autodesk.Revit.UI
     {
         public ExternalCommandData(UIApplication application) { Application = application; }
         public UIApplication Application { get; }
-        public IDictionary<string, string> JournalData { get; } = new Dictionary<string, string>();
-        public DB.View View => Application.ActiveUIDocument?.ActiveView;
     }
 
     #endregion
@@ -98,7 +98,6 @@ namespace Autodesk.Revit.UI
 
         internal Application Application { get; }
         internal List<RibbonPanel> RibbonPanels { get; } = new List<RibbonPanel>();
-        internal IList<string> RibbonTabs { get; } = new List<string>();
         internal IDictionary<DockablePaneId, DockablePaneRegistration> DockablePanes { get; } = new Dictionary<DockablePaneId, DockablePaneRegistration>();
         internal IDictionary<string, IContextMenuCreator> ContextMenus { get; } = new Dictionary<string, IContextMenuCreator>();
         internal IList<RevitCommandId> PostedCommands { get; } = new List<RevitCommandId>();
@@ -147,7 +146,6 @@ namespace Autodesk.Revit.UI
         public ApplicationSet LoadedApplications => _session.LoadedApplications;
         public IDictionary<DockablePaneId, DockablePaneRegistration> RegisteredDockablePanes => _session.DockablePanes;
         public IDictionary<string, IContextMenuCreator> RegisteredContextMenus => _session.ContextMenus;
-        public IList<string> RibbonTabs => _session.RibbonTabs;
 
         public event EventHandler<IdlingEventArgs> Idling { add => _session.Idling += value; remove => _session.Idling -= value; }
         public event EventHandler<ViewActivatedEventArgs> ViewActivated { add => _session.ViewActivated += value; remove => _session.ViewActivated -= value; }
@@ -158,9 +156,7 @@ namespace Autodesk.Revit.UI
 
         public RibbonPanel CreateRibbonPanel(string panelName) => _session.CreateRibbonPanel(Tab.AddIns.ToString(), panelName);
         public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => _session.CreateRibbonPanel(tabName, panelName);
-        public void CreateRibbonTab(string tabName) => _session.RibbonTabs.Add(tabName);
         public List<RibbonPanel> GetRibbonPanels(Tab tab) => _session.RibbonPanels.Where(p => p.TabName == tab.ToString()).ToList();
-        public List<RibbonPanel> GetRibbonPanels(string tabName) => _session.RibbonPanels.Where(p => p.TabName == tabName).ToList();
 
         public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => _session.RegisterDockablePane(id, title, provider);
         public DockablePane GetDockablePane(DockablePaneId id) => DockablePane.For(_session.DockablePanes, id);
@@ -208,7 +204,6 @@ namespace Autodesk.Revit.UI
         public event EventHandler<ViewActivatedEventArgs> ViewActivated { add => _session.ViewActivated += value; remove => _session.ViewActivated -= value; }
         public event EventHandler<ViewActivatingEventArgs> ViewActivating { add => _session.ViewActivating += value; remove => _session.ViewActivating -= value; }
         public event EventHandler<ApplicationClosingEventArgs> ApplicationClosing { add => _session.ApplicationClosing += value; remove => _session.ApplicationClosing -= value; }
-        public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged { add => _session.DockableFrameVisibilityChanged += value; remove => _session.DockableFrameVisibilityChanged -= value; }
 
         public UIDocument OpenAndActivateDocument(string fileName) => Activate(Application.OpenDocumentFile(fileName));
 
@@ -232,8 +227,6 @@ namespace Autodesk.Revit.UI
 
         public static void DoDragDrop(object data, IDropHandler handler) => DragDropRequests.Add(new KeyValuePair<object, IDropHandler>(data, handler));
 
-        public static void DoDragDrop(ICollection<string> files) => DragDropRequests.Add(new KeyValuePair<object, IDropHandler>(files, null));
-
         public bool CanPostCommand(RevitCommandId commandId) => commandId != null;
 
         public void PostCommand(RevitCommandId commandId) => _session.PostedCommands.Add(commandId);
@@ -245,8 +238,6 @@ namespace Autodesk.Revit.UI
             _session.CommandBindings[revitCommandId] = binding;
             return binding;
         }
-
-        public void RemoveAddInCommandBinding(RevitCommandId revitCommandId) => _session.CommandBindings.Remove(revitCommandId);
 
         public List<RibbonPanel> GetRibbonPanels(Tab tab) => _session.RibbonPanels.Where(p => p.TabName == tab.ToString()).ToList();
 
@@ -296,10 +287,16 @@ namespace Autodesk.Revit.UI
             set => RequestViewChange(value);
         }
 
+        /// <summary>Makes the view the active one and raises ViewActivating and ViewActivated, as the host does.</summary>
         public void RequestViewChange(DB.View view)
         {
+            var previous = Document.ActiveView;
+            var session = Document.Application != null ? UISession.Of(Document.Application) : null;
+            var sender = Application;
+            session?.ViewActivating?.Invoke(sender, new ViewActivatingEventArgs(Document, previous, view));
             Document.ActiveView = view;
             if (!_views.Any(v => v.ViewId == view.Id)) _views.Add(new UIView(view.Id));
+            session?.ViewActivated?.Invoke(sender, new ViewActivatedEventArgs(Document, previous, view));
         }
 
         public IList<UIView> GetOpenUIViews()
@@ -314,8 +311,6 @@ namespace Autodesk.Revit.UI
         {
             foreach (var id in elementIds) ShownElements.Add(id);
         }
-
-        public void ShowElements(Element element) => ShownElements.Add(element.Id);
 
         public void RefreshActiveView() { }
 
@@ -375,7 +370,7 @@ namespace Autodesk.Revit.UI
 
     #region External events
 
-    public enum ExternalEventRequest { Accepted, Pending, Denied, TimedOut }
+    public enum ExternalEventRequest { Accepted }
 
     /// <summary>Raise calls the handler's Execute straight away with the session's UIApplication.</summary>
     public class ExternalEvent : IDisposable
@@ -417,7 +412,6 @@ namespace Autodesk.Revit.UI
 
         public string Name { get; set; }
         internal string TabName { get; }
-        public string Title { get; set; }
         public bool Enabled { get; set; } = true;
         public bool Visible { get; set; } = true;
 
@@ -432,7 +426,6 @@ namespace Autodesk.Revit.UI
 
         public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2, RibbonItemData item3) => new List<RibbonItem> { AddItem(item1), AddItem(item2), AddItem(item3) };
 
-        public void AddSeparator() => _items.Add(new RibbonItem("Separator"));
         public void AddSlideOut() => _items.Add(new RibbonItem("SlideOut"));
 
         public IList<RibbonItem> GetItems() => _items.ToList();
@@ -444,7 +437,6 @@ namespace Autodesk.Revit.UI
         public string Name { get; }
         public string Text { get; set; }
         public string ToolTip { get; set; }
-        public string LongDescription { get; set; }
         internal abstract RibbonItem CreateItem();
     }
 
@@ -453,7 +445,6 @@ namespace Autodesk.Revit.UI
         protected ButtonData(string name, string text) : base(name) { Text = text; }
         public ImageSource Image { get; set; }
         public ImageSource LargeImage { get; set; }
-        public ImageSource ToolTipImage { get; set; }
         internal override RibbonItem CreateItem() => new RibbonItem(Name);
     }
 
@@ -484,14 +475,7 @@ namespace Autodesk.Revit.UI
         public bool Visible { get; set; } = true;
     }
 
-    public class RibbonButton : RibbonItem
-    {
-        internal RibbonButton(string name) : base(name) { }
-        public ImageSource Image { get; set; }
-        public ImageSource LargeImage { get; set; }
-    }
-
-    public class PushButton : RibbonButton
+    public class PushButton : RibbonItem
     {
         internal PushButton(PushButtonData data) : base(data.Name)
         {
@@ -507,6 +491,8 @@ namespace Autodesk.Revit.UI
         public string AssemblyName { get; }
         public string ClassName { get; }
         public string AvailabilityClassName { get; set; }
+        public ImageSource Image { get; set; }
+        public ImageSource LargeImage { get; set; }
     }
 
     #endregion
@@ -562,13 +548,12 @@ namespace Autodesk.Revit.UI
         }
     }
 
-    public enum DockPosition { Tabbed, Left, Right, Top, Bottom, Floating }
+    public enum DockPosition { Tabbed }
 
     public class DockablePaneState
     {
         public DockPosition DockPosition { get; set; }
         public DockablePaneId TabBehind { get; set; }
-        public Rect FloatingRectangle { get; set; }
     }
 
     public class DockablePaneProviderData
@@ -631,8 +616,6 @@ namespace Autodesk.Revit.UI
             else _builtInShown = false;
         }
 
-        public static bool PaneExists(DockablePaneId id) => id != null;
-        public static bool PaneIsRegistered(DockablePaneId id) => id != null;
     }
 
     #endregion
@@ -653,7 +636,6 @@ namespace Autodesk.Revit.UI
         public int Id { get; }
 
         public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand) => new RevitCommandId("ID_" + postableCommand, (int)postableCommand);
-        public static RevitCommandId LookupCommandId(string name) => new RevitCommandId(name, name.GetHashCode());
 
         public bool Equals(RevitCommandId other) => !(other is null) && other.Name == Name;
         public override bool Equals(object obj) => Equals(obj as RevitCommandId);
@@ -668,21 +650,20 @@ namespace Autodesk.Revit.UI
         public RevitCommandId RevitCommandId { get; }
 
         public event EventHandler<BeforeExecutedEventArgs> BeforeExecuted;
-        public event EventHandler<ExecutedEventArgs> Executed;
 
-        public void RaiseBeforeExecuted(Document document) => BeforeExecuted?.Invoke(this, new BeforeExecutedEventArgs(document, RevitCommandId));
+        public void RaiseBeforeExecuted() => BeforeExecuted?.Invoke(this, new BeforeExecutedEventArgs());
     }
 
     #endregion
 
     #region Dialogs and preview
 
-    public enum TaskDialogResult { None, Ok, Cancel, Retry, Yes, No, Close, CommandLink1, CommandLink2, CommandLink3, CommandLink4 }
+    public enum TaskDialogResult { None, Cancel, Close, CommandLink1, CommandLink2, CommandLink3 }
 
     [Flags]
-    public enum TaskDialogCommonButtons { None = 0, Ok = 1, Yes = 2, No = 4, Cancel = 8, Retry = 16, Close = 32 }
+    public enum TaskDialogCommonButtons { None = 0, Cancel = 1, Close = 2 }
 
-    public enum TaskDialogCommandLinkId { CommandLink1 = 1001, CommandLink2, CommandLink3, CommandLink4 }
+    public enum TaskDialogCommandLinkId { CommandLink1, CommandLink2, CommandLink3 }
 
     /// <summary>A dialog that is never drawn: Show returns the default button and records the dialog.</summary>
     public class TaskDialog
@@ -696,12 +677,8 @@ namespace Autodesk.Revit.UI
         public string Title { get; }
         public string MainInstruction { get; set; }
         public string MainContent { get; set; }
-        public string FooterText { get; set; }
-        public string ExpandedContent { get; set; }
         public TaskDialogCommonButtons CommonButtons { get; set; }
         public TaskDialogResult DefaultButton { get; set; }
-        public bool AllowCancellation { get; set; } = true;
-        public TaskDialogIcon MainIcon { get; set; }
 
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => _commandLinks[id] = mainContent;
 
@@ -711,14 +688,7 @@ namespace Autodesk.Revit.UI
             return DefaultButton;
         }
 
-        public static TaskDialogResult Show(string title, string mainInstruction)
-            => new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = TaskDialogCommonButtons.Close, DefaultButton = TaskDialogResult.Close }.Show();
-
-        public static TaskDialogResult Show(string title, string mainInstruction, TaskDialogCommonButtons buttons)
-            => new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = buttons }.Show();
     }
-
-    public enum TaskDialogIcon { TaskDialogIconNone, TaskDialogIconWarning, TaskDialogIconError, TaskDialogIconInformation, TaskDialogIconShield }
 
     /// <summary>A preview of a view; a plain WPF control that shows nothing.</summary>
     public class PreviewControl : System.Windows.Controls.ContentControl, IDisposable
@@ -731,7 +701,6 @@ namespace Autodesk.Revit.UI
 
         public Document PreviewDocument { get; }
         public ElementId ViewId { get; }
-        public UIView UIView => new UIView(ViewId);
 
         public void Dispose() { }
     }
@@ -741,7 +710,6 @@ namespace Autodesk.Revit.UI
 
 namespace Autodesk.Revit.UI.Selection
 {
-    public enum ObjectType { Nothing, Element, PointOnElement, Edge, Face, LinkedElement, Subelement }
 
     /// <summary>The current selection: a plain list of element ids.</summary>
     public class Selection

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Avail.Stream.Infrastructure.Enums;
 using AVAIL.Infrastructure.Interfaces;
 using AVAIL.Infrastructure.Events;
 using Hydrogen.Net.Core.Models;

@@ -5,7 +5,6 @@ using System.Linq;
 using Avail.Stream.NTFS.Windows;
 using Avail.Stream.Infrastructure;
 using Common.Logging;
-using AVAIL.Common.ExceptionExtensions;
 using System.Diagnostics;
 using AVAIL.Infrastructure;
 

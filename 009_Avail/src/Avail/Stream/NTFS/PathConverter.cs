@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using AVAIL.Common.ExceptionExtensions;
 using AVAIL.Infrastructure;
 
 namespace Avail.Stream.NTFS

@@ -8,5 +8,19 @@ namespace AVAIL.UI.Core.Controls
     /// </summary>
     public class TabControlEx : TabControl
     {
+        /// <summary>
+        /// Selects each tab once and lays it out, so every tab's content has been built, then
+        /// restores the selection.
+        /// </summary>
+        public void PreloadTabs()
+        {
+            var selectedIndex = SelectedIndex;
+            for (var i = 0; i < Items.Count; i++)
+            {
+                SelectedIndex = i;
+                UpdateLayout();
+            }
+            SelectedIndex = selectedIndex;
+        }
     }
 }

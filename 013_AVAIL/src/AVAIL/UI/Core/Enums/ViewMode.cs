@@ -8,6 +8,9 @@ namespace AVAIL.UI.Core.Enums
     public enum ViewMode
     {
         List,
-        Icon
+        Icon,
+        LargeIcon,
+        CardView,
+        ListView
     }
 }
