@@ -10,7 +10,6 @@ using Avail.Stream.Helpers;
 using Avail.WebAPI.SDK.Exceptions;
 using Hydrogen.Net.Core.Models;
 using Hydrogen.Net.Services;
-using Hydrogen.Net.Services.Interfaces;
 
 namespace Avail.Stream
 {

@@ -1,3 +1,8 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using AVAIL.Infrastructure.Interfaces;
+using Avail.WebAPI.SDK.Exceptions;
 using Common.Logging;
 
 namespace Hydrogen.Net.Services
@@ -12,6 +17,24 @@ namespace Hydrogen.Net.Services
         protected static readonly ILog LOG = LogManager.GetLogger("Hydrogen.Net");
         #endregion
 
+        #region properties
+        /// <summary>
+        /// The login service the web clients renew their token through.
+        /// </summary>
+        protected ILoginService AuthenticationService { get; }
+        #endregion
+
+        #region constructors
+        protected AServiceBase()
+        {
+        }
+
+        protected AServiceBase(ILoginService loginService)
+        {
+            AuthenticationService = loginService;
+        }
+        #endregion
+
         #region methods
         /// <summary>
         /// No-op by default; subclasses holding a connection override it.
@@ -21,6 +44,30 @@ namespace Hydrogen.Net.Services
 
         }
         public void Dispose() { }
+
+        /// <summary>
+        /// Runs the work on the thread pool, without opening a database session for it.
+        /// </summary>
+        protected Task<T> StartNewNoDB<T>(Func<T> work)
+        {
+            return Task.Factory.StartNew(work, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
+        }
+
+        /// <summary>
+        /// Runs the work on the thread pool, without opening a database session for it.
+        /// </summary>
+        protected Task StartNewNoDB(Action work)
+        {
+            return Task.Factory.StartNew(work, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
+        }
+
+        /// <summary>
+        /// Logs a failed web call with its status.
+        /// </summary>
+        protected void LogAvailWebException(AvailWebException exception)
+        {
+            LOG.ErrorFormat("Web request failed with status {0} {1} ({2}): {3}", (int)exception.StatusCode, exception.StatusDescription, exception.ResponseStatus, exception.Message);
+        }
         #endregion
     }
     public abstract class ACompositeServiceBase : AServiceBase
