@@ -1,7 +1,7 @@
 using AVAIL.Infrastructure.Interfaces;
 using Common.Logging;
 using Avail.Plugin;
-using AVAIL.Infrastructure.Service;
+using IDragHandler = Avail.Plugin.IDragHandler;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
