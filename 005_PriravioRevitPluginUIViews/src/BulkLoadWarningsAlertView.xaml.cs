@@ -1,7 +1,7 @@
-using Priravio.RevitPlugin.UI.Handlers;
-using PRIRAVIO.UI.Core.Controls;
+using Avail.RevitPlugin.UI.Handlers;
+using AVAIL.UI.Core.Controls;
 
-namespace Priravio.RevitPlugin.UI.Views
+namespace Avail.RevitPlugin.UI.Views
 {
     /// <summary>
     /// Interaction logic for BulkLoadWarningsAlertView.xaml

@@ -1,8 +1,8 @@
-using PRIRAVIO.UI.Core.Controls;
+using AVAIL.UI.Core.Controls;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Priravio.RevitPlugin.UI.Views
+namespace Avail.RevitPlugin.UI.Views
 {
     /// <summary>
     /// Interaction logic for OpenManyFilesInRevitAlert.xaml

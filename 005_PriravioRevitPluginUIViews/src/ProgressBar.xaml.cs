@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Interop;
 
-namespace Priravio.RevitPlugin.UI.Views;
+namespace Avail.RevitPlugin.UI.Views;
 
 /// <summary>
 /// Interaction logic for ProgressBar.xaml

@@ -1,9 +1,9 @@
-using PRIRAVIO.UI.Core.Extensions;
+using AVAIL.UI.Core.Extensions;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using PRIRAVIO.UI.Core.Enums;
+using AVAIL.UI.Core.Enums;
 using Autodesk.Revit.UI;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -17,13 +17,13 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using System.Windows.Interop;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Utils;
-using Priravio.RevitPlugin.UI.Views;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Utils;
+using Avail.RevitPlugin.UI.Views;
 
 namespace
-    Priravio.RevitPlugin.UI.Presenters
+    Avail.RevitPlugin.UI.Presenters
 {
     public partial class ContentModePresenter : PresenterBase<ContentModeView, ContentModeViewModel>
     {

@@ -13,26 +13,26 @@ using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
-using PRIRAVIO.Infrastructure.Interfaces;
-using Priravio.Plugin;
-using Priravio.Plugin.Events;
-using Priravio.RevitPlugin.UI;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Interfaces;
-using Priravio.RevitPlugin.UI.Presenters;
-using Priravio.RevitPlugin.UI.Properties;
-using Priravio.RevitPlugin.UI.RevitCommands;
-using Priravio.RevitPlugin.UI.Services;
-using Priravio.RevitPlugin.UI.Utils;
-using Priravio.RevitPlugin.UI.ViewModels;
-using PRIRAVIO.UI.Core;
-using PRIRAVIO.UI.Core.Converters;
-using PRIRAVIO.UI.Core.Events;
-using PRIRAVIO.UI.Core.Extensions;
-using PRIRAVIO.UI.Core.Helpers;
-using PRIRAVIO.UI.Core.Models;
-using PRIRAVIO.UI.Core.Presenters;
-using PRIRAVIO.UI.Core.Services;
+using AVAIL.Infrastructure.Interfaces;
+using Avail.Plugin;
+using AVAIL.Infrastructure.Events;
+using Avail.RevitPlugin.UI;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Interfaces;
+using Avail.RevitPlugin.UI.Presenters;
+using Avail.RevitPlugin.UI.Properties;
+using Avail.RevitPlugin.UI.RevitCommands;
+using Avail.RevitPlugin.UI.Services;
+using Avail.RevitPlugin.UI.Utils;
+using Avail.RevitPlugin.UI.ViewModels;
+using AVAIL.UI.Core;
+using AVAIL.UI.Core.Converters;
+using AVAIL.UI.Core.Events;
+using AVAIL.UI.Core.Extensions;
+using AVAIL.UI.Core.Helpers;
+using AVAIL.UI.Core.Models;
+using AVAIL.UI.Core.Presenters;
+using AVAIL.UI.Core.Services;
 using Common.Logging;
 using Hydrogen.Net.Core.Events;
 using Hydrogen.Net.Core.Models;
@@ -44,7 +44,7 @@ using EventArgs = System.EventArgs;
 using Point = System.Drawing.Point;
 using RevitDrawing = Autodesk.Revit.DB;
 
-namespace Priravio.RevitPlugin
+namespace Avail.RevitPlugin
 {
     public class Application : IExternalApplication
     {
@@ -152,9 +152,9 @@ namespace Priravio.RevitPlugin
                         new ClaimsIdentityConverter(),
                         new TupleConverter(),
                         new ClaimConverter(),
-                        new ConcreteListType2Converter<PRIRAVIO.Infrastructure.Interfaces.IChannel, Hydrogen.Net.Core.Models.Channel>(),
-                        new ConcreteListType2Converter<PRIRAVIO.Infrastructure.Interfaces.IParameter, Hydrogen.Net.Core.Models.Parameter>(),
-                        new ConcreteListType2Converter<PRIRAVIO.Infrastructure.Interfaces.ILocation, Hydrogen.Net.Core.Models.Location>(),
+                        new ConcreteListType2Converter<AVAIL.Infrastructure.Interfaces.IChannel, Hydrogen.Net.Core.Models.Channel>(),
+                        new ConcreteListType2Converter<AVAIL.Infrastructure.Interfaces.IParameter, Hydrogen.Net.Core.Models.Parameter>(),
+                        new ConcreteListType2Converter<AVAIL.Infrastructure.Interfaces.ILocation, Hydrogen.Net.Core.Models.Location>(),
                     },
                 };
 
@@ -294,7 +294,7 @@ namespace Priravio.RevitPlugin
             LOG = LogManager.GetLogger("Priravio.RevitPlugin");
         }
 
-        private void ChangeLoggerLevelHandler(PRIRAVIO.UI.Core.Events.PriravioEvents.ChangeLoggerLevelEventArgs args)
+        private void ChangeLoggerLevelHandler(AVAIL.UI.Core.Events.PriravioEvents.ChangeLoggerLevelEventArgs args)
         {
             try
             {
@@ -314,7 +314,7 @@ namespace Priravio.RevitPlugin
             }
         }
 
-        private void EnableExperimentalHandler(PRIRAVIO.UI.Core.Events.PriravioEvents.EnableExperimentalEventArgs args)
+        private void EnableExperimentalHandler(AVAIL.UI.Core.Events.PriravioEvents.EnableExperimentalEventArgs args)
         {
             try
             {
@@ -336,7 +336,7 @@ namespace Priravio.RevitPlugin
             var isConnected = false;
             try
             {
-                isConnected = PRIRAVIO.UI.Core.Helpers.Utils.CheckForInternetConnection();
+                isConnected = AVAIL.UI.Core.Helpers.Utils.CheckForInternetConnection();
             }
             catch (Exception e)
             {
@@ -345,11 +345,11 @@ namespace Priravio.RevitPlugin
 
             try
             {
-                EventAggregator.GetEvent<PRIRAVIO.UI.Core.Events.PriravioEvents.ChangeLoggerLevelEvent>().TrySubscribe(ChangeLoggerLevelHandler);
-                EventAggregator.GetEvent<PRIRAVIO.UI.Core.Events.PriravioEvents.EnableExperimentalEvent>().TrySubscribe(EnableExperimentalHandler);
-                EventAggregator.GetEvent<Priravio.RevitPlugin.UI.Events.PriravioEvents.ConnectionChange>().Subscribe(ConnectionStateChangedHandler);
+                EventAggregator.GetEvent<AVAIL.UI.Core.Events.PriravioEvents.ChangeLoggerLevelEvent>().TrySubscribe(ChangeLoggerLevelHandler);
+                EventAggregator.GetEvent<AVAIL.UI.Core.Events.PriravioEvents.EnableExperimentalEvent>().TrySubscribe(EnableExperimentalHandler);
+                EventAggregator.GetEvent<Avail.RevitPlugin.UI.Events.PriravioEvents.ConnectionChange>().Subscribe(ConnectionStateChangedHandler);
                 // Publishes the initial connection status after the handlers above are subscribed.
-                EventAggregator.GetEvent<PRIRAVIO.UI.Core.Events.PriravioEvents.ConnectionStatusEvent>().Publish(new PRIRAVIO.UI.Core.Events.PriravioEvents.ConnectionStatusEventArgs { IsConnected = isConnected });
+                EventAggregator.GetEvent<AVAIL.UI.Core.Events.PriravioEvents.ConnectionStatusEvent>().Publish(new AVAIL.UI.Core.Events.PriravioEvents.ConnectionStatusEventArgs { IsConnected = isConnected });
             }
             catch (Exception e)
             {
@@ -674,7 +674,7 @@ namespace Priravio.RevitPlugin
             {
                 // Reports go under a per-Revit-version folder. RevitApp.RevitVersion is 0 if the
                 // version number could not be parsed in Initialize.
-                var mainFolderPath = PRIRAVIO.Infrastructure.Utility.Environment.PriravioAppData(new[] { "PRIRAVIO.Revit", RevitApp.RevitVersion.ToString() });
+                var mainFolderPath = AVAIL.Infrastructure.Utility.Environment.PriravioAppData(new[] { "PRIRAVIO.Revit", RevitApp.RevitVersion.ToString() });
                 Directory.CreateDirectory(mainFolderPath);
                 // The name has one-second resolution, so two crashes within the same second append
                 // to the same file.
@@ -725,18 +725,18 @@ namespace Priravio.RevitPlugin
                     // next start.
                     Properties.Settings.Default.Upgrade();
                     Properties.Settings.Default.CallUpgrade = false;
-                    if (Priravio.RevitPlugin.UI.Properties.Settings.Default.CallUpgrade)
+                    if (Avail.RevitPlugin.UI.Properties.Settings.Default.CallUpgrade)
                     {
-                        Priravio.RevitPlugin.UI.Properties.Settings.Default.Upgrade();
-                        Priravio.RevitPlugin.UI.Properties.Settings.Default.CallUpgrade = false;
-                        Priravio.RevitPlugin.UI.Properties.Settings.Default.Save();
+                        Avail.RevitPlugin.UI.Properties.Settings.Default.Upgrade();
+                        Avail.RevitPlugin.UI.Properties.Settings.Default.CallUpgrade = false;
+                        Avail.RevitPlugin.UI.Properties.Settings.Default.Save();
                     }
 
-                    if (PRIRAVIO.UI.Core.Properties.Settings.Default.CallUpgrade)
+                    if (AVAIL.UI.Core.Properties.Settings.Default.CallUpgrade)
                     {
-                        PRIRAVIO.UI.Core.Properties.Settings.Default.Upgrade();
-                        PRIRAVIO.UI.Core.Properties.Settings.Default.CallUpgrade = false;
-                        PRIRAVIO.UI.Core.Properties.Settings.Default.Save();
+                        AVAIL.UI.Core.Properties.Settings.Default.Upgrade();
+                        AVAIL.UI.Core.Properties.Settings.Default.CallUpgrade = false;
+                        AVAIL.UI.Core.Properties.Settings.Default.Save();
                     }
                     // The plug-in settings are saved last, after the nested settings have been
                     // upgraded.

@@ -16,7 +16,7 @@ namespace Avail.UI.Presenters
     using AVAIL.Infrastructure.Models;
     using AVAIL.Infrastructure.Services;
     using AVAIL.Infrastructure.Utility;
-    using Avail.Plugin.Events;
+    using AVAIL.Infrastructure.Events;
     using Avail.Stream.Data.Models;
     using Avail.Stream.Headless.Services;
     using Avail.UI.Commands;

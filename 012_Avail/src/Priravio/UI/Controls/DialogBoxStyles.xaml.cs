@@ -1,7 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 
-namespace Priravio.UI.Controls
+namespace Avail.UI.Controls
 {
   /// <summary>
   /// Code-behind for the dialog box style resource dictionary; it adds no behaviour.

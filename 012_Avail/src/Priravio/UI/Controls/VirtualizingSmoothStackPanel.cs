@@ -9,7 +9,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 
-namespace Priravio.UI.Controls
+namespace Avail.UI.Controls
 {
   /// <summary>
   /// Represents a virtualized stack panel that provides smooth scrolling.

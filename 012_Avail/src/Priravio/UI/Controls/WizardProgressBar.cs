@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Priravio.UI.Controls
+namespace Avail.UI.Controls
 {
   public class WizardProgressBar : ItemsControl
   {

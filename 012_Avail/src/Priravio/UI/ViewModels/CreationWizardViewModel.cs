@@ -1,18 +1,18 @@
-using PRIRAVIO.Infrastructure;
-using Priravio.Plugin.Tags.Infrastructure;
-using Priravio.Plugin.Tags.Models;
-using Priravio.Stream;
-using Priravio.UI.Controls;
-using Priravio.UI.Controls.CreationWizard;
-using Priravio.UI.Interfaces;
-using Priravio.UI.Resources.Properties;
+using AVAIL.Infrastructure;
+using Avail.Plugin.Tags.Infrastructure;
+using Avail.Plugin.Tags.Models;
+using Avail.Stream;
+using Avail.UI.Controls;
+using Avail.UI.Controls.CreationWizard;
+using Avail.UI.Interfaces;
+using Avail.UI.Resources.Properties;
 using Hydrogen.Net.Core;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows;
 
-namespace Priravio.UI.ViewModels
+namespace Avail.UI.ViewModels
 {
     internal class CreationWizardViewModel : ViewModelBase, IFiltersStepViewModel
     {

@@ -1,6 +1,6 @@
 using System;
-using Priravio.Infrastructure.Messaging;
-using Priravio.UI.ViewModels;
+using Avail.Infrastructure.Messaging;
+using Avail.UI.ViewModels;
 using Common.Logging;
 using System.Windows;
 using System.Windows.Input;
@@ -8,12 +8,12 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Windows.Data;
-using Message = Priravio.Infrastructure.Messaging.Message;
-using Priravio.UI.Helpers;
-using Priravio.UI.Interfaces;
+using Message = Avail.Infrastructure.Messaging.Message;
+using Avail.UI.Helpers;
+using Avail.UI.Interfaces;
 using System.Windows.Interop;
 
-namespace Priravio.UI.Views
+namespace Avail.UI.Views
 {
     public partial class CommentsView : UserControl, IView
     {

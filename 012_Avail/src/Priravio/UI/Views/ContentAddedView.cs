@@ -1,10 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
-using Priravio.UI.Controls;
-using Priravio.UI.Interfaces;
+using Avail.UI.Controls;
+using Avail.UI.Interfaces;
 using MaterialDesignThemes.Wpf;
 
-namespace Priravio.UI.Views
+namespace Avail.UI.Views
 {
     /// <summary>
     /// Interaction logic for ContentAddedView.xaml

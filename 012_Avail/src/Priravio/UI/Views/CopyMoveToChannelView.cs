@@ -1,16 +1,16 @@
-using Priravio.AWS;
-using Priravio.UI.Commands;
-using Priravio.UI.Controls;
-using Priravio.UI.EntityBrowser;
-using Priravio.UI.ViewModels;
-using PRIRAVIO.SDK;
+using Avail.AWS;
+using Avail.UI.Commands;
+using Avail.UI.Controls;
+using Avail.UI.EntityBrowser;
+using Avail.UI.ViewModels;
+using AVAIL.SDK;
 using Hydrogen.Net.Core;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 
-namespace Priravio.UI.Views
+namespace Avail.UI.Views
 {
     /// <summary>
     /// Interaction logic for CopyMoveToChannelView.xaml

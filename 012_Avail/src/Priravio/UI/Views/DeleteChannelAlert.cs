@@ -1,8 +1,8 @@
-using Priravio.UI.Controls;
+using Avail.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Priravio.UI.Views
+namespace Avail.UI.Views
 {
     /// <summary>
     /// Interaction logic for DeleteChannelAlert.xaml

@@ -1,10 +1,10 @@
-using Priravio.UI.Controls;
-using PRIRAVIO.Infrastructure.Interfaces;
-using PRIRAVIO.Infrastructure.Models;
+using Avail.UI.Controls;
+using AVAIL.Infrastructure.Interfaces;
+using AVAIL.Infrastructure.Models;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Priravio.UI.Views
+namespace Avail.UI.Views
 {
     /// <summary>
     /// Interaction logic for DeleteContentAlert.xaml

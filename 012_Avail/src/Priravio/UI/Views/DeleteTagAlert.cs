@@ -1,11 +1,11 @@
-using Priravio.UI.Controls;
-using Priravio.UI.ViewModels;
+using Avail.UI.Controls;
+using Avail.UI.ViewModels;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Priravio.UI.Views
+namespace Avail.UI.Views
 {
     /// <summary>
     /// Interaction logic for DeleteTagAlert.xaml

@@ -1,30 +1,30 @@
-using Priravio.Analytics;
-using Priravio.Infrastructure.Enums;
-using Priravio.Infrastructure.Events;
-using Priravio.Infrastructure.Messaging;
-using Priravio.Infrastructure.Settings;
-using Priravio.UI.Commands;
-using Priravio.UI.Commands.DetailsCommands;
-using Priravio.UI.Commands.MainCommands;
-using Priravio.UI.Helpers;
-using Priravio.UI.Helpers.AccessLogic;
-using Priravio.UI.Interfaces;
-using Priravio.UI.ViewModels;
+using Avail.Analytics;
+using Avail.Infrastructure.Enums;
+using Avail.Infrastructure.Events;
+using Avail.Infrastructure.Messaging;
+using Avail.Infrastructure.Settings;
+using Avail.UI.Commands;
+using Avail.UI.Commands.DetailsCommands;
+using Avail.UI.Commands.MainCommands;
+using Avail.UI.Helpers;
+using Avail.UI.Helpers.AccessLogic;
+using Avail.UI.Interfaces;
+using Avail.UI.ViewModels;
 using Hydrogen.Net.Core;
 using Common.Logging;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Priravio.Infrastructure.Constants;
-using Priravio.UI.Commands.EntityTransferCommands;
-using Priravio.UI.Commands.ContentCommands;
-using static Priravio.UI.Commands.ContentCommands.PositionCommands;
-using Message = Priravio.Infrastructure.Messaging.Message;
-using PRIRAVIO.SDK;
-using PRIRAVIO.Infrastructure.Models;
-using Priravio.UI.EntityBrowser;
+using Avail.Infrastructure.Constants;
+using Avail.UI.Commands.EntityTransferCommands;
+using Avail.UI.Commands.ContentCommands;
+using static Avail.UI.Commands.ContentCommands.PositionCommands;
+using Message = Avail.Infrastructure.Messaging.Message;
+using AVAIL.SDK;
+using AVAIL.Infrastructure.Models;
+using Avail.UI.EntityBrowser;
 
-namespace Priravio.UI.Views
+namespace Avail.UI.Views
 {
     /// <summary>
     /// Interaction logic for DetailsView.xaml

@@ -1,19 +1,19 @@
 using System.Windows.Controls;
 using System.Windows.Input;
-using Priravio.UI.Interfaces;
+using Avail.UI.Interfaces;
 using System.Windows.Threading;
-using Priravio.Infrastructure.Messaging;
-using Priravio.UI.ViewModels;
+using Avail.Infrastructure.Messaging;
+using Avail.UI.ViewModels;
 using WindowsKeyboard = System.Windows.Input.Keyboard;
 using Rectangle = System.Windows.Shapes.Rectangle;
-using Priravio.UI.Commands.MainCommands;
-using Priravio.UI.Commands;
-using Priravio.Infrastructure.Models;
-using LoginNav = Priravio.LoginNavigation.LoginNav;
-using Priravio.Infrastructure.Settings;
-using Message = Priravio.Infrastructure.Messaging.Message;
+using Avail.UI.Commands.MainCommands;
+using Avail.UI.Commands;
+using Avail.Infrastructure.Models;
+using LoginNav = Avail.LoginNavigation.LoginNav;
+using Avail.Infrastructure.Settings;
+using Message = Avail.Infrastructure.Messaging.Message;
 
-namespace Priravio.UI.Views
+namespace Avail.UI.Views
 {
     public partial class LoginFullView : UserControl, IView
     {

@@ -1,11 +1,11 @@
 using System.Windows;
 using System.Windows.Controls;
-using Priravio.UI.Commands.ContentCommands;
-using Priravio.UI.Commands.CorkboardCommands;
-using Priravio.UI.Commands.PublishCommands;
-using Priravio.UI.Interfaces;
+using Avail.UI.Commands.ContentCommands;
+using Avail.UI.Commands.CorkboardCommands;
+using Avail.UI.Commands.PublishCommands;
+using Avail.UI.Interfaces;
 
-namespace Priravio.UI.Views
+namespace Avail.UI.Views
 {
     /// <summary>
     /// Interaction logic for PublishView.xaml

@@ -1,7 +1,7 @@
-using Priravio.UI.Controls;
+using Avail.UI.Controls;
 using System.Windows;
 
-namespace Priravio.UI.Views
+namespace Avail.UI.Views
 {
     /// <summary>
     /// Interaction logic for ResyncingContentAlert.xaml

@@ -1,4 +1,4 @@
-namespace PRIRAVIO.RevitPlugin.Properties {
+namespace AVAIL.RevitPlugin.Properties {
     using System;
     
     

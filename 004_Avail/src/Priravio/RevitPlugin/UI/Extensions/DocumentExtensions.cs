@@ -3,7 +3,7 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.IFC;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
-using PRIRAVIO.UI.Core.Extensions;
+using AVAIL.UI.Core.Extensions;
 using Common.Logging;
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Group = Autodesk.Revit.DB.Group;
 
-namespace Priravio.RevitPlugin.UI.Extensions
+namespace Avail.RevitPlugin.UI.Extensions
 {
     public static class DocumentExtensions
     {

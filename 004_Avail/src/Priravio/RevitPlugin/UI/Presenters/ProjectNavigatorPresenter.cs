@@ -2,25 +2,25 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
-using PRIRAVIO.Infrastructure.Analytics.Enums;
-using PRIRAVIO.Infrastructure.Interfaces;
-using PRIRAVIO.UI.Core.Commands;
-using PRIRAVIO.UI.Core.Events;
-using PRIRAVIO.UI.Core.Helpers;
-using Priravio.Plugin.Events;
-using Priravio.RevitPlugin.RevitExternalEventHandlers;
-using Priravio.RevitPlugin.UI.Commands;
-using Priravio.RevitPlugin.UI.DataAccess;
-using Priravio.RevitPlugin.UI.DataAccess.Interfaces;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Events;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Handlers;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Interfaces;
-using Priravio.RevitPlugin.UI.RevitCommands;
-using Priravio.RevitPlugin.UI.ViewModels;
-using Priravio.RevitPlugin.UI.Views;
+using AVAIL.Infrastructure.Analytics.Enums;
+using AVAIL.Infrastructure.Interfaces;
+using AVAIL.UI.Core.Commands;
+using AVAIL.UI.Core.Events;
+using AVAIL.UI.Core.Helpers;
+using AVAIL.Infrastructure.Events;
+using Avail.RevitPlugin.RevitExternalEventHandlers;
+using Avail.RevitPlugin.UI.Commands;
+using Avail.RevitPlugin.UI.DataAccess;
+using Avail.RevitPlugin.UI.DataAccess.Interfaces;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Events;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Handlers;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Interfaces;
+using Avail.RevitPlugin.UI.RevitCommands;
+using Avail.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Views;
 using Hydrogen.Net.Core.Models.Analytics;
 using System;
 using System.Collections;
@@ -31,7 +31,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Input;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public class ProjectNavigatorPresenter : PresenterBase<ProjectNavigatorView, ProjectNavigatorViewModel>
     {
@@ -210,7 +210,7 @@ namespace Priravio.RevitPlugin.UI.Presenters
 
                 RevitApp.UIControlledApplication.DockableFrameVisibilityChanged += DockableFrameVisibilityChanged;
 
-                EventAggregator.GetEvent<PRIRAVIO.UI.Core.Events.PriravioEvents.UIUpdated>().Subscribe(UIUpdatedHandler, ThreadOption.UIThread);
+                EventAggregator.GetEvent<AVAIL.UI.Core.Events.PriravioEvents.UIUpdated>().Subscribe(UIUpdatedHandler, ThreadOption.UIThread);
                 EventAggregator.GetEvent<Events.PriravioEvents.ConnectionChange>().Subscribe(ConnectionStateChangedHandler, ThreadOption.PublisherThread);
                 EventAggregator.GetEvent<Events.PriravioEvents.ShowInstanceNavigator>().Subscribe(ShowInstanceNavigatorHandler, ThreadOption.PublisherThread);
                 EventAggregator.GetEvent<Events.PriravioEvents.TogglePaneChange>().Subscribe(TogglePaneChangeHandler, ThreadOption.UIThread);
@@ -258,7 +258,7 @@ namespace Priravio.RevitPlugin.UI.Presenters
                 RevitApp.UIControlledApplication.ControlledApplication.DocumentSaved -= Application_DocumentSaved;
                 RevitApp.UIControlledApplication.DockableFrameVisibilityChanged -= DockableFrameVisibilityChanged;
 
-                EventAggregator.GetEvent<PRIRAVIO.UI.Core.Events.PriravioEvents.UIUpdated>().Unsubscribe(UIUpdatedHandler);
+                EventAggregator.GetEvent<AVAIL.UI.Core.Events.PriravioEvents.UIUpdated>().Unsubscribe(UIUpdatedHandler);
                 EventAggregator.GetEvent<Events.PriravioEvents.ConnectionChange>().Unsubscribe(ConnectionStateChangedHandler);
                 EventAggregator.GetEvent<Events.PriravioEvents.ShowInstanceNavigator>().Unsubscribe(ShowInstanceNavigatorHandler);
                 EventAggregator.GetEvent<Events.PriravioEvents.TogglePaneChange>().Unsubscribe(TogglePaneChangeHandler);

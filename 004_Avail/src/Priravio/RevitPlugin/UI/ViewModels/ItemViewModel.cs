@@ -11,19 +11,19 @@ using System.Windows.Media.Imaging;
 using System.Xml;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.IFC;
-using PRIRAVIO.UI.Core.Constants;
-using PRIRAVIO.UI.Core.Controls;
-using PRIRAVIO.UI.Core.Extensions;
-using PRIRAVIO.UI.Core.Helpers;
-using PRIRAVIO.UI.Core.ViewModels;
-using PRIRAVIO.UI.Core.Web;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Interfaces;
+using AVAIL.UI.Core.Constants;
+using AVAIL.UI.Core.Controls;
+using AVAIL.UI.Core.Extensions;
+using AVAIL.UI.Core.Helpers;
+using AVAIL.UI.Core.ViewModels;
+using AVAIL.UI.Core.Web;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Interfaces;
 using Autodesk.Revit.UI;
 
-namespace Priravio.RevitPlugin.UI.ViewModels
+namespace Avail.RevitPlugin.UI.ViewModels
 {
     public class ItemViewModel : ListableViewModelBase, IParent
     {

@@ -1536,7 +1536,7 @@ namespace Avail.RevitPlugin.UI.Handlers
 
                             // After placement starts, the instance navigator is shown for the
                             // placed assembly type.
-                            Avail.Plugin.Events.EventAggregator.GetEvent<ShowInstanceNavigator>()
+                            AVAIL.Infrastructure.Events.EventAggregator.GetEvent<ShowInstanceNavigator>()
                                 .Publish(new ShowInstanceNavigatorEventArgs
                                 {
                                     UIApplication = RevitApp.UIApplication,

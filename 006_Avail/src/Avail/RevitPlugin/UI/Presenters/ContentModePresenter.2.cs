@@ -17,7 +17,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using AVAIL.UI.Core;
 using AVAIL.UI.Core.Events;
-using Avail.Plugin.Events;
+using AVAIL.Infrastructure.Events;
 
 
 namespace Avail.RevitPlugin.UI.Presenters

@@ -3,7 +3,7 @@ using AVAIL.UI.Core.Commands;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
-using Avail.Plugin.Events;
+using AVAIL.Infrastructure.Events;
 using Avail.RevitPlugin.UI.Commands;
 using Avail.RevitPlugin.UI.Controls;
 using Avail.RevitPlugin.UI.Enums;

@@ -12,7 +12,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
-using Avail.Plugin.Events;
+using AVAIL.Infrastructure.Events;
 using Avail.RevitPlugin.RevitExternalEventHandlers;
 using Avail.RevitPlugin.UI.Events.AvailEvents;
 using Avail.RevitPlugin.UI.Events.AnalyticsEvents;

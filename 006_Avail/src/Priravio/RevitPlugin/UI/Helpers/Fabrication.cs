@@ -1,9 +1,9 @@
-using PRIRAVIO.UI.Core;
+using AVAIL.UI.Core;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
-using Priravio.Plugin.Events;
-using Priravio.RevitPlugin.RevitExternalEventHandlers;
+using AVAIL.Infrastructure.Events;
+using Avail.RevitPlugin.RevitExternalEventHandlers;
 using Common.Logging;
 using Hydrogen.Net.Core.Models;
 using System;
@@ -11,9 +11,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using PRIRAVIO.UI.Core.Events;
+using AVAIL.UI.Core.Events;
 
-namespace Priravio.RevitPlugin.UI.Helpers
+namespace Avail.RevitPlugin.UI.Helpers
 {
     /// <summary>
     /// Static helper that brings fabrication item files into the document's fabrication

@@ -3,15 +3,15 @@ using Common.Logging;
 using System;
 using System.IO;
 using System.Windows;
-using PRIRAVIO.UI.Core.Events;
+using AVAIL.UI.Core.Events;
 using Hydrogen.Net.Core.Models;
 using Autodesk.Revit.DB;
-using Priravio.RevitPlugin.UI.Views;
-using Priravio.Plugin.Events;
-using Priravio.RevitPlugin.RevitExternalEventHandlers;
-using Priravio.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Views;
+using AVAIL.Infrastructure.Events;
+using Avail.RevitPlugin.RevitExternalEventHandlers;
+using Avail.RevitPlugin.UI.Extensions;
 
-namespace Priravio.RevitPlugin.UI.Helpers
+namespace Avail.RevitPlugin.UI.Helpers
 {
     /// <summary>
     /// Loads a family file into the active project, or reuses one with the same file name, then

@@ -1,11 +1,11 @@
-using PRIRAVIO.UI.Core.Windows32;
-using Priravio.RevitPlugin.UI.Extensions;
+using AVAIL.UI.Core.Windows32;
+using Avail.RevitPlugin.UI.Extensions;
 using System;
 using System.Drawing;
 using System.Globalization;
 using System.Text;
 
-namespace Priravio.RevitPlugin.UI.Helpers
+namespace Avail.RevitPlugin.UI.Helpers
 {
     /// <summary>
     /// Works out from the cursor position whether the mouse is over this Revit's main window, a

@@ -4,10 +4,10 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
-using PRIRAVIO.UI.Core.Extensions;
-using Priravio.RevitPlugin.UI.Extensions;
+using AVAIL.UI.Core.Extensions;
+using Avail.RevitPlugin.UI.Extensions;
 
-namespace Priravio.RevitPlugin.UI.Helpers
+namespace Avail.RevitPlugin.UI.Helpers
 {
     /// <summary>
     /// Gives each document a Guid that identifies its project across sessions.

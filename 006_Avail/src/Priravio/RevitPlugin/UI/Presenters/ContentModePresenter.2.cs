@@ -6,22 +6,22 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Media;
-using PRIRAVIO.NamedPipe;
-using PRIRAVIO.UI.Core.Enums;
-using PRIRAVIO.UI.Core.Extensions;
+using AVAIL.NamedPipe;
+using AVAIL.UI.Core.Enums;
+using AVAIL.UI.Core.Extensions;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Newtonsoft.Json;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Models;
-using Priravio.RevitPlugin.UI.Utils;
-using Priravio.RevitPlugin.UI.ViewModels;
-using Priravio.RevitPlugin.UI.Views;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Models;
+using Avail.RevitPlugin.UI.Utils;
+using Avail.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Views;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public partial class ContentModePresenter : PresenterBase<ContentModeView, ContentModeViewModel>
     {

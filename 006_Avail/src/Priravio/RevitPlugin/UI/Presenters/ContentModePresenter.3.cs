@@ -1,26 +1,26 @@
-using PRIRAVIO.UI.Core.Events;
+using AVAIL.UI.Core.Events;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Priravio.Plugin.Events;
-using Priravio.RevitPlugin.Core.Interfaces;
-using Priravio.RevitPlugin.Core.ViewModels;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Events;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Handlers;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Interfaces;
-using Priravio.RevitPlugin.UI.Models;
-using Priravio.RevitPlugin.UI.Utils;
-using Priravio.RevitPlugin.UI.ViewModels;
-using Priravio.RevitPlugin.UI.Views;
+using AVAIL.Infrastructure.Events;
+using Avail.RevitPlugin.Core.Interfaces;
+using Avail.RevitPlugin.Core.ViewModels;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Events;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Handlers;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Interfaces;
+using Avail.RevitPlugin.UI.Models;
+using Avail.RevitPlugin.UI.Utils;
+using Avail.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using View = Priravio.RevitPlugin.UI.Views.ContentModeView;
+using View = Avail.RevitPlugin.UI.Views.ContentModeView;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public class ContentModePresenter : PresenterBase<View, ContentModeViewModel>
     {

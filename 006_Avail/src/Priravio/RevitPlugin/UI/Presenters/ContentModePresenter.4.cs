@@ -1,13 +1,13 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Priravio.RevitPlugin.UI.Controls;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Handlers;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Utils;
-using Priravio.RevitPlugin.UI.ViewModels;
-using Priravio.RevitPlugin.UI.Views;
+using Avail.RevitPlugin.UI.Controls;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Handlers;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Utils;
+using Avail.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Views;
 using PriravioRevitUI;
 using Common.Logging;
 using System;
@@ -17,7 +17,7 @@ using System.Linq;
 using System.Windows;
 using ViewType = Autodesk.Revit.DB.ViewType;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public partial class ContentModePresenter : PresenterBase<ContentModeView, ContentModeViewModel>
     {

@@ -1,26 +1,26 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Priravio.Plugin;
-using Priravio.Plugin.Events;
-using Priravio.Revit.Integration.UI;
-using Priravio.RevitPlugin.UI.Commands;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Events.PriravioEvents;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Handlers;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Properties;
-using Priravio.RevitPlugin.UI.Utils;
-using Priravio.RevitPlugin.UI.Views;
+using Avail.Plugin;
+using AVAIL.Infrastructure.Events;
+using Avail.Revit.Integration.UI;
+using Avail.RevitPlugin.UI.Commands;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Events.PriravioEvents;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Handlers;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Properties;
+using Avail.RevitPlugin.UI.Utils;
+using Avail.RevitPlugin.UI.Views;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Priravio.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.ViewModels;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public partial class ContentModePresenter : PresenterBase<ContentModeView, ContentModeViewModel>
     {

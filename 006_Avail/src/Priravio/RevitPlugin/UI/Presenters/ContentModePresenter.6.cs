@@ -1,13 +1,13 @@
-using Priravio.Plugin.Infrastructure.Resources;
-using Priravio.RevitPlugin.UI.Constants;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Handlers;
-using Priravio.RevitPlugin.UI.Properties;
-using Priravio.RevitPlugin.UI.Services;
-using Priravio.RevitPlugin.UI.Utils;
-using Priravio.RevitPlugin.UI.ViewModels;
-using Priravio.RevitPlugin.UI.Views;
+using Avail.Plugin.Infrastructure.Resources;
+using Avail.RevitPlugin.UI.Constants;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Handlers;
+using Avail.RevitPlugin.UI.Properties;
+using Avail.RevitPlugin.UI.Services;
+using Avail.RevitPlugin.UI.Utils;
+using Avail.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Views;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Logger2 = Common.Logging.LogManager;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public partial class ContentModePresenter : PresenterBase<ContentModeView, ContentModeViewModel>
     {

@@ -7,19 +7,19 @@ using System.Windows.Controls;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Lighting;
 using Autodesk.Revit.UI;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Handlers;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Interfaces;
-using Priravio.RevitPlugin.UI.ViewModels;
-using Priravio.RevitPlugin.UI.Views;
-using PRIRAVIO.UI.Core.Controls;
-using PRIRAVIO.UI.Core.Extensions;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Handlers;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Interfaces;
+using Avail.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Views;
+using AVAIL.UI.Core.Controls;
+using AVAIL.UI.Core.Extensions;
 using Newtonsoft.Json;
-using RevitThumbnail = Priravio.RevitPlugin.UI.Helpers.RevitThumbnail;
-using Priravio.RevitPlugin.UI.Enums;
+using RevitThumbnail = Avail.RevitPlugin.UI.Helpers.RevitThumbnail;
+using Avail.RevitPlugin.UI.Enums;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public partial class ContentModePresenter : PresenterBase<ContentModeView, ContentModeViewModel>
     {
@@ -98,7 +98,7 @@ namespace Priravio.RevitPlugin.UI.Presenters
                         // exactly, so the produced file is found by the cleaned view title, with
                         // dots replaced by hyphens, and moved onto the .png path beside the
                         // library file.
-                        var newFileName = Priravio.RevitPlugin.UI.Helpers.RevitThumbnail.CleanFileName(listItem.ItemTitle).Replace(".", "-");
+                        var newFileName = Avail.RevitPlugin.UI.Helpers.RevitThumbnail.CleanFileName(listItem.ItemTitle).Replace(".", "-");
                         // The search covers all subdirectories and takes the first match, so a
                         // title that is a substring of another file's name can pick up an
                         // unrelated image.

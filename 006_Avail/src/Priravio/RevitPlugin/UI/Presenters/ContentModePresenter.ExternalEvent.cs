@@ -1,15 +1,15 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.RevitExternalEventHandlers;
-using Priravio.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.RevitExternalEventHandlers;
+using Avail.RevitPlugin.UI.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public partial class ContentModePresenter
     {
@@ -22,10 +22,10 @@ namespace Priravio.RevitPlugin.UI.Presenters
         {
             try
             {
-                _postPlaceFileOnDragEvent = ExternalEvent.Create(new Priravio.RevitPlugin.RevitExternalEventHandlers.ExternalEventHandler(PostPlaceFileOnDrag));
-                _viewPlacementPromptedEvent = ExternalEvent.Create(new Priravio.RevitPlugin.RevitExternalEventHandlers.ExternalEventHandler(ViewPlacementPrompted));
-                _docChangedOnDragEvent = ExternalEvent.Create(new Priravio.RevitPlugin.RevitExternalEventHandlers.ExternalEventHandler(DocumentChangedOnDrag));
-                _restoreAlreadyLoadedPartsEvent = ExternalEvent.Create(new Priravio.RevitPlugin.RevitExternalEventHandlers.ExternalEventHandler(RestoreAlreadyLoadedPartsOnTransaction));
+                _postPlaceFileOnDragEvent = ExternalEvent.Create(new Avail.RevitPlugin.RevitExternalEventHandlers.ExternalEventHandler(PostPlaceFileOnDrag));
+                _viewPlacementPromptedEvent = ExternalEvent.Create(new Avail.RevitPlugin.RevitExternalEventHandlers.ExternalEventHandler(ViewPlacementPrompted));
+                _docChangedOnDragEvent = ExternalEvent.Create(new Avail.RevitPlugin.RevitExternalEventHandlers.ExternalEventHandler(DocumentChangedOnDrag));
+                _restoreAlreadyLoadedPartsEvent = ExternalEvent.Create(new Avail.RevitPlugin.RevitExternalEventHandlers.ExternalEventHandler(RestoreAlreadyLoadedPartsOnTransaction));
 
                 application.Application.DocumentChanged += Application_DocumentChanged;
                 application.Application.DocumentOpened += ControlledApplication_DocumentOpened;
@@ -302,7 +302,7 @@ namespace Priravio.RevitPlugin.UI.Presenters
                             // Sends Escape to the main window to end the placement prompt.
                             // Follow-up work is then queued, because the document cannot be
                             // modified here.
-                            PRIRAVIO.UI.Core.Helpers.Utils.SendEscapeOnParentWindow(RevitApp.MainWindowHandle);
+                            AVAIL.UI.Core.Helpers.Utils.SendEscapeOnParentWindow(RevitApp.MainWindowHandle);
                             _docChangedOnDragEvent.Raise();
                         }
                     }
@@ -417,7 +417,7 @@ namespace Priravio.RevitPlugin.UI.Presenters
                 {
                     _currentActiveView = null;
                     _hasDragged = false;
-                    Priravio.Plugin.Events.EventAggregator.GetEvent<Events.PriravioEvents.CloseContentWindowEvent>().Publish();
+                    AVAIL.Infrastructure.Events.EventAggregator.GetEvent<Events.PriravioEvents.CloseContentWindowEvent>().Publish();
                 }
             }
             catch (Exception ex)

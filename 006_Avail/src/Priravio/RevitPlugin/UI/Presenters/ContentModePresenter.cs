@@ -1,13 +1,13 @@
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
 
     using Autodesk.Revit.UI;
-    using Priravio.RevitPlugin.UI.Enums;
-    using Priravio.RevitPlugin.UI.Extensions;
-    using Priravio.RevitPlugin.UI.Helpers;
-    using Priravio.RevitPlugin.UI.ViewModels;
-    using Priravio.RevitPlugin.UI.Views;
-    using PRIRAVIO.UI.Core.Extensions;
+    using Avail.RevitPlugin.UI.Enums;
+    using Avail.RevitPlugin.UI.Extensions;
+    using Avail.RevitPlugin.UI.Helpers;
+    using Avail.RevitPlugin.UI.ViewModels;
+    using Avail.RevitPlugin.UI.Views;
+    using AVAIL.UI.Core.Extensions;
     using System;
     using System.Collections.Generic;
     using System.IO;

@@ -12,18 +12,18 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using View = Autodesk.Revit.DB.View;
 using Autodesk.Revit.UI;
-using Priravio.Plugin.Events;
-using Priravio.RevitPlugin.UI.Commands;
-using Priravio.RevitPlugin.UI.Events;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Handlers;
-using Priravio.RevitPlugin.UI.Preprocessors;
-using Priravio.RevitPlugin.UI.ViewModels;
-using PRIRAVIO.UI.Core.Commands;
-using Priravio.RevitPlugin.UI.Utils;
+using AVAIL.Infrastructure.Events;
+using Avail.RevitPlugin.UI.Commands;
+using Avail.RevitPlugin.UI.Events;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Handlers;
+using Avail.RevitPlugin.UI.Preprocessors;
+using Avail.RevitPlugin.UI.ViewModels;
+using AVAIL.UI.Core.Commands;
+using Avail.RevitPlugin.UI.Utils;
 using Hydrogen.Net.Core.Models.Analytics;
-using Priravio.RevitPlugin.UI.Events.AnalyticsEvents;
-using Priravio.RevitPlugin.UI.Events.PriravioEvents;
+using Avail.RevitPlugin.UI.Events.AnalyticsEvents;
+using Avail.RevitPlugin.UI.Events.PriravioEvents;
 
 #endregion
 
@@ -31,7 +31,7 @@ using Priravio.RevitPlugin.UI.Events.PriravioEvents;
 /// ThumbnailGeneratorPresenter
 /// • Presenter for the Thumbnail Generator.
 /// </summary>
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public class ThumbnailGeneratorPresenter : DialogPresenterBase<Views.ThumbnailGeneratorView, ThumbnailGeneratorViewModel>
     {

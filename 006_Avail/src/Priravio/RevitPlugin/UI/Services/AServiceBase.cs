@@ -1,4 +1,4 @@
-namespace Priravio.RevitPlugin.UI.Services
+namespace Avail.RevitPlugin.UI.Services
 {
     public abstract class AServiceBase : IService
     {

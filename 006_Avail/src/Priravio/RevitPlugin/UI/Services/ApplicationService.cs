@@ -1,8 +1,8 @@
 using Autodesk.Revit.DB;
-using Priravio.RevitPlugin.UI.Interfaces;
-using Priravio.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Interfaces;
+using Avail.RevitPlugin.UI.ViewModels;
 
-namespace Priravio.RevitPlugin.UI.Services
+namespace Avail.RevitPlugin.UI.Services
 {
     /// <summary>
     /// Concrete application service; all setup happens through the base constructor's call to

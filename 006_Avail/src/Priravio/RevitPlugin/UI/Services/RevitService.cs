@@ -2,16 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using Priravio.RevitPlugin.UI.Models;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Views;
+using Avail.RevitPlugin.UI.Models;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Views;
 using View = Autodesk.Revit.DB.View;
-using Priravio.RevitPlugin.UI.Utils;
+using Avail.RevitPlugin.UI.Utils;
 using Autodesk.Revit.UI;
 using Common.Logging;
 using System.Windows;
 
-namespace Priravio.RevitPlugin.UI.Services
+namespace Avail.RevitPlugin.UI.Services
 {
     /// <summary>
     /// Event arguments raised when searching a query

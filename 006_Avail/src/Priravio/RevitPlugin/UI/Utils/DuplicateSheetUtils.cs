@@ -1,5 +1,5 @@
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Handlers;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Handlers;
 
 using Autodesk.Revit.DB;
 
@@ -9,7 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Priravio.RevitPlugin.UI.Utils
+namespace Avail.RevitPlugin.UI.Utils
 {
     public class DuplicateSheetUtils
     {

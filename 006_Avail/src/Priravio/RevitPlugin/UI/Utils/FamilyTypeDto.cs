@@ -1,4 +1,4 @@
-namespace Priravio.RevitPlugin.UI.Utils {
+namespace Avail.RevitPlugin.UI.Utils {
     public class FamilyTypeDto {
         public FamilyTypeFormat FamilyTypeFormat { get; set; }
         public string Name { get; set; }

@@ -1,6 +1,6 @@
-using PRIRAVIO.UI.Core.ViewModels;
+using AVAIL.UI.Core.ViewModels;
 
-namespace Priravio.RevitPlugin.UI.ViewModels
+namespace Avail.RevitPlugin.UI.ViewModels
 {
     /// <summary>
     /// Wraps a Revit parameter for binding; Key and Value are refreshed whenever the wrapped

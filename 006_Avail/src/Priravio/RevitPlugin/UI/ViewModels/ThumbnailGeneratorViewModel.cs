@@ -1,15 +1,15 @@
 using Autodesk.Revit.DB;
-using PRIRAVIO.UI.Core.ViewModels;
-using Priravio.RevitPlugin.UI.Helpers;
+using AVAIL.UI.Core.ViewModels;
+using Avail.RevitPlugin.UI.Helpers;
 using System;
 
 using System.Linq;
 
 using System.Collections.Generic;
-using Priravio.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.ViewModels;
 using Autodesk.Revit.UI;
 
-namespace Priravio.RevitPlugin.UI.ViewModels
+namespace Avail.RevitPlugin.UI.ViewModels
 {
     /// <summary>
     /// Holds the thumbnail export settings and progress state bound by the generator window.

@@ -3,7 +3,7 @@ using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.UI.Selection;
-using Avail.Plugin.Events;
+using AVAIL.Infrastructure.Events;
 using Avail.RevitPlugin.UI.Controls;
 using Avail.RevitPlugin.UI.Enums;
 using Avail.RevitPlugin.UI.Factories;

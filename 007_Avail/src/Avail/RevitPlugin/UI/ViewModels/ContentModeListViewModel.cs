@@ -11,7 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media;
 using Autodesk.Revit.UI;
-using Avail.Plugin.Events;
+using AVAIL.Infrastructure.Events;
 using Avail.RevitPlugin.UI.Controls;
 using Avail.RevitPlugin.UI.Enums;
 using Avail.RevitPlugin.UI.Exceptions;

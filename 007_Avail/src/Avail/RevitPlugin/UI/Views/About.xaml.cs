@@ -1,7 +1,7 @@
 using AVAIL.UI.Core;
 using AVAIL.UI.Core.Controls;
 using AVAIL.UI.Core.Events;
-using Avail.Plugin.Events;
+using AVAIL.Infrastructure.Events;
 using Avail.RevitPlugin.UI.Helpers;
 using System;
 using System.Diagnostics;

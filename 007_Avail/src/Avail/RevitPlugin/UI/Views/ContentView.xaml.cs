@@ -1,5 +1,5 @@
 using AVAIL.UI.Core;
-using Avail.Plugin.Events;
+using AVAIL.Infrastructure.Events;
 using Avail.Plugin.Utils;
 using Avail.RevitPlugin.UI.Enums;
 using Avail.RevitPlugin.UI.Events;

@@ -1,6 +1,6 @@
-using PRIRAVIO.UI.Core.Commands;
+using AVAIL.UI.Core.Commands;
 
-namespace Priravio.RevitPlugin.UI.Commands
+namespace Avail.RevitPlugin.UI.Commands
 {
     /// <summary>
     /// These are shared static hubs, created on first use and kept while the assembly stays loaded.

@@ -1,10 +1,10 @@
 using System;
 using Autodesk.Revit.UI;
-using PRIRAVIO.UI.Core.Commands;
+using AVAIL.UI.Core.Commands;
 using Common.Logging;
-using Priravio.RevitPlugin.RevitExternalEventHandlers;
+using Avail.RevitPlugin.RevitExternalEventHandlers;
 
-namespace Priravio.RevitPlugin.UI.Commands
+namespace Avail.RevitPlugin.UI.Commands
 {
     /// <summary>
     /// Execute only raises a Revit ExternalEvent. The work runs later, when Revit calls the handler

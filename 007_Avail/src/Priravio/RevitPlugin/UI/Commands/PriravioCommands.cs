@@ -1,6 +1,6 @@
-using PRIRAVIO.UI.Core.Commands;
+using AVAIL.UI.Core.Commands;
 
-namespace Priravio.RevitPlugin.UI.Commands
+namespace Avail.RevitPlugin.UI.Commands
 {
     /// <summary>
     /// These are static fields, so every view and view model that uses one shares the same

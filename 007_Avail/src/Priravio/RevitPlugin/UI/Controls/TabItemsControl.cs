@@ -2,16 +2,16 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.ViewModels;
-using Priravio.RevitPlugin.UI.Views;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Views;
 using System.Windows.Input;
-using PRIRAVIO.UI.Core.Helpers;
-using PRIRAVIO.UI.Core.Enums;
-using PRIRAVIO.UI.Core.Extensions;
+using AVAIL.UI.Core.Helpers;
+using AVAIL.UI.Core.Enums;
+using AVAIL.UI.Core.Extensions;
 using static System.Net.Mime.MediaTypeNames;
 
-namespace Priravio.RevitPlugin.UI.Controls
+namespace Avail.RevitPlugin.UI.Controls
 {
     /// <summary>
     /// Interaction logic for TabItemsControl.xaml

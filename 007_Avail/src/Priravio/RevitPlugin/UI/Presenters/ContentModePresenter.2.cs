@@ -1,29 +1,29 @@
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 using System.Windows;
-using Priravio.Analytics.Core.Targets;
-using Priravio.Plugin;
-using Priravio.Plugin.Cloud.Domain;
-using Priravio.Plugin.Events;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Events.PriravioEvents;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.ViewModels;
-using Priravio.RevitPlugin.UI.Views;
+using Avail.Analytics.Core.Targets;
+using Avail.Plugin;
+using Avail.Plugin.Cloud.Domain;
+using AVAIL.Infrastructure.Events;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Events.PriravioEvents;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Views;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Structure;
-using PRIRAVIO.UI.Core;
-using PRIRAVIO.UI.Core.Events;
-using PRIRAVIO.UI.Core.ViewModels;
+using AVAIL.UI.Core;
+using AVAIL.UI.Core.Events;
+using AVAIL.UI.Core.ViewModels;
 using ApplicationType = Autodesk.Revit.DB.ApplicationType;
 
 // ReSharper disable FunctionComplexityOverflow
 // ReSharper disable CognitiveComplexity
-namespace Priravio.RevitPlugin.UI.Presenters;
+namespace Avail.RevitPlugin.UI.Presenters;
 
 public partial class ContentModePresenter : PresenterBase<ContentModeView, ContentModeViewModel>
 {

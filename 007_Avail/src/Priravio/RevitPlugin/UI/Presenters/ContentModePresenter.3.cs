@@ -2,18 +2,18 @@ using System;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
-using Priravio.Plugin.Events;
-using PRIRAVIO.UI.Core.Events;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Views;
-using Priravio.RevitPlugin.UI.Entities;
-using Priravio.RevitPlugin.UI.Handlers;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Interfaces;
-using Priravio.RevitPlugin.UI.Models.Metadata;
-using Priravio.RevitPlugin.UI.Utils;
-using Priravio.RevitPlugin.UI.ViewModels;
+using AVAIL.Infrastructure.Events;
+using AVAIL.UI.Core.Events;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Views;
+using Avail.RevitPlugin.UI.Entities;
+using Avail.RevitPlugin.UI.Handlers;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Interfaces;
+using Avail.RevitPlugin.UI.Models.Metadata;
+using Avail.RevitPlugin.UI.Utils;
+using Avail.RevitPlugin.UI.ViewModels;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Common.Logging;
@@ -24,14 +24,14 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Xml.Serialization;
-using Priravio.Plugin.Interfaces;
-using Priravio.Plugin.UserData;
-using PRIRAVIO.UI.Core.Presenters;
-using Priravio.RevitPlugin.UI.Utils.Telemetry;
-using Priravio.RevitPlugin.UI.Models.Statistics;
+using Avail.Plugin.Interfaces;
+using Avail.Plugin.UserData;
+using AVAIL.UI.Core.Presenters;
+using Avail.RevitPlugin.UI.Utils.Telemetry;
+using Avail.RevitPlugin.UI.Models.Statistics;
 using File = System.IO.File;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public partial class ContentModePresenter : PresenterBase<ContentModeView, ContentModeViewModel>
     {

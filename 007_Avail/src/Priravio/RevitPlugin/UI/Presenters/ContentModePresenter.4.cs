@@ -5,17 +5,17 @@ using System.Linq;
 using System.Windows;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Priravio.Infrastructure.Helpers;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Handlers;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.ViewModels;
-using Priravio.RevitPlugin.UI.Utils;
-using Priravio.RevitPlugin.UI.Services;
-using Priravio.RevitPlugin.UI.Views;
+using Avail.Infrastructure.Helpers;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Handlers;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Utils;
+using Avail.RevitPlugin.UI.Services;
+using Avail.RevitPlugin.UI.Views;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public partial class ContentModePresenter : PresenterBase<ContentModeView, ContentModeViewModel>
     {

@@ -2,19 +2,19 @@
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Priravio.Plugin.Events;
-using Priravio.RevitPlugin.UI.Commands.ContentModeListCommands;
-using Priravio.RevitPlugin.UI.Commands.TemplateListCommands;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Events.PriravioEvents;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Handlers;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Properties;
-using Priravio.RevitPlugin.UI.Utils;
-using Priravio.RevitPlugin.UI.ViewModels;
-using Priravio.RevitPlugin.UI.Views;
-using Priravio.RevitPlugin.UI.Warnings;
+using AVAIL.Infrastructure.Events;
+using Avail.RevitPlugin.UI.Commands.ContentModeListCommands;
+using Avail.RevitPlugin.UI.Commands.TemplateListCommands;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Events.PriravioEvents;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Handlers;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Properties;
+using Avail.RevitPlugin.UI.Utils;
+using Avail.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Views;
+using Avail.RevitPlugin.UI.Warnings;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -23,10 +23,10 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
-using Settings = Priravio.RevitPlugin.UI.Properties.Settings;
+using Settings = Avail.RevitPlugin.UI.Properties.Settings;
 using View = Autodesk.Revit.DB.View;
 
-namespace Priravio.RevitPlugin.UI.Presenters;
+namespace Avail.RevitPlugin.UI.Presenters;
 
 public partial class ContentModePresenter : PresenterBase<ContentModeView, ContentModeViewModel>
 {

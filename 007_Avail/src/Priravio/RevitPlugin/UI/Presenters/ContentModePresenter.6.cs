@@ -1,25 +1,25 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
-using Priravio.RevitPlugin.UI.Commands;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Extensions;
-using Priravio.RevitPlugin.UI.Handlers;
-using Priravio.RevitPlugin.UI.Models;
-using Priravio.RevitPlugin.UI.Services;
-using Priravio.RevitPlugin.UI.Utils;
-using Priravio.RevitPlugin.UI.ViewModels;
-using Priravio.RevitPlugin.UI.Views;
+using Avail.RevitPlugin.UI.Commands;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Extensions;
+using Avail.RevitPlugin.UI.Handlers;
+using Avail.RevitPlugin.UI.Models;
+using Avail.RevitPlugin.UI.Services;
+using Avail.RevitPlugin.UI.Utils;
+using Avail.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Views;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Threading;
-using AsyncCommand = Priravio.RevitPlugin.UI.Commands.AsyncCommand;
+using AsyncCommand = Avail.RevitPlugin.UI.Commands.AsyncCommand;
 using Document = Autodesk.Revit.DB.Document;
-using UIThread = Priravio.RevitPlugin.UI.Events.UIThread;
+using UIThread = Avail.RevitPlugin.UI.Events.UIThread;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public partial class ContentModePresenter : PresenterBase<ContentModeView, ContentModeViewModel>
     {

@@ -5,23 +5,23 @@ using System.IO;
 using System.Linq;
 using System.Windows.Controls;
 using Autodesk.Revit.UI;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.ViewModels;
 using Autodesk.Revit.DB;
-using Priravio.RevitPlugin.UI.Extensions;
-using PRIRAVIO.UI.Core.Extensions;
-using Priravio.RevitPlugin.UI.Exceptions;
-using Priravio.RevitPlugin.UI.Handlers;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Interfaces;
-using Priravio.RevitPlugin.UI.Properties;
-using Priravio.RevitPlugin.UI.Views;
-using PRIRAVIO.UI.Core;
-using PRIRAVIO.UI.Core.Controls;
+using Avail.RevitPlugin.UI.Extensions;
+using AVAIL.UI.Core.Extensions;
+using Avail.RevitPlugin.UI.Exceptions;
+using Avail.RevitPlugin.UI.Handlers;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Interfaces;
+using Avail.RevitPlugin.UI.Properties;
+using Avail.RevitPlugin.UI.Views;
+using AVAIL.UI.Core;
+using AVAIL.UI.Core.Controls;
 using View = Autodesk.Revit.DB.View;
 using ViewSheet = Autodesk.Revit.DB.ViewSheet;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public partial class ContentModePresenter : PresenterBase<ContentModeView, ContentModeViewModel>
     {

@@ -1,14 +1,14 @@
 using System;
 using System.IO;
-using PRIRAVIO.UI.Core.Helpers;
+using AVAIL.UI.Core.Helpers;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Views;
-using Priravio.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Views;
+using Avail.RevitPlugin.UI.ViewModels;
 using Document = Autodesk.Revit.DB.Document;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     public partial class ContentModePresenter : PresenterBase<ContentModeView, ContentModeViewModel>
     {

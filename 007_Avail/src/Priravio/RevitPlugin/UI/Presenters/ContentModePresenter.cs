@@ -3,17 +3,17 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using PRIRAVIO.Infrastructure.Interfaces;
-using PRIRAVIO.UI.Core.Commands;
-using Priravio.Plugin.Events;
-using Priravio.RevitPlugin.UI.Commands;
-using Priravio.RevitPlugin.UI.Controls;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Events;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Interfaces;
-using Priravio.RevitPlugin.UI.ViewModels;
-using Priravio.RevitPlugin.UI.Views;
+using AVAIL.Infrastructure.Interfaces;
+using AVAIL.UI.Core.Commands;
+using AVAIL.Infrastructure.Events;
+using Avail.RevitPlugin.UI.Commands;
+using Avail.RevitPlugin.UI.Controls;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Events;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Interfaces;
+using Avail.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.Views;
 using Document = Autodesk.Revit.DB.Document;
 using ElementId = Autodesk.Revit.DB.ElementId;
 using ExternalEvent = Autodesk.Revit.UI.ExternalEvent;
@@ -23,7 +23,7 @@ using View = Autodesk.Revit.DB.View;
 
 #endregion
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     /// <summary>
     /// Defines <see cref="ContentModePresenter" />
@@ -478,12 +478,12 @@ namespace Priravio.RevitPlugin.UI.Presenters
             {
                 // Listens to the UI updated event
                 EventAggregator
-                    .GetEvent<PRIRAVIO.UI.Core.Events.PriravioEvents.UIUpdated>()
+                    .GetEvent<AVAIL.UI.Core.Events.PriravioEvents.UIUpdated>()
                     .Subscribe(UIUpdated);
 
                 // Listens to experimental toggle
                 EventAggregator
-                    .GetEvent<PRIRAVIO.UI.Core.Events.PriravioEvents.EnableExperimentalEvent>()
+                    .GetEvent<AVAIL.UI.Core.Events.PriravioEvents.EnableExperimentalEvent>()
                     .Subscribe(EnableExperimentalHandler);
 
                 // Listens to an event to update UI

@@ -5,21 +5,21 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Input;
-using PRIRAVIO.Infrastructure.Interfaces;
-using PRIRAVIO.UI.Core.Commands;
+using AVAIL.Infrastructure.Interfaces;
+using AVAIL.UI.Core.Commands;
 using Autodesk.Revit.UI;
-using Priravio.Plugin.Events;
-using Priravio.RevitPlugin.UI.Commands;
-using Priravio.RevitPlugin.UI.Enums;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Views;
-using Priravio.RevitPlugin.UI.ViewModels;
+using AVAIL.Infrastructure.Events;
+using Avail.RevitPlugin.UI.Commands;
+using Avail.RevitPlugin.UI.Enums;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Views;
+using Avail.RevitPlugin.UI.ViewModels;
 
 using Hydrogen.Net.Core.Models;
 using Newtonsoft.Json;
-using PriravioEvents = Priravio.RevitPlugin.UI.Events.PriravioEvents;
+using PriravioEvents = Avail.RevitPlugin.UI.Events.PriravioEvents;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     /// <summary>
     /// Shares its view model with the content mode list presenter and routes ribbon commands to it.

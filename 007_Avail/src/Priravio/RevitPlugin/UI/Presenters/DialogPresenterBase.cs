@@ -1,8 +1,8 @@
 using System;
 using System.Windows;
-using PRIRAVIO.UI.Core;
+using AVAIL.UI.Core;
 
-namespace Priravio.RevitPlugin.UI.Presenters
+namespace Avail.RevitPlugin.UI.Presenters
 {
     /// <summary>
     /// Base for presenters whose view must be a WPF Window; every window-specific member throws

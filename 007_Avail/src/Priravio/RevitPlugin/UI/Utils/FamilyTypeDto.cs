@@ -1,6 +1,6 @@
-using Priravio.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Helpers;
 
-namespace Priravio.RevitPlugin.UI.Utils
+namespace Avail.RevitPlugin.UI.Utils
 {
     /// <summary>
     /// Carries a family type name together with the format it is stored in; the parameterless

@@ -1,8 +1,8 @@
-using Priravio.RevitPlugin.UI.ViewModels;
+using Avail.RevitPlugin.UI.ViewModels;
 using System;
 using System.Collections.Generic;
 
-namespace Priravio.RevitPlugin.UI.Utils
+namespace Avail.RevitPlugin.UI.Utils
 {
     /// <summary>
     /// Combines any number of predicates into one with AND semantics; with no filters added, every

@@ -1,10 +1,10 @@
-using Priravio.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Helpers;
 using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 
-namespace Priravio.RevitPlugin.UI.Utils
+namespace Avail.RevitPlugin.UI.Utils
 {
     /// <summary>
     /// Builds paths under the per-user local Temp folder, grouped by the add-in name and the Revit

@@ -1,20 +1,20 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Priravio.Plugin.Events;
-using Priravio.RevitPlugin.UI.Commands.ContentCommands;
-using Priravio.RevitPlugin.UI.Commands.ContentModeListCommands;
-using Priravio.RevitPlugin.UI.Helpers;
-using Priravio.RevitPlugin.UI.Models;
-using Priravio.RevitPlugin.UI.Views;
-using PRIRAVIO.UI.Core.Events.PriravioEvents;
+using AVAIL.Infrastructure.Events;
+using Avail.RevitPlugin.UI.Commands.ContentCommands;
+using Avail.RevitPlugin.UI.Commands.ContentModeListCommands;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Models;
+using Avail.RevitPlugin.UI.Views;
+using AVAIL.UI.Core.Events.PriravioEvents;
 using Common.Logging;
 using Hydrogen.Net.Core.Models;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using ErrorEventArgs = PRIRAVIO.UI.Core.Events.PriravioEvents.ErrorEventArgs;
+using ErrorEventArgs = AVAIL.UI.Core.Events.PriravioEvents.ErrorEventArgs;
 
-namespace Priravio.RevitPlugin.UI.Utils
+namespace Avail.RevitPlugin.UI.Utils
 {
     /// <summary>
     /// Opens workshared central models in one of three ways chosen by the user, reporting failures

@@ -1,10 +1,10 @@
-using PRIRAVIO.UI.Core.Commands;
-using PRIRAVIO.UI.Core.MVVM;
-using PRIRAVIO.UI.Core.Windows32;
+using AVAIL.UI.Core.Commands;
+using AVAIL.UI.Core.MVVM;
+using AVAIL.UI.Core.Windows32;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Macros;
 using Autodesk.Revit.UI;
-using Priravio.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Helpers;
 using Common.Logging;
 using System;
 using System.Collections.Generic;
@@ -17,7 +17,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Forms;
 
-namespace Priravio.RevitPlugin.UI.Utils
+namespace Avail.RevitPlugin.UI.Utils
 {
     /// <summary>
     /// Drives Revit's native file dialogs by posting a command, then finding the dialog by its

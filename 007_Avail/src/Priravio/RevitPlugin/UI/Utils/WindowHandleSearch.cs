@@ -1,11 +1,11 @@
-using PRIRAVIO.UI.Core.Windows32;
+using AVAIL.UI.Core.Windows32;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Text;
 using System.Windows.Interop;
 
-namespace Priravio.RevitPlugin.UI.Utils
+namespace Avail.RevitPlugin.UI.Utils
 {
     /// <summary>
     /// Wraps a window handle for both WPF and WinForms, so Revit's main window can act as the owner

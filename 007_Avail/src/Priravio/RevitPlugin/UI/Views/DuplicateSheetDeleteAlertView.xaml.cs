@@ -1,8 +1,8 @@
 using Autodesk.Revit.DB;
-using PRIRAVIO.UI.Core.Controls;
+using AVAIL.UI.Core.Controls;
 using System.Windows;
 
-namespace Priravio.RevitPlugin.UI.Views
+namespace Avail.RevitPlugin.UI.Views
 {
     /// <summary>
     /// Interaction logic for DuplicateSheetDeleteAlertView.xaml

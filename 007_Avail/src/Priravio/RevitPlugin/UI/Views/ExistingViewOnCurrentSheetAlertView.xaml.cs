@@ -1,7 +1,7 @@
-using PRIRAVIO.UI.Core.Controls;
+using AVAIL.UI.Core.Controls;
 using System.Windows;
 
-namespace Priravio.RevitPlugin.UI.Views
+namespace Avail.RevitPlugin.UI.Views
 {
     /// <summary>
     /// Interaction logic for ExistingViewOnCurrentSheetAlertView.xaml

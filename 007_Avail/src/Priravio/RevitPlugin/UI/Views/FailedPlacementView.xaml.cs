@@ -1,9 +1,9 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using PRIRAVIO.UI.Core.Controls;
+using AVAIL.UI.Core.Controls;
 using System.Windows;
 
-namespace Priravio.RevitPlugin.UI.Views
+namespace Avail.RevitPlugin.UI.Views
 {
     /// <summary>
     /// Interaction logic for FailedPlacementView.xaml

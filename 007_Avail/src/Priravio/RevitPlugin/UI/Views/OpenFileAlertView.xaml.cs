@@ -1,9 +1,9 @@
-using Priravio.RevitPlugin.UI.Handlers;
-using PRIRAVIO.UI.Core.Controls;
+using Avail.RevitPlugin.UI.Handlers;
+using AVAIL.UI.Core.Controls;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Priravio.RevitPlugin.UI.Views
+namespace Avail.RevitPlugin.UI.Views
 {
     public partial class OpenFileAlertView: DialogBase
     {

@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Priravio.RevitPlugin.UI.Views
+namespace Avail.RevitPlugin.UI.Views
 {
     /// <summary>
     /// Interaction logic for PreviewControlView.xaml

@@ -1,8 +1,8 @@
-using PRIRAVIO.UI.Core.Controls;
+using AVAIL.UI.Core.Controls;
 using System.ComponentModel;
 using System.Windows;
 
-namespace Priravio.RevitPlugin.UI.Views
+namespace Avail.RevitPlugin.UI.Views
 {
     public partial class ProgressBar: DialogBase
     {

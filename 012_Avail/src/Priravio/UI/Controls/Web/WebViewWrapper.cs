@@ -7,16 +7,16 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Priravio.UI.Converters;
-using Priravio.UI.Extensions;
-using PRIRAVIO.Infrastructure.Utility;
+using Avail.UI.Converters;
+using Avail.UI.Extensions;
+using AVAIL.Infrastructure.Utility;
 using Common.Logging;
 using Hydrogen.Net.Services;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
-using Priravio.UI.Views;
+using Avail.UI.Views;
 
-namespace Priravio.UI.Controls.Web
+namespace Avail.UI.Controls.Web
 {
   public class WebViewWrapper
   {
@@ -47,7 +47,7 @@ namespace Priravio.UI.Controls.Web
     /// </summary>
     public async void Initialize()
     {
-      var tempFolder = PRIRAVIO.Infrastructure.Utility.Environment.PriravioAppData("WebView2", "Cache", ApplicationContext.LocalCredentials.PriravioUserId.ToString());
+      var tempFolder = AVAIL.Infrastructure.Utility.Environment.PriravioAppData("WebView2", "Cache", ApplicationContext.LocalCredentials.PriravioUserId.ToString());
       var options =
         new CoreWebView2EnvironmentOptions(
           additionalBrowserArguments: "--autoplay-policy=user-gesture-required",

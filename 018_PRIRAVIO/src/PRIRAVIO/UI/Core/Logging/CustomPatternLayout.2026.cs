@@ -5,7 +5,7 @@ using log4net.Repository.Hierarchy;
 using System;
 using static log4net.Appender.FileAppender;
 
-namespace PRIRAVIO.UI.Core.Logging
+namespace AVAIL.UI.Core.Logging
 {
     /// <summary>
     /// Subclass of PatternLayout 
