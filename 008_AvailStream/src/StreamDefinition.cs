@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Interfaces;
 using Hydrogen.Net.Core.Models;

@@ -5,11 +5,6 @@ namespace RevitTagGenerator.Enums
 {
     public static partial class DisplayUnitTypeExtensions
     {
-        private static readonly Dictionary<DisplayUnitType, string> _dutToCatalog;
-        private static readonly Dictionary<DisplayUnitType, List<UnitType>> _dutToUnitType;
-        private static readonly Dictionary<DisplayUnitType, List<UnitSymbolType>> _dutToUnitSymType;
-        private static readonly Dictionary<DisplayUnitType, List<ParameterType>> _dutToParameterType;
-
         /// <summary>
         /// Returns false with a null code when the unit has no catalog entry.
         /// </summary>

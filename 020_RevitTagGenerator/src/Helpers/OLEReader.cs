@@ -79,14 +79,14 @@ namespace RevitTagGenerator.Helpers
         {
             byte[] raw;
 
-            CompoundFile cf = null;
+            RootStorage cf = null;
             try
             {
                 // cf stays null if this constructor throws, which is why the finally uses the
                 // null-conditional Close.
-                cf = new CompoundFile(filepath);
-                var root = cf.RootStorage;
-                var itemData = root.GetStream(stream);
+                cf = RootStorage.OpenRead(filepath);
+                var root = cf;
+                root.TryOpenStream(stream, out var itemData);
                 // This exception is caught below and rewrapped, so its message appears as the
                 // InnerException.
                 if (itemData == null)
@@ -95,7 +95,12 @@ namespace RevitTagGenerator.Helpers
                 }
                 // The whole stream is copied into memory here. It must happen before Close, after
                 // which the stream can't be read.
-                raw = itemData.GetData();
+                using (itemData)
+                using (var ms = new MemoryStream())
+                {
+                    itemData.CopyTo(ms);
+                    raw = ms.ToArray();
+                }
             }
             catch (Exception e)
             {
@@ -104,7 +109,7 @@ namespace RevitTagGenerator.Helpers
             finally
             {
                 // Runs on success and failure, so the file is never left open by this method.
-                cf?.Close();
+                cf?.Dispose();
             }
 
             return raw;

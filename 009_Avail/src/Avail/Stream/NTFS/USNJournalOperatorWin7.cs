@@ -1,4 +1,6 @@
-namespace Avail.Stream.NTFS.Windows
+using Avail.Stream.NTFS.Windows;
+
+namespace Avail.Stream.NTFS
 {
     /// <summary>
     /// Change journal operator for Windows 7 / Server 2008 R2, which know only the version 0

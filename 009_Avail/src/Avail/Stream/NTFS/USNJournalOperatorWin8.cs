@@ -1,4 +1,6 @@
-namespace Avail.Stream.NTFS.Windows
+using Avail.Stream.NTFS.Windows;
+
+namespace Avail.Stream.NTFS
 {
     /// <summary>
     /// Change journal operator for Windows 8 / Server 2012 and later, which take the version 1
