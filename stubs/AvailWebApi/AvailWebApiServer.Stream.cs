@@ -12,7 +12,7 @@ namespace AvailWebApi
         private const string STREAM_SERVERS = "streamservers";
         private const string STREAM_DEFINITIONS = "streamdefinitions/";
 
-        private static readonly string[] RESCAN_STATES = { "Initialized", "InProgress", "Complete", "Cancelled" };
+        private static readonly string[] RESCAN_STATES = { "Initialized", "InProgress", "Complete", "Cancelled", "StartRescanNow" };
 
         private void RegisterStreamRoutes()
         {
