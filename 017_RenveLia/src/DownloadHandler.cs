@@ -20,7 +20,7 @@ namespace RenveLia
         {
             // The static ApplicationExit event keeps a reference to this instance, so it stays
             // alive until the process exits.
-            Application.ApplicationExit += OnApplicationExit;
+            System.Windows.Forms.Application.ApplicationExit += OnApplicationExit;
         }
 
         /// <summary>

@@ -138,6 +138,21 @@ namespace Hydrogen.Net.Core.Models
         public string RefreshToken { get; set; }
 
         /// <summary>
+        /// Gets/sets the folder the CAD plug-in writes and reads thumbnails in.
+        /// </summary>
+        public string ThumbnailLocation { get; set; }
+
+        /// <summary>
+        /// Gets/sets whether the CAD plug-in may show its project mode.
+        /// </summary>
+        public bool CanSeeProjectMode { get; set; }
+
+        /// <summary>
+        /// Gets/sets whether the CAD plug-in may offer its thumbnail generator.
+        /// </summary>
+        public bool CanSeeThumbnailGenerator { get; set; }
+
+        /// <summary>
         /// Gets a <see cref="bool" /> value indicating whether this instance is anonymous.
         /// </summary>
         public bool IsAnonymous { get; set; } = true;
@@ -262,6 +277,9 @@ namespace Hydrogen.Net.Core.Models
             NamespaceId = GetObject<Guid>("NamespaceId");
             RefreshToken = GetObject<string>("AuthorityRefreshToken");
             AnalyticsTrackingId = GetObject<string>("AnalyticsTrackingId");
+            ThumbnailLocation = GetObject<string>("ThumbnailLocation");
+            CanSeeProjectMode = GetObject<bool>("Plugin.SeeProjectMode");
+            CanSeeThumbnailGenerator = GetObject<bool>("Plugin.SeeThumbnailGenerator");
             FirstName = GetObject<string>("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/givenname");
             LastName = GetObject<string>("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/surname");
             // With both names missing this yields a single space, not an empty string.

@@ -81,6 +81,23 @@ namespace Autodesk.Revit.DB
 
     public class OverrideGraphicSettings
     {
+        public ElementId SurfaceForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
+        public ElementId SurfaceBackgroundPatternId { get; private set; } = ElementId.InvalidElementId;
+        public ElementId CutForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
+        public ElementId CutBackgroundPatternId { get; private set; } = ElementId.InvalidElementId;
+        public ElementId ProjectionLinePatternId { get; private set; } = ElementId.InvalidElementId;
+        public ElementId CutLinePatternId { get; private set; } = ElementId.InvalidElementId;
+        public bool Halftone { get; private set; }
+        public int Transparency { get; private set; }
+
+        public OverrideGraphicSettings SetSurfaceForegroundPatternId(ElementId id) { SurfaceForegroundPatternId = id; return this; }
+        public OverrideGraphicSettings SetSurfaceBackgroundPatternId(ElementId id) { SurfaceBackgroundPatternId = id; return this; }
+        public OverrideGraphicSettings SetCutForegroundPatternId(ElementId id) { CutForegroundPatternId = id; return this; }
+        public OverrideGraphicSettings SetCutBackgroundPatternId(ElementId id) { CutBackgroundPatternId = id; return this; }
+        public OverrideGraphicSettings SetProjectionLinePatternId(ElementId id) { ProjectionLinePatternId = id; return this; }
+        public OverrideGraphicSettings SetCutLinePatternId(ElementId id) { CutLinePatternId = id; return this; }
+        public OverrideGraphicSettings SetHalftone(bool halftone) { Halftone = halftone; return this; }
+        public OverrideGraphicSettings SetSurfaceTransparency(int transparency) { Transparency = transparency; return this; }
     }
 
     public class DocumentPreviewSettings
@@ -264,10 +281,16 @@ namespace Autodesk.Revit.DB
 
     public class ImageInstance : Element { }
 
-    public class CADLinkType : ElementType { }
+    public class CADLinkType : ElementType
+    {
+        /// <summary>The linked file (stand-in for the external file reference's path).</summary>
+        public string PathName { get; set; } = string.Empty;
+    }
 
     public class RevitLinkType : ElementType
     {
+        /// <summary>The linked file (stand-in for the external file reference's path).</summary>
+        public string PathName { get; set; } = string.Empty;
         public bool Loaded { get; set; } = true;
         public static bool IsLoaded(Document document, ElementId typeId) => (document.GetElement(typeId) as RevitLinkType)?.Loaded ?? false;
 

@@ -7,7 +7,15 @@ using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.DB.Architecture
 {
-    public class Room : SpatialElement { }
+    /// <summary>A room; its extent on plan is the box from Min to Max (any height).</summary>
+    public class Room : SpatialElement
+    {
+        public XYZ Min { get; set; } = XYZ.Zero;
+        public XYZ Max { get; set; } = XYZ.Zero;
+
+        public bool IsPointInRoom(XYZ point)
+            => point != null && point.X >= Min.X && point.X <= Max.X && point.Y >= Min.Y && point.Y <= Max.Y;
+    }
 
     public class RoomFilter : ElementSlowFilter
     {

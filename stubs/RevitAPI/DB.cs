@@ -53,6 +53,9 @@ namespace Autodesk.Revit.DB
         public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
         public DesignOption DesignOption { get; set; }
         public Location Location { get; set; }
+        /// <summary>Stand-in for the element's extent, the same in every view.</summary>
+        public BoundingBoxXYZ Extent { get; set; }
+        public BoundingBoxXYZ get_BoundingBox(View view) => Extent;
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
         public bool IsValidObject => Document == null || Document.GetElement(Id) == this;
         public ParameterSet Parameters => new ParameterSet(_parameters);

@@ -24,6 +24,9 @@ namespace AVAIL.Infrastructure.Interfaces
         ShareChannel,
         UseApplication,
         LoadClaims,
-        RemoveContent
+        RemoveContent,
+        Login,
+        AccessDataChannel,
+        PerformAction
     }
 }

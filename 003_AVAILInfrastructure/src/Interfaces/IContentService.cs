@@ -26,6 +26,12 @@ namespace AVAIL.Infrastructure.Interfaces
         Task UpdateContentAsync(ContentUpdateRequest content, CancellationToken ct = default);
 
         /// <summary>
+        /// Keeps what this machine knows of the content item: a location of it that is a file here
+        /// is remembered as its local copy.
+        /// </summary>
+        Task UpdateAsync(IContent content, CancellationToken ct = default);
+
+        /// <summary>
         /// Asynchronously Adds a comment to the content item.
         /// </summary>
         /// <param name="channel"></param>

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using IdentityModel.OidcClient.Browser;
 
 namespace AVAIL.Infrastructure.Interfaces
 {
@@ -11,6 +12,16 @@ namespace AVAIL.Infrastructure.Interfaces
         bool CanLogout { get; }
 
         bool HasOwnLogin { get; }
+
+        /// <summary>
+        /// Signs in through the sign-in page shown in the browser.
+        /// </summary>
+        Task<ICallStatus> LoginAsync(IBrowser browser);
+
+        /// <summary>
+        /// Signs out through the browser and forgets the stored login.
+        /// </summary>
+        Task LogoutAsync(IBrowser browser);
 
         /// <summary>
         /// Signs in again from the stored login (persistent login).

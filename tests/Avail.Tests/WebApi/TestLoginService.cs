@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using AVAIL.Infrastructure.Interfaces;
 using Avail.WebAPI.SDK.Clients;
 using Hydrogen.Net.Core.Models;
+using IdentityModel.OidcClient.Browser;
 
 namespace Avail.Tests.WebApi
 {
@@ -24,6 +25,16 @@ namespace Avail.Tests.WebApi
         public bool CanLogout => true;
 
         public bool HasOwnLogin => true;
+
+        public Task<ICallStatus> LoginAsync(IBrowser browser)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public Task LogoutAsync(IBrowser browser)
+        {
+            throw new System.NotSupportedException();
+        }
 
         public Task<ICallStatus> RefreshAsync()
         {

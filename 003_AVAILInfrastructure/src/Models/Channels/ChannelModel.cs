@@ -1,3 +1,5 @@
+using AVAIL.Infrastructure.Interfaces;
+
 namespace AVAIL.Infrastructure.Models.Channels
 {
     /// <summary>
@@ -5,5 +7,9 @@ namespace AVAIL.Infrastructure.Models.Channels
     /// </summary>
     public class ChannelModel
     {
+        /// <summary>
+        /// The channel asked for.
+        /// </summary>
+        public IChannel Channel { get; set; }
     }
 }

@@ -9,6 +9,7 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 using System.Text.RegularExpressions;
@@ -63,6 +64,26 @@ namespace Hydrogen.Net.Services
             mRegisteredDragHandlers = new Dictionary<string, IDragHandler>();
             mRegisteredDownloadHandlers = new Dictionary<string, IDownloadHandler>();
             mRegisteredLoadHandlers = new Dictionary<string, ILoadHandler>();
+
+            // Every add-in entry (IAddinInitializer) in the assemblies under the add-in folder is
+            // created with this service to register with; StartAddins initializes them. An assembly
+            // that fails to load is recorded in the failed loads. The signer is not read (no
+            // certificate is kept).
+            foreach (string file in mAddinPath.Length == 0 ? new string[0] : Directory.GetFiles(mAddinPath, "*.dll", SearchOption.AllDirectories))
+            {
+                try
+                {
+                    foreach (Type type in Assembly.LoadFrom(file).GetTypes().Where(t => t.IsClass && !t.IsAbstract && typeof(IAddinInitializer).IsAssignableFrom(t)))
+                    {
+                        mAllAddins.Add(new Tuple<IAddinInitializer, X509Certificate>((IAddinInitializer)Activator.CreateInstance(type, this), null));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LOG.Warn("Failed to load addin assembly " + file, ex);
+                    mFailedLoads.Add(new Tuple<string, string>(file, ex.Message));
+                }
+            }
         }
 
 

@@ -263,7 +263,7 @@ namespace Avail.WebAPI.SDK.Clients.V1
         {
             // The path gets the channel id, page, count and paging state. The paging state from an
             // earlier result continues the scroll, and null starts it from the beginning.
-            var path = ChannelPaths.GetContentResultScrollPath(channel.Id.ToString(), null, page, count, pagingState);
+            var path = ChannelPaths.GetContentResultScrollPath(channel.Id.ToString(), query, page, count, pagingState);
 
             var req = new V1HttpRequest { Uri = path };
 

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using AVAIL.Infrastructure;
+using AVAIL.Infrastructure.Interfaces;
+using Avail.WebAPI.SDK.Clients;
+using Avail.WebAPI.SDK.Exceptions;
+
+namespace Hydrogen.Net.Services
+{
+    /// <summary>
+    /// Channel groups over the web API. Every call builds a fresh AvailClient from the current
+    /// local credentials.
+    /// </summary>
+    public class ChannelGroupService : AServiceBase, IChannelGroupService
+    {
+        #region constructors
+        public ChannelGroupService(ILoginService loginService) : base(loginService)
+        {
+        }
+        #endregion
+
+        #region methods
+        private ChannelGroupsClient CreateClient()
+        {
+            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity).ChannelGroups;
+        }
+
+        public Task<IEnumerable<ChannelGroup>> GetChannelGroupsAsync(CancellationToken ct = default)
+        {
+            return CreateClient().GetChannelGroupsAsync(ct);
+        }
+
+        public Task<ChannelGroup> GetChannelGroupAsync(Guid groupId, CancellationToken ct = default)
+        {
+            return CreateClient().GetChannelGroupAsync(groupId, ct);
+        }
+
+        public Task<ChannelGroup> CreateChannelGroupAsync(ChannelGroup channelGroup, CancellationToken ct = default)
+        {
+            return CreateClient().CreateChannelGroupAsync(channelGroup, ct);
+        }
+
+        public Task<ChannelGroup> UpdateChannelGroupAsync(ChannelGroup channelGroup, CancellationToken ct = default)
+        {
+            return CreateClient().UpdateChannelGroupAsync(channelGroup, ct);
+        }
+
+        /// <summary>
+        /// False when the server refuses the delete (e.g. no such group).
+        /// </summary>
+        public async Task<bool> DeleteChannelGroupAsync(Guid groupId, CancellationToken ct = default)
+        {
+            try
+            {
+                await CreateClient().DeleteChannelGroupAsync(groupId, ct).ConfigureAwait(false);
+                return true;
+            }
+            catch (AvailWebException e)
+            {
+                LogAvailWebException(e);
+                return false;
+            }
+        }
+
+        public Task<ChannelGroup> AddChannelAsync(ChannelGroup group, IChannel channel, CancellationToken ct = default)
+        {
+            return AddChannelAsync(group.Id, channel.Id, ct);
+        }
+
+        public Task<ChannelGroup> AddChannelAsync(Guid groupId, Guid channelId, CancellationToken ct = default)
+        {
+            return CreateClient().AddChannelAsync(groupId, channelId, ct);
+        }
+
+        public Task<ChannelGroup> RemoveChannelAsync(ChannelGroup group, IChannel channel, CancellationToken ct = default)
+        {
+            return RemoveChannelAsync(group.Id, channel.Id, ct);
+        }
+
+        public Task<ChannelGroup> RemoveChannelAsync(Guid groupId, Guid channelId, CancellationToken ct = default)
+        {
+            return CreateClient().RemoveChannelAsync(groupId, channelId, ct);
+        }
+
+        public Task<IEnumerable<AddinApplication>> GetApplicationsAsync(Guid groupId, CancellationToken ct = default)
+        {
+            return CreateClient().GetApplicationsAsync(groupId, ct);
+        }
+        #endregion
+    }
+}
