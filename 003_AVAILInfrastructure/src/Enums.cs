@@ -22,7 +22,14 @@ namespace AVAIL.Infrastructure
         Filenames,
 
         [Description("Folders")]
-        Directories
+        Directories,
+
+        // Names the desktop UI uses for the same two values.
+        [Description("Files")]
+        File = Filenames,
+
+        [Description("Folders")]
+        Directory = Directories
     }
 
     public enum FilterAssociation
@@ -72,7 +79,40 @@ namespace AVAIL.Infrastructure
         /// <summary>
         /// The previous function of a filter that no function comes before.
         /// </summary>
-        Not
+        Not,
+
+        // Names the desktop UI uses; each equals the value above with the same meaning.
+        [System.ComponentModel.DataAnnotations.Display(Name = "Containing")]
+        [Description("Containing")]
+        Contains = Containing,
+
+        [System.ComponentModel.DataAnnotations.Display(Name = "Begins With")]
+        [Description("Begins with")]
+        StartsWith = BeginsWith,
+
+        [System.ComponentModel.DataAnnotations.Display(Name = "Regular Expression")]
+        [Description("Regular expression")]
+        RegexMatch = RegularExpression,
+
+        [System.ComponentModel.DataAnnotations.Display(Name = "Exactly Matching")]
+        [Description("Exactly matching")]
+        Matches = ExactlyMatching,
+
+        /// <summary>
+        /// FileSize matches files of at least the given size.
+        /// </summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "File Size")]
+        [Description("File size")]
+        SizeGreaterThan = FileSize,
+
+        None = Not,
+
+        /// <summary>
+        /// Matches files smaller than the given size (bytes).
+        /// </summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "Size Less Than")]
+        [Description("Size less than")]
+        SizeLessThan
     }
 
     public enum FilterType
@@ -95,7 +135,17 @@ namespace AVAIL.Infrastructure
         Completed = 0b_0000_0001,
         WithErrors = 0b_0000_0010,
         Waiting = 0b_0000_0011,
-        Cancelled = 0b_0000_0100
+        Cancelled = 0b_0000_0100,
+
+        // Names the desktop UI uses for the same values.
+        RUNNING = Running,
+        InProcess = Running,
+        DONE = Completed,
+        Complete = Completed,
+        ERROR = WithErrors,
+        Error = WithErrors,
+        IN_QUEUE = Waiting,
+        CANCELLED = Cancelled
     }
 
     /// <summary>
@@ -110,7 +160,17 @@ namespace AVAIL.Infrastructure
         Stream = 0b_0000_1000,
         Palettes = 0b_0001_0000,
         Palette = 0b_0010_0000,
-        Content = 0b_0100_0000
+        Content = 0b_0100_0000,
+        // Names the desktop's views and side panel items use: a view is one region, a panel item
+        // lists every region it is shown in.
+        Home = Channel,
+        TagBrowser = Channel,
+        Search = SearchResults,
+        StreamDefinition = Stream,
+        Downloads = CrossChannel | SearchResults | Channel | Stream | Palettes | Palette | Content,
+        Details = CrossChannel | SearchResults | Channel | Palettes | Palette,
+        TagEditor = Channel | SearchResults,
+        Comments = Channel | SearchResults
     }
 
     public enum Operation
@@ -127,7 +187,14 @@ namespace AVAIL.Infrastructure
         OnSearch,
         OnCollapse,
         OnDeselection,
-        ViewModeChanged
+        ViewModeChanged,
+        Default,
+        ContentSelection,
+        SearchQuery,
+        Comments,
+        Both,
+        PanelInitiated,
+        UserInitiated
     }
 
     public enum PublishStatusEnum
@@ -139,7 +206,10 @@ namespace AVAIL.Infrastructure
         Pending,
 
         [Description("Published")]
-        Published
+        Published,
+
+        [Description("None")]
+        NotPublished = None
     }
 
     /// <summary>
@@ -199,13 +269,19 @@ namespace AVAIL.Infrastructure
         Cloud,
         Marketplace,
         Instantiated,
-        Connector
+        Connector,
+        // Names the desktop's publish and connector code uses for the same kinds: a channel hosted
+        // in the cloud, one published to the marketplace (community), a connector's channel.
+        AdHoc = Cloud,
+        Community = Marketplace,
+        ConnectorChannel = Connector
     }
 
     public enum CornerStyle
     {
         Round,
-        Square
+        Square,
+        Rounded = Round
     }
 
     public enum CreationStepsEnum
@@ -214,7 +290,13 @@ namespace AVAIL.Infrastructure
         Directories,
         Filters,
         Tags,
-        Schedule
+        Schedule,
+
+        // Names the stream wizard uses for its steps.
+        CreateStep = NameAndDescription,
+        MonitorStep = Directories,
+        FilterStep = Filters,
+        TagStep = Tags
     }
 
     public enum FolderStructureEnum
@@ -258,7 +340,11 @@ namespace AVAIL.Infrastructure
         None,
         Grid,
         Banner,
-        Loading
+        Loading,
+        Vertical,
+        List,
+        File,
+        SimpleFile
     }
 
     public enum ModuleState

@@ -100,6 +100,12 @@ namespace Hydrogen.Net.Core.Models
         [SyncIgnore]
         public virtual IList<IParameter> Parameters { get; set; }
 
+        public virtual string Name { get; set; }
+
+        [JsonConverter(typeof(ConcreteListTypeConverter<IContent, Content>))]
+        [SyncIgnore]
+        public virtual IList<IContent> Children { get; set; }
+
         [JsonConverter(typeof(ConcreteListTypeConverter<ILocation, Location>))]
         [SyncIgnore]
         public virtual IList<ILocation> Locations { get; set; }

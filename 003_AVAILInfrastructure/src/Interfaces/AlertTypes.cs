@@ -12,6 +12,11 @@ namespace AVAIL.Infrastructure.Interfaces
         PermissionTemplate,
         PlanExpired,
         DownloadContent,
-        NotAuthorized
+        NotAuthorized,
+        CreatePersonalAccount,
+        UpgradeLiteUser,
+        ActionLimitReached,
+        UpdateAvailable,
+        UpgradeOrganizationUser
     }
 }

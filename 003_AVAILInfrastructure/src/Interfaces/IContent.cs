@@ -31,6 +31,16 @@ namespace AVAIL.Infrastructure.Interfaces
         string Title { get; set; }
 
         /// <summary>
+        /// The stored file name of the content (the title is what users see).
+        /// </summary>
+        string Name { get; set; }
+
+        /// <summary>
+        /// The parts of a content item made of several (e.g. pages); empty for a single file.
+        /// </summary>
+        IList<IContent> Children { get; set; }
+
+        /// <summary>
         /// Gets or sets the display title.
         /// </summary>
         /// <value>
@@ -61,6 +71,11 @@ namespace AVAIL.Infrastructure.Interfaces
         ///   <c>true</c> if this is a dynamic path; otherwise, <c>false</c>.
         /// </value>
         bool IsDynamicPath { get; set; }
+
+        /// <summary>
+        /// Gets or sets the path the content was indexed from.
+        /// </summary>
+        string IndexPath { get; set; }
 
         /// <summary>
         /// Gets or sets the channels.

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
 namespace AVAIL.Infrastructure.Interfaces
 {
     /// <summary>
@@ -5,5 +8,15 @@ namespace AVAIL.Infrastructure.Interfaces
     /// </summary>
     public interface IPluginService
     {
+        /// <summary>
+        /// Hands the content of the channel to the plug-in to load; isAuthor tells it the user may
+        /// write back to the channel.
+        /// </summary>
+        Task Send(IChannel channel, IList<IContent> content, bool isAuthor);
+
+        /// <summary>
+        /// The content is being dragged from the desktop into the host application.
+        /// </summary>
+        Task Drag(IChannel channel, IList<IContent> content);
     }
 }

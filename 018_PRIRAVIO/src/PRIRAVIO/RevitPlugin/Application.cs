@@ -13,12 +13,15 @@ using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
+using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Interfaces;
+using AVAIL.Infrastructure.Modularity;
 using Avail.Plugin;
 using AVAIL.Infrastructure.Events;
 using Avail.RevitPlugin.UI;
 using Avail.RevitPlugin.UI.Helpers;
 using Avail.RevitPlugin.UI.Interfaces;
+using IPluginService = Avail.RevitPlugin.UI.Interfaces.IPluginService;
 using Avail.RevitPlugin.UI.Presenters;
 using Avail.RevitPlugin.UI.Properties;
 using Avail.RevitPlugin.UI.RevitCommands;
@@ -26,14 +29,13 @@ using Avail.RevitPlugin.UI.Services;
 using Avail.RevitPlugin.UI.Utils;
 using Avail.RevitPlugin.UI.ViewModels;
 using AVAIL.UI.Core;
-using AVAIL.UI.Core.Converters;
+using Avail.RevitPlugin.UI.Converters;
 using AVAIL.UI.Core.Events;
 using AVAIL.UI.Core.Extensions;
 using AVAIL.UI.Core.Helpers;
-using AVAIL.UI.Core.Models;
 using AVAIL.UI.Core.Presenters;
-using AVAIL.UI.Core.Services;
 using Common.Logging;
+using Hydrogen.Net.Core.Converters;
 using Hydrogen.Net.Core.Events;
 using Hydrogen.Net.Core.Models;
 using Hydrogen.Net.Services;
@@ -97,9 +99,9 @@ namespace Avail.RevitPlugin
 
                 RibbonPanel ribbonPanel = CreateRibbonPanel(application);
 
-                PriravioDesktopInfo priravioDesktopInfo = PriravioDesktop.GetPriravioDesktopInfo("PRIRAVIO");
+                AvailDesktopInfo priravioDesktopInfo = AvailDesktop.GetAvailDesktopInfo("PRIRAVIO");
 
-                RevitApp.HasPriravioInstalled = priravioDesktopInfo != null;
+                RevitApp.HasAvailInstalled = priravioDesktopInfo != null;
 
                 CreatePriravioToggleButton(ribbonPanel, priravioDesktopInfo);
 
@@ -140,7 +142,7 @@ namespace Avail.RevitPlugin
                 InitializeTempDirectory();
 
 
-                ApplicationContext.Application = Hydrogen.Net.Services.Application.Revit;
+                ApplicationContext.Application = Hydrogen.Net.Services.Application.REVIT;
                 // GetAppId returns null here, so a new Guid is generated on every startup.
                 ApplicationContext.PluginId = GetAppId() ?? Guid.NewGuid();
 
@@ -181,9 +183,9 @@ namespace Avail.RevitPlugin
 
                 // The desktop app is started minimized only when it is installed and not already
                 // running.
-                if (PriravioDesktop.IsPriravioDesktopInstalled() && !PriravioDesktop.IsPriravioDesktopRunning())
+                if (AvailDesktop.IsAvailDesktopInstalled() && !AvailDesktop.IsAvailDesktopRunning())
                 {
-                    PriravioDesktop.LaunchPriravioDesktop("-minimized -login", true);
+                    AvailDesktop.LaunchAvailDesktop("-minimized -login", true);
                 }
 
                 return Result.Succeeded;
@@ -294,7 +296,7 @@ namespace Avail.RevitPlugin
             LOG = LogManager.GetLogger("Priravio.RevitPlugin");
         }
 
-        private void ChangeLoggerLevelHandler(AVAIL.UI.Core.Events.PriravioEvents.ChangeLoggerLevelEventArgs args)
+        private void ChangeLoggerLevelHandler(AVAIL.UI.Core.Events.AvailEvents.ChangeLoggerLevelEventArgs args)
         {
             try
             {
@@ -314,7 +316,7 @@ namespace Avail.RevitPlugin
             }
         }
 
-        private void EnableExperimentalHandler(AVAIL.UI.Core.Events.PriravioEvents.EnableExperimentalEventArgs args)
+        private void EnableExperimentalHandler(AVAIL.UI.Core.Events.AvailEvents.EnableExperimentalEventArgs args)
         {
             try
             {
@@ -345,11 +347,11 @@ namespace Avail.RevitPlugin
 
             try
             {
-                EventAggregator.GetEvent<AVAIL.UI.Core.Events.PriravioEvents.ChangeLoggerLevelEvent>().TrySubscribe(ChangeLoggerLevelHandler);
-                EventAggregator.GetEvent<AVAIL.UI.Core.Events.PriravioEvents.EnableExperimentalEvent>().TrySubscribe(EnableExperimentalHandler);
-                EventAggregator.GetEvent<Avail.RevitPlugin.UI.Events.PriravioEvents.ConnectionChange>().Subscribe(ConnectionStateChangedHandler);
+                EventAggregator.GetEvent<AVAIL.UI.Core.Events.AvailEvents.ChangeLoggerLevelEvent>().TrySubscribe(ChangeLoggerLevelHandler);
+                EventAggregator.GetEvent<AVAIL.UI.Core.Events.AvailEvents.EnableExperimentalEvent>().TrySubscribe(EnableExperimentalHandler);
+                EventAggregator.GetEvent<Avail.RevitPlugin.UI.Events.AvailEvents.ConnectionChange>().Subscribe(ConnectionStateChangedHandler);
                 // Publishes the initial connection status after the handlers above are subscribed.
-                EventAggregator.GetEvent<AVAIL.UI.Core.Events.PriravioEvents.ConnectionStatusEvent>().Publish(new AVAIL.UI.Core.Events.PriravioEvents.ConnectionStatusEventArgs { IsConnected = isConnected });
+                EventAggregator.GetEvent<AVAIL.UI.Core.Events.AvailEvents.ConnectionStatusEvent>().Publish(new AVAIL.UI.Core.Events.AvailEvents.ConnectionStatusEventArgs { IsConnected = isConnected });
             }
             catch (Exception e)
             {
@@ -381,7 +383,7 @@ namespace Avail.RevitPlugin
                 // A UIApplication is only available from this event's sender, not at startup.
                 // Anything needing RevitApp.UIApplication has to wait until this point.
                 RevitApp.UIApplication = app;
-                PriravioDesktop.MainWindowHandle = RevitApp.MainWindowHandle;
+                AvailDesktop.MainWindowHandle = RevitApp.MainWindowHandle;
             }
 
 
@@ -409,7 +411,7 @@ namespace Avail.RevitPlugin
             try
             {
                 // Only focus changes on this plug-in's own dockable pane are saved.
-                if (args.PaneId == new DockablePaneId(PriravioDockPanel.DOCKABLE_PANE_GUID))
+                if (args.PaneId == new DockablePaneId(AvailDockPanel.DOCKABLE_PANE_GUID))
                 {
                     ToggleCommand.SavePanelFocusedState(args.FocusGained);
                 }
@@ -498,9 +500,9 @@ namespace Avail.RevitPlugin
             }
         }
 
-        private void CreatePriravioToggleButton(RibbonPanel panel, PriravioDesktopInfo priravioDesktopInfo)
+        private void CreatePriravioToggleButton(RibbonPanel panel, AvailDesktopInfo priravioDesktopInfo)
         {
-            var isPriravioInstalled = PriravioDesktop.IsPriravioDesktopInstalled();
+            var isPriravioInstalled = AvailDesktop.IsAvailDesktopInstalled();
 
             // The command class is resolved by name from the assembly that holds
             // ProjectNavigatorPresenter, so the command must live in that assembly.
@@ -575,6 +577,15 @@ namespace Avail.RevitPlugin
             {
                 LOG.Error("Cound not load any ribbon stack items");
             }
+
+            // Batch thumbnail generation sits in the slide-out; its availability class enables it
+            // only for users allowed to see the thumbnail generator.
+            var batchThumbnailsData = new PushButtonData(Constants.RIBBON_BATCH_THUMBNAILS, Constants.RIBBON_BATCH_THUMBNAILS, typeof(ProjectNavigatorPresenter).Assembly.Location, Constants.RIBBON_COMMAND_BATCH_THUMBNAILS)
+            {
+                ToolTip = Constants.TOOLTIP_BATCH_THUMBNAILS,
+                AvailabilityClassName = Constants.RIBBON_AVAILABILITY_BATCH_THUMBNAILS,
+            };
+            panel.AddItem(batchThumbnailsData);
         }
 
         protected RibbonPanel CreateRibbonPanel(UIControlledApplication application)
@@ -674,7 +685,7 @@ namespace Avail.RevitPlugin
             {
                 // Reports go under a per-Revit-version folder. RevitApp.RevitVersion is 0 if the
                 // version number could not be parsed in Initialize.
-                var mainFolderPath = AVAIL.Infrastructure.Utility.Environment.PriravioAppData(new[] { "PRIRAVIO.Revit", RevitApp.RevitVersion.ToString() });
+                var mainFolderPath = AVAIL.Infrastructure.Utility.Environment.AvailAppData(new[] { "PRIRAVIO.Revit", RevitApp.RevitVersion.ToString() });
                 Directory.CreateDirectory(mainFolderPath);
                 // The name has one-second resolution, so two crashes within the same second append
                 // to the same file.

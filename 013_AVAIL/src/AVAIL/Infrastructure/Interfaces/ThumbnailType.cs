@@ -12,5 +12,12 @@ namespace AVAIL.Infrastructure.Interfaces
         SmallPreview = 3,
         SkipWebProvider = 4,
         LargeSkipWebProvider = 5,
+        // The image file itself, at full size.
+        Full = 6,
+
+        // Names the desktop UI uses for the same values.
+        Normal = FastBitmap,
+        SmallPreviewLocal = SkipWebProvider,
+        LargePreviewLocal = LargeSkipWebProvider,
     }
 }

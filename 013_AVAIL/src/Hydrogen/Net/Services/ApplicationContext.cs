@@ -15,6 +15,33 @@ namespace Hydrogen.Net.Services
         public static string IdToken { get { return _idToken; } set { _idToken = value; } }
         public static Guid PluginId { get; set; }
 
+        /// <summary>
+        /// The channel shown in the desktop's channel view (null when none is), the palette shown
+        /// in its palette view, and which main region is on screen.
+        /// </summary>
+        public static IChannel Channel { get; set; }
+        public static AVAIL.Infrastructure.Models.Palette Palette { get; set; }
+        public static AVAIL.Infrastructure.MainRegionMode MainRegionMode { get; set; }
+
+        /// <summary>
+        /// Named session values (e.g. "CurrentChannel") that have no property of their own.
+        /// </summary>
+        public static void SetProperty(string name, object value)
+        {
+            lock (_properties)
+            {
+                _properties[name] = value;
+            }
+        }
+
+        public static object GetProperty(string name)
+        {
+            lock (_properties)
+            {
+                return _properties.TryGetValue(name, out var value) ? value : null;
+            }
+        }
+
 
 
         #endregion
@@ -25,6 +52,7 @@ namespace Hydrogen.Net.Services
         /// </summary>
         private static ILocalCredentials _localCredentials = new LocalCredentials();
         private static string _idToken;
+        private static readonly System.Collections.Generic.Dictionary<string, object> _properties = new System.Collections.Generic.Dictionary<string, object>();
         public static Application Application { get; set; }
         #endregion
 

@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using AVAIL.UI.Core;
+using Avail.RevitPlugin.UI.Enums;
 
 namespace Avail.RevitPlugin.UI.Controls
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Avail.RevitPlugin.UI.DataAccess.Interfaces;
 using Avail.RevitPlugin.UI.Helpers;
 using Newtonsoft.Json;
 

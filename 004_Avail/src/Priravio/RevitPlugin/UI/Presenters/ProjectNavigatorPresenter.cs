@@ -18,6 +18,7 @@ using Avail.RevitPlugin.UI.Extensions;
 using Avail.RevitPlugin.UI.Handlers;
 using Avail.RevitPlugin.UI.Helpers;
 using Avail.RevitPlugin.UI.Interfaces;
+using IPluginService = Avail.RevitPlugin.UI.Interfaces.IPluginService;
 using Avail.RevitPlugin.UI.RevitCommands;
 using Avail.RevitPlugin.UI.ViewModels;
 using Avail.RevitPlugin.UI.Views;
@@ -96,46 +97,46 @@ namespace Avail.RevitPlugin.UI.Presenters
 
         public override void RegisterCommands()
         {
-            PriravioCommands.SearchCommand.Register(_searchCommand = new CommandBase(OnSearch, CanExecute));
-            PriravioCommands.ClearSearchCommand.Register(_clearSearchCommand = new CommandBase(OnClearSearch, CanExecute));
-            PriravioCommands.ShowPriravioWindowCommand.Register(_showPriravioWindowCommand = new CommandingExternalEvent(OnShowPriravioWindow, CanExecute));
-            PriravioCommands.DragCommand.Register(_dragCommand = new CommandingExternalEvent<IList>(OnStartDrag, CanExecute));
-            PriravioCommands.ClickCommand.Register(_clickCommand = new CommandingExternalEvent<IList>(OnClick, CanExecute));
-            PriravioCommands.DeselectCommand.Register(_deselectCommand = new CommandingExternalEvent<IList>(OnDeselect, CanExecute));
-            PriravioCommands.DoubleClickCommand.Register(_doubleClickCommand = new CommandingExternalEvent<ItemViewModel>(OnDoubleClick, CanExecute));
-            PriravioCommands.OpenParentCommand.Register(_openParentCommand = new CommandingExternalEvent<ItemViewModel>(OnOpenParentItem, CanExecute));
-            PriravioCommands.ElementFilterSelectedCommand.Register(_elementFilterSelectedCommand = new CommandingExternalEvent<ElementFilterViewModel>(OnElementFilterSelected, CanExecute));
-            PriravioCommands.OpenChildCommand.Register(_openChildCommand = new CommandingExternalEvent<ItemViewModel>(OnOpenChildItem, CanExecute));
-            PriravioCommands.CategoryFilterSelectedCommand.Register(_categoryFilterSelectedCommand = new CommandingExternalEvent(OnCategoryFilterSelected, CanExecuteCategoryFilterSelected));
-            PriravioCommands.ClearCategoryFiltersCommand.Register(_clearCategoryFiltersCommand = new CommandBase(ClearCategoryFilters));
-            PriravioCommands.ShowRecentlyViewedCommand.Register(_showRecentlyViewedCommand = new CommandingExternalEvent(OnShowRecentlyViewed, CanExecute));
-            PriravioCommands.ActivateProjectCommand.Register(_activateProjectCommand = new CommandingExternalEvent<ProjectViewModel>(OnActivateProject, CanExecute));
-            PriravioCommands.RefreshActiveProjectCommand.Register(_refreshActiveProjectCommand = new CommandingExternalEvent<ProjectViewModel>(OnRefreshActiveProject, CanExecute));
-            PriravioCommands.OpenProjectNavigatorCommand.Register(_openProjectNavigatorCommand = new CommandBase(OnOpenProjectNavigator, CanShowOpenProjectNavigator));
-            PriravioCommands.OpenAllInstancesCommand.Register(_openAllInstancesCommand = new CommandingExternalEvent<IList>(OnOpenAllInstances, CanExecute));
-            PriravioCommands.LoginCommand.Register(_loginCommand = new CommandingExternalEvent(OnLogin, CanExecute));
+            AvailCommands.SearchCommand.Register(_searchCommand = new CommandBase(OnSearch, CanExecute));
+            AvailCommands.ClearSearchCommand.Register(_clearSearchCommand = new CommandBase(OnClearSearch, CanExecute));
+            AvailCommands.ShowAvailWindowCommand.Register(_showPriravioWindowCommand = new CommandingExternalEvent(OnShowPriravioWindow, CanExecute));
+            AvailCommands.DragCommand.Register(_dragCommand = new CommandingExternalEvent<IList>(OnStartDrag, CanExecute));
+            AvailCommands.ClickCommand.Register(_clickCommand = new CommandingExternalEvent<IList>(OnClick, CanExecute));
+            AvailCommands.DeselectCommand.Register(_deselectCommand = new CommandingExternalEvent<IList>(OnDeselect, CanExecute));
+            AvailCommands.DoubleClickCommand.Register(_doubleClickCommand = new CommandingExternalEvent<ItemViewModel>(OnDoubleClick, CanExecute));
+            AvailCommands.OpenParentCommand.Register(_openParentCommand = new CommandingExternalEvent<ItemViewModel>(OnOpenParentItem, CanExecute));
+            AvailCommands.ElementFilterSelectedCommand.Register(_elementFilterSelectedCommand = new CommandingExternalEvent<ElementFilterViewModel>(OnElementFilterSelected, CanExecute));
+            AvailCommands.OpenChildCommand.Register(_openChildCommand = new CommandingExternalEvent<ItemViewModel>(OnOpenChildItem, CanExecute));
+            AvailCommands.CategoryFilterSelectedCommand.Register(_categoryFilterSelectedCommand = new CommandingExternalEvent(OnCategoryFilterSelected, CanExecuteCategoryFilterSelected));
+            AvailCommands.ClearCategoryFiltersCommand.Register(_clearCategoryFiltersCommand = new CommandBase(ClearCategoryFilters));
+            AvailCommands.ShowRecentlyViewedCommand.Register(_showRecentlyViewedCommand = new CommandingExternalEvent(OnShowRecentlyViewed, CanExecute));
+            AvailCommands.ActivateProjectCommand.Register(_activateProjectCommand = new CommandingExternalEvent<ProjectViewModel>(OnActivateProject, CanExecute));
+            AvailCommands.RefreshActiveProjectCommand.Register(_refreshActiveProjectCommand = new CommandingExternalEvent<ProjectViewModel>(OnRefreshActiveProject, CanExecute));
+            AvailCommands.OpenProjectNavigatorCommand.Register(_openProjectNavigatorCommand = new CommandBase(OnOpenProjectNavigator, CanShowOpenProjectNavigator));
+            AvailCommands.OpenAllInstancesCommand.Register(_openAllInstancesCommand = new CommandingExternalEvent<IList>(OnOpenAllInstances, CanExecute));
+            AvailCommands.LoginCommand.Register(_loginCommand = new CommandingExternalEvent(OnLogin, CanExecute));
         }
 
         public override void UnregisterCommands()
         {
-            PriravioCommands.SearchCommand.Unregister(_searchCommand);
-            PriravioCommands.ClearSearchCommand.Unregister(_clearSearchCommand);
-            PriravioCommands.ShowPriravioWindowCommand.Unregister(_showPriravioWindowCommand);
-            PriravioCommands.DragCommand.Unregister(_dragCommand);
-            PriravioCommands.ClickCommand.Unregister(_clickCommand);
-            PriravioCommands.DeselectCommand.Unregister(_deselectCommand);
-            PriravioCommands.DoubleClickCommand.Unregister(_doubleClickCommand);
-            PriravioCommands.OpenParentCommand.Unregister(_openParentCommand);
-            PriravioCommands.ElementFilterSelectedCommand.Unregister(_elementFilterSelectedCommand);
-            PriravioCommands.ClearCategoryFiltersCommand.Unregister(_clearCategoryFiltersCommand);
-            PriravioCommands.CategoryFilterSelectedCommand.Unregister(_categoryFilterSelectedCommand);
-            PriravioCommands.OpenChildCommand.Unregister(_openChildCommand);
-            PriravioCommands.ShowRecentlyViewedCommand.Unregister(_showRecentlyViewedCommand);
-            PriravioCommands.ActivateProjectCommand.Unregister(_activateProjectCommand);
-            PriravioCommands.RefreshActiveProjectCommand.Unregister(_refreshActiveProjectCommand);
-            PriravioCommands.OpenProjectNavigatorCommand.Unregister(_openProjectNavigatorCommand);
-            PriravioCommands.OpenAllInstancesCommand.Unregister(_openAllInstancesCommand);
-            PriravioCommands.LoginCommand.Unregister(_loginCommand);
+            AvailCommands.SearchCommand.Unregister(_searchCommand);
+            AvailCommands.ClearSearchCommand.Unregister(_clearSearchCommand);
+            AvailCommands.ShowAvailWindowCommand.Unregister(_showPriravioWindowCommand);
+            AvailCommands.DragCommand.Unregister(_dragCommand);
+            AvailCommands.ClickCommand.Unregister(_clickCommand);
+            AvailCommands.DeselectCommand.Unregister(_deselectCommand);
+            AvailCommands.DoubleClickCommand.Unregister(_doubleClickCommand);
+            AvailCommands.OpenParentCommand.Unregister(_openParentCommand);
+            AvailCommands.ElementFilterSelectedCommand.Unregister(_elementFilterSelectedCommand);
+            AvailCommands.ClearCategoryFiltersCommand.Unregister(_clearCategoryFiltersCommand);
+            AvailCommands.CategoryFilterSelectedCommand.Unregister(_categoryFilterSelectedCommand);
+            AvailCommands.OpenChildCommand.Unregister(_openChildCommand);
+            AvailCommands.ShowRecentlyViewedCommand.Unregister(_showRecentlyViewedCommand);
+            AvailCommands.ActivateProjectCommand.Unregister(_activateProjectCommand);
+            AvailCommands.RefreshActiveProjectCommand.Unregister(_refreshActiveProjectCommand);
+            AvailCommands.OpenProjectNavigatorCommand.Unregister(_openProjectNavigatorCommand);
+            AvailCommands.OpenAllInstancesCommand.Unregister(_openAllInstancesCommand);
+            AvailCommands.LoginCommand.Unregister(_loginCommand);
         }
 
         public override void OnInitialize()
@@ -210,10 +211,10 @@ namespace Avail.RevitPlugin.UI.Presenters
 
                 RevitApp.UIControlledApplication.DockableFrameVisibilityChanged += DockableFrameVisibilityChanged;
 
-                EventAggregator.GetEvent<AVAIL.UI.Core.Events.PriravioEvents.UIUpdated>().Subscribe(UIUpdatedHandler, ThreadOption.UIThread);
-                EventAggregator.GetEvent<Events.PriravioEvents.ConnectionChange>().Subscribe(ConnectionStateChangedHandler, ThreadOption.PublisherThread);
-                EventAggregator.GetEvent<Events.PriravioEvents.ShowInstanceNavigator>().Subscribe(ShowInstanceNavigatorHandler, ThreadOption.PublisherThread);
-                EventAggregator.GetEvent<Events.PriravioEvents.TogglePaneChange>().Subscribe(TogglePaneChangeHandler, ThreadOption.UIThread);
+                EventAggregator.GetEvent<AVAIL.UI.Core.Events.AvailEvents.UIUpdated>().Subscribe(UIUpdatedHandler, ThreadOption.UIThread);
+                EventAggregator.GetEvent<Events.AvailEvents.ConnectionChange>().Subscribe(ConnectionStateChangedHandler, ThreadOption.PublisherThread);
+                EventAggregator.GetEvent<Events.AvailEvents.ShowInstanceNavigator>().Subscribe(ShowInstanceNavigatorHandler, ThreadOption.PublisherThread);
+                EventAggregator.GetEvent<Events.AvailEvents.TogglePaneChange>().Subscribe(TogglePaneChangeHandler, ThreadOption.UIThread);
 
                 // An ExternalEvent handler runs in a valid Revit API context, so connection
                 // changes raised on another thread reach the view model through this event rather
@@ -258,10 +259,10 @@ namespace Avail.RevitPlugin.UI.Presenters
                 RevitApp.UIControlledApplication.ControlledApplication.DocumentSaved -= Application_DocumentSaved;
                 RevitApp.UIControlledApplication.DockableFrameVisibilityChanged -= DockableFrameVisibilityChanged;
 
-                EventAggregator.GetEvent<AVAIL.UI.Core.Events.PriravioEvents.UIUpdated>().Unsubscribe(UIUpdatedHandler);
-                EventAggregator.GetEvent<Events.PriravioEvents.ConnectionChange>().Unsubscribe(ConnectionStateChangedHandler);
-                EventAggregator.GetEvent<Events.PriravioEvents.ShowInstanceNavigator>().Unsubscribe(ShowInstanceNavigatorHandler);
-                EventAggregator.GetEvent<Events.PriravioEvents.TogglePaneChange>().Unsubscribe(TogglePaneChangeHandler);
+                EventAggregator.GetEvent<AVAIL.UI.Core.Events.AvailEvents.UIUpdated>().Unsubscribe(UIUpdatedHandler);
+                EventAggregator.GetEvent<Events.AvailEvents.ConnectionChange>().Unsubscribe(ConnectionStateChangedHandler);
+                EventAggregator.GetEvent<Events.AvailEvents.ShowInstanceNavigator>().Unsubscribe(ShowInstanceNavigatorHandler);
+                EventAggregator.GetEvent<Events.AvailEvents.TogglePaneChange>().Unsubscribe(TogglePaneChangeHandler);
 
                 if (_authenticationStatusChangeEvent != null)
                 {
@@ -329,7 +330,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 dockablePane.GetTitle();
                 // Visibility changes of other dockable panes are ignored. Only this pane's state
                 // is persisted and mirrored in _isShown.
-                if (args.PaneId == new DockablePaneId(PriravioDockPanel.DOCKABLE_PANE_GUID))
+                if (args.PaneId == new DockablePaneId(AvailDockPanel.DOCKABLE_PANE_GUID))
                 {
                     ToggleCommand.SavePanelState(args.DockableFrameShown);
                     _isShown = args.DockableFrameShown;
@@ -346,7 +347,7 @@ namespace Avail.RevitPlugin.UI.Presenters
             _isShown = isShown;
         }
 
-        private void ShowInstanceNavigatorHandler(Events.PriravioEvents.ShowInstanceNavigatorEventArgs args)
+        private void ShowInstanceNavigatorHandler(Events.AvailEvents.ShowInstanceNavigatorEventArgs args)
         {
             try
             {
@@ -607,7 +608,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                     // projects or families opened in a window. Documents created without one are
                     // neither registered nor shown.
                     addPanelState = e.Document.ActiveView != null;
-                    if (RevitApp.IsLoadingFromPriravio || !addPanelState)
+                    if (RevitApp.IsLoadingFromAvail || !addPanelState)
                     {
                         return;
                     }
@@ -667,7 +668,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 }
 
                 // Documents loaded by the desktop application are not tracked here.
-                if (RevitApp.IsLoadingFromPriravio)
+                if (RevitApp.IsLoadingFromAvail)
                 {
                     return;
                 }
@@ -742,7 +743,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 {
                     RevitApp.UIApplication = new UIApplication(application);
                     addPanelState = e.Document.ActiveView != null;
-                    if (RevitApp.IsLoadingFromPriravio || !addPanelState)
+                    if (RevitApp.IsLoadingFromAvail || !addPanelState)
                     {
                         return;
                     }
@@ -800,7 +801,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 // The pane is reopened only if it was saved as shown, is not shown now, and the
                 // desktop application is installed. The Project Browser is then shown as well, so
                 // both panes stay available together.
-                if (ToggleCommand.GetSavedPanelState() && !shown && PriravioDesktop.IsPriravioDesktopInstalled())
+                if (ToggleCommand.GetSavedPanelState() && !shown && AvailDesktop.IsAvailDesktopInstalled())
                 {
                     ToggleCommand.ShowDockablePane(RevitApp.UIApplication);
                     RevitApp.UIApplication.GetDockablePane(DockablePanes.BuiltInDockablePanes.ProjectBrowser).Show();
@@ -903,7 +904,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                     RevitApp.UIApplication = new UIApplication(application);
                     if (ViewModel.CurrentActiveView == null ||
                         RevitApp.IsDocumentOpening ||
-                        RevitApp.IsPriravioCreatingNewDocument)
+                        RevitApp.IsAvailCreatingNewDocument)
                     {
                         return;
                     }
@@ -1016,7 +1017,7 @@ namespace Avail.RevitPlugin.UI.Presenters
 
                 // While the desktop application creates a document, every activation rebuilds a
                 // project for the active document and records the view.
-                if (RevitApp.IsPriravioCreatingNewDocument)
+                if (RevitApp.IsAvailCreatingNewDocument)
                 {
                     var projectViewModel = new ProjectViewModel();
                     UpdateActiveDocument(RevitApp.UIApplication, projectViewModel);
@@ -1046,8 +1047,8 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             try
             {
-                ViewModel.IsPriravioInstalled = Utils.IsProgramInstalled("PRIRAVIO");
-                if (ViewModel.IsPriravioInstalled)
+                ViewModel.IsAvailInstalled = AVAIL.UI.Core.Helpers.Utils.IsProgramInstalled("PRIRAVIO");
+                if (ViewModel.IsAvailInstalled)
                 {
                     _priravioInstalledTimer.Stop();
                 }
@@ -1075,7 +1076,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             ViewModel.RemoveProject(document);
 
-            if (PriravioRevitSchema.TryGetProjectId(document, out Guid projectId))
+            if (AvailRevitSchema.TryGetProjectId(document, out Guid projectId))
             {
                 // After Save As, a document that carries a project id gets a fresh one, so the new
                 // file is not treated as the same project as its source. It is then removed and
@@ -1138,7 +1139,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             // The return value is ignored; ProjectId takes whatever out value is produced when the
             // document carries no id.
-            PriravioRevitSchema.TryGetProjectId(application.ActiveUIDocument.Document, out Guid projectId);
+            AvailRevitSchema.TryGetProjectId(application.ActiveUIDocument.Document, out Guid projectId);
             currentProject.ProjectId = projectId;
         }
 
@@ -1743,7 +1744,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             try
             {
-                PriravioDesktop.LaunchPriravioDesktop();
+                AvailDesktop.LaunchAvailDesktop();
             }
             catch (Exception ex)
             {
@@ -1757,18 +1758,18 @@ namespace Avail.RevitPlugin.UI.Presenters
             {
                 try
                 {
-                    if (!PriravioDesktop.IsPriravioDesktopInstalled())
+                    if (!AvailDesktop.IsAvailDesktopInstalled())
                     {
-                        var dlg = new PriravioNotInstalledView();
+                        var dlg = new AvailNotInstalledView();
                         dlg.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                         dlg.ShowDialog();
                     }
                     else
                     {
-                        var process = PriravioDesktop.LaunchPriravioDesktop();
+                        var process = AvailDesktop.LaunchAvailDesktop();
                         // The published value tells listeners whether a desktop process was
                         // launched or found.
-                        EventAggregator.GetEvent<Events.PriravioEvents.RestartPriravioConnection>().Publish(process != null);
+                        EventAggregator.GetEvent<Events.AvailEvents.RestartAvailConnection>().Publish(process != null);
 
                         // Make sure the panel is shown
                         ToggleCommand.ShowDockablePane(RevitApp.UIApplication);
@@ -1791,7 +1792,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             try
             {
-                var hasProcess = PriravioDesktop.LaunchPriravioDesktop() != null;
+                var hasProcess = AvailDesktop.LaunchAvailDesktop() != null;
                 // The search is sent only when a desktop process is available.
                 if (hasProcess)
                 {

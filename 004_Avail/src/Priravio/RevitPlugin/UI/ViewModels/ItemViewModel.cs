@@ -11,12 +11,10 @@ using System.Windows.Media.Imaging;
 using System.Xml;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.IFC;
-using AVAIL.UI.Core.Constants;
 using AVAIL.UI.Core.Controls;
 using AVAIL.UI.Core.Extensions;
 using AVAIL.UI.Core.Helpers;
 using AVAIL.UI.Core.ViewModels;
-using AVAIL.UI.Core.Web;
 using Avail.RevitPlugin.UI.Enums;
 using Avail.RevitPlugin.UI.Extensions;
 using Avail.RevitPlugin.UI.Helpers;
@@ -331,6 +329,12 @@ namespace Avail.RevitPlugin.UI.ViewModels
         ///     Gets if the item has any element instances
         /// </summary>
         public bool HasInstances => InstanceCount > 0;
+        public bool IsSheetItem => ItemType == ItemType.Sheet;
+        /// <summary>
+        ///     The sheet number of a sheet item
+        /// </summary>
+        public string ItemNumber { get; set; }
+        public bool IsTemplateItem => ItemType == ItemType.DraftingView;
         #endregion Public Properties
 
         #region Private Variables
@@ -501,6 +505,7 @@ namespace Avail.RevitPlugin.UI.ViewModels
             // Example title: sheet number "A101" and name "Ground Floor" give "A101 - Ground
             // Floor".
             ItemTitle = sheet.SheetNumber + " - " + sheet.Name;
+            ItemNumber = sheet.SheetNumber;
             ItemType = ItemType.Sheet;
             ItemListType = ItemListType.Sheets;
             Id = sheet.Id;
@@ -820,7 +825,7 @@ namespace Avail.RevitPlugin.UI.ViewModels
                 return null;
 
             object result = null;
-            if (!string.IsNullOrEmpty(imagePath) && Utils.IsValidURL(imagePath))
+            if (!string.IsNullOrEmpty(imagePath) && AVAIL.UI.Core.Helpers.Utils.IsValidURL(imagePath))
             {
                 result = ImagePath;
             }

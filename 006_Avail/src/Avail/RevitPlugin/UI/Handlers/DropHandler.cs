@@ -1725,7 +1725,7 @@ namespace Avail.RevitPlugin.UI.Handlers
                 };
 
                 activity.SetCustomDimension(AVAIL.Infrastructure.Analytics.Enums.Dimension.DocumentType, documentType.ToString());
-                activity.SetCustomDimension(AVAIL.Infrastructure.Analytics.Enums.Dimension.BuildingGuid, _activeUIDoc.GetIfcGuid());
+                activity.SetCustomDimension(AVAIL.Infrastructure.Analytics.Enums.Dimension.BuildingGuid, DocumentExtensions.GetIfcGuid(_activeUIDoc));
                 // The elementId argument is sent in the TemplateName dimension and is null for
                 // most calls.
                 activity.SetCustomDimension(AVAIL.Infrastructure.Analytics.Enums.Dimension.TemplateName, elementId);

@@ -31,6 +31,7 @@ using ThreadOption = AVAIL.Infrastructure.Events.ThreadOption;
 using AvailCommands = AVAIL.UI.Core.Commands.AvailCommands;
 using AvailEvents = Avail.RevitPlugin.UI.Events.AvailEvents;
 using CoreEvents = AVAIL.UI.Core.Events.AvailEvents;
+using IPluginService = Avail.RevitPlugin.UI.Interfaces.IPluginService;
 
 namespace Avail.RevitPlugin.UI.Presenters
 {
@@ -151,8 +152,8 @@ namespace Avail.RevitPlugin.UI.Presenters
             // handlers take a UIApplication, so they run where the Revit API can be called instead
             // of directly on the WPF command path.
             AvailCommands.ShowAvailWindowCommand.Register(_showAvailWindowCommand = new CommandingExternalEvent(OnShowAvailWindow, CanShowAvailWindow));
-            Avail.RevitPlugin.UI.Commands.AvailCommands.ToggleLockCommand.Register(_toggleLockCommand = new CommandingExternalEvent(OnToggleLock, CanToggleLock));
-            Avail.RevitPlugin.UI.Commands.AvailCommands.ToggleProjectModeCommand.Register(_toggleProjectModeCommand = new CommandingExternalEvent(OnToggleShowProjectMode, CanToggleShowProjectMode));
+            Avail.RevitPlugin.UI.Commands.PriravioCommands.ToggleLockCommand.Register(_toggleLockCommand = new CommandingExternalEvent(OnToggleLock, CanToggleLock));
+            Avail.RevitPlugin.UI.Commands.PriravioCommands.ToggleProjectModeCommand.Register(_toggleProjectModeCommand = new CommandingExternalEvent(OnToggleShowProjectMode, CanToggleShowProjectMode));
         }
 
         public override void UnregisterCommands()
@@ -163,8 +164,8 @@ namespace Avail.RevitPlugin.UI.Presenters
             AvailCommands.RetryConnectionCommand.Unregister(_retryConnectionCommand);
             AvailCommands.SearchCommand.Unregister(_searchCommand);
             AvailCommands.ShowAvailWindowCommand.Unregister(_showAvailWindowCommand);
-            Avail.RevitPlugin.UI.Commands.AvailCommands.ToggleLockCommand.Unregister(_toggleLockCommand);
-            Avail.RevitPlugin.UI.Commands.AvailCommands.ToggleProjectModeCommand.Unregister(_toggleProjectModeCommand);
+            Avail.RevitPlugin.UI.Commands.PriravioCommands.ToggleLockCommand.Unregister(_toggleLockCommand);
+            Avail.RevitPlugin.UI.Commands.PriravioCommands.ToggleProjectModeCommand.Unregister(_toggleProjectModeCommand);
         }
 
         public override void OnInitialize()
@@ -237,7 +238,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             try
             {
-                Application application = RevitApp.UIApplication.Application;
+                Autodesk.Revit.ApplicationServices.Application application = RevitApp.UIApplication.Application;
 
                 FileVersionInfo fileVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
                 var productName = string.Format("AVAIL for Revit {0}", application.VersionNumber);
@@ -318,7 +319,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 // Publishes the result instead of setting the view model directly, so that
                 // ConnectionStatusEventHandler applies the same UI and login logic for retry as
                 // for real network changes.
-                bool isConnected = Utils.CheckForInternetConnection();
+                bool isConnected = AVAIL.UI.Core.Helpers.Utils.CheckForInternetConnection();
 
                 CoreEvents.ConnectionStatusEventArgs args = new CoreEvents.ConnectionStatusEventArgs {IsConnected = isConnected};
                 EventAggregator.GetEvent<CoreEvents.ConnectionStatusEvent>().Publish(args);
@@ -399,7 +400,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 // Runs on a timer thread and writes a view-model property from there. Once the app
                 // is detected the timer stops and is never restarted here, so later uninstalls are
                 // not noticed.
-                ViewModel.IsAvailInstalled = Utils.IsProgramInstalled("AVAIL");
+                ViewModel.IsAvailInstalled = AVAIL.UI.Core.Helpers.Utils.IsProgramInstalled("AVAIL");
                 
                 if (ViewModel.IsAvailInstalled)
                 {
@@ -524,7 +525,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 // The sender is the DB Application; wrapping it in a UIApplication gives access to
                 // the documents collection. Size counts documents already open, excluding the one
                 // being opened.
-                UIApplication application = new UIApplication(sender as Application);
+                UIApplication application = new UIApplication(sender as Autodesk.Revit.ApplicationServices.Application);
                 var docCount = application.Application.Documents.Size;
                 _currentDocCount = docCount;
 
@@ -543,7 +544,7 @@ namespace Avail.RevitPlugin.UI.Presenters
             // PostLoginChangeEvent publish at the end.
             if (e.IsCancelled() || e.Document == null) return;
 
-            Application application = sender as Application;
+            Autodesk.Revit.ApplicationServices.Application application = sender as Autodesk.Revit.ApplicationServices.Application;
 
             if (application != null)
             {
@@ -691,7 +692,7 @@ namespace Avail.RevitPlugin.UI.Presenters
 
                         if (registrySubKey != null)
                         {
-                            var foundAvailDirectory = Utils.FindProgramByDisplayName(registrySubKey, "AVAIL");
+                            var foundAvailDirectory = AVAIL.UI.Core.Helpers.Utils.FindProgramByDisplayName(registrySubKey, "AVAIL");
 
                             // FileName is a bare name, not a full path, and the working directory
                             // is set to the found or default install folder. With UseShellExecute

@@ -16,17 +16,14 @@ using AVAIL.Infrastructure.Events;
 using Avail.RevitPlugin.RevitExternalEventHandlers;
 using Avail.RevitPlugin.UI.Events.AvailEvents;
 using Avail.RevitPlugin.UI.Events.AnalyticsEvents;
-using Avail.RevitPlugin.UI.Events.RevitEvents;
 using Avail.RevitPlugin.UI.Helpers;
 using Common.Logging;
 using Hydrogen.Net.Core.Events;
 using Hydrogen.Net.Core.Models;
 using Hydrogen.Net.Core.Models.Analytics;
 using Hydrogen.Net.Services;
-using Hydrogen.Net.Services.Interfaces;
 using Newtonsoft.Json;
 using AVAIL.Infrastructure.Analytics.Enums;
-using AVAIL.UI.Core.Services;
 
 namespace Avail.RevitPlugin.UI.Services
 {
@@ -397,7 +394,7 @@ namespace Avail.RevitPlugin.UI.Services
                 lock (_lock)
                 {
                     RevitApp.IsConnected = false;
-                    RevitApp.Credentials.IsAuthenticated = false;
+                    RevitApp.Credentials.IsAnonymous = true;
                     EventAggregator.GetEvent<Events.AvailEvents.ConnectionChange>().Publish(false);
                     _handshakeTimer.Enabled = false;
                     _handshakeTimer.Stop();

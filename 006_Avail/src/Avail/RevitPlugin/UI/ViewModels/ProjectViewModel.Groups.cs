@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 
 using Avail.RevitPlugin.UI.Extensions;
 using Avail.RevitPlugin.UI.Views;
+using Avail.RevitPlugin.UI.Helpers;
 
 namespace Avail.RevitPlugin.UI.ViewModels
 {

@@ -9,6 +9,7 @@ using AVAIL.UI.Core.ViewModels;
 
 using Avail.RevitPlugin.UI.Extensions;
 using Avail.RevitPlugin.UI.Views;
+using Avail.RevitPlugin.UI.Helpers;
 
 namespace Avail.RevitPlugin.UI.ViewModels
 {

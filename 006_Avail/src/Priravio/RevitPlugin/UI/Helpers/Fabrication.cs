@@ -86,12 +86,12 @@ namespace Avail.RevitPlugin.UI.Helpers
             }
             catch (Exception exception)
             {
-                var errorArgs = new PriravioEvents.ErrorEventArgs
+                var errorArgs = new AvailEvents.ErrorEventArgs
                 {
                     IsFatal = false,
                     CallStatus = new CallStatus("E0000009", exception.Message)
                 };
-                EventAggregator.GetEvent<PriravioEvents.ErrorEvent>().Publish(errorArgs);
+                EventAggregator.GetEvent<AvailEvents.ErrorEvent>().Publish(errorArgs);
                 LOG.Error(exception);
             }
         }
@@ -208,14 +208,14 @@ namespace Avail.RevitPlugin.UI.Helpers
                     {
                         // The configuration stays uncached here, so the method returns null and
                         // the next call tries again.
-                        var errorArgs = new PriravioEvents.ErrorEventArgs
+                        var errorArgs = new AvailEvents.ErrorEventArgs
                         {
                             IsFatal = false,
                             CallStatus = new CallStatus("E0000009",
                                 "The " + configuration.Name + " configuration couldn't be loaded or swapped." +
                                 Environment.NewLine + "Please delete all fabrication parts from the document and try again.")
                         };
-                        EventAggregator.GetEvent<PriravioEvents.ErrorEvent>().Publish(errorArgs);
+                        EventAggregator.GetEvent<AvailEvents.ErrorEvent>().Publish(errorArgs);
                         LOG.Error(ex);
                     }
                 }
@@ -266,25 +266,25 @@ namespace Avail.RevitPlugin.UI.Helpers
 
                     if (fabrication.ValidationStatus == Autodesk.Revit.DB.Fabrication.ValidationStatus.DimensionInvalid)
                     {
-                        var errorArgs = new PriravioEvents.ErrorEventArgs
+                        var errorArgs = new AvailEvents.ErrorEventArgs
                         {
                             IsFatal = false,
                             CallStatus = new CallStatus("E0000009",
                                 "The part with id " + fabricationItemFile.Identifier + " cannot be placed, because it has an invalid dimension")
                         };
-                        EventAggregator.GetEvent<PriravioEvents.ErrorEvent>().Publish(errorArgs);
+                        EventAggregator.GetEvent<AvailEvents.ErrorEvent>().Publish(errorArgs);
                         return false;
                     }
                 }
                 catch (Autodesk.Revit.Exceptions.ArgumentException)
                 {
-                    var errorArgs = new PriravioEvents.ErrorEventArgs
+                    var errorArgs = new AvailEvents.ErrorEventArgs
                     {
                         IsFatal = false,
                         CallStatus = new CallStatus("E0000009",
                             "This content is not currently supported")
                     };
-                    EventAggregator.GetEvent<PriravioEvents.ErrorEvent>().Publish(errorArgs);
+                    EventAggregator.GetEvent<AvailEvents.ErrorEvent>().Publish(errorArgs);
                     return false;
                 }
                 finally

@@ -109,13 +109,13 @@ namespace Avail.RevitPlugin.UI.Helpers
             }
             catch (Exception ex)
             {
-                var errorArgs = new PriravioEvents.ErrorEventArgs
+                var errorArgs = new AvailEvents.ErrorEventArgs
                 {
                     IsFatal = false,
                     CallStatus = new CallStatus("E0000009", ex.Message)
                 };
 
-                EventAggregator.GetEvent<PriravioEvents.ErrorEvent>().Publish(errorArgs);
+                EventAggregator.GetEvent<AvailEvents.ErrorEvent>().Publish(errorArgs);
             }
         }
     }

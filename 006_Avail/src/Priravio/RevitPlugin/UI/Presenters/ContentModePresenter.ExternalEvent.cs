@@ -8,6 +8,7 @@ using Avail.RevitPlugin.UI.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Avail.RevitPlugin.UI.Enums;
 
 namespace Avail.RevitPlugin.UI.Presenters
 {
@@ -149,7 +150,7 @@ namespace Avail.RevitPlugin.UI.Presenters
             }
         }
 
-        private void UpdateThumbnailsEventHandler(Events.PriravioEvents.RefreshThumbnailsEventArgs args)
+        private void UpdateThumbnailsEventHandler(Events.AvailEvents.RefreshThumbnailsEventArgs args)
         {
             try
             {
@@ -417,7 +418,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 {
                     _currentActiveView = null;
                     _hasDragged = false;
-                    AVAIL.Infrastructure.Events.EventAggregator.GetEvent<Events.PriravioEvents.CloseContentWindowEvent>().Publish();
+                    AVAIL.Infrastructure.Events.EventAggregator.GetEvent<Events.AvailEvents.CloseContentWindowEvent>().Publish();
                 }
             }
             catch (Exception ex)
@@ -493,7 +494,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             // Document and view events must not remap the panel while content is loading, the view
             // model is busy, or a drag is in progress.
-            return !RevitApp.IsLoadingFromPriravio && !ViewModel.IsBusy && !_hasDragged;
+            return !RevitApp.IsLoadingFromAvail && !ViewModel.IsBusy && !_hasDragged;
         }
 
         private void RemoveListItems(IEnumerable<ElementId> elementIds)

@@ -23,7 +23,7 @@ using AVAIL.UI.Core.Commands;
 using Avail.RevitPlugin.UI.Utils;
 using Hydrogen.Net.Core.Models.Analytics;
 using Avail.RevitPlugin.UI.Events.AnalyticsEvents;
-using Avail.RevitPlugin.UI.Events.PriravioEvents;
+using Avail.RevitPlugin.UI.Events.AvailEvents;
 
 #endregion
 
@@ -310,12 +310,12 @@ namespace Avail.RevitPlugin.UI.Presenters
 
         /// <summary>
         /// Picks the document to process, exports the chosen categories and then releases the
-        /// failure handler. IsLoadingFromPriravio stays true for the whole run and is reset even
+        /// failure handler. IsLoadingFromAvail stays true for the whole run and is reset even
         /// after an exception.
         /// </summary>
         private void OnStart()
         {
-            RevitApp.IsLoadingFromPriravio = true;
+            RevitApp.IsLoadingFromAvail = true;
             // By default the active document is processed; the chosen file option replaces it
             // below.
             ProjectDocument = RevitApp.UIApplication.ActiveUIDocument.Document;
@@ -428,7 +428,7 @@ namespace Avail.RevitPlugin.UI.Presenters
             }
 
             ProjectDocument.Application.FailuresProcessing -= Application_FailuresProcessing;
-            RevitApp.IsLoadingFromPriravio = false;
+            RevitApp.IsLoadingFromAvail = false;
         }   //OnStart
 
         /// <summary>
@@ -1175,7 +1175,7 @@ namespace Avail.RevitPlugin.UI.Presenters
             }
 
             // A project id stored by the plug-in replaces the element unique id.
-            if (PriravioRevitSchema.TryGetProjectId(CurrentActiveDocument, out var projectId))
+            if (AvailRevitSchema.TryGetProjectId(CurrentActiveDocument, out var projectId))
                 projectUniqueId = projectId.ToString();
 
             var usage = new PluginEventActivity(action, category, label ?? string.Empty, value, isUserActivity)

@@ -1,4 +1,5 @@
 using AVAIL.UI.Core.ViewModels;
+using Avail.RevitPlugin.UI.Models;
 
 namespace Avail.RevitPlugin.UI.ViewModels
 {
@@ -37,6 +38,10 @@ namespace Avail.RevitPlugin.UI.ViewModels
                 NotifyPropertyChanged(nameof(Value));
             }
         }
+
+        public override string Key => mParameter?.Key;
+
+        public override string Value => mParameter?.Value;
 
         #endregion Public Properties
 

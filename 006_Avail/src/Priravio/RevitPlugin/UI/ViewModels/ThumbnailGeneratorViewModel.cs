@@ -8,6 +8,7 @@ using System.Linq;
 using System.Collections.Generic;
 using Avail.RevitPlugin.UI.ViewModels;
 using Autodesk.Revit.UI;
+using Avail.RevitPlugin.UI.Enums;
 
 namespace Avail.RevitPlugin.UI.ViewModels
 {

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using Shell32;
 using System.Collections.Generic;
 using System.IO;
 using Autodesk.Revit.UI;
@@ -13,7 +12,7 @@ namespace Avail.RevitPlugin.UI.Helpers
         /// Copies the host's live document set into a list, so later opens or closes do not change
         /// the result.
         /// </summary>
-        public static List<Document> GetAllOpenDocuments(UIApplication application)
+        public static List<Document> GetAllOpenDocuments(this UIApplication application)
         {
             List<Document> documents = new List<Document>();
 
@@ -35,7 +34,7 @@ namespace Avail.RevitPlugin.UI.Helpers
             string pathOnly = Path.GetDirectoryName(shortcutFilename);
             string filenameOnly = Path.GetFileName(shortcutFilename);
 
-            Shell shell = new Shell();
+            dynamic shell = System.Activator.CreateInstance(System.Type.GetTypeFromProgID("Shell.Application"));
 
             var nameSpace = shell.NameSpace(pathOnly);
             if (nameSpace != null)

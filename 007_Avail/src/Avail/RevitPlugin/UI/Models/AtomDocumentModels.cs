@@ -53,5 +53,17 @@ namespace Avail.RevitPlugin.UI.Models
                     Parameter>(value, "name");
             }
         }
+
+        /// <summary>
+        /// One parameter of the type: the element's "name" attribute and its text.
+        /// </summary>
+        public class Parameter
+        {
+            [XmlAttribute("name")]
+            public string Name { get; set; }
+
+            [XmlText]
+            public string Value { get; set; }
+        }
     }
 }

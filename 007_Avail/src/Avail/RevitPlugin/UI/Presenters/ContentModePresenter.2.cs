@@ -34,9 +34,9 @@ namespace Avail.RevitPlugin.UI.Presenters
                 currentDocFamilyTypes = family.GetFamilySymbols();
             }
 
-            // On .NET 8, code page 1252 comes only from CodePagesEncodingProvider. The 'true'
-            // passed to the readers lets a byte order mark override it.
-            var enc = CodePagesEncodingProvider.Instance.GetEncoding(1252);
+            // On .NET Framework, code page 1252 is built in. The 'true' passed to the readers lets
+            // a byte order mark override it.
+            var enc = Encoding.GetEncoding(1252);
 
             var typeCatalogFile = Path.GetFileNameWithoutExtension(ViewModel.Filepath) + ".txt";
             var typeCatalogPath = Path.Combine(Path.GetDirectoryName(ViewModel.Filepath), typeCatalogFile);

@@ -17,8 +17,6 @@ using Avail.RevitPlugin.UI.Helpers;
 using Microsoft.Win32;
 using Avail.RevitPlugin.UI.Models;
 using Avail.RevitPlugin.UI.Events;
-using AVAIL.Elements.SDK.Enums;
-using Avail.RevitPlugin.Infrastructure;
 using static Avail.RevitPlugin.UI.Helpers.RevitApp;
 using AVAIL.Elements.SDK;
 using System.Xml;
@@ -148,7 +146,7 @@ namespace Avail.RevitPlugin.UI.Presenters
             // Sorting gives every type its values in the same alphabetical order.
             _parameterNames.Sort();
             var _countOfTypes = 0;
-            foreach (FamilyType _type in _manager.Types)
+            foreach (Autodesk.Revit.DB.FamilyType _type in _manager.Types)
             {
                 // Ends the whole method, not just this loop: the counter rises after each type, so
                 // types 0 to 100 (101 in all) are read and the rest are never listed.
@@ -171,7 +169,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                     {
                         var _parameter = _manager.get_Parameter(_parameterName);
 
-                        var _value = _type.GetParameterInformation(_parameter);
+                        var _value = GetParameterInformation(_type, _parameter);
                         // Parameters with no value for this type are skipped; empty strings are
                         // dropped later by BuildParameterItem.
                         if (_value == null)
@@ -249,7 +247,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                     continue;
                 }
 
-                var _value = _parameter.GetParameterInformation(document);
+                var _value = GetParameterInformation(_parameter, document);
 
                 if (string.IsNullOrEmpty(_value))
                 {
@@ -310,7 +308,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 }
 
                 // Empty values are not filtered here; BuildParameterItem drops them.
-                var _value = _parameter.GetParameterInformation(document);
+                var _value = GetParameterInformation(_parameter, document);
 
                 try
                 {
@@ -427,7 +425,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                     try
                     {
                         // If the preview fails, the type is still listed without an image.
-                        loadedImage = symbol.GetTypeImage();
+                        loadedImage = GetTypeImage(symbol);
                     }
                         catch (Exception ex)
                     {
@@ -563,7 +561,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             LOG.Debug("Listing fabrication parts for " + ViewModel.Filename);
 
-            var parts = ViewModel.Filepath.GetFabricationParts();
+            var parts = Fabrication.GetFabricationParts(ViewModel.Filepath);
 
             foreach (var part in parts)
             {
@@ -618,7 +616,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             try
             {
-                var config = application.GetValidFabricationConfiguration();
+                var config = Fabrication.GetValidFabricationConfiguration(application);
                 if (config == null)
                 {
                     return;
@@ -634,7 +632,7 @@ namespace Avail.RevitPlugin.UI.Presenters
 
                     if (!string.IsNullOrWhiteSpace(filePath))
                     {
-                        config.CopyFileToConfiguration(filePath);
+                        Fabrication.CopyFileToConfiguration(config, filePath);
                     }
                 }
             }

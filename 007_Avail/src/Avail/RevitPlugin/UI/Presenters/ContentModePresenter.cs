@@ -1,19 +1,11 @@
 using Autodesk.Revit.DB;
-using AVAIL.Elements.SDK.Extensions;
-using AVAIL.Elements.SDK.Functions;
-using Avail.Plugin.Infrastructure.Settings;
-using Avail.RevitPlugin.UI.Constants;
 using Avail.RevitPlugin.UI.Enums;
 using Avail.RevitPlugin.UI.Extensions;
 using Avail.RevitPlugin.UI.Helpers;
-using Avail.RevitPlugin.UI.Managers;
 using Avail.RevitPlugin.UI.Models;
-using Avail.RevitPlugin.UI.Settings;
 using Avail.RevitPlugin.UI.Utils;
 using Avail.RevitPlugin.UI.ViewModels;
 using Avail.RevitPlugin.UI.Views;
-using Avail.RevitPlugin.UI.Extras;
-using AVAIL.UI.Core.Converters;
 using AVAIL.UI.Core.Enums;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExtensibleStorage;
@@ -28,29 +20,13 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 
 using Autodesk.Revit.DB.Visual;
-using AVAIL.Elements.SDK.Models.Extensions;
 using AVAIL.UI.Core.Extensions;
 using Avail.RevitPlugin.UI.Services;
-using Avail.RevitPlugin.UI.Exports;
-using Avail.RevitPlugin.UI.Services.SafeRun;
 using Point = System.Drawing.Point;
 using Size = System.Drawing.Size;
 using Bitmap = System.Drawing.Bitmap;
-using Avail.RevitPlugin.UI.Models.Base;
-using Avail.RevitPlugin.UI.Utilities;
-using Avail.RevitPlugin.Data.Models.Tags;
-using Avail.RevitPlugin.UI.Services.SafeRun.Handlers;
-using AVAIL.Elements.SDK.Auth.Helpers;
 using Newtonsoft.Json;
-using Avail.Plugin.Infrastructure.Auth;
-using AVAIL.UI.Core.Events.ApplicationCenter;
-using Avail.RevitPlugin.UI.Services.ReportSystem;
 using Autodesk.Revit.DB.Plumbing;
-using Avail.RevitPlugin.UI.Presenters.Registry;
-using ProfileContext =
-  Avail.RevitPlugin.UI.Presenters.Evidence.ProfileLinkBuilder.ProfileContext;
-using ProfileStatus =
-  Avail.RevitPlugin.UI.Presenters.Evidence.ProfileLinkBuilder.ProfileStatus;
 
 namespace Avail.RevitPlugin.UI.Presenters
 {
@@ -139,7 +115,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         try
         {
           var add = false;
-          var type = iterator.Current as FamilyType;
+          var type = iterator.Current as Autodesk.Revit.DB.FamilyType;
 
           // Names that are empty after trimming fall through to the branch below, which takes only
           // a single-space name and only when it is the family's sole type; any other blank-named

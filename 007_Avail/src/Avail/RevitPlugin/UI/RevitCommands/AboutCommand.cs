@@ -27,7 +27,7 @@ namespace Avail.RevitPlugin.UI.RevitCommands
           ref string message,
           ElementSet elements)
         {
-            Application app = revit.Application.Application;
+            Autodesk.Revit.ApplicationServices.Application app = revit.Application.Application;
             FileVersionInfo fileInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
             string prodName = "AVAIL for Revit " + app.VersionNumber;
             string prodVersion = fileInfo.ProductVersion;

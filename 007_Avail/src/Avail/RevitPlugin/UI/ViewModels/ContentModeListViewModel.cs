@@ -14,7 +14,6 @@ using Autodesk.Revit.UI;
 using AVAIL.Infrastructure.Events;
 using Avail.RevitPlugin.UI.Controls;
 using Avail.RevitPlugin.UI.Enums;
-using Avail.RevitPlugin.UI.Exceptions;
 using Avail.RevitPlugin.UI.Extensions;
 using Avail.RevitPlugin.UI.Helpers;
 using Avail.RevitPlugin.UI.Presenters;
@@ -22,7 +21,7 @@ using Avail.RevitPlugin.UI.Properties;
 using Avail.RevitPlugin.UI.Views;
 using AVAIL.Infrastructure.Interfaces;
 using AVAIL.UI.Core.Controls;
-using AVAIL.UI.Core.Events.AvailEvents;
+using static AVAIL.UI.Core.Events.AvailEvents;
 using AVAIL.UI.Core.ViewModels;
 using Hydrogen.Net.Core.Models;
 
@@ -40,6 +39,7 @@ namespace Avail.RevitPlugin.UI.ViewModels
         private bool _isLocked;
         private bool _canBulkLoad;
         private bool _isViewingDetail;
+        private bool _isEmpty;
         private bool _isBusyLoadingContentView;
         private bool _showHarvestList;
         private ContentModePresenter _contentModePresenter;
@@ -147,6 +147,15 @@ namespace Avail.RevitPlugin.UI.ViewModels
         {
             get => _isViewingDetail;
             set => Set(ref _isViewingDetail, value, nameof(IsViewingDetail));
+        }
+
+        /// <summary>
+        /// No content is listed.
+        /// </summary>
+        public bool IsEmpty
+        {
+            get => _isEmpty;
+            set => Set(ref _isEmpty, value, nameof(IsEmpty));
         }
 
         public bool IsBusyLoadingContentView
@@ -468,7 +477,7 @@ namespace Avail.RevitPlugin.UI.ViewModels
                 // lookups match regardless of case. For example, "A\\B.RFA" becomes "A\\B.rfa".
                 primaryItemDto.Filepath = Path.ChangeExtension(primaryItemDto.Filepath, Path.GetExtension(primaryItemDto.Filepath).ToLowerInvariant());
 
-                if (string.IsNullOrEmpty(primaryItemDto.Filepath) || BasicFileInfo.IsValidURL(primaryItemDto.Filepath))
+                if (string.IsNullOrEmpty(primaryItemDto.Filepath) || Autodesk.Revit.DB.BasicFileInfo.IsValidURL(primaryItemDto.Filepath))
                 {
                     // The "Unable to access source file" error is published only when this
                     // missing-path harvest item is the sole group. In every case, entries with no

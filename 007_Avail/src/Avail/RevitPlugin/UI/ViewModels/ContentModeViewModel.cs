@@ -14,6 +14,7 @@ using System.Windows;
 using AVAIL.UI.Core.ViewModels;
 using Parameter = Hydrogen.Net.Core.Models.Parameter;
 using Location = Hydrogen.Net.Core.Models.Location;
+using RevitTagGenerator.Extensions;
 
 namespace Avail.RevitPlugin.UI.ViewModels
 {
@@ -136,6 +137,70 @@ namespace Avail.RevitPlugin.UI.ViewModels
         {
             get { return _canOpenFile; }
             set { Set(ref _canOpenFile, value); }
+        }
+
+        private Guid _id;
+        private string _title;
+        private IContent _content;
+        private bool _hasError;
+        private bool _isHarvestContent;
+        private bool _isSelected;
+
+        public Guid Id
+        {
+            get { return _id; }
+            set { Set(ref _id, value); }
+        }
+
+        public string Title
+        {
+            get { return _title; }
+            set { Set(ref _title, value); }
+        }
+
+        public IContent Content
+        {
+            get { return _content; }
+            set { Set(ref _content, value); }
+        }
+
+        public bool HasError
+        {
+            get { return _hasError; }
+            set { Set(ref _hasError, value); }
+        }
+
+        public bool IsHarvestContent
+        {
+            get { return _isHarvestContent; }
+            set { Set(ref _isHarvestContent, value); }
+        }
+
+        public bool IsSelected
+        {
+            get { return _isSelected; }
+            set { Set(ref _isSelected, value); }
+        }
+
+        public ILocation[] Locations { get; set; }
+
+        /// <summary>
+        /// The file path is a web address (http or https).
+        /// </summary>
+        public bool IsUrl => RevitApp.IsValidURL(Filepath);
+
+        /// <summary>
+        /// The file path is a path on disk or on the network rather than a web address.
+        /// </summary>
+        public bool IsFilePath => !string.IsNullOrEmpty(Filepath) && !IsUrl;
+
+        /// <summary>
+        /// A file path or a web address counts as accessible without checking it, as does a
+        /// dynamic path.
+        /// </summary>
+        public bool IsFilePathAccessible()
+        {
+            return IsFilePath || IsUrl || (Content != null && Content.IsDynamicPath);
         }
 
         public string Channel

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Avail.RevitPlugin.UI.Interfaces;
 using AVAIL.UI.Core.ViewModels;
+using Avail.RevitPlugin.UI.Enums;
 
 namespace Avail.RevitPlugin.UI.ViewModels
 {

@@ -10,6 +10,7 @@ using AVAIL.UI.Core;
 using AVAIL.UI.Core.Commands;
 using AVAIL.UI.Core.ViewModels;
 using System.Windows.Forms;
+using Avail.RevitPlugin.UI.Enums;
 
 namespace Avail.RevitPlugin.UI.ViewModels
 {
@@ -168,7 +169,7 @@ namespace Avail.RevitPlugin.UI.ViewModels
             _windowTitle = $"Instance Navigator: {ItemViewModel.ItemTitle}";
 
             if (ItemViewModel.Parent != null && !string.IsNullOrEmpty(ItemViewModel.Parent.ItemTitle)
-                && ItemViewModel.ItemListType == ItemListTypeEnum.Types)
+                && ItemViewModel.ItemListType == ItemListType.FamilyTypes)
             {
                 _windowTitle = $"{_windowTitle} ({ItemViewModel.Parent.ItemTitle})";
             }

@@ -18,7 +18,7 @@ using View = Autodesk.Revit.DB.View;
 
 namespace Avail.RevitPlugin.UI.ViewModels
 {
-    public class ItemListViewModel : ViewModelBase
+    public class ItemListViewModel : ViewModelBase, IEnumerable<ItemViewModel>
     {
         #region Fields
 
@@ -866,6 +866,36 @@ namespace Avail.RevitPlugin.UI.ViewModels
         public void Clear()
         {
             ListItems.Clear();
+        }
+
+        public void Add(ItemViewModel item)
+        {
+            ListItems.Add(item);
+        }
+
+        public bool Remove(ItemViewModel item)
+        {
+            return ListItems.Remove(item);
+        }
+
+        public bool Contains(ItemViewModel item)
+        {
+            return ListItems.Contains(item);
+        }
+
+        public List<ItemViewModel> ToList(Func<ItemViewModel, bool> predicate)
+        {
+            return ListItems.Where(predicate).ToList();
+        }
+
+        public IEnumerator<ItemViewModel> GetEnumerator()
+        {
+            return ListItems.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
 
         public void UnselectAll()

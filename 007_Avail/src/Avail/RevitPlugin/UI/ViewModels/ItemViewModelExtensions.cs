@@ -11,4 +11,17 @@ public static class ItemViewModelExtensions
     {
         return item.ItemType is ItemType.FamilyType or ItemType.CatalogFamilyType;
     }
+
+    public static bool IsSheetItem(this ItemViewModel item)
+    {
+        return item.ItemType == ItemType.Sheet;
+    }
+
+    /// <summary>
+    /// A drafting view, copied from the file as a template for detailing.
+    /// </summary>
+    public static bool IsTemplateItem(this ItemViewModel item)
+    {
+        return item.ItemType == ItemType.DraftingView;
+    }
 }

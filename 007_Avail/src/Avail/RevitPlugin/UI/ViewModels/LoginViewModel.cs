@@ -1,6 +1,7 @@
 namespace Avail.RevitPlugin.UI.ViewModels;
 
 using AVAIL.UI.Core.Helpers;
+using Avail.RevitPlugin.UI.Helpers;
 using AVAIL.UI.Core.ViewModels;
 using System.Windows.Input;
 

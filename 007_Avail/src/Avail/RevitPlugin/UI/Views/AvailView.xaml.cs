@@ -1,22 +1,15 @@
 using System.Windows;
 using System.Windows.Controls;
 using Avail.RevitPlugin.UI.Commands;
-using Avail.RevitPlugin.UI.Commands.PageCommands;
 using Avail.RevitPlugin.UI.ViewModels;
 using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.DockablePanes;
 using AVAIL.UI.Core;
-using AVAIL.UI.Core.Services;
 using KeyEventHandler = System.Windows.Input.KeyEventHandler;
 using AVAIL.UI.Core.Extensions;
 using Common.Logging;
-using AVAIL.UI.Core.Messaging;
-using AVAIL.UI.Core.Controls.Notification;
 using AVAIL.UI.Core.Helpers;
 using Avail.RevitPlugin.UI.Helpers;
-using Avail.Plugin.Infrastructure;
 
-using Error = Avail.RevitPlugin.UI.Helpers.Error;
 
 namespace Avail.RevitPlugin.UI.Views
 {

@@ -1,12 +1,9 @@
 using AVAIL.UI.Core;
 using AVAIL.Infrastructure.Events;
-using Avail.Plugin.Utils;
 using Avail.RevitPlugin.UI.Enums;
 using Avail.RevitPlugin.UI.Events;
-using Avail.RevitPlugin.UI.Factories;
 using Avail.RevitPlugin.UI.Helpers;
 using Avail.RevitPlugin.UI.ViewModels;
-using Avail.RevitPlugin.UI.ViewModels.Items;
 using System.Windows;
 using System.Windows.Controls;
 

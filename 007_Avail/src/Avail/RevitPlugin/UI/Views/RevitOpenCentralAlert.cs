@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using AVAIL.UI.Core.Controls;
 using System.Windows;
 using System.Windows.Controls;
+using Avail.RevitPlugin.UI.Enums;
 
 namespace Avail.RevitPlugin.UI.Views
 {

@@ -10,6 +10,7 @@ using AVAIL.UI.Core.Helpers;
 using AVAIL.UI.Core.Enums;
 using AVAIL.UI.Core.Extensions;
 using static System.Net.Mime.MediaTypeNames;
+using Avail.RevitPlugin.UI.Helpers;
 
 namespace Avail.RevitPlugin.UI.Controls
 {

@@ -1,12 +1,10 @@
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 using System.Windows;
-using Avail.Analytics.Core.Targets;
 using Avail.Plugin;
-using Avail.Plugin.Cloud.Domain;
 using AVAIL.Infrastructure.Events;
 using Avail.RevitPlugin.UI.Enums;
-using Avail.RevitPlugin.UI.Events.PriravioEvents;
+using Avail.RevitPlugin.UI.Events.AvailEvents;
 using Avail.RevitPlugin.UI.Extensions;
 using Avail.RevitPlugin.UI.Helpers;
 using Avail.RevitPlugin.UI.ViewModels;
@@ -20,6 +18,10 @@ using AVAIL.UI.Core;
 using AVAIL.UI.Core.Events;
 using AVAIL.UI.Core.ViewModels;
 using ApplicationType = Autodesk.Revit.DB.ApplicationType;
+using System.Threading.Tasks;
+using System;
+using System.IO;
+using System.Linq;
 
 // ReSharper disable FunctionComplexityOverflow
 // ReSharper disable CognitiveComplexity
@@ -48,7 +50,7 @@ public partial class ContentModePresenter : PresenterBase<ContentModeView, Conte
                             if(application.ActiveUIDocument.ActiveView.GetType() == typeof(ViewDrafting) 
                                && ViewModel.SelectedItem.ItemTitle == application.ActiveUIDocument.ActiveView.Name)
                             {
-                                var placedElements = application.ActiveUIDocument.Document.GetElementIds(application.ActiveUIDocument.ActiveView, applyFilter: true);
+                                var placedElements = application.ActiveUIDocument.Document.GetElementIds(application.ActiveUIDocument.ActiveView);
                                 if(placedElements.Any())
                                 {
                                     application.ActiveUIDocument.ShowElements(placedElements);
@@ -275,7 +277,7 @@ public partial class ContentModePresenter : PresenterBase<ContentModeView, Conte
         }
     }
         
-    private void EnableExperimentalHandler(PriravioEvents.EnableExperimentalEventArgs args)
+    private void EnableExperimentalHandler(AvailEvents.EnableExperimentalEventArgs args)
     {
         try
         {
@@ -310,7 +312,7 @@ public partial class ContentModePresenter : PresenterBase<ContentModeView, Conte
                 if (RevitApp.CurrentContentCount == 1 || ViewModel.CanNavigateBack)
                 {
                     View.mTabControl.Opacity = 0;
-                    if (ViewModel.PriravioParameters.ContainsKey("Display This"))
+                    if (ViewModel.AvailParameters.ContainsKey("Display This"))
                     {
                         SetDisplayThisItems();
                     }
@@ -327,7 +329,7 @@ public partial class ContentModePresenter : PresenterBase<ContentModeView, Conte
                         }
                     }
 
-                    if (ViewModel.PriravioParameters.ContainsKey("Autoselect"))
+                    if (ViewModel.AvailParameters.ContainsKey("Autoselect"))
                     {
                         AutoselectListItems();
                     }
@@ -397,11 +399,11 @@ public partial class ContentModePresenter : PresenterBase<ContentModeView, Conte
             _currentActiveView = application.ActiveUIDocument.ActiveView;
             // Set only around UpdateUI so other handlers can tell that changes come from this
             // load.
-            RevitApp.IsLoadingFromPriravio = true;
+            RevitApp.IsLoadingFromAvail = true;
                 
             UpdateUI(application, viewModel);
                 
-            RevitApp.IsLoadingFromPriravio = false;
+            RevitApp.IsLoadingFromAvail = false;
             timer.Stop();
             if (ViewModel.IsRevitContent)
             {
@@ -460,7 +462,7 @@ public partial class ContentModePresenter : PresenterBase<ContentModeView, Conte
 
         ViewModel.IsLoadingTabs = true;
         // The tabs stay flagged as loading until the subscribers to this event have run.
-        EventAggregator.GetEvent<PriravioEvents.UIUpdated>().Publish();
+        EventAggregator.GetEvent<AvailEvents.UIUpdated>().Publish();
     }
     
     private void InitializeViewModel(UIApplication application)

@@ -7,11 +7,9 @@ using AVAIL.UI.Core.Events;
 using Avail.RevitPlugin.UI.Enums;
 using Avail.RevitPlugin.UI.Extensions;
 using Avail.RevitPlugin.UI.Views;
-using Avail.RevitPlugin.UI.Entities;
 using Avail.RevitPlugin.UI.Handlers;
 using Avail.RevitPlugin.UI.Helpers;
 using Avail.RevitPlugin.UI.Interfaces;
-using Avail.RevitPlugin.UI.Models.Metadata;
 using Avail.RevitPlugin.UI.Utils;
 using Avail.RevitPlugin.UI.ViewModels;
 using Autodesk.Revit.DB;
@@ -24,11 +22,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Xml.Serialization;
-using Avail.Plugin.Interfaces;
-using Avail.Plugin.UserData;
 using AVAIL.UI.Core.Presenters;
-using Avail.RevitPlugin.UI.Utils.Telemetry;
-using Avail.RevitPlugin.UI.Models.Statistics;
 using File = System.IO.File;
 
 namespace Avail.RevitPlugin.UI.Presenters
@@ -42,7 +36,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             try
             {
-                RevitApp.IsLoadingFromPriravio = true;
+                RevitApp.IsLoadingFromAvail = true;
                 LOG.Debug($"Start {ViewModel.Filepath}");
                 ViewModel.IsBusy = true;
 
@@ -145,7 +139,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                             ViewModel.CanOpenFile = true;
                             LOG.Debug("Upgraded Family");
                             ViewModel.IsLoadingTabs = true;
-                            EventAggregator.GetEvent<PriravioEvents.UIUpdated>().Publish();
+                            EventAggregator.GetEvent<AvailEvents.UIUpdated>().Publish();
                         }
                         else if (ViewModel.FileType == RevitFileType.Project || ViewModel.FileType == RevitFileType.ProjectTemplate)
                         {
@@ -201,7 +195,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                         ViewModel.SelectedTabIndex = 0;
                         LOG.Debug("Upgraded Project");
                         ViewModel.IsLoadingTabs = true;
-                        EventAggregator.GetEvent<PriravioEvents.UIUpdated>().Publish();
+                        EventAggregator.GetEvent<AvailEvents.UIUpdated>().Publish();
                     }
                     catch (Autodesk.Revit.Exceptions.OperationCanceledException)
                     {
@@ -234,7 +228,7 @@ namespace Avail.RevitPlugin.UI.Presenters
             {
                 // Reset in finally so the flag never stays set after a failed or cancelled
                 // upgrade.
-                RevitApp.IsLoadingFromPriravio = false;
+                RevitApp.IsLoadingFromAvail = false;
             }
         }
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Avail.Infrastructure.Helpers;
 using Avail.RevitPlugin.UI.Enums;
 using Avail.RevitPlugin.UI.Extensions;
 using Avail.RevitPlugin.UI.Handlers;
@@ -64,14 +63,14 @@ namespace Avail.RevitPlugin.UI.Presenters
                 // A legend whose name already exists in the active document is copied only if the
                 // user agrees in the name-match alert. A false answer skips it and reports it as
                 // skipped.
-                if (existingLegend != null && !doc.AlertViewMatchesByName(legendView, false))
+                if (existingLegend != null && !RevitService.AlertViewMatchesByName(doc, legendView, false))
                 {
                     // Skip legend user disabled
                     pdv?.ProgressSubProcess("Skipped " + existingLegend.Name);
                     continue;
                 }
 
-                IList<ElementId> result = _fromDocument.DuplicateLegend(legendView, doc, copyViewType: true, useTemplate: false);
+                var result = DuplicateViewUtils.DuplicateLegend(_fromDocument, legendView, doc, true);
 
                 if (result.Count > 0)
                 {
@@ -174,7 +173,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                     foreach (var matchingView in viewsToKeep)
                     {
                         var template = draftingViews.FirstOrDefault(x => x.Name == matchingView.Name);
-                        bool result = doc.AlertViewMatchesByName(template, false);
+                        bool result = RevitService.AlertViewMatchesByName(doc, template, false);
                         if (result)
                         {
                             allViewsToCopy.Add(template);
@@ -197,7 +196,7 @@ namespace Avail.RevitPlugin.UI.Presenters
 
                 // copiedIds maps each source view id to the id of its copy in the active document.
                 // Items not in the map keep their previous status.
-                var copiedIds = _fromDocument.DuplicateDraftingViews(allViewsToCopy, doc, overwrite_SAME_name: false);
+                var copiedIds = DuplicateViewUtils.DuplicateDraftingViews(_fromDocument, allViewsToCopy, doc);
                 if (copiedIds.Any())
                 {
                     foreach (var item in listItems)
@@ -216,7 +215,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                     //Track Each View copy
                     foreach (var view in draftingViews)
                     {
-                        Track("Drafting Views", "Load", view.Name, count: 1);
+                        Track("Drafting Views", "Load", view.Name, value: 1);
                     }
                 }
             }
@@ -247,7 +246,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                         foreach (var matchingView in viewsToKeep)
                         {
                             var template = draftingViews.FirstOrDefault(x => x.Name == matchingView.Name);
-                            bool result = doc.AlertViewMatchesByName(template, false);
+                            bool result = RevitService.AlertViewMatchesByName(doc, template, false);
                             if (result)
                             {
                                 allViewsToCopy.Add(template);
@@ -264,13 +263,13 @@ namespace Avail.RevitPlugin.UI.Presenters
                         return;
                     }
 
-                    _fromDocument.DuplicateDraftingViews(allViewsToCopy, doc, overwrite_SAME_name: false);
+                    DuplicateViewUtils.DuplicateDraftingViews(_fromDocument, allViewsToCopy, doc);
                 }
                   
                 //Track Each View copy
                 foreach (var view in draftingViews)
                 {
-                    Track("Drafting Views", "Load", view.Name, count: 1);
+                    Track("Drafting Views", "Load", view.Name, value: 1);
                 }
             }
         }
@@ -294,7 +293,7 @@ namespace Avail.RevitPlugin.UI.Presenters
 
                 List<ItemViewModel> listItems = ViewModel.GetSelectedItemTypeList();
 
-                foreach (var sheetItem in listItems.Where(x => x.IsSheetItem))
+                foreach (var sheetItem in listItems.Where(x => x.IsSheetItem()))
                 {
                     // A sheet counts as present only when both its number and its name match the
                     // list item.
@@ -328,12 +327,12 @@ namespace Avail.RevitPlugin.UI.Presenters
                     }
                 }
 
-                foreach (var tempItem in listItems.Where(x => x.IsTemplateItem))
+                foreach (var tempItem in listItems.Where(x => x.IsTemplateItem()))
                 {
                     View draftingView = _fromDocument.GetDraftingView(x => x.Name == tempItem.ItemTitle);
                     if (draftingView != null)
                     {
-                        var viewIdCollection = _fromDocument.GetViewIdCollection(new List<View>() { draftingView });
+                        var viewIdCollection = DuplicateViewUtils.GetViewIdCollection(_fromDocument, new List<View>() { draftingView });
                         List<ItemViewModel> viewItems = new List<ItemViewModel>();
                         // The drafting view's own id is excluded, so viewItems holds only the
                         // other ids in the collection.

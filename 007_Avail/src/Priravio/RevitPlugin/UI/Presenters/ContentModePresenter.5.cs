@@ -3,10 +3,9 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using AVAIL.Infrastructure.Events;
-using Avail.RevitPlugin.UI.Commands.ContentModeListCommands;
-using Avail.RevitPlugin.UI.Commands.TemplateListCommands;
+using static Avail.RevitPlugin.UI.Commands.ContentModeCommands;
 using Avail.RevitPlugin.UI.Enums;
-using Avail.RevitPlugin.UI.Events.PriravioEvents;
+using Avail.RevitPlugin.UI.Events.AvailEvents;
 using Avail.RevitPlugin.UI.Extensions;
 using Avail.RevitPlugin.UI.Handlers;
 using Avail.RevitPlugin.UI.Helpers;
@@ -14,7 +13,6 @@ using Avail.RevitPlugin.UI.Properties;
 using Avail.RevitPlugin.UI.Utils;
 using Avail.RevitPlugin.UI.ViewModels;
 using Avail.RevitPlugin.UI.Views;
-using Avail.RevitPlugin.UI.Warnings;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -219,7 +217,7 @@ public partial class ContentModePresenter : PresenterBase<ContentModeView, Conte
 
         var listItems = new List<ItemViewModel>();
 
-        foreach (var item in ViewModel.Schedules.SelectedListItems)
+        foreach (ItemViewModel item in ViewModel.Schedules.SelectedListItems)
         {
             listItems.Add(item);
         }

@@ -15,9 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Threading;
-using AsyncCommand = Avail.RevitPlugin.UI.Commands.AsyncCommand;
 using Document = Autodesk.Revit.DB.Document;
-using UIThread = Avail.RevitPlugin.UI.Events.UIThread;
 
 namespace Avail.RevitPlugin.UI.Presenters
 {

@@ -10,7 +10,6 @@ using Avail.RevitPlugin.UI.ViewModels;
 using Autodesk.Revit.DB;
 using Avail.RevitPlugin.UI.Extensions;
 using AVAIL.UI.Core.Extensions;
-using Avail.RevitPlugin.UI.Exceptions;
 using Avail.RevitPlugin.UI.Handlers;
 using Avail.RevitPlugin.UI.Helpers;
 using Avail.RevitPlugin.UI.Interfaces;
@@ -86,7 +85,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 }
                 catch (Exception ex)
                 {
-                    LOG.Error($"{nameof(ExportImage)}(): Failed to export view as image - view: {listItem.ItemTitle} - ERROR ", ex);
+                    LOG.Error($"{nameof(OnExportImage)}(): Failed to export view as image - view: {listItem.ItemTitle} - ERROR ", ex);
                 }
 
                 try
@@ -117,7 +116,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 }
                 catch (Exception ex)
                 {
-                    LOG.Error($"{nameof(ExportImage)}(): Failed to rename image file from view: {listItem.ItemTitle} - ERROR ", ex);
+                    LOG.Error($"{nameof(OnExportImage)}(): Failed to rename image file from view: {listItem.ItemTitle} - ERROR ", ex);
                 }
 
                 // The transaction exists only so the schedule background can be changed for the
@@ -698,7 +697,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 }
                 else if (_selectedDragItem.ItemType == ItemType.Material)
                 {
-                    LoadMaterials(application, submitDeferredRequest: true);
+                    LoadMaterials(application);
                 }
                 else
                 {
@@ -729,7 +728,7 @@ namespace Avail.RevitPlugin.UI.Presenters
             try
             {
                 SetBusy();
-                LoadMaterials(application, submitDeferredRequest: true);
+                LoadMaterials(application);
             }
             catch (Exception ex)
             {

@@ -7,6 +7,7 @@ using Avail.RevitPlugin.UI.Helpers;
 using Avail.RevitPlugin.UI.Views;
 using Avail.RevitPlugin.UI.ViewModels;
 using Document = Autodesk.Revit.DB.Document;
+using ByteSizeLib;
 
 namespace Avail.RevitPlugin.UI.Presenters
 {
@@ -79,13 +80,13 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             // The shared flag and the view model's busy state are always set together; SetNotBusy
             // clears both.
-            Helpers.RevitApp.IsLoadingFromPriravio = true;
+            Helpers.RevitApp.IsLoadingFromAvail = true;
             ViewModel.IsBusy = true;
         }
 
         private void SetNotBusy()
         {
-            Helpers.RevitApp.IsLoadingFromPriravio = false;
+            Helpers.RevitApp.IsLoadingFromAvail = false;
             ViewModel.IsBusy = false;
         }
     }

@@ -20,6 +20,7 @@ using ExternalEvent = Autodesk.Revit.UI.ExternalEvent;
 using Family = Autodesk.Revit.DB.Family;
 using ICommand = System.Windows.Input.ICommand;
 using View = Autodesk.Revit.DB.View;
+using IPluginService = Avail.RevitPlugin.UI.Interfaces.IPluginService;
 
 #endregion
 
@@ -478,24 +479,24 @@ namespace Avail.RevitPlugin.UI.Presenters
             {
                 // Listens to the UI updated event
                 EventAggregator
-                    .GetEvent<AVAIL.UI.Core.Events.PriravioEvents.UIUpdated>()
+                    .GetEvent<AVAIL.UI.Core.Events.AvailEvents.UIUpdated>()
                     .Subscribe(UIUpdated);
 
                 // Listens to experimental toggle
                 EventAggregator
-                    .GetEvent<AVAIL.UI.Core.Events.PriravioEvents.EnableExperimentalEvent>()
+                    .GetEvent<AVAIL.UI.Core.Events.AvailEvents.EnableExperimentalEvent>()
                     .Subscribe(EnableExperimentalHandler);
 
                 // Listens to an event to update UI
-                EventAggregator.GetEvent<PriravioEvents.LoadItem>()
+                EventAggregator.GetEvent<Events.AvailEvents.LoadItem>()
                     .Subscribe(UpdateUIEventHandler);
 
                 // Listens to an event to refresh the current UI
-                EventAggregator.GetEvent<PriravioEvents.RefreshItem>()
+                EventAggregator.GetEvent<Events.AvailEvents.RefreshItem>()
                     .Subscribe(Refresh);
 
                 // Listens to an event to refresh the thumbnails
-                EventAggregator.GetEvent<PriravioEvents.RefreshThumbnails>()
+                EventAggregator.GetEvent<Events.AvailEvents.RefreshThumbnails>()
                     .Subscribe(UpdateThumbnailsEventHandler, ThreadOption.UIThread);
 
 

@@ -17,7 +17,7 @@ using Avail.RevitPlugin.UI.ViewModels;
 
 using Hydrogen.Net.Core.Models;
 using Newtonsoft.Json;
-using PriravioEvents = Avail.RevitPlugin.UI.Events.PriravioEvents;
+using PriravioEvents = Avail.RevitPlugin.UI.Events.AvailEvents;
 
 namespace Avail.RevitPlugin.UI.Presenters
 {
@@ -58,19 +58,19 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             // Each command is kept in a field so UnregisterCommands can remove the same instance
             // later.
-            PriravioCommands.LoadItemsCommand.Register(_loadItemsCommand =
+            AvailCommands.LoadItemsCommand.Register(_loadItemsCommand =
                 new CommandingExternalEvent(OnLoadItems, CanExecute));
-            PriravioCommands.OpenItemCommand.Register(_openItemCommand =
+            AvailCommands.OpenItemCommand.Register(_openItemCommand =
                 new CommandingExternalEvent(OnOpenItem, CanExecute));
-            PriravioCommands.NewProjectCommand.Register(_newProjectCommand =
+            AvailCommands.NewProjectCommand.Register(_newProjectCommand =
                 new CommandingExternalEvent(OnNewProject, CanCreateNewProject));
         }
 
         public override void UnregisterCommands()
         {
-            PriravioCommands.LoadItemsCommand.Unregister(_loadItemsCommand);
-            PriravioCommands.OpenItemCommand.Unregister(_openItemCommand);
-            PriravioCommands.NewProjectCommand.Unregister(_newProjectCommand);
+            AvailCommands.LoadItemsCommand.Unregister(_loadItemsCommand);
+            AvailCommands.OpenItemCommand.Unregister(_openItemCommand);
+            AvailCommands.NewProjectCommand.Unregister(_newProjectCommand);
         }
 
         public override void OnInitialize()
@@ -122,7 +122,7 @@ namespace Avail.RevitPlugin.UI.Presenters
 
             // Only the first list item decides; a new project is allowed only from a project or
             // family template that carries no list item message.
-            var listItem = ViewModel.PriravioListItems.FirstOrDefault();
+            var listItem = ViewModel.AvailListItems.FirstOrDefault();
 
             if (listItem is not null)
             {
@@ -203,7 +203,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             // Only bulk-loadable items are taken, ordered by file name; the query is re-evaluated
             // by Any, Count and the load call.
-            var toLoadItems = _contentModeListPresenter.ViewModel.PriravioListItems
+            var toLoadItems = _contentModeListPresenter.ViewModel.AvailListItems
                 .Where(i => i.CanBulkLoad)
                 .OrderBy(o => o.Filename);
 
@@ -250,7 +250,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         /// </summary>
         private void OpenItem(UIApplication application)
         {
-            var item = ViewModel.PriravioListItems.FirstOrDefault();
+            var item = ViewModel.AvailListItems.FirstOrDefault();
             if (item != null)
             {
                 // Selection is refreshed before the window is shown so the edit panel buttons
@@ -280,7 +280,7 @@ namespace Avail.RevitPlugin.UI.Presenters
 
         private void NewProject(UIApplication application)
         {
-            var item = ViewModel.PriravioListItems.FirstOrDefault();
+            var item = ViewModel.AvailListItems.FirstOrDefault();
 
             if (item != null && item.CanOpenFile)
             {

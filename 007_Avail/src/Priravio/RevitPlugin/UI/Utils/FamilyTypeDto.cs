@@ -1,4 +1,5 @@
 using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Enums;
 
 namespace Avail.RevitPlugin.UI.Utils
 {

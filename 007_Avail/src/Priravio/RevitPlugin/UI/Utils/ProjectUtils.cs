@@ -1,18 +1,19 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using AVAIL.Infrastructure.Events;
-using Avail.RevitPlugin.UI.Commands.ContentCommands;
-using Avail.RevitPlugin.UI.Commands.ContentModeListCommands;
+using static Avail.RevitPlugin.UI.Commands.ContentModeCommands;
 using Avail.RevitPlugin.UI.Helpers;
 using Avail.RevitPlugin.UI.Models;
 using Avail.RevitPlugin.UI.Views;
-using AVAIL.UI.Core.Events.PriravioEvents;
+using static AVAIL.UI.Core.Events.AvailEvents;
 using Common.Logging;
 using Hydrogen.Net.Core.Models;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using ErrorEventArgs = AVAIL.UI.Core.Events.PriravioEvents.ErrorEventArgs;
+using ErrorEventArgs = AVAIL.UI.Core.Events.AvailEvents.ErrorEventArgs;
+using PluginContentDTO = Hydrogen.Net.Core.Models.PluginContentDTO;
+using Avail.RevitPlugin.UI.Enums;
 
 namespace Avail.RevitPlugin.UI.Utils
 {

@@ -1,5 +1,4 @@
 using AVAIL.UI.Core.Commands;
-using AVAIL.UI.Core.MVVM;
 using AVAIL.UI.Core.Windows32;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Macros;

@@ -11,6 +11,8 @@ namespace AVAIL.UI.Core.Enums
         Icon,
         LargeIcon,
         CardView,
-        ListView
+        ListView,
+        IconMedium,
+        Normal
     }
 }

@@ -37,6 +37,38 @@ namespace AVAIL.UI.Core.Extensions
         }
 
         /// <summary>
+        /// A BitmapImage is returned as it is; any other bitmap source becomes a frozen WPF image
+        /// (PNG-encoded in memory). Null for null or for a source that is not a bitmap.
+        /// </summary>
+        public static BitmapImage ToBitmapImage(this System.Windows.Media.ImageSource imageSource)
+        {
+            if (imageSource is BitmapImage bitmapImage)
+            {
+                return bitmapImage;
+            }
+            if (!(imageSource is BitmapSource bitmapSource))
+            {
+                return null;
+            }
+
+            var encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(bitmapSource));
+            using (var stream = new MemoryStream())
+            {
+                encoder.Save(stream);
+                stream.Position = 0;
+
+                var image = new BitmapImage();
+                image.BeginInit();
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.StreamSource = stream;
+                image.EndInit();
+                image.Freeze();
+                return image;
+            }
+        }
+
+        /// <summary>
         /// The text of the value's [Description] attribute, or its name when it has none.
         /// </summary>
         public static string ToDescription(this Enum value)

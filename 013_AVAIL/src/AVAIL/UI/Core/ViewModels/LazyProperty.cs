@@ -38,6 +38,10 @@ namespace AVAIL.UI.Core.ViewModels
                 StartLoading();
                 return _value;
             }
+            set
+            {
+                SetLoaded(value);
+            }
         }
 
         public void CancelLoading()
@@ -86,11 +90,16 @@ namespace AVAIL.UI.Core.ViewModels
                 {
                     return;
                 }
-                _value = t.Result;
-                IsLoaded = true;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value)));
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsLoaded)));
+                SetLoaded(t.Result);
             }, TaskScheduler.Default);
+        }
+
+        private void SetLoaded(T value)
+        {
+            _value = value;
+            IsLoaded = true;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value)));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsLoaded)));
         }
     }
 }

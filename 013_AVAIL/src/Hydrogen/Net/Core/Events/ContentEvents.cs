@@ -231,6 +231,12 @@ namespace Hydrogen.Net.Core.Events
             /// The downloaded file's path.
             /// </summary>
             public string File { get; set; }
+
+            /// <summary>
+            /// Preview images made from the downloaded file, when the download produced any.
+            /// </summary>
+            public string SmallPreview { get; set; }
+            public string LargePreview { get; set; }
         }
 
         public enum DownloadStatus

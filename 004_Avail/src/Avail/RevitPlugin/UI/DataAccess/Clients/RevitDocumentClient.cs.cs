@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AVAIL.Elements.Models;
 using AVAIL.Elements.SDK;
-using AVAIL.RevitPlugin.UI.Models;
 using Autodesk.Revit.DB;
 using Avail.RevitPlugin.UI.Extensions;
 using Avail.RevitPlugin.UI.Helpers;

@@ -1,0 +1,8 @@
+namespace Avail.RevitPlugin.UI.Enums
+{
+    public enum BrowserMode
+    {
+        ProjectMode,
+        ContentMode
+    }
+}

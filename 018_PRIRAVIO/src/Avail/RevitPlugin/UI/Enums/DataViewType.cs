@@ -1,0 +1,13 @@
+namespace Avail.RevitPlugin.UI.Enums
+{
+    public enum DataViewType
+    {
+        SingleFamily,
+        MultipleFamilies,
+        SingleProject,
+        ProjectTemplate,
+        FamilyTemplate,
+        Bulk,
+        GooBook
+    }
+}

@@ -1,0 +1,8 @@
+namespace Avail.RevitPlugin.UI.Enums
+{
+    public enum FamilyTypeFormat
+    {
+        Embedded,
+        TypeCatlog
+    }
+}

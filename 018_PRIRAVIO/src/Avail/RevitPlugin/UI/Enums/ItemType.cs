@@ -1,0 +1,30 @@
+namespace Avail.RevitPlugin.UI.Enums
+{
+    public enum ItemType
+    {
+        Family,
+        FamilyType,
+        FamilyInstance,
+        ProjectFamily,
+        RevitFamily,
+        NestedFamily,
+        NestedFamilyType,
+        CatalogFamilyType,
+        SystemFamily,
+        View,
+        ViewTemplate,
+        Sheet,
+        Schedule,
+        Legend,
+        DraftingView,
+        Group,
+        GroupInstance,
+        Assembly,
+        Links,
+        Material,
+        Parameter,
+        Rendering,
+        FabricationPart,
+        RecentlyViewed
+    }
+}

@@ -1,0 +1,7 @@
+namespace Avail.RevitPlugin.UI.ViewModels
+{
+    public enum CurrentOption
+    {
+        SelectedFile
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Linq;
+using Avail.RevitPlugin.UI.DataAccess;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Services;
+using Hydrogen.Net.Core.Events;
+using Hydrogen.Net.Core.Models.Analytics;
+using Xunit;
+
+namespace Avail.Tests.Plugin
+{
+    /// <summary>
+    /// AddPriravioUI is not run here: it names the presenters, whose views are WPF types.
+    /// </summary>
+    public class PluginServicesTests
+    {
+        [Fact]
+        public void PluginAnalyticsMarksActivitiesWithTheHostVersion()
+        {
+            var analytics = new PluginAnalyticsService { VersionYear = "2025" };
+            analytics.ManualInit("tracking", Guid.NewGuid());
+            Assert.True(analytics.IsAvailInitialized);
+
+            var activity = new PluginEventActivity("Drag", "Families", "Door", 1) { SourceMode = "Navigation Mode" };
+            analytics.PluginTrack(activity, true);
+            Assert.Equal("AVAIL for Revit 2025", activity.SourceApplication);
+
+            analytics.OnShutdown(new ApplicationExitingEventArgs());
+            Assert.False(analytics.IsAvailInitialized);
+        }
+
+        [Fact]
+        public void RecentViewsKeepTheLastTenPerProjectNewestFirstAcrossSessions()
+        {
+            RevitApp.RevitVersion = 9000 + new Random().Next(999);
+            var project = Guid.NewGuid().ToString();
+            var manager = new RecentViewsManager();
+            for (var i = 0; i < 12; i++)
+            {
+                manager.UpdateRecentView(project, "view-" + i);
+            }
+
+            manager.UpdateRecentView(project, "view-5");
+
+            var views = new RecentViewsManager().GetRecentViews(project).Select(x => x.UniqueId).ToList();
+            Assert.Equal(10, views.Count);
+            Assert.Equal("view-5", views[0]);
+            Assert.Equal("view-11", views[1]);
+            Assert.DoesNotContain("view-0", views);
+            Assert.Empty(manager.GetRecentViews(Guid.NewGuid().ToString()));
+
+            Directory.Delete(AVAIL.Infrastructure.Utility.Environment.AvailAppData("AVAIL.Revit", RevitApp.RevitVersion.ToString()), true);
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Models;
+using Avail.RevitPlugin.UI.Services;
+using Autodesk.Revit.DB;
+using Category = Autodesk.Revit.DB.Category;
+using Xunit;
+
+namespace Avail.Tests.Plugin
+{
+    /// <summary>
+    /// The project id the plug-in keeps for each document, and the navigator's element search.
+    /// </summary>
+    public class ProjectDataTests
+    {
+        [Fact]
+        public void ProjectIdIsTheDocumentsOwnUnlessItIsADetachedCopy()
+        {
+            var document = new Document { Title = "Tower", PathName = @"C:\work\Tower.rvt" };
+            Assert.True(RevitProjectStorage.Get(document, "AVAIL", out var id));
+            Assert.Equal(document.CreationGUID, id);
+
+            // A detached copy is known by its central model's path, the same for every copy.
+            var central = ModelPathUtils.ConvertUserVisiblePathToModelPath(@"\\server\models\Tower.rvt");
+            var firstCopy = new Document { Title = "Tower_detached", PathName = @"C:\a\Tower_detached.rvt", IsDetached = true, CentralModelPath = central };
+            var secondCopy = new Document { Title = "Tower_detached", PathName = @"C:\b\Tower_detached.rvt", IsDetached = true, CentralModelPath = central };
+            Assert.True(RevitProjectStorage.Get(firstCopy, "AVAIL", out var firstId));
+            Assert.True(RevitProjectStorage.Get(secondCopy, "AVAIL", out var secondId));
+            Assert.Equal(firstId, secondId);
+            Assert.NotEqual(Guid.Empty, firstId);
+            Assert.NotEqual(firstCopy.CreationGUID, firstId);
+        }
+
+        [Fact]
+        public void SearchByCategoryFindsTheElementsOfThatCategory()
+        {
+            var document = new Document();
+            var wall = document.AddElement(new Element { Name = "Wall 1", Category = new Category(BuiltInCategory.OST_Walls) });
+            document.AddElement(new Element { Name = "Floor 1", Category = new Category(BuiltInCategory.OST_Floors) });
+
+            var found = RevitService.Search(document, new List<IRevitParameter>
+            {
+                new QueryableParameter(0, "Category", "Walls", new ElementCategoryFilter(BuiltInCategory.OST_Walls))
+            });
+
+            Assert.Equal(new[] { wall.Id }, found.ToList());
+            // Without a filter nothing is searched.
+            Assert.Empty(RevitService.Search(document, new List<IRevitParameter>()));
+        }
+    }
+}
