@@ -2,7 +2,7 @@ using System;
 using System.Configuration;
 using System.Linq;
 using AVAIL.Infrastructure;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using System.IO;
 using System.Windows;
@@ -13,9 +13,7 @@ using AVAIL.Infrastructure.Interfaces;
 using System.Reflection;
 using Avail.UI.Presenters;
 using Microsoft.Extensions.DependencyInjection;
-using Avail.UI.Templates.Factories;
 using AVAIL.Infrastructure.Modularity;
-using Avail.UI.Templates.ModelToViewModel;
 
 namespace Avail
 {

@@ -74,17 +74,8 @@ namespace Avail.Tests.Addins
         private Runner StartAddins(string addinAssembly)
         {
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, addinAssembly), Path.Combine(mFolder, "addins", "ArchVision", addinAssembly));
-            var config = Path.Combine(mFolder, "avail.config");
-            File.WriteAllText(config,
-                "<configuration><appSettings>" +
-                $"<add key=\"AddinLocation\" value=\"{Path.Combine(mFolder, "addins")}\" />" +
-                "</appSettings></configuration>");
-            mDomain = AppDomain.CreateDomain("addins", null, new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = config
-            });
-            var runner = (Runner)mDomain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
+            mDomain = ConfiguredDomain.WithAppSettings("addins", mFolder, ("AddinLocation", Path.Combine(mFolder, "addins")));
+            var runner = mDomain.CreateInstance<Runner>();
             runner.Start();
             return runner;
         }

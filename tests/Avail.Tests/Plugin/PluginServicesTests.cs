@@ -13,6 +13,7 @@ namespace Avail.Tests.Plugin
     /// <summary>
     /// AddPriravioUI is not run here: it names the presenters, whose views are WPF types.
     /// </summary>
+    [Collection(ServicesAuth.AnalyticsLogCollection.Name)]
     public class PluginServicesTests
     {
         [Fact]
@@ -33,24 +34,52 @@ namespace Avail.Tests.Plugin
         [Fact]
         public void RecentViewsKeepTheLastTenPerProjectNewestFirstAcrossSessions()
         {
-            RevitApp.RevitVersion = 9000 + new Random().Next(999);
-            var project = Guid.NewGuid().ToString();
-            var manager = new RecentViewsManager();
-            for (var i = 0; i < 12; i++)
+            // RevitApp's static state names the plug-in's view models, whose WPF fields Mono loads
+            // or not depending on what ran before: a fresh domain gives every run the same start.
+            var domain = ConfiguredDomain.Create("recent-views");
+            try
             {
-                manager.UpdateRecentView(project, "view-" + i);
+                var recentViews = domain.CreateInstance<RecentViews>();
+                var views = recentViews.Record();
+
+                Assert.Equal(10, views.Length);
+                Assert.Equal("view-5", views[0]);
+                Assert.Equal("view-11", views[1]);
+                Assert.DoesNotContain("view-0", views);
+                Assert.Empty(recentViews.Read(Guid.NewGuid().ToString()));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        public class RecentViews : MarshalByRefObject
+        {
+            /// <summary>
+            /// Records twelve views and one again in one session, and reads them back in another.
+            /// </summary>
+            public string[] Record()
+            {
+                RevitApp.RevitVersion = 9000 + new Random().Next(999);
+                var project = Guid.NewGuid().ToString();
+                var manager = new RecentViewsManager();
+                for (var i = 0; i < 12; i++)
+                {
+                    manager.UpdateRecentView(project, "view-" + i);
+                }
+
+                manager.UpdateRecentView(project, "view-5");
+
+                var views = Read(project);
+                Directory.Delete(AVAIL.Infrastructure.Utility.Environment.AvailAppData("AVAIL.Revit", RevitApp.RevitVersion.ToString()), true);
+                return views;
             }
 
-            manager.UpdateRecentView(project, "view-5");
-
-            var views = new RecentViewsManager().GetRecentViews(project).Select(x => x.UniqueId).ToList();
-            Assert.Equal(10, views.Count);
-            Assert.Equal("view-5", views[0]);
-            Assert.Equal("view-11", views[1]);
-            Assert.DoesNotContain("view-0", views);
-            Assert.Empty(manager.GetRecentViews(Guid.NewGuid().ToString()));
-
-            Directory.Delete(AVAIL.Infrastructure.Utility.Environment.AvailAppData("AVAIL.Revit", RevitApp.RevitVersion.ToString()), true);
+            public string[] Read(string project)
+            {
+                return new RecentViewsManager().GetRecentViews(project).Select(x => x.UniqueId).ToArray();
+            }
         }
     }
 }

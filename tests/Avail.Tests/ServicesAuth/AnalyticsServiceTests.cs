@@ -8,13 +8,36 @@ using Xunit;
 
 namespace Avail.Tests.ServicesAuth
 {
+    /// <summary>
+    /// The analytics logger is bound to the adapter in place when an analytics service is first
+    /// used, so every test that makes one runs in this collection, after its fixture has put one
+    /// capturing adapter in place.
+    /// </summary>
+    [CollectionDefinition(Name)]
+    public class AnalyticsLogCollection : ICollectionFixture<AnalyticsLog>
+    {
+        public const string Name = "Analytics log";
+    }
+
+    public class AnalyticsLog
+    {
+        public AnalyticsLog()
+        {
+            LogManager.Adapter = Capture;
+        }
+
+        public CapturingLoggerFactoryAdapter Capture { get; } = new CapturingLoggerFactoryAdapter();
+    }
+
+    [Collection(AnalyticsLogCollection.Name)]
     public class AnalyticsServiceTests
     {
-        /// <summary>
-        /// The service's logger is bound to the adapter in place when the service is first used,
-        /// so one capturing adapter serves every test here.
-        /// </summary>
-        private static readonly CapturingLoggerFactoryAdapter CAPTURE = Capture();
+        private readonly CapturingLoggerFactoryAdapter mCapture;
+
+        public AnalyticsServiceTests(AnalyticsLog log)
+        {
+            mCapture = log.Capture;
+        }
 
         [Fact]
         public void ActivityIsWrittenToTheAnalyticsLog()
@@ -44,22 +67,15 @@ namespace Avail.Tests.ServicesAuth
             Assert.DoesNotContain(Lines(), l => l.Contains("Windows after shutdown"));
         }
 
-        private static string[] Lines()
+        private string[] Lines()
         {
-            lock (CAPTURE)
+            lock (mCapture)
             {
-                return CAPTURE.LoggerEvents
+                return mCapture.LoggerEvents
                     .Where(e => e.Source.Name == "Hydrogen.Net.Analytics" && e.Level == LogLevel.Info)
                     .Select(e => e.RenderedMessage)
                     .ToArray();
             }
-        }
-
-        private static CapturingLoggerFactoryAdapter Capture()
-        {
-            var adapter = new CapturingLoggerFactoryAdapter();
-            LogManager.Adapter = adapter;
-            return adapter;
         }
     }
 }

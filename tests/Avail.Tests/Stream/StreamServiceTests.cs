@@ -106,22 +106,15 @@ namespace Avail.Tests.Stream
         {
             // No server id stored yet. The empty id is written out because Mono, unlike the .NET
             // Framework, gives an absent Guid attribute no default value.
-            var config = Path.Combine(mFolder, "stream.config");
-            File.WriteAllText(config,
+            var domain = ConfiguredDomain.Create("stream", Path.Combine(mFolder, "stream.config"),
                 "<configuration><configSections>" +
                 $"<section name=\"stream\" type=\"{typeof(StreamConfigurationSectionHandler).AssemblyQualifiedName}\" />" +
                 "</configSections>" +
                 $"<stream username=\"stream.admin@example.com\" password=\"secret\" serverId=\"{Guid.Empty}\" />" +
                 "</configuration>");
-
-            var domain = AppDomain.CreateDomain("stream", null, new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = config
-            });
             try
             {
-                var registrar = (Registrar)domain.CreateInstanceAndUnwrap(typeof(Registrar).Assembly.FullName, typeof(Registrar).FullName);
+                var registrar = domain.CreateInstance<Registrar>();
                 return registrar.RegisterTwice(
                     mApi.Server.BaseAddress.ToString(),
                     identity.Claims.Select(c => c.Type).ToArray(),

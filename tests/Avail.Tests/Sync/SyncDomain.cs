@@ -31,21 +31,13 @@ namespace Avail.Tests.Sync
         {
             Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(Folder);
-            var config = Path.Combine(Folder, "sync.config");
-            File.WriteAllText(config,
-                "<configuration><appSettings>" +
-                "<add key=\"IsClient\" value=\"true\" />" +
-                "<add key=\"ListenInterval\" value=\"5\" />" +
-                "<add key=\"Sync\" value=\"true\" />" +
-                $"<add key=\"TransmitDirectoryRemote\" value=\"{Path.Combine(Folder, "remote", "transmit")}\" />" +
-                $"<add key=\"ReceiveDirectoryRemote\" value=\"{Path.Combine(Folder, "remote", "receive")}\" />" +
-                "</appSettings></configuration>");
-            mDomain = AppDomain.CreateDomain("sync", null, new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = config
-            });
-            Runner = (SyncRunner)mDomain.CreateInstanceAndUnwrap(typeof(SyncRunner).Assembly.FullName, typeof(SyncRunner).FullName);
+            mDomain = ConfiguredDomain.WithAppSettings("sync", Folder,
+                ("IsClient", "true"),
+                ("ListenInterval", "5"),
+                ("Sync", "true"),
+                ("TransmitDirectoryRemote", Path.Combine(Folder, "remote", "transmit")),
+                ("ReceiveDirectoryRemote", Path.Combine(Folder, "remote", "receive")));
+            Runner = mDomain.CreateInstance<SyncRunner>();
         }
 
         public string Folder { get; }

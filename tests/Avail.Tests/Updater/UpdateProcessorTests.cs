@@ -22,16 +22,7 @@ namespace Avail.Tests.Updater
         public UpdateProcessorTests()
         {
             Directory.CreateDirectory(mFolder);
-            var config = Path.Combine(mFolder, "updater.config");
-            File.WriteAllText(config,
-                "<configuration><appSettings>" +
-                $"<add key=\"BeaconUpdateFeed\" value=\"{Path.Combine(mFolder, "feed.json")}\" />" +
-                "</appSettings></configuration>");
-            mDomain = AppDomain.CreateDomain("updater", null, new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = config
-            });
+            mDomain = ConfiguredDomain.WithAppSettings("updater", mFolder, ("BeaconUpdateFeed", Path.Combine(mFolder, "feed.json")));
         }
 
         public void Dispose()
@@ -83,7 +74,7 @@ namespace Avail.Tests.Updater
 
         private Processor NewProcessor()
         {
-            return (Processor)mDomain.CreateInstanceAndUnwrap(typeof(Processor).Assembly.FullName, typeof(Processor).FullName);
+            return mDomain.CreateInstance<Processor>();
         }
 
         private string InstallsFolder()

@@ -1,5 +1,5 @@
 using System.Windows;
-using AVAIL.Avail.UI.Commands;
+using AVAIL.UI.Core.Commands;
 
 namespace Avail.UI.Commands
 {

@@ -1,4 +1,4 @@
-using AVAIL.Avail.UI.Commands;
+using AVAIL.UI.Core.Commands;
 
 namespace Avail.UI.Commands
 {

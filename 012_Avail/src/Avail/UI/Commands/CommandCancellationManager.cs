@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using AVAIL.UI.Core.Commands;
 
 
 namespace Avail.UI.Commands

@@ -1,4 +1,4 @@
-using Avail.UI.Core.Commands;
+using AVAIL.UI.Core.Commands;
 
 namespace Avail.UI.Commands
 {

@@ -16,6 +16,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using Application = System.Windows.Application;
 
 namespace Avail.UI.Presenters
 {

@@ -7,7 +7,6 @@ using Avail.UI.ViewModels;
 using Avail.UI.Views;
 using Hydrogen.Net.Core.Authorization;
 using Hydrogen.Net.Core.Models.Analytics;
-using Hydrogen.Net.Extensions;
 using Hydrogen.Net.Services;
 using Microsoft.Extensions.DependencyInjection;
 using System;
@@ -21,6 +20,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
+using Application = System.Windows.Application;
 
 namespace Avail.UI.Presenters
 {

@@ -8,12 +8,10 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
-using Avail.UI.ChannelGraph.Views;
 using Avail.UI.Commands;
 using Avail.UI.Helpers;
 using Avail.UI.Interfaces;
 using Avail.UI.Models;
-using Avail.UI.Presenters.Impls;
 using Avail.UI.UserSettings;
 using Avail.UI.ViewModels;
 using Avail.UI.Views;
@@ -21,24 +19,16 @@ using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
 using AVAIL.Infrastructure.Models;
-using Avail.UI.Aspera;
-using Avail.UIServices.Interfaces;
 using Hydrogen.Net.Core.Authorization;
 using Hydrogen.Net.Core.Events;
-using Hydrogen.Net.Core.Events.ChannelEvents;
-using Hydrogen.Net.Core.Events.ContentEvents;
-using Hydrogen.Net.Core.Events.HistoryEvents;
-using Hydrogen.Net.Core.Events.NavigationEvents;
-using Hydrogen.Net.Core.Events.PublishEvents;
+using static Hydrogen.Net.Core.Events.ChannelEvents;
+using static Hydrogen.Net.Core.Events.ContentEvents;
+using static Hydrogen.Net.Core.Events.NavigationEvents;
+using static Hydrogen.Net.Core.Events.PublishEvents;
 using Hydrogen.Net.Core.Models;
 using Hydrogen.Net.Core.Models.Analytics;
-using Hydrogen.Net.Core.Models.Publish;
-using Hydrogen.Net.Core.Services;
-using Hydrogen.Net.Core.Timers;
-using Hydrogen.Net.Extensions;
-using Hydrogen.Net.Helpers;
 using Hydrogen.Net.Services;
-using Avail.UI.Interfaces.Analytics;
+using Application = System.Windows.Application;
 
 namespace Avail.UI.Presenters
 {
@@ -294,7 +284,7 @@ namespace Avail.UI.Presenters
             }
             // Published on both paths so listeners learn the selected channel whether content or a
             // key card set was loaded.
-            EventAggregator.GetEvent<SelectionChange>().Publish(ViewModel.CurrentChannel.Channel);
+            EventAggregator.GetEvent<Hydrogen.Net.Core.Events.ChannelEvents.SelectionChange>().Publish(ViewModel.CurrentChannel.Channel);
             TrackChannelActivity("View", "Channel", ViewModel.CurrentChannel.Name, (int?) 1);
         }
 

@@ -14,14 +14,10 @@ namespace Avail.UI.Presenters
     using AVAIL.Infrastructure.Events;
     using AVAIL.Infrastructure.Interfaces;
     using AVAIL.Infrastructure.Models;
-    using AVAIL.Infrastructure.Services;
     using AVAIL.Infrastructure.Utility;
     using AVAIL.Infrastructure.Events;
-    using Avail.Stream.Data.Models;
-    using Avail.Stream.Headless.Services;
     using Avail.UI.Commands;
     using Avail.UI.Controls;
-    using Avail.UI.Events;
     using Avail.UI.Helpers;
     using Avail.UI.Interfaces;
     using Avail.UI.Models;
@@ -30,14 +26,13 @@ namespace Avail.UI.Presenters
     using Avail.UI.ViewModels;
     using Avail.UI.Views;
     using AvailAnalytics.Activities;
-    using Hydrogen.Net.Common.Enumerations;
     using Hydrogen.Net.Core.Authorization;
-    using Hydrogen.Net.Core.Events.ChannelEvents;
-    using Hydrogen.Net.Core.Events.NavigationEvents;
+    using static Hydrogen.Net.Core.Events.ChannelEvents;
+    using static Hydrogen.Net.Core.Events.NavigationEvents;
     using Hydrogen.Net.Core.Models.Analytics;
-    using Hydrogen.Net.CoreUI.DomExtensions.Extensions;
     using Hydrogen.Net.Services;
     using Microsoft.Extensions.DependencyInjection;
+    using Application = System.Windows.Application;
 
     /// <summary>
     /// Represents Channel Pages

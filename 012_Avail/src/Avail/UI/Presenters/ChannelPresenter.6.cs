@@ -2,19 +2,14 @@ using System;
 using System.Linq;
 using System.Windows.Threading;
 using AVAIL.Infrastructure.Interfaces;
-using Avail.Plugin.Interface.Services;
-using Avail.UI.Behaviors;
 using Avail.UI.Commands;
 using Avail.UI.Controls;
 using Avail.UI.Extensions;
 using Avail.UI.Interfaces;
 using Avail.UI.ViewModels;
 using Avail.UI.Views;
-using AVAIL.Infrastructure.Extensions;
-using AVAIL.Infrastructure.Tokens;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 using Avail.UI.Properties;
-using Avail.UI.ViewModels.ChannelDetails;
 using Avail.UI;
 
 namespace Avail.UI.Presenters

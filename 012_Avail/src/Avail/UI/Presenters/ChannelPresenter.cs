@@ -8,9 +8,9 @@ using System;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
-using Hydrogen.Net.Core.Events.ChannelEvents;
-using Hydrogen.Net.Core.Events.ContentEvents;
-using Hydrogen.Net.Core.Events.PublishEvents;
+using static Hydrogen.Net.Core.Events.ChannelEvents;
+using static Hydrogen.Net.Core.Events.ContentEvents;
+using static Hydrogen.Net.Core.Events.PublishEvents;
 namespace Avail.UI.Presenters
 {
 	public partial class ChannelPresenter : PresenterBase<ChannelView, ChannelSelectedViewModel>, IStatusMessageProvider, IStatusProvider

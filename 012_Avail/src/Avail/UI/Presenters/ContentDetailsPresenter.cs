@@ -5,16 +5,11 @@ using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
 using AVAIL.Infrastructure.Models;
 using AVAIL.Infrastructure.Models.Requests;
-using AVAIL.Infrastructure.Services;
 using Hydrogen.Net.Core.Events;
-using Hydrogen.Net.Core.Events.ContentEvents;
-using Hydrogen.Net.Core.Events.SidePanelEvents;
-using Hydrogen.Net.Core.Messages;
+using static Hydrogen.Net.Core.Events.ContentEvents;
+using static Hydrogen.Net.Core.Events.SidePanelEvents;
 using Hydrogen.Net.Core.Models.Analytics;
-using Hydrogen.Net.Core.Utilities;
 using Hydrogen.Net.Services;
-using Hydrogen.Net.Services.ApiEventLog.Models;
-using Hydrogen.Net.Services.ApiEventLog.Models.Analytics;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -97,7 +92,7 @@ namespace Avail.UI.Presenters
         {
             try
             {
-                var content = obj.Content;
+                var content = obj.content;
                 if (content.Count() == 1)
                 {
                     ViewModel.SetContent(content.ElementAt(0));

@@ -1,5 +1,4 @@
 using AVAIL.Infrastructure;
-using AVAIL.Infrastructure.Commands;
 using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
 using Avail.UI.Commands;
@@ -9,8 +8,8 @@ using Avail.UI.ViewModels;
 using Avail.UI.Views;
 using Avail.UI.Views.IndexViews;
 using Hydrogen.Net.Core.Events;
-using Hydrogen.Net.Core.Events.ChannelEvents;
-using Hydrogen.Net.Core.Events.NavigationEvents;
+using static Hydrogen.Net.Core.Events.ChannelEvents;
+using static Hydrogen.Net.Core.Events.NavigationEvents;
 using Hydrogen.Net.Core.Extensions;
 using Hydrogen.Net.Core.Models;
 using System;
@@ -189,11 +188,11 @@ namespace Avail.UI.Presenters
                 ViewModel.IndexJob.ExclusionFilterGroups.Add(ViewModel.GlobalFiltersGroup);
             foreach (var filter in ViewModel.ExclusionFilterGroups)
             {
-                ViewModel.IndexJob.ExclusionFilterGroups.Add(filter);
+                ViewModel.IndexJob.ExclusionFilterGroups.Add((ContentFilterGroup)filter);
             }
             foreach (var filter in ViewModel.InclusionFilterGroups)
             {
-                ViewModel.IndexJob.InclusionFilterGroups.Add(filter);
+                ViewModel.IndexJob.InclusionFilterGroups.Add((ContentFilterGroup)filter);
             }
         }
         /// <summary>
@@ -331,12 +330,12 @@ namespace Avail.UI.Presenters
 
         public void OnActivateExclusionsPanelCommand()
         {
-            ViewModel.ActiveFilterGroupsPanel = FilterType.Exclusion;
+            ViewModel.ActiveFilterGroupsPanel = FilterType.Exclude;
         }
 
         public void OnActivateInclusionsPanelCommand()
         {
-            ViewModel.ActiveFilterGroupsPanel = FilterType.Inclusion;
+            ViewModel.ActiveFilterGroupsPanel = FilterType.Include;
         }
 
         private async Task GetDynamicPaths()

@@ -1,7 +1,7 @@
 using Avail.UI.Commands;
 using Avail.UI.UserSettings;
+using Avail.UI.Services;
 using Avail.UI.Views;
-using Avail.UI.Views.Login;
 using Hydrogen.Net.Core.Authorization;
 using Hydrogen.Net.Core.Events;
 using Hydrogen.Net.Core.Models;
@@ -15,6 +15,7 @@ using System.Windows.Input;
 using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
 using System.Security.Principal;
+using Application = System.Windows.Application;
 
 namespace Avail.UI.Presenters
 {

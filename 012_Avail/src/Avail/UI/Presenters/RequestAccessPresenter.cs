@@ -4,14 +4,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Avail.UI.Commands;
-using Avail.UI.Dialogs.FsAccess;
 using Avail.UI.Interfaces;
 using Avail.UI.ViewModels;
 using Avail.UI.Views;
 using AVAIL.Infrastructure.Interfaces;
 using Common.Logging;
 using Hydrogen.Net;
-using Hydrogen.Net.Core.Authentication.Client.Arguments;
 using Hydrogen.Net.Core.Authorization.Arguments;
 using Hydrogen.Net.Services;
 

@@ -5,7 +5,8 @@ namespace Avail.UI.Presenters
     using Avail.UI.Commands;
     using Avail.UI.ViewModels;
     using Avail.UI.Views;
-    using Hydrogen.Net.Core.Events.ChannelEvents;
+    using static Hydrogen.Net.Core.Events.ChannelEvents;
+    using Hydrogen.Net.Core.Models;
     using Hydrogen.Net.Services;
     using System;
     using System.Collections.Generic;

@@ -13,6 +13,7 @@ using AVAIL.Infrastructure.Interfaces;
 using AVAIL.Infrastructure;
 using Hydrogen.Net.Core.Events;
 using Hydrogen.Net.Services;
+using Application = System.Windows.Application;
 
 
 namespace Avail.UI.Presenters
@@ -122,7 +123,7 @@ namespace Avail.UI.Presenters
     /// Resolves the presenter in a scope that is disposed at the end of this method, so only its
     /// View is kept; scoped disposables it owns are disposed then.
     /// </summary>
-    public void AddItem<T>(string icon, string tooltip, MainRegionMode modes, SidePanelMode sidePanelMode, SidePanelViewMode defaultViewMode, SidePanelViewMode viewModes = SidePanelViewMode.Panel, SidePanelType type = SidePanelType.Dynamic) where T : Interfaces.IPresenter
+    public void AddItem<T>(string icon, string tooltip, MainRegionMode modes, SidePanelMode sidePanelMode, SidePanelViewMode defaultViewMode, SidePanelViewMode viewModes = SidePanelViewMode.Panel, SidePanelType type = SidePanelType.Dynamic) where T : IPresenter
     {
       using var scope = _serviceScopeFactory.CreateScope();
       T presenter = scope.ServiceProvider.GetRequiredService<T>();

@@ -1,7 +1,6 @@
 using Avail.UI.Commands;
 using Avail.UI.ViewModels;
 using Avail.UI.Views;
-using Avail.UI.Views.StreamViews;
 
 using System;
 using System.Collections.Generic;
@@ -15,13 +14,13 @@ using Avail.Stream;
 using Avail.UI.UserSettings;
 using System.Threading;
 using System.Threading.Tasks;
-using Hydrogen.Net.Core.Events.StreamEvents;
+using static Hydrogen.Net.Core.Events.StreamEvents;
 using Hydrogen.Net.Core.Models.Analytics;
 using Microsoft.Extensions.DependencyInjection;
 using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
 using Avail.Stream.Models.Analytics;
-using Hydrogen.Net.Core.Events.NavigationEvents;
+using static Hydrogen.Net.Core.Events.NavigationEvents;
 
 namespace Avail.UI.Presenters
 {

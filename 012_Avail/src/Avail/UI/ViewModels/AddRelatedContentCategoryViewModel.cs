@@ -149,7 +149,7 @@ namespace Avail.UI.ViewModels
         /// <value>
         /// The on add new category command.
         /// </value>
-        public ICommand OnAddNewCategoryCommand => new Commands.RelayCommand(OnAddNewCategory, CanOnAddNewCategory);
+        public ICommand OnAddNewCategoryCommand => new RelayCommand(OnAddNewCategory, CanOnAddNewCategory);
 
         /// <summary>
         /// Adds the new category command.
@@ -157,7 +157,7 @@ namespace Avail.UI.ViewModels
         /// <value>
         /// The add new category command.
         /// </value>
-        public ICommand AddNewCategoryCommand => new Commands.RelayCommand(AddNewCategory, CanAddNewCategory);
+        public ICommand AddNewCategoryCommand => new RelayCommand(AddNewCategory, CanAddNewCategory);
 
         /// <summary>
         /// Cancels the new category command.
@@ -165,14 +165,14 @@ namespace Avail.UI.ViewModels
         /// <value>
         /// The cancel new category command.
         /// </value>
-        public ICommand CancelNewCategoryCommand => new Commands.RelayCommand(CancelNewCategory);
+        public ICommand CancelNewCategoryCommand => new RelayCommand(CancelNewCategory);
 
         /// <summary>
         /// No can-execute rule; the category arrives as the command parameter.
         /// </summary>
-        public ICommand OnDeleteCategoryCommand => new Commands.RelayCommand<RelatedContentCategoryViewModel>(DeleteCategory);
+        public ICommand OnDeleteCategoryCommand => new RelayCommand<RelatedContentCategoryViewModel>(DeleteCategory);
 
-        public ICommand HideShowCategoryCommand => new Commands.RelayCommand<RelatedContentCategoryViewModel>(OnHideShowCategory);
+        public ICommand HideShowCategoryCommand => new RelayCommand<RelatedContentCategoryViewModel>(OnHideShowCategory);
         
         #endregion
 

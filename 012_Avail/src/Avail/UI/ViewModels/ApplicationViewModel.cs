@@ -1,6 +1,5 @@
 using Avail.UI.Models;
 using AVAIL.Infrastructure;
-using Hydrogen.Net.Extensions;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -3,7 +3,6 @@ using Avail.UI.Models;
 using AVAIL.Infrastructure.Interfaces;
 using AVAIL.Infrastructure.Models;
 using Hydrogen.Net.Core.Authorization;
-using Hydrogen.Net.Extensions;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,4 @@
 using AVAIL.Infrastructure.Interfaces;
-using Hydrogen.Net.Core.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using static Avail.UI.ViewModels.ChannelDetailsViewModel;
 using static Avail.UI.ViewModels.ChannelGroupViewModel;
-using static Avail.UI.ViewModels.OtherChannelsViewModel;
 
 namespace Avail.UI.ViewModels
 {

@@ -2,16 +2,12 @@ using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Collections;
 using AVAIL.Infrastructure.Interfaces;
 using AVAIL.Infrastructure.Models;
-using AVAIL.Infrastructure.TabItemView;
-using Avail.UI.BusinessLogic;
 using Avail.UI.Helpers;
 using Avail.UI.Interfaces;
 using Avail.UI.Models;
 using Avail.UI.UserSettings;
 using Avail.UI.ViewModels;
 using Avail.UI.Views;
-using Avail.UI.Views.Controllers;
-using Avail.UI.Views.KeyCards;
 using MahApps.Metro.Controls;
 using Microsoft.Extensions.DependencyInjection;
 using System;
@@ -665,7 +661,7 @@ namespace Avail.UI.ViewModels
             SortOption relevanceSort = Helpers.SortOptions.RelevanceSort;
             var sortOptions = new List<SortOption> { Helpers.SortOptions.NameSort, Helpers.SortOptions.DateCreatedContentSort };
 
-            if (CurrentChannel.EditChannelVisibilty == EditChannelVisibility.Visible)
+            if (CurrentChannel.EditChannelVisibilty == Visibility.Visible)
             {
                 sortOptions.Add(Helpers.SortOptions.DateModifiedSort);
             }

@@ -1,6 +1,4 @@
 using AVAIL.Infrastructure.Interfaces;
-using AVAIL.Infrastructure.TabItemView;
-using Avail.UI.BusinessLogic;
 using Avail.UI.Helpers;
 using Avail.UI.Interfaces;
 using Hydrogen.Net.Core;

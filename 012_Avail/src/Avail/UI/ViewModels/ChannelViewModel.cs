@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using Avail.Plugin.Interfaces;
 using Avail.UI.Commands;
 using Avail.UI.Helpers;
 using Avail.UI.Lenses;
@@ -19,15 +18,12 @@ using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Collections;
 using AVAIL.Infrastructure.Interfaces;
 using AVAIL.Infrastructure.Models.Channels;
-using Hydrogen.Net.Core.Helpers;
 using Hydrogen.Net.Core.Models;
-using Hydrogen.Net.Extensions;
-using Hydrogen.Net.Helpers;
 using Hydrogen.Net.Services;
 using IChannel = AVAIL.Infrastructure.Interfaces.IChannel;
 using ParameterTemplate = Hydrogen.Net.Core.Models.ParameterTemplate;
 using Uri = System.Uri;
-using TaskFactory = Hydrogen.Net.Core.Tasks.TaskFactory;
+using TaskFactory = Avail.UI.Helpers.TaskFactory;
 
 namespace Avail.UI.ViewModels
 {
@@ -805,7 +801,7 @@ namespace Avail.UI.ViewModels
             InfoUrl = _channel.InfoUrl ?? string.Empty;
             IsGlobal = _channel.IsGlobal;
             IsSubscribed = _channel.IsSubscribed;
-            ParameterTemplate = Channel.ParameterTemplate ?? new ParameterTemplate();
+            ParameterTemplate = Channel.ParameterTemplate as ParameterTemplate ?? new ParameterTemplate();
             UIState = _channel.UIState;
             
             // A preview string that is not a valid absolute URI throws here; it is logged and the
@@ -896,7 +892,7 @@ namespace Avail.UI.ViewModels
         public void SetParameters(IEnumerable<IChannelParameter> channelParameters)
         {
             _hasAppliedFilters = false;
-            _parameterTemplate = Channel.ParameterTemplate ?? new ParameterTemplate();
+            _parameterTemplate = Channel.ParameterTemplate as ParameterTemplate ?? new ParameterTemplate();
             List<ParameterViewModel> parameterViewModels = new List<ParameterViewModel>();
 
             foreach (var channelParameter in channelParameters)

@@ -1,12 +1,10 @@
 using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Interfaces;
 using Avail.Stream.NTFS;
-using Avail.UI.BusinessLogic;
 using Avail.UI.Helpers;
 using Avail.UI.Interfaces;
 using Avail.UI.ViewModels;
 using Avail.UI.Views;
-using Avail.UI.Views.Controllers;
 using Hydrogen.Net.Core;
 using System;
 using System.Collections.Generic;

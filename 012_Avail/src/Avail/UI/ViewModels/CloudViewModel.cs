@@ -4,13 +4,12 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Hydrogen.Net.Core.Helpers;
 using Avail.UI.Properties;
-using Avail.UI.Views.PublishViews;
 using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Interfaces;
 using AVAIL.Infrastructure.Models;
 using Avail.UI.Views;
+using Avail.UI.Views.PublishViews;
 using Avail.UI.Commands;
 
 namespace Avail.UI.ViewModels

@@ -5,8 +5,6 @@ using System.Linq;
 using AVAIL.Infrastructure.Interfaces;
 
 using Hydrogen.Net.Core.Models;
-using Hydrogen.Net.Extensions;
-using Hydrogen.Net.Helpers;
 using Hydrogen.Net.Services;
 
 using System.Windows;

@@ -1,7 +1,5 @@
 using AVAIL.Infrastructure.Interfaces;
 using Hydrogen.Net;
-using Hydrogen.Net.Extensions;
-using Hydrogen.Net.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

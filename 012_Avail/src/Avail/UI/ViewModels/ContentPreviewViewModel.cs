@@ -4,8 +4,6 @@ using Avail.UI.Controls.Web;
 using Avail.UI.Views;
 using Hydrogen.Net;
 using Hydrogen.Net.Core.Models.Path;
-using Hydrogen.Net.Extensions;
-using Hydrogen.Net.Helpers;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -6,8 +6,6 @@ using AVAIL.Infrastructure.Models;
 using AVAIL.Infrastructure.Utility;
 using Hydrogen.Net;
 using Hydrogen.Net.Core.Extensions;
-using Hydrogen.Net.Extensions;
-using Hydrogen.Net.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -140,7 +138,7 @@ namespace Avail.UI.ViewModels
             {
                 if (this.Locations[i].Value != null)
                 {
-                    this.Locations[i].Value = Environment.ExpandEnvironmentVariables(this.Locations[i].Value);
+                    this.Locations[i].Value = System.Environment.ExpandEnvironmentVariables(this.Locations[i].Value);
                 }
             }            
 
@@ -1375,7 +1373,7 @@ namespace Avail.UI.ViewModels
                     }
                     // Expansion writes back into the parameter object, which Content.Parameters
                     // also references after line 1272.
-                    param.Value = Environment.ExpandEnvironmentVariables(param.Value);
+                    param.Value = System.Environment.ExpandEnvironmentVariables(param.Value);
                 }
 
                 var parameter = ParameterViewModel.CreateParameterViewModel(param);
@@ -1392,6 +1390,30 @@ namespace Avail.UI.ViewModels
             }
 
             NotifyPropertyChanged("Parameters");
+        }
+
+        /// <summary>
+        /// Set once a download of the content has finished on this machine.
+        /// </summary>
+        public bool CachedInMachine { get; set; }
+
+        /// <summary>
+        /// Shows the small preview the content's thumbnail now names (a local file after a
+        /// download) instead of asking the web provider.
+        /// </summary>
+        public void SetThumbnail()
+        {
+            UpdateThumbnail(true, "small");
+            NotifyPropertyChanged(nameof(FastBitmap));
+        }
+
+        /// <summary>
+        /// As SetThumbnail, for the large preview.
+        /// </summary>
+        public void SetLargePreview()
+        {
+            UpdateThumbnail(true, "large");
+            NotifyPropertyChanged(nameof(LargePreview));
         }
 
         public override void UpdateThumbnail(bool skipWebProvider = false, string previewType = "small")

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using AVAIL.Infrastructure.Interfaces;
 using Hydrogen.Net.Core.Extensions;
-using Hydrogen.Net.Extensions;
 
 namespace Avail.UI.ViewModels
 {

@@ -1,5 +1,5 @@
 using AVAIL.Infrastructure.Interfaces;
-using Hydrogen.Net.Core.Events.ContentEvents;
+using static Hydrogen.Net.Core.Events.ContentEvents;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -145,6 +145,19 @@ namespace Avail.UI.ViewModels
             finally
             {
                 _downloadLocker.ExitWriteLock();
+            }
+        }
+
+        /// <summary>
+        /// Files downloaded in this session, each listed once.
+        /// </summary>
+        public ObservableCollection<string> Files { get; } = new ObservableCollection<string>();
+
+        public void AddFile(string file)
+        {
+            if (!Files.Contains(file))
+            {
+                Files.Add(file);
             }
         }
 

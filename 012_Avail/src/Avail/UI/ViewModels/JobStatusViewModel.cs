@@ -4,8 +4,8 @@ using System.Windows.Input;
 using AVAIL.Infrastructure.Interfaces;
 using Hydrogen.Net.Core.Models;
 using AVAIL.Infrastructure;
-using Avail.UI.Annotations;
 using Avail.UI.Converters;
+using JetBrains.Annotations;
 using System.Linq;
 
 namespace Avail.UI.ViewModels

@@ -6,9 +6,9 @@ using AVAIL.Infrastructure.Models;
 using Avail.UI.Controls;
 using Avail.UI.Lenses;
 using Avail.UI.Views;
-using Hydrogen.Net.Core.Events.ChannelEvents;
-using Hydrogen.Net.Core.Events.ContentEvents;
-using Hydrogen.Net.Core.Events.PaletteEvents;
+using static Hydrogen.Net.Core.Events.ChannelEvents;
+using static Hydrogen.Net.Core.Events.ContentEvents;
+using static Hydrogen.Net.Core.Events.PaletteEvents;
 
 namespace Avail.UI.ViewModels
 {
@@ -92,7 +92,7 @@ namespace Avail.UI.ViewModels
         {
             try
             {
-                foreach (var contentItem in obj.Content)
+                foreach (var contentItem in obj.content)
                 {
                     LensContent = new LensContent
                     {

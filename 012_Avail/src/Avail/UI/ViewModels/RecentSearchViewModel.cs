@@ -1,6 +1,7 @@
 using System;
 using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Interfaces;
+using RecentSearch = Hydrogen.Net.Core.Models.RecentSearch;
 
 namespace Avail.UI.ViewModels
 {

@@ -41,7 +41,7 @@ namespace Avail.UI.ViewModels
         /// </summary>
         private Visibility _canSeeAddAsAscope = Visibility.Collapsed;
         private Visibility _canSeeDelete = Visibility.Collapsed;
-        private AVAIL.Infrastructure.RecentSearch _recentSearch;
+        private Hydrogen.Net.Core.Models.RecentSearch _recentSearch;
         /// <summary>
         /// Defaults to the creation time in UTC; only recent searches take the stored date of the
         /// search.
@@ -123,7 +123,7 @@ namespace Avail.UI.ViewModels
             set => Set(ref _application, value);
         }
 
-        public AVAIL.Infrastructure.RecentSearch RecentSearch
+        public Hydrogen.Net.Core.Models.RecentSearch RecentSearch
         {
             get => _recentSearch;
             set => Set(ref _recentSearch, value);
@@ -177,7 +177,7 @@ namespace Avail.UI.ViewModels
             Channel = channel;
         }
 
-        public SearchItem(AVAIL.Infrastructure.RecentSearch item) : this(item.Query)
+        public SearchItem(Hydrogen.Net.Core.Models.RecentSearch item) : this(item.Query)
         {
             _recentSearch = item;
 

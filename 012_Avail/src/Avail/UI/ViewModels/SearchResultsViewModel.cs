@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Avail.UI.Enums;
 using Avail.UI.Extensions;
 using Avail.UI.Helpers;
 using Avail.UI.Interfaces;

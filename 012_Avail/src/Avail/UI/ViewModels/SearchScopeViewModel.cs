@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using Avail.UI.Enums;
 using Avail.UI.Extensions;
 using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Models;

@@ -1,11 +1,9 @@
-using Avail.Analytics;
-using Avail.Analytics.AnalyticsHelpers;
 using Avail.UI.Commands;
 using Avail.UI.Helpers;
-using Avail.UI.Persistence.Commands;
 using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Collections;
 using AVAIL.Infrastructure.Enums;
+using RecentSearch = Hydrogen.Net.Core.Models.RecentSearch;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -2,6 +2,7 @@ using System.Windows;
 using Avail.UI.Controls;
 using Hydrogen.Net.Services;
 using AVAIL.Infrastructure;
+using Avail.UI.Lenses;
 using Avail.UI.Views;
 
 namespace Avail.UI.ViewModels

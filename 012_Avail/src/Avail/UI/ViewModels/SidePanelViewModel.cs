@@ -1,6 +1,7 @@
 using AVAIL.Infrastructure;
 using Avail.UI.Commands;
 using Avail.UI.Controls;
+using Avail.UI.Lenses;
 using Avail.UI.Views;
 using Avail.UI.Views.SidePanelViews;
 using System;
@@ -329,7 +330,7 @@ namespace Avail.UI.ViewModels
 
                 var model = new NewWindowViewModel(
                     window,
-                    header: header,
+                    title: header,
                     icon: obj.Icon);
                 MainWindowCommands.NewWindowCommand.TryExecute(model);
 

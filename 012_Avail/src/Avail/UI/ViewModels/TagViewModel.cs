@@ -5,7 +5,6 @@ using System.Linq;
 
 using Avail.UI.Interfaces;
 using Hydrogen.Net.Core.Models;
-using Hydrogen.Net.Extensions;
 
 using AVAIL.Infrastructure.Interfaces;
 

@@ -11,6 +11,8 @@ namespace Avail.UI.ViewModels
     {
         Detailed,
         SmallIcon,
-        LargeIcon
+        LargeIcon,
+        List,
+        Collection
     }
 }

@@ -7,7 +7,7 @@ namespace Avail.UI.Views
 	/// <summary>
 	/// Interaction logic for AboutDialog.xaml
 	/// </summary>
-	public partial class AboutDialog : Controls.DialogBase
+	public partial class AboutDialog : DialogBase
 	{
         public AboutDialog()
 		{

@@ -1,4 +1,3 @@
-using Avail.Analytics;
 using Avail.UI.Controls;
 using Avail.UI.ViewModels;
 using System.Windows;

@@ -9,7 +9,7 @@ namespace Avail.UI.Views
 	/// <summary>
 	/// Interaction logic for AddToLibraryView.xaml
 	/// </summary>
-	public partial class AddToLibraryView : Avail.UI.Controls.DialogBase, Avail.UI.Interfaces.IView
+	public partial class AddToLibraryView : DialogBase, IView
 	{
         #region Private Member Fields
 

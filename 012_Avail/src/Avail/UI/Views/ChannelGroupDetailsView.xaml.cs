@@ -3,7 +3,7 @@ namespace Avail.UI.Views {
     /// <summary>
     /// Interaction logic for ChannelGroupDetailsView.xaml
     /// </summary>
-    public partial class ChannelGroupDetailsView : System.Windows.Controls.UserControl, Interfaces.IView {
+    public partial class ChannelGroupDetailsView : System.Windows.Controls.UserControl, IView {
 
         #region Private members
 

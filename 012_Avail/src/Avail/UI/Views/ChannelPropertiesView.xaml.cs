@@ -8,7 +8,6 @@ namespace Avail.UI.Views
 	using Avail.UI.Interfaces;
 	using Avail.UI.ViewModels;
 	using Common.Logging;
-	using Hydrogen.Net.Core.Helpers;
 	using System.Windows.Media.Animation;
 
     public partial class ChannelPropertiesView : UserControl, IView

@@ -1,4 +1,3 @@
-using Avail.Analytics;
 using Avail.UI.Commands;
 using Avail.UI.ViewModels;
 using Avail.UI.Controls;

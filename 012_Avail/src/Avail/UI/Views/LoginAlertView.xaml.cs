@@ -7,7 +7,7 @@ namespace Avail.UI.Views
     /// <summary>
     /// Interaction logic for LoginAlertView.xaml
     /// </summary>
-    public partial class LoginAlertWindow : Controls.DialogBase
+    public partial class LoginAlertWindow : DialogBase
     {
         public LoginAlertWindow() : this(string.Empty)
         {

@@ -10,9 +10,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Avail.UI.Commands;
-using Avail.Stream.NTFS.ViewModels;
 using Common.Logging;
-using Avail.Stream.ViewModels;
 
 namespace Avail.UI.Views
 {

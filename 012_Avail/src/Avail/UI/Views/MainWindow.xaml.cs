@@ -17,7 +17,7 @@ namespace Avail.UI.Views
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class MainWindow : System.Windows.Window, Avail.UI.Interfaces.IView
+    public partial class MainWindow : System.Windows.Window, IView
     {
         private static readonly ILog LOG = LogManager.GetLogger("Avail.UI");
 

@@ -16,7 +16,7 @@ namespace Avail.UI.Views
     /// <summary>
     /// Interaction logic for MassTagEditorView.xaml
     /// </summary>
-    public partial class MassTagEditorView : UserControl, Avail.UI.Interfaces.IView
+    public partial class MassTagEditorView : UserControl, IView
     {
         #region Variabless
         /// <summary>

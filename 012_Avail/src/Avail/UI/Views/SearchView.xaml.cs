@@ -3,7 +3,6 @@ using Avail.UI.Extensions;
 using Avail.UI.Interfaces;
 using Avail.UI.ViewModels;
 using Common.Logging;
-using Hydrogen.Commands;
 using System;
 using System.Linq;
 using System.Windows;

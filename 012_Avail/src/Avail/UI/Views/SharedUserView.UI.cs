@@ -8,7 +8,7 @@ using System.Windows.Data;
 
 using Avail.UI.Controls;
 using Avail.UI.ViewModels;
-using Avail.UI.Commands.ShareCommands;
+using static Avail.UI.Commands.ShareCommands;
 
 using Hydrogen;
 
@@ -17,7 +17,7 @@ namespace Avail.UI.Views
     /// <summary>
     /// Interaction logic for SharedUsersFullView.xaml
     /// </summary>
-    public partial class SharedUsersFullView : UserControl, Interfaces.IView
+    public partial class SharedUsersFullView : UserControl, IView
     {
         /// <summary>
         /// Replaced on every keystroke that restarts the delay, so this first instance only has to

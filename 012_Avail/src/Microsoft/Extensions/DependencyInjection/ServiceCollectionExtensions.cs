@@ -1,7 +1,6 @@
+using Avail.UI.Services;
 using Avail.UI.Helpers;
 using Avail.UI.Presenters;
-using Avail.UI.Presenters.Shell;
-using AVAIL.Infrastructure.Extensions;
 using Hydrogen.Net.Services;
 
 namespace Microsoft.Extensions.DependencyInjection;

@@ -1,11 +1,8 @@
 using AVAIL.Infrastructure;
-using Avail.Plugin.Tags.Infrastructure;
-using Avail.Plugin.Tags.Models;
 using Avail.Stream;
 using Avail.UI.Controls;
 using Avail.UI.Controls.CreationWizard;
 using Avail.UI.Interfaces;
-using Avail.UI.Resources.Properties;
 using Hydrogen.Net.Core;
 using System.Collections.Generic;
 using System.Linq;

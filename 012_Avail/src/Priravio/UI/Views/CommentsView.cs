@@ -1,5 +1,4 @@
 using System;
-using Avail.Infrastructure.Messaging;
 using Avail.UI.ViewModels;
 using Common.Logging;
 using System.Windows;
@@ -8,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Windows.Data;
-using Message = Avail.Infrastructure.Messaging.Message;
 using Avail.UI.Helpers;
 using Avail.UI.Interfaces;
 using System.Windows.Interop;

@@ -1,9 +1,6 @@
-using Avail.AWS;
 using Avail.UI.Commands;
 using Avail.UI.Controls;
-using Avail.UI.EntityBrowser;
 using Avail.UI.ViewModels;
-using AVAIL.SDK;
 using Hydrogen.Net.Core;
 using System;
 using System.Windows;

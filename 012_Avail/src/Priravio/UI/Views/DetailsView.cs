@@ -1,13 +1,5 @@
-using Avail.Analytics;
-using Avail.Infrastructure.Enums;
-using Avail.Infrastructure.Events;
-using Avail.Infrastructure.Messaging;
-using Avail.Infrastructure.Settings;
 using Avail.UI.Commands;
-using Avail.UI.Commands.DetailsCommands;
-using Avail.UI.Commands.MainCommands;
 using Avail.UI.Helpers;
-using Avail.UI.Helpers.AccessLogic;
 using Avail.UI.Interfaces;
 using Avail.UI.ViewModels;
 using Hydrogen.Net.Core;
@@ -15,14 +7,7 @@ using Common.Logging;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Avail.Infrastructure.Constants;
-using Avail.UI.Commands.EntityTransferCommands;
-using Avail.UI.Commands.ContentCommands;
-using static Avail.UI.Commands.ContentCommands.PositionCommands;
-using Message = Avail.Infrastructure.Messaging.Message;
-using AVAIL.SDK;
 using AVAIL.Infrastructure.Models;
-using Avail.UI.EntityBrowser;
 
 namespace Avail.UI.Views
 {

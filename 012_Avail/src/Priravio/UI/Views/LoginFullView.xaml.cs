@@ -2,16 +2,10 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Avail.UI.Interfaces;
 using System.Windows.Threading;
-using Avail.Infrastructure.Messaging;
 using Avail.UI.ViewModels;
 using WindowsKeyboard = System.Windows.Input.Keyboard;
 using Rectangle = System.Windows.Shapes.Rectangle;
-using Avail.UI.Commands.MainCommands;
 using Avail.UI.Commands;
-using Avail.Infrastructure.Models;
-using LoginNav = Avail.LoginNavigation.LoginNav;
-using Avail.Infrastructure.Settings;
-using Message = Avail.Infrastructure.Messaging.Message;
 
 namespace Avail.UI.Views
 {

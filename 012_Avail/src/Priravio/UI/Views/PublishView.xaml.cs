@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using Avail.UI.Commands.ContentCommands;
-using Avail.UI.Commands.CorkboardCommands;
-using Avail.UI.Commands.PublishCommands;
 using Avail.UI.Interfaces;
+using static Avail.UI.Commands.PublishCommands;
 
 namespace Avail.UI.Views
 {

@@ -5,9 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using Avail.UI.ViewModels;
-using Avail.Infrastructure.Extension;
 using System.Windows.Controls.Primitives;
-using Hydrogen.Windows.Screens;
 namespace Avail.UI.Views.IndexViews
 {
     /// <summary>

@@ -14,6 +14,7 @@ using Common.Logging;
 using Hydrogen.Net.Services;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
+using Application = System.Windows.Application;
 using Avail.UI.Views;
 
 namespace Avail.UI.Controls.Web
@@ -47,7 +48,7 @@ namespace Avail.UI.Controls.Web
     /// </summary>
     public async void Initialize()
     {
-      var tempFolder = AVAIL.Infrastructure.Utility.Environment.PriravioAppData("WebView2", "Cache", ApplicationContext.LocalCredentials.PriravioUserId.ToString());
+      var tempFolder = AVAIL.Infrastructure.Utility.Environment.AvailAppData("WebView2", "Cache", ApplicationContext.LocalCredentials.AvailUserId.ToString());
       var options =
         new CoreWebView2EnvironmentOptions(
           additionalBrowserArguments: "--autoplay-policy=user-gesture-required",

@@ -1,0 +1,22 @@
+namespace Avail.UI.Commands
+{
+    /// <summary>
+    /// Commands of the add-to-library dialog; AddToLibraryPresenter registers their handlers.
+    /// </summary>
+    public static class AddToCommands
+    {
+        public static CompositeCommand CopyContentCommand = new CompositeCommand();
+
+        public static CompositeCommand MoveContentCommand = new CompositeCommand();
+
+        public static CompositeCommand CancelCopyContentCommand = new CompositeCommand();
+
+        /// Shows the fields for a new channel.
+        public static CompositeCommand AddNewChannelCommand = new CompositeCommand();
+
+        /// Creates the new channel from those fields.
+        public static CompositeCommand OnAddNewChannelCommand = new CompositeCommand();
+
+        public static CompositeCommand CancelNewChannelCommand = new CompositeCommand();
+    }
+}

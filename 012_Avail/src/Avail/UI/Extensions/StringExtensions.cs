@@ -1,0 +1,15 @@
+using System;
+
+namespace Avail.UI.Extensions
+{
+    public static class StringExtensions
+    {
+        /// <summary>
+        /// An absolute http or https address (as the index service tells web content from files).
+        /// </summary>
+        public static bool IsWebUrl(this string item)
+        {
+            return Uri.TryCreate(item, UriKind.Absolute, out var uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Media.Imaging;
+
+namespace Avail.UI.Helpers
+{
+    /// <summary>
+    /// Fetches thumbnail images from web addresses.
+    /// </summary>
+    public static class ThumbnailHelper
+    {
+        private static readonly HttpClient CLIENT = new HttpClient();
+
+        /// <summary>
+        /// The image at the address as a frozen bitmap, so any thread may show it; decoded at the
+        /// given width when one is given (0 keeps the image's own size).
+        /// </summary>
+        public static async Task<BitmapImage> GetImageAsync(Uri uri, int decodePixelWidth = 0, CancellationToken cancellationToken = default)
+        {
+            using (var response = await CLIENT.GetAsync(uri, cancellationToken).ConfigureAwait(false))
+            {
+                response.EnsureSuccessStatusCode();
+                var bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+
+                var image = new BitmapImage();
+                image.BeginInit();
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.DecodePixelWidth = decodePixelWidth;
+                image.StreamSource = new MemoryStream(bytes);
+                image.EndInit();
+                image.Freeze();
+                return image;
+            }
+        }
+    }
+}

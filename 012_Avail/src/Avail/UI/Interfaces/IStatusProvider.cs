@@ -1,0 +1,10 @@
+namespace Avail.UI.Interfaces
+{
+    /// <summary>
+    /// A presenter or view model whose busy state the view shows.
+    /// </summary>
+    public interface IStatusProvider
+    {
+        Status Status { get; set; }
+    }
+}

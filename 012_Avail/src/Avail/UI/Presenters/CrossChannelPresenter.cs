@@ -1,0 +1,205 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Avail.UI.Commands;
+using Avail.UI.UserSettings;
+using Avail.UI.ViewModels;
+using Avail.UI.Views;
+using AVAIL.Infrastructure.Events;
+using AVAIL.Infrastructure.Interfaces;
+using AVAIL.Infrastructure.Models;
+using Hydrogen.Net.Core.Models;
+using static Hydrogen.Net.Core.Events.ChannelEvents;
+
+namespace Avail.UI.Presenters
+{
+    /// <summary>
+    /// The home view: every channel the user is subscribed to and the channel groups, with
+    /// favourites, hidden channels and group editing.
+    /// </summary>
+    public class CrossChannelPresenter : PresenterBase<CrossChannelView, CrossChannelViewModel>
+    {
+        private readonly IChannelService _channelService;
+        private readonly IChannelGroupService _channelGroupService;
+
+        private ICommand _channelSelectionCommand;
+        private ICommand _channelFavoriteCommand;
+        private ICommand _showHiddenChannelsCommand;
+        private ICommand _createChannelGroupCommand;
+        private ICommand _addToChannelGroupCommand;
+        private ICommand _removeFromChannelGroupCommand;
+        private ICommand _deleteChannelGroupCommand;
+        private ICommand _showEditChannelGroupCommand;
+
+        public CrossChannelPresenter(IErrorCodeMapService errorCodeMapService, IChannelService channelService, IChannelGroupService channelGroupService) : base(errorCodeMapService)
+        {
+            _channelService = channelService;
+            _channelGroupService = channelGroupService;
+            OnInitialize();
+        }
+
+        public override void RegisterCommands()
+        {
+            CrossChannelCommands.ChannelSelectionCommand.Register(_channelSelectionCommand = new RelayCommand<ChannelViewModel>(OnChannelSelection));
+            CrossChannelCommands.ChannelFavoriteCommand.Register(_channelFavoriteCommand = new RelayCommand<ChannelViewModel>(OnChannelFavorite));
+            CrossChannelCommands.ShowHiddenChannelsCommand.Register(_showHiddenChannelsCommand = new RelayCommand<bool>(ViewModel.SetShowHiddenChannels));
+            CrossChannelCommands.CreateChannelGroupCommand.Register(_createChannelGroupCommand = new RelayCommand(OnCreateChannelGroup));
+            CrossChannelCommands.AddToChannelGroupCommand.Register(_addToChannelGroupCommand = new RelayCommand<ChannelGroupViewModel>(OnAddToChannelGroup));
+            CrossChannelCommands.RemoveFromChannelGroupCommand.Register(_removeFromChannelGroupCommand = new RelayCommand<ChannelGroupViewModel>(OnRemoveFromChannelGroup));
+            CrossChannelCommands.DeleteChannelGroupCommand.Register(_deleteChannelGroupCommand = new RelayCommand<ChannelGroupViewModel>(OnDeleteChannelGroup));
+            CrossChannelCommands.ShowEditChannelGroupCommand.Register(_showEditChannelGroupCommand = new RelayCommand<ChannelGroupViewModel>(OnShowEditChannelGroup));
+        }
+
+        public override void UnregisterCommands()
+        {
+            CrossChannelCommands.ChannelSelectionCommand.Unregister(_channelSelectionCommand);
+            CrossChannelCommands.ChannelFavoriteCommand.Unregister(_channelFavoriteCommand);
+            CrossChannelCommands.ShowHiddenChannelsCommand.Unregister(_showHiddenChannelsCommand);
+            CrossChannelCommands.CreateChannelGroupCommand.Unregister(_createChannelGroupCommand);
+            CrossChannelCommands.AddToChannelGroupCommand.Unregister(_addToChannelGroupCommand);
+            CrossChannelCommands.RemoveFromChannelGroupCommand.Unregister(_removeFromChannelGroupCommand);
+            CrossChannelCommands.DeleteChannelGroupCommand.Unregister(_deleteChannelGroupCommand);
+            CrossChannelCommands.ShowEditChannelGroupCommand.Unregister(_showEditChannelGroupCommand);
+        }
+
+        protected override void RegisterEvents()
+        {
+            EventAggregator.GetEvent<AddChannel>().Subscribe(AddChannelHandler, ThreadOption.UIThread);
+            EventAggregator.GetEvent<HasChanges>().Subscribe(ViewModel.UpdateChannel, ThreadOption.UIThread);
+        }
+
+        protected override void UnregisterEvents()
+        {
+            EventAggregator.GetEvent<AddChannel>().Unsubscribe(AddChannelHandler);
+            EventAggregator.GetEvent<HasChanges>().Unsubscribe(ViewModel.UpdateChannel);
+        }
+
+        public override async void OnLoad()
+        {
+            base.OnLoad();
+            await LoadChannels();
+        }
+
+        /// <summary>
+        /// Reloads the subscribed channels and the channel groups, then applies the user's
+        /// favourites, view mode and sort.
+        /// </summary>
+        public async Task LoadChannels()
+        {
+            try
+            {
+                if (!Hydrogen.Net.Services.ApplicationContext.LocalCredentials.IsAuthenticated)
+                {
+                    return;
+                }
+                var channels = await _channelService.GetAllSubscribedAsync();
+                var groups = await _channelGroupService.GetChannelGroupsAsync();
+
+                ViewModel.ClearChannels();
+                ViewModel.AddChannels(channels.Select(channel => new ChannelViewModel(channel)));
+                ViewModel.AddChannelGroups(groups);
+                ViewModel.SetUserSettings(UserSettingsHelper.GetMainViewMode(), UserSettingsHelper.GetMainIconRatio(), UserSettingsHelper.GetPinnedChannels(), UserSettingsHelper.GetCrossChannelSortSettings());
+            }
+            catch (Exception e)
+            {
+                LOG.Error("Failed to load the channels - ERROR ", e);
+            }
+        }
+
+        private void AddChannelHandler(IChannel channel)
+        {
+            ViewModel.AddChannels(new[] { new ChannelViewModel(channel) });
+        }
+
+        private void OnChannelSelection(ChannelViewModel channel)
+        {
+            MainChannelsCommand.ChannelSelectionCommand.TryExecute(channel);
+        }
+
+        /// <summary>
+        /// Favourites are the pinned channels of the user settings.
+        /// </summary>
+        private void OnChannelFavorite(ChannelViewModel channel)
+        {
+            var isFavorite = !UserSettingsHelper.GetPinnedChannels().Contains(channel.Channel.Id);
+            if (isFavorite)
+            {
+                UserSettingsHelper.SavePinnedChannel(channel.Channel.Id);
+            }
+            else
+            {
+                UserSettingsHelper.RemovePinnedChannel(channel.Channel.Id);
+            }
+            ViewModel.SetFavorite(channel.Channel.Id, isFavorite);
+        }
+
+        /// <summary>
+        /// A new group is filled in and saved in the details side panel, like an edited one.
+        /// </summary>
+        private void OnCreateChannelGroup()
+        {
+            OnShowEditChannelGroup(new ChannelGroupViewModel());
+        }
+
+        private async void OnAddToChannelGroup(ChannelGroupViewModel group)
+        {
+            await ChangeGroup(group, true);
+        }
+
+        private async void OnRemoveFromChannelGroup(ChannelGroupViewModel group)
+        {
+            await ChangeGroup(group, false);
+        }
+
+        /// <summary>
+        /// Adds the selected channel to the group or removes it from the group.
+        /// </summary>
+        private async Task ChangeGroup(ChannelGroupViewModel group, bool add)
+        {
+            try
+            {
+                var channel = ViewModel.GetCurrentChannelLink();
+                if (group == null || channel == null)
+                {
+                    return;
+                }
+                var updated = add
+                    ? await _channelGroupService.AddChannelAsync(group.Id, channel.Id)
+                    : await _channelGroupService.RemoveChannelAsync(group.Id, channel.Id);
+                if (updated != null)
+                {
+                    ViewModel.UpdateChannelGroup(updated);
+                }
+            }
+            catch (Exception e)
+            {
+                LOG.Error(e);
+            }
+        }
+
+        private async void OnDeleteChannelGroup(ChannelGroupViewModel group)
+        {
+            try
+            {
+                if (group != null && await _channelGroupService.DeleteChannelGroupAsync(group.Id))
+                {
+                    await LoadChannels();
+                }
+            }
+            catch (Exception e)
+            {
+                LOG.Error(e);
+            }
+        }
+
+        /// <summary>
+        /// The group is edited in the details side panel.
+        /// </summary>
+        private void OnShowEditChannelGroup(ChannelGroupViewModel group)
+        {
+            SidePanelCommands.OpenPanelCommand.TryExecute(SidePanelMode.ChannelGroupDetails);
+            DetailsCommands.SelectionChangeCommand.TryExecute(group);
+        }
+    }
+}

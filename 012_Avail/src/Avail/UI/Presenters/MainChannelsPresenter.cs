@@ -1,0 +1,249 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Avail.UI.Commands;
+using Avail.UI.UserSettings;
+using Avail.UI.ViewModels;
+using Avail.UI.Views;
+using AVAIL.Infrastructure.Events;
+using AVAIL.Infrastructure.Interfaces;
+using Microsoft.Extensions.DependencyInjection;
+using Hydrogen.Net.Core.Events;
+using static Hydrogen.Net.Core.Events.NavigationEvents;
+
+namespace Avail.UI.Presenters
+{
+    /// <summary>
+    /// The channels area of the main window: the search bar, the main region (home, a channel,
+    /// search results, the marketplace, streams, palettes) and the side panel with its items.
+    /// </summary>
+    public class MainChannelsPresenter : PresenterBase<MainChannelsView, ChannelsViewModel>
+    {
+        private readonly IServiceScopeFactory _serviceScopeFactory;
+        private readonly IServiceProvider _serviceProvider;
+        private readonly IChannelService _channelService;
+        private readonly SearchPresenter _searchPresenter;
+        private readonly CrossChannelPresenter _crossChannelPresenter;
+        private readonly ChannelPresenter _channelPresenter;
+        private readonly SearchResultsPresenter _searchResultsPresenter;
+        private readonly ILinkNavigationService _linkNavigationService;
+
+        private ICommand _homeCommand;
+        private ICommand _channelSelectionCommand;
+        private ICommand _searchCommand;
+        private ICommand _recentSearchCommand;
+        private ICommand _searchChannelGroupCommand;
+        private ICommand _searchAddinCommand;
+        private ICommand _clearSearchCommand;
+        private ICommand _streamTabSelected;
+        private ICommand _palettesHomeCommand;
+        private ICommand _createChannelCommand;
+        private ICommand _navigationPanelToggleCommand;
+
+        public SidePanelPresenter SidePanelPresenter { get; private set; }
+
+        public MainChannelsPresenter(IErrorCodeMapService errorCodeMapService, IServiceScopeFactory serviceScopeFactory, IServiceProvider serviceProvider, ILoginService loginService, IChannelService channelService, ILinkNavigationService linkNavigationService,
+            SearchPresenter searchPresenter, CrossChannelPresenter crossChannelPresenter, ChannelPresenter channelPresenter, SearchResultsPresenter searchResultsPresenter) : base(errorCodeMapService)
+        {
+            _serviceScopeFactory = serviceScopeFactory;
+            _serviceProvider = serviceProvider;
+            _channelService = channelService;
+            _searchPresenter = searchPresenter;
+            _crossChannelPresenter = crossChannelPresenter;
+            _channelPresenter = channelPresenter;
+            _searchResultsPresenter = searchResultsPresenter;
+            _linkNavigationService = linkNavigationService;
+            OnInitialize();
+
+            // The side panel view is part of this view; its presenter is made here with it.
+            SidePanelPresenter = new SidePanelPresenter(View.SidePanelView, new SidePanelViewModel(), loginService, serviceScopeFactory);
+            SidePanelPresenter.AddDownloadsPanel();
+            SidePanelPresenter.AddDetails(serviceScopeFactory);
+            SidePanelPresenter.AddTagEditor();
+            SidePanelPresenter.AddComments();
+            SidePanelPresenter.AddRelatedContent();
+            SidePanelPresenter.AddContentPreview();
+            SidePanelPresenter.AddStreamDefinitionDetails();
+
+            View.SearchBarRegion.Content = _searchPresenter.View;
+            ShowHome();
+        }
+
+        public override void RegisterCommands()
+        {
+            MainChannelsCommand.HomeCommand.Register(_homeCommand = new RelayCommand(ShowHome));
+            MainChannelsCommand.ChannelSelectionCommand.Register(_channelSelectionCommand = new RelayCommand<ChannelViewModel>(OnChannelSelection));
+            MainChannelsCommand.SearchCommand.Register(_searchCommand = new RelayCommand<SearchItem>(OnSearch));
+            MainChannelsCommand.RecentSearchCommand.Register(_recentSearchCommand = new RelayCommand<SearchItem>(OnSearch));
+            MainChannelsCommand.SearchChannelGroupCommand.Register(_searchChannelGroupCommand = new RelayCommand<SearchItem>(OnSearch));
+            MainChannelsCommand.SearchAddinCommand.Register(_searchAddinCommand = new RelayCommand<SearchItem>(OnSearch));
+            MainChannelsCommand.ClearSearchCommand.Register(_clearSearchCommand = new RelayCommand(ShowHome));
+            MainChannelsCommand.StreamTabSelected.Register(_streamTabSelected = new RelayCommand(OnStreamTabSelected));
+            MainChannelsCommand.PalettesHomeCommand.Register(_palettesHomeCommand = new RelayCommand(OnPalettesHome));
+            MainChannelsCommand.CreateChannelCommand.Register(_createChannelCommand = new RelayCommand(OnCreateChannel));
+            MainChannelsCommand.NavigationPanelToggleCommand.Register(_navigationPanelToggleCommand = new RelayCommand<bool>(UserSettingsHelper.SaveNavigationPanelState));
+        }
+
+        public override void UnregisterCommands()
+        {
+            MainChannelsCommand.HomeCommand.Unregister(_homeCommand);
+            MainChannelsCommand.ChannelSelectionCommand.Unregister(_channelSelectionCommand);
+            MainChannelsCommand.SearchCommand.Unregister(_searchCommand);
+            MainChannelsCommand.RecentSearchCommand.Unregister(_recentSearchCommand);
+            MainChannelsCommand.SearchChannelGroupCommand.Unregister(_searchChannelGroupCommand);
+            MainChannelsCommand.SearchAddinCommand.Unregister(_searchAddinCommand);
+            MainChannelsCommand.ClearSearchCommand.Unregister(_clearSearchCommand);
+            MainChannelsCommand.StreamTabSelected.Unregister(_streamTabSelected);
+            MainChannelsCommand.PalettesHomeCommand.Unregister(_palettesHomeCommand);
+            MainChannelsCommand.CreateChannelCommand.Unregister(_createChannelCommand);
+            MainChannelsCommand.NavigationPanelToggleCommand.Unregister(_navigationPanelToggleCommand);
+        }
+
+        protected override void RegisterEvents()
+        {
+            EventAggregator.GetEvent<ChannelNavigationEvent>().Subscribe(ChannelNavigationHandler, ThreadOption.UIThread);
+            EventAggregator.GetEvent<AuthenticationStatusChangeEvent>().Subscribe(AuthenticationStatusChangeHandler, ThreadOption.UIThread);
+        }
+
+        protected override void UnregisterEvents()
+        {
+            EventAggregator.GetEvent<ChannelNavigationEvent>().Unsubscribe(ChannelNavigationHandler);
+            EventAggregator.GetEvent<AuthenticationStatusChangeEvent>().Unsubscribe(AuthenticationStatusChangeHandler);
+        }
+
+        private async void AuthenticationStatusChangeHandler(AuthenticationStatusChangeEventArgs args)
+        {
+            await OpenStoredLink();
+        }
+
+        /// <summary>
+        /// Opens the link the app was started with (or that a second start handed over): its
+        /// channel, or a search for its query. Needs a signed-in user; a link is opened once.
+        /// </summary>
+        public async Task OpenStoredLink()
+        {
+            try
+            {
+                if (!Hydrogen.Net.Services.ApplicationContext.LocalCredentials.IsAuthenticated)
+                {
+                    return;
+                }
+                var link = await _linkNavigationService.Get();
+                if (link == null)
+                {
+                    return;
+                }
+                if (Guid.TryParse(link.ChannelId, out var channelId))
+                {
+                    ChannelNavigationHandler(channelId);
+                }
+                else if (!string.IsNullOrEmpty(link.Query))
+                {
+                    OnSearch(new SearchItem(link.Query));
+                }
+            }
+            catch (Exception e)
+            {
+                LOG.Error("Failed to open the link - ERROR ", e);
+            }
+        }
+
+        private void ShowMain(object view, AVAIL.Infrastructure.MainRegionMode mode)
+        {
+            View.MainContentControl.Content = view;
+            Hydrogen.Net.Services.ApplicationContext.MainRegionMode = mode;
+            SidePanelPresenter?.SetPanelVisibility(mode);
+        }
+
+        private void ShowHome()
+        {
+            ShowMain(_crossChannelPresenter.View, AVAIL.Infrastructure.MainRegionMode.CrossChannel);
+        }
+
+        private async void OnChannelSelection(ChannelViewModel channel)
+        {
+            if (channel == null)
+            {
+                return;
+            }
+            try
+            {
+                ShowMain(_channelPresenter.View, AVAIL.Infrastructure.MainRegionMode.TagBrowser);
+                UserSettingsHelper.SaveRecentChannel(channel.Channel.Id);
+                await _channelPresenter.OnSelectChannel(channel, null, CancellationToken.None);
+            }
+            catch (Exception e)
+            {
+                LOG.Error(e);
+            }
+        }
+
+        private async void ChannelNavigationHandler(Guid channelId)
+        {
+            try
+            {
+                var channel = await _channelService.GetChannelAsync(channelId);
+                if (channel != null)
+                {
+                    OnChannelSelection(new ChannelViewModel(channel));
+                }
+            }
+            catch (Exception e)
+            {
+                LOG.Error(e);
+            }
+        }
+
+        private async void OnSearch(SearchItem item)
+        {
+            if (item == null)
+            {
+                return;
+            }
+            try
+            {
+                ShowMain(_searchResultsPresenter.View, AVAIL.Infrastructure.MainRegionMode.SearchResults);
+                await _searchResultsPresenter.Search(item, CancellationToken.None);
+            }
+            catch (Exception e)
+            {
+                LOG.Error(e);
+            }
+        }
+
+        private async void OnStreamTabSelected()
+        {
+            try
+            {
+                var streamPresenter = _serviceProvider.GetRequiredService<StreamMainPresenter>();
+                ShowMain(streamPresenter.View, AVAIL.Infrastructure.MainRegionMode.StreamDefinition);
+                await streamPresenter.LoadStreams();
+            }
+            catch (Exception e)
+            {
+                LOG.Error(e);
+            }
+        }
+
+        private void OnPalettesHome()
+        {
+            var palettesPresenter = _serviceProvider.GetRequiredService<PalettesPresenter>();
+            ShowMain(palettesPresenter.View, AVAIL.Infrastructure.MainRegionMode.Palettes);
+        }
+
+        private void OnCreateChannel()
+        {
+            try
+            {
+                using var scope = _serviceScopeFactory.CreateScope();
+                var createChannelPresenter = scope.ServiceProvider.GetRequiredService<CreateChannelPresenter>();
+                createChannelPresenter.ShowDialog(System.Windows.Application.Current.MainWindow);
+            }
+            catch (Exception e)
+            {
+                LOG.Error(e);
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using AVAIL.Infrastructure.Models;
+
+namespace Avail.UI.ViewModels
+{
+    /// <summary>
+    /// A content item of a palette.
+    /// </summary>
+    public class PaletteContentViewModel : ViewModelBase
+    {
+        private string _name;
+
+        public PaletteContentViewModel(PaletteContent content)
+        {
+            Content = content;
+        }
+
+        public PaletteContent Content { get; }
+
+        public string Name
+        {
+            get => _name;
+            set => Set(ref _name, value);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Avail.UI.Views
+{
+    /// <summary>
+    /// Interaction logic for CreateChannelView.xaml
+    /// </summary>
+    public partial class CreateChannelView : DialogBase, IView
+    {
+        public CreateChannelView()
+        {
+            InitializeComponent();
+        }
+    }
+}
