@@ -147,6 +147,16 @@ namespace Avail
                     LOG.Error("Failed to initialize Module - ERROR ", ex);
                 }
             }
+
+            // Add-ins that are not modules are started by the add-in service.
+            try
+            {
+                _serviceProvider.GetRequiredService<IAddinService>().StartAddins();
+            }
+            catch (Exception ex)
+            {
+                LOG.Error("Failed to start the add-ins - ERROR ", ex);
+            }
         }
 
         /// <summary>

@@ -28,6 +28,8 @@ namespace Avail.UI.Presenters
         private readonly ChannelPresenter _channelPresenter;
         private readonly SearchResultsPresenter _searchResultsPresenter;
         private readonly ILinkNavigationService _linkNavigationService;
+        private readonly IElementService _elementService;
+        private bool _elementSyncStarted;
 
         private ICommand _homeCommand;
         private ICommand _channelSelectionCommand;
@@ -43,7 +45,7 @@ namespace Avail.UI.Presenters
 
         public SidePanelPresenter SidePanelPresenter { get; private set; }
 
-        public MainChannelsPresenter(IErrorCodeMapService errorCodeMapService, IServiceScopeFactory serviceScopeFactory, IServiceProvider serviceProvider, ILoginService loginService, IChannelService channelService, ILinkNavigationService linkNavigationService,
+        public MainChannelsPresenter(IErrorCodeMapService errorCodeMapService, IServiceScopeFactory serviceScopeFactory, IServiceProvider serviceProvider, ILoginService loginService, IChannelService channelService, ILinkNavigationService linkNavigationService, IElementService elementService,
             SearchPresenter searchPresenter, CrossChannelPresenter crossChannelPresenter, ChannelPresenter channelPresenter, SearchResultsPresenter searchResultsPresenter) : base(errorCodeMapService)
         {
             _serviceScopeFactory = serviceScopeFactory;
@@ -54,6 +56,7 @@ namespace Avail.UI.Presenters
             _channelPresenter = channelPresenter;
             _searchResultsPresenter = searchResultsPresenter;
             _linkNavigationService = linkNavigationService;
+            _elementService = elementService;
             OnInitialize();
 
             // The side panel view is part of this view; its presenter is made here with it.
@@ -114,7 +117,21 @@ namespace Avail.UI.Presenters
 
         private async void AuthenticationStatusChangeHandler(AuthenticationStatusChangeEventArgs args)
         {
+            StartElementSync();
             await OpenStoredLink();
+        }
+
+        /// <summary>
+        /// The projects the CAD plug-in publishes are passed on once a user is signed in; the
+        /// bootstrapper stops the sync at shutdown.
+        /// </summary>
+        private void StartElementSync()
+        {
+            if (!_elementSyncStarted && Hydrogen.Net.Services.ApplicationContext.LocalCredentials.IsAuthenticated)
+            {
+                _elementSyncStarted = true;
+                _elementService.Start();
+            }
         }
 
         /// <summary>

@@ -2,15 +2,14 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.IO.Pipes;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Avail.UI.Presenters;
 using AVAIL.Infrastructure.Interfaces;
+using AVAIL.NamedPipe;
 using Common.Logging;
 using Hydrogen.Net.Core.Models;
 using Hydrogen.Net.Services;
@@ -35,7 +34,7 @@ namespace Avail.UI.Services
 
         private readonly IServiceProvider _serviceProvider;
         private readonly IContentService _contentService;
-        private readonly ConcurrentDictionary<int, Connection> _connections = new ConcurrentDictionary<int, Connection>();
+        private readonly ConcurrentDictionary<int, NamedPipeConnection<string, string>> _connections = new ConcurrentDictionary<int, NamedPipeConnection<string, string>>();
         private int _connectionCount;
 
         public PluginService(IServiceProvider serviceProvider, IContentService contentService)
@@ -77,7 +76,7 @@ namespace Avail.UI.Services
             var serialized = JsonConvert.SerializeObject(message);
             foreach (var connection in _connections.Values)
             {
-                connection.Push(serialized);
+                connection.PushMessage(serialized);
             }
             return Task.CompletedTask;
         }
@@ -91,7 +90,10 @@ namespace Avail.UI.Services
                 {
                     stream = new NamedPipeServerStream(PIPE_NAME, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
                     stream.WaitForConnection();
-                    var connection = new Connection(Interlocked.Increment(ref _connectionCount), stream, this);
+                    var connection = new NamedPipeConnection<string, string>(Interlocked.Increment(ref _connectionCount), PIPE_NAME, stream);
+                    connection.ReceiveMessage += OnMessage;
+                    connection.Disconnected += OnDisconnected;
+                    connection.Error += e => LOG.Debug(e);
                     _connections[connection.Id] = connection;
                     connection.Open();
                 }
@@ -104,7 +106,7 @@ namespace Avail.UI.Services
             }
         }
 
-        private void OnMessage(Connection connection, string serializedMessage)
+        private void OnMessage(NamedPipeConnection<string, string> connection, string serializedMessage)
         {
             try
             {
@@ -112,7 +114,7 @@ namespace Avail.UI.Services
                 switch (message["type"].ToLower())
                 {
                     case "handshake":
-                        connection.Push(JsonConvert.SerializeObject(Handshake()));
+                        connection.PushMessage(JsonConvert.SerializeObject(Handshake()));
                         break;
                     case "search":
                         OnSearch(JsonConvert.DeserializeObject<SearchEventArgs>(message["query"]));
@@ -175,106 +177,9 @@ namespace Avail.UI.Services
             }
         }
 
-        private void OnDisconnected(Connection connection)
+        private void OnDisconnected(NamedPipeConnection<string, string> connection)
         {
             _connections.TryRemove(connection.Id, out _);
-        }
-
-        /// <summary>
-        /// One connected plug-in: a reader and a writer thread over the pipe.
-        /// </summary>
-        private class Connection
-        {
-            private readonly PipeStream _stream;
-            private readonly PluginService _owner;
-            private readonly BlockingCollection<string> _writeQueue = new BlockingCollection<string>();
-
-            public Connection(int id, PipeStream stream, PluginService owner)
-            {
-                Id = id;
-                _stream = stream;
-                _owner = owner;
-            }
-
-            public int Id { get; }
-
-            public void Open()
-            {
-                new Thread(ReadLoop) { IsBackground = true, Name = PIPE_NAME + " reader " + Id }.Start();
-                new Thread(WriteLoop) { IsBackground = true, Name = PIPE_NAME + " writer " + Id }.Start();
-            }
-
-            public void Push(string message)
-            {
-                if (!_writeQueue.IsAddingCompleted)
-                {
-                    _writeQueue.Add(message);
-                }
-            }
-
-            private void ReadLoop()
-            {
-                try
-                {
-                    var lengthBuffer = new byte[4];
-                    while (ReadExactly(lengthBuffer))
-                    {
-                        var data = new byte[BitConverter.ToInt32(lengthBuffer, 0)];
-                        if (!ReadExactly(data))
-                        {
-                            break;
-                        }
-                        _owner.OnMessage(this, JsonConvert.DeserializeObject<string>(Encoding.UTF8.GetString(data)));
-                    }
-                }
-                catch (Exception e)
-                {
-                    LOG.Debug(e);
-                }
-                Close();
-            }
-
-            private void WriteLoop()
-            {
-                try
-                {
-                    foreach (var message in _writeQueue.GetConsumingEnumerable())
-                    {
-                        var data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(message));
-                        var lengthBuffer = BitConverter.GetBytes(data.Length);
-                        _stream.Write(lengthBuffer, 0, lengthBuffer.Length);
-                        _stream.Write(data, 0, data.Length);
-                        _stream.Flush();
-                    }
-                }
-                catch (Exception e)
-                {
-                    LOG.Debug(e);
-                    Close();
-                }
-            }
-
-            private bool ReadExactly(byte[] buffer)
-            {
-                var offset = 0;
-                while (offset < buffer.Length)
-                {
-                    var read = _stream.Read(buffer, offset, buffer.Length - offset);
-                    if (read == 0)
-                    {
-                        return false;
-                    }
-                    offset += read;
-                }
-                return true;
-            }
-
-            private void Close()
-            {
-                _writeQueue.CompleteAdding();
-                _stream.Dispose();
-                _owner.OnDisconnected(this);
-            }
         }
     }
 }
