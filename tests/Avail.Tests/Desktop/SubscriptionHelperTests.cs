@@ -12,6 +12,7 @@ namespace Avail.Tests.Desktop
     /// a reset brings it back. Runs in an application domain with its own config; the user's data
     /// folder is moved to a temporary one (XDG_CONFIG_HOME) for the test.
     /// </summary>
+    [Collection(ProcessEnvironmentCollection.Name)]
     public class SubscriptionHelperTests : IDisposable
     {
         private const string WelcomeGroup = "8d4f0c2e-6b1a-4e37-9a55-2f0e7c1d3b90";

@@ -6,9 +6,11 @@ using Xunit;
 
 namespace Avail.Tests.Sync
 {
+    [Collection(ProcessEnvironmentCollection.Name)]
     public class DcsFileTests : IDisposable
     {
         private readonly SyncDomain mDomain;
+        private readonly string mOldProgramData = Environment.GetEnvironmentVariable("ProgramData");
 
         public DcsFileTests()
         {
@@ -19,6 +21,7 @@ namespace Avail.Tests.Sync
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("ProgramData", mOldProgramData);
             mDomain.Dispose();
         }
 
