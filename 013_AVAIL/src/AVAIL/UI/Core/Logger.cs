@@ -10,7 +10,7 @@ namespace AVAIL.UI.Core
 {
     /// <summary>
     /// Sets up log4net for the process: one rolling log file under the user's application data
-    /// (Logs\&lt;process name&gt;.log), at the given level.
+    /// (Logs\&lt;process name&gt;.log), at the given level, and hands Common.Logging's loggers to it.
     /// </summary>
     public class Logger
     {
@@ -51,6 +51,7 @@ namespace AVAIL.UI.Core
 
             ChangeLogLevel(level);
             hierarchy.Configured = true;
+            Common.Logging.LogManager.Adapter = new Common.Logging.Log4Net.Log4NetLoggerFactoryAdapter();
         }
 
         /// <summary>
