@@ -138,6 +138,7 @@ namespace AvailWebApi
             RegisterGroupRoutes();
             RegisterStreamRoutes();
             RegisterDownloadRoutes();
+            RegisterElementRoutes();
         }
 
         private static int FindFreePort()
