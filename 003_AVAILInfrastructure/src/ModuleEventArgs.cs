@@ -2,20 +2,11 @@ using System;
 
 namespace AVAIL.Infrastructure
 {
+    /// <summary>
+    /// Modules come from local folders, so no download progress is reported.
+    /// </summary>
     public class ModuleDownloadProgressChangedEventArgs : EventArgs
     {
-        public ModuleDownloadProgressChangedEventArgs(IModuleInfo moduleInfo, long bytesReceived, long totalBytesToReceive)
-        {
-            ModuleInfo = moduleInfo;
-            BytesReceived = bytesReceived;
-            TotalBytesToReceive = totalBytesToReceive;
-        }
-
-        public IModuleInfo ModuleInfo { get; }
-
-        public long BytesReceived { get; }
-
-        public long TotalBytesToReceive { get; }
     }
 
     public class LoadModuleCompletedEventArgs : EventArgs

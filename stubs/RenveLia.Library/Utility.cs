@@ -1,8 +1,7 @@
 // Plain stand-in for the maker's RPC converter and task utilities (namespace RenveLia.Utility): the
 // Enscape settings (plain static properties here), the Enscape asset folder, and the task that
-// writes an asset (the stand-in creates the asset's folder and records the task).
+// writes an asset (the stand-in creates the asset's folder).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -78,29 +77,11 @@ namespace RenveLia.Utility
 
     public static class TaskHandlerUtility
     {
-        private static readonly List<AssetTaskData> mExecutedTasks = new List<AssetTaskData>();
-
-        /// <summary>The tasks executed so far, in order.</summary>
-        public static IList<AssetTaskData> ExecutedTasks
-        {
-            get
-            {
-                lock (mExecutedTasks)
-                {
-                    return mExecutedTasks.ToArray();
-                }
-            }
-        }
-
         public static void ExecuteTask(AssetTaskData taskData)
         {
             foreach (RpcInstanceAssetParameters asset in taskData.Assets)
             {
                 Directory.CreateDirectory(asset.EnscapeAssetPath);
-            }
-            lock (mExecutedTasks)
-            {
-                mExecutedTasks.Add(taskData);
             }
         }
     }

@@ -13,8 +13,6 @@ namespace AVAIL.Infrastructure.Events
     {
         private readonly List<IEventSubscription> _subscriptions = new List<IEventSubscription>();
 
-        protected ICollection<IEventSubscription> Subscriptions => _subscriptions;
-
         protected SubscriptionToken InternalSubscribe(IEventSubscription eventSubscription)
         {
             eventSubscription.SubscriptionToken = new SubscriptionToken(Unsubscribe);
@@ -34,7 +32,6 @@ namespace AVAIL.Infrastructure.Events
             List<Action<object[]>> strategies;
             lock (_subscriptions)
             {
-                _subscriptions.RemoveAll(s => s.GetExecutionStrategy() == null);
                 strategies = _subscriptions.Select(s => s.GetExecutionStrategy()).ToList();
             }
 

@@ -27,11 +27,7 @@ namespace AVAIL.Infrastructure.Events
 
         public void Unsubscribe(Action action)
         {
-            var token = FindToken(action);
-            if (token != null)
-            {
-                Unsubscribe(token);
-            }
+            Unsubscribe(FindToken(action));
         }
 
         public bool Contains(Action action)
@@ -70,11 +66,7 @@ namespace AVAIL.Infrastructure.Events
 
         public void Unsubscribe(Action<TPayload> action)
         {
-            var token = FindToken(action);
-            if (token != null)
-            {
-                Unsubscribe(token);
-            }
+            Unsubscribe(FindToken(action));
         }
 
         public bool Contains(Action<TPayload> action)

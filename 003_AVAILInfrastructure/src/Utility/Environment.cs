@@ -20,7 +20,7 @@ namespace AVAIL.Infrastructure.Utility
         private static string Combine(System.Environment.SpecialFolder folder, string[] parts)
         {
             var root = new[] { System.Environment.GetFolderPath(folder), FolderName };
-            return Path.Combine(root.Concat(parts ?? new string[0]).ToArray());
+            return Path.Combine(root.Concat(parts).ToArray());
         }
     }
 }

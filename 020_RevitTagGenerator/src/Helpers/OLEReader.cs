@@ -85,8 +85,7 @@ namespace RevitTagGenerator.Helpers
                 // cf stays null if this constructor throws, which is why the finally uses the
                 // null-conditional Close.
                 cf = RootStorage.OpenRead(filepath);
-                var root = cf;
-                root.TryOpenStream(stream, out var itemData);
+                cf.TryOpenStream(stream, out var itemData);
                 // This exception is caught below and rewrapped, so its message appears as the
                 // InnerException.
                 if (itemData == null)

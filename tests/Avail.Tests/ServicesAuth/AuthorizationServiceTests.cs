@@ -76,8 +76,7 @@ namespace Avail.Tests.ServicesAuth
         [Fact]
         public async Task LoadClaimsPutsTheUsersClaimsOnTheChannel()
         {
-            var credentials = new LocalCredentials(await mApi.LoginAsync("katherine@example.com"));
-            ApplicationContext.LocalCredentials = credentials;
+            var credentials = (await SignedInUser.SignInAsync(mApi, "katherine@example.com")).Credentials;
             var channel = new Channel { Id = Guid.NewGuid(), Name = "Claims test channel" };
             mApi.Server.Store.Put("channels", channel.Id.ToString(), new JObject
             {

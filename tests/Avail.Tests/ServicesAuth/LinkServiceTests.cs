@@ -23,7 +23,7 @@ namespace Avail.Tests.ServicesAuth
         [Fact]
         public async Task CreatedLinkIsResolvedFromTheLaunchUri()
         {
-            ApplicationContext.LocalCredentials = new LocalCredentials(await mApi.LoginAsync("annie@example.com"));
+            await SignedInUser.SignInAsync(mApi, "annie@example.com");
             var linkService = new LinkService(new LoginService(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"), "login.dat")));
             var channelId = Guid.NewGuid().ToString();
             var contentId = Guid.NewGuid().ToString();

@@ -28,10 +28,10 @@ namespace Avail.Tests.ServicesChannels
         public async Task GroupsHoldChannelsAndSubscribeThemTogether()
         {
             var user = await SignedInUser.SignInAsync(mApi, "groups@example.com");
-            var channels = new ChannelService(user.LoginService);
+            var channels = user.Channels;
             var groups = new ChannelGroupService(user.LoginService);
-            var walls = await ChannelServiceTests.CreateChannelAsync(channels, user, "Walls");
-            var floors = await ChannelServiceTests.CreateChannelAsync(channels, user, "Floors");
+            var walls = await user.CreateChannelAsync("Walls");
+            var floors = await user.CreateChannelAsync("Floors");
 
             var group = await groups.CreateChannelGroupAsync(new ChannelGroup { Name = "Structure", Color = "#336699" });
             Assert.NotEqual(Guid.Empty, group.Id);

@@ -42,8 +42,8 @@ namespace Avail.Tests.ServicesChannels
         private async Task<(ChannelService Service, IChannel Channel, SignedInUser User)> ChannelWithContentAsync(string email)
         {
             var user = await SignedInUser.SignInAsync(mApi, email);
-            var service = new ChannelService(user.LoginService);
-            var channel = await ChannelServiceTests.CreateChannelAsync(service, user, "Openings");
+            var service = user.Channels;
+            var channel = await user.CreateChannelAsync("Openings");
 
             Assert.True(await service.AddContentAsync(new IndexChannel { Id = channel.Id, Name = channel.Name }, new IIndexContent[]
             {
@@ -126,7 +126,7 @@ namespace Avail.Tests.ServicesChannels
         public async Task CrossChannelSearchListsTheChannelsOfTheHits()
         {
             var (service, channel, user) = await ChannelWithContentAsync("cross@example.com");
-            var other = await ChannelServiceTests.CreateChannelAsync(service, user, "Other openings");
+            var other = await user.CreateChannelAsync("Other openings");
             Assert.True(await service.AddContentAsync(new IndexChannel { Id = other.Id }, new IIndexContent[] { Item("Door Z.rfa", "Category", "Doors") }));
 
             var result = await service.GetCrossChannelSearchResultAsync(new SearchRequest(1, 200).AddQuery("door").AddChannelsAggregation());
@@ -140,7 +140,7 @@ namespace Avail.Tests.ServicesChannels
         public async Task KeyCardLayoutsOfAChannel()
         {
             var user = await SignedInUser.SignInAsync(mApi, "keycards@example.com");
-            var channel = await ChannelServiceTests.CreateChannelAsync(new ChannelService(user.LoginService), user, "Cards");
+            var channel = await user.CreateChannelAsync("Cards");
             var layoutId = Guid.NewGuid();
             mApi.Server.Store.Put(AvailWebApiServer.KeyCardLayoutsCollection + channel.Id, layoutId.ToString(), JObject.FromObject(new
             {

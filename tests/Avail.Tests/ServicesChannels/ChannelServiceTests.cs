@@ -29,18 +29,11 @@ namespace Avail.Tests.ServicesChannels
             mApi = api;
         }
 
-        internal static async Task<IChannel> CreateChannelAsync(ChannelService service, SignedInUser user, string name, bool isGlobal = false)
-        {
-            var channel = service.ChannelFactory.CreateChannel(name, name + " description", isGlobal, user.Credentials.AvailUserId, user.Credentials.Email);
-            Assert.True(await service.CreateChannelAsync(channel));
-            return channel;
-        }
-
         [Fact]
         public async Task CreateEditAndDeleteAChannel()
         {
             var user = await SignedInUser.SignInAsync(mApi, "create.channel@example.com");
-            var service = new ChannelService(user.LoginService);
+            var service = user.Channels;
 
             var channel = service.ChannelFactory.CreateChannel("Doors", "All doors", false, user.Credentials.AvailUserId, user.Credentials.Email);
             Assert.NotEqual(Guid.Empty, channel.Id);
@@ -65,13 +58,13 @@ namespace Avail.Tests.ServicesChannels
         public async Task MyChannelsBrowseAndSubscribe()
         {
             var owner = await SignedInUser.SignInAsync(mApi, "publisher@example.com");
-            var ownerService = new ChannelService(owner.LoginService);
-            var marketChannel = await CreateChannelAsync(ownerService, owner, "Windows catalogue", isGlobal: true);
+            var ownerService = owner.Channels;
+            var marketChannel = await owner.CreateChannelAsync("Windows catalogue", isGlobal: true);
             Assert.Contains(await ownerService.GetAllWriteAsync(), c => c.Id == marketChannel.Id);
 
             var reader = await SignedInUser.SignInAsync(mApi, "reader@example.com");
-            var service = new ChannelService(reader.LoginService);
-            var own = await CreateChannelAsync(service, reader, "My lights");
+            var service = reader.Channels;
+            var own = await reader.CreateChannelAsync("My lights");
 
             var page = await service.GetGlobalChannelsResultAsync(1, 200, null);
             var listed = Assert.Single(page.Results, c => c.Id == marketChannel.Id);
@@ -100,9 +93,9 @@ namespace Avail.Tests.ServicesChannels
         public async Task CopyAndMoveContentToALibrary()
         {
             var user = await SignedInUser.SignInAsync(mApi, "librarian@example.com");
-            var service = new ChannelService(user.LoginService);
-            var source = await CreateChannelAsync(service, user, "Incoming");
-            var library = await CreateChannelAsync(service, user, "Library");
+            var service = user.Channels;
+            var source = await user.CreateChannelAsync("Incoming");
+            var library = await user.CreateChannelAsync("Library");
             Assert.True(await service.AddContentAsync(new IndexChannel { Id = source.Id, Name = source.Name },
                 new IIndexContent[] { ChannelSearchTests.Item("Chair.rfa", "Category", "Furniture"), ChannelSearchTests.Item("Table.rfa", "Category", "Furniture") }));
 
@@ -128,9 +121,9 @@ namespace Avail.Tests.ServicesChannels
         {
             var colleague = await SignedInUser.SignInAsync(mApi, "colleague@example.com");
             var user = await SignedInUser.SignInAsync(mApi, "sharer@example.com");
-            var service = new ChannelService(user.LoginService);
+            var service = user.Channels;
             var accounts = new AccountService(user.LoginService);
-            var channel = await CreateChannelAsync(service, user, "Shared details");
+            var channel = await user.CreateChannelAsync("Shared details");
 
             // The share dialog looks people up among the plan's users.
             var found = await accounts.SearchPlanUsersAsync("sharer");
@@ -143,7 +136,7 @@ namespace Avail.Tests.ServicesChannels
 
             // The colleague now sees the channel among theirs.
             colleague.MakeCurrent();
-            Assert.Contains(await new ChannelService(colleague.LoginService).GetAllAsync(), c => c.Id == channel.Id);
+            Assert.Contains(await colleague.Channels.GetAllAsync(), c => c.Id == channel.Id);
         }
 
         [Fact]
@@ -170,7 +163,7 @@ namespace Avail.Tests.ServicesChannels
         public async Task RequestAccessAndUnlock()
         {
             var user = await SignedInUser.SignInAsync(mApi, "unlock@example.com");
-            var service = new ChannelService(user.LoginService);
+            var service = user.Channels;
 
             var vendor = service.ChannelFactory.CreateChannel("Vendor range", "Locked range", true, user.Credentials.AvailUserId, user.Credentials.Email);
             vendor.AuthorizationUrl = "https://vendor.example/request-access";
@@ -192,8 +185,8 @@ namespace Avail.Tests.ServicesChannels
         public async Task ChangeLogPagesNewestFirst()
         {
             var user = await SignedInUser.SignInAsync(mApi, "auditor@example.com");
-            var service = new ChannelService(user.LoginService);
-            var channel = await CreateChannelAsync(service, user, "Audited");
+            var service = user.Channels;
+            var channel = await user.CreateChannelAsync("Audited");
 
             var start = DateTime.UtcNow.AddMinutes(-10);
             for (int i = 0; i < 3; i++)
@@ -219,8 +212,8 @@ namespace Avail.Tests.ServicesChannels
         public async Task PublishAChannelToTheMarketplace()
         {
             var user = await SignedInUser.SignInAsync(mApi, "cloud@example.com");
-            var service = new ChannelService(user.LoginService);
-            var local = await CreateChannelAsync(service, user, "Local kit");
+            var service = user.Channels;
+            var local = await user.CreateChannelAsync("Local kit");
             Assert.True(await service.AddContentAsync(new IndexChannel { Id = local.Id }, new IIndexContent[] { ChannelSearchTests.Item("Kit.rfa", "Category", "Kits") }));
 
             var details = service.ChannelFactory.CreateChannel("Published kit", "The kit for everyone", true, user.Credentials.AvailUserId, user.Credentials.Email);

@@ -29,7 +29,7 @@ namespace Avail.Tests.ServicesContent
         [Fact]
         public async Task DetailsAreEditedAndTagsAddedAndRemoved()
         {
-            var user = await ContentTestUser.SignInAsync(mApi, "details@example.com");
+            var user = await SignedInUser.SignInAsync(mApi, "details@example.com");
             var channel = await user.CreateChannelAsync("Furniture");
             var chairId = await user.AddContentAsync(channel, "Chair.rfa", @"C:\Library\Chair.rfa");
             var tableId = await user.AddContentAsync(channel, "Table.rfa", @"C:\Library\Table.rfa");
@@ -60,7 +60,7 @@ namespace Avail.Tests.ServicesContent
         [Fact]
         public async Task CommentsAndFlagsAreAddedAndRemoved()
         {
-            var user = await ContentTestUser.SignInAsync(mApi, "comments@example.com");
+            var user = await SignedInUser.SignInAsync(mApi, "comments@example.com");
             var channel = await user.CreateChannelAsync("Lighting");
             var contents = new ContentService(user.LoginService);
             var lamp = await contents.GetAsync(await user.AddContentAsync(channel, "Lamp.rfa", @"C:\Library\Lamp.rfa"));
@@ -86,7 +86,7 @@ namespace Avail.Tests.ServicesContent
         [Fact]
         public async Task RelatedContentWithCategories()
         {
-            var user = await ContentTestUser.SignInAsync(mApi, "related@example.com");
+            var user = await SignedInUser.SignInAsync(mApi, "related@example.com");
             var channel = await user.CreateChannelAsync("Kitchens");
             var contents = new ContentService(user.LoginService);
             var sink = await contents.GetAsync(await user.AddContentAsync(channel, "Sink.rfa", @"C:\Library\Sink.rfa"));

@@ -62,7 +62,7 @@ namespace Avail.Tests.ServicesContent
             EventAggregator.GetEvent<ContentEvents.DownloadFinished>().Subscribe(onFinished);
             try
             {
-                var user = await ContentTestUser.SignInAsync(mApi, "download@example.com");
+                var user = await SignedInUser.SignInAsync(mApi, "download@example.com");
                 var channel = await user.CreateChannelAsync("Doors");
                 channel.DownloadLocation = Path.Combine(root, "downloads");
                 var content = await new ContentService(user.LoginService).GetAsync(await user.AddContentAsync(channel, "Door", source));

@@ -31,7 +31,7 @@ namespace Avail.Tests.ServicesContent
         {
             var storage = new BinaryFileStorageConfiguration { BasePath = Path.Combine(Path.GetTempPath(), "avail-elements-" + Guid.NewGuid().ToString("N")), Capacty = 10, NotificationTime = 100 };
             var project = new Project { Id = Guid.NewGuid(), Name = "Tower", FilePath = "/projects/Tower.rvt" };
-            var user = await ContentTestUser.SignInAsync(mApi, "elements@example.com");
+            var user = await SignedInUser.SignInAsync(mApi, "elements@example.com");
 
             using (var plugin = new ElementCommunicator(new BinaryFileStorage(storage)))
             {

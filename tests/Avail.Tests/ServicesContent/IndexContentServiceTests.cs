@@ -47,7 +47,7 @@ namespace Avail.Tests.ServicesContent
             EventAggregator.GetEvent<ChannelEvents.ChannelIndexingAlert>().Subscribe(onAlert);
             try
             {
-                var user = await ContentTestUser.SignInAsync(mApi, "index@example.com");
+                var user = await SignedInUser.SignInAsync(mApi, "index@example.com");
                 var channel = await user.CreateChannelAsync("Openings library");
                 var indexing = new IndexContentService(user.Channels, null, new AddinService());
 
@@ -90,7 +90,7 @@ namespace Avail.Tests.ServicesContent
         [Fact]
         public async Task DynamicPathsAreStoredAndRead()
         {
-            var user = await ContentTestUser.SignInAsync(mApi, "dynamicpaths@example.com");
+            var user = await SignedInUser.SignInAsync(mApi, "dynamicpaths@example.com");
             var paths = new DynamicPathService(user.LoginService);
             var path = new DynamicPath { Id = Guid.NewGuid(), Vendor = "Vendor", Type = "Families", Path = "/srv/vendor/families" };
 

@@ -25,7 +25,7 @@ namespace Avail.Tests.ServicesContent
         [Fact]
         public async Task RecentSearchesFollowTheTermsAndTheChannel()
         {
-            var user = await ContentTestUser.SignInAsync(mApi, "recent@example.com");
+            var user = await SignedInUser.SignInAsync(mApi, "recent@example.com");
             var channel = await user.CreateChannelAsync("Facades");
             var searches = new RecentSearchesService(user.LoginService);
 
@@ -48,8 +48,8 @@ namespace Avail.Tests.ServicesContent
         [Fact]
         public async Task PalettesAreSharedWithUsersAndHoldContent()
         {
-            var colleague = await ContentTestUser.SignInAsync(mApi, "colleague@example.com");
-            var user = await ContentTestUser.SignInAsync(mApi, "palettes@example.com");
+            var colleague = await SignedInUser.SignInAsync(mApi, "colleague@example.com");
+            var user = await SignedInUser.SignInAsync(mApi, "palettes@example.com");
             var channel = await user.CreateChannelAsync("Stairs");
             var contents = new ContentService(user.LoginService);
             var stair = await contents.GetAsync(await user.AddContentAsync(channel, "Stair.rfa", @"C:\Library\Stair.rfa"));

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Security.Claims;
 using AVAIL.Infrastructure.Interfaces;
 
 namespace Avail.UI.Extensions
@@ -17,8 +19,15 @@ namespace Avail.UI.Extensions
                 return false;
             }
 
-            var type = string.Format(format, channel.Id);
-            return channel.Claims.Any(claim => claim.Type == type && !(bool.TryParse(claim.Value, out var granted) && !granted));
+            return channel.Claims.Grants(string.Format(format, channel.Id));
+        }
+
+        /// <summary>
+        /// Whether a claim of the type is there and its value is not "false".
+        /// </summary>
+        internal static bool Grants(this IEnumerable<Claim> claims, string type)
+        {
+            return claims.Any(claim => claim.Type == type && !(bool.TryParse(claim.Value, out var granted) && !granted));
         }
     }
 }

@@ -99,8 +99,7 @@ namespace Avail.UI.Extensions
 
         private static bool HasClaim(IContent content, string type)
         {
-            return content.Claims != null
-                && content.Claims.Any(claim => claim.Type == type && !(bool.TryParse(claim.Value, out var granted) && !granted));
+            return content.Claims != null && content.Claims.Grants(type);
         }
 
         private static Visibility VisibleIf(bool condition)

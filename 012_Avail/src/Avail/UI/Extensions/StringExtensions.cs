@@ -1,4 +1,4 @@
-using System;
+using Hydrogen.Net.Core.Extensions;
 
 namespace Avail.UI.Extensions
 {
@@ -9,7 +9,7 @@ namespace Avail.UI.Extensions
         /// </summary>
         public static bool IsWebUrl(this string item)
         {
-            return Uri.TryCreate(item, UriKind.Absolute, out var uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
+            return item.IsValidUrl();
         }
     }
 }

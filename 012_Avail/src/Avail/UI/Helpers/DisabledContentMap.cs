@@ -12,15 +12,6 @@ namespace Avail.UI.Helpers
     {
         private static readonly ConcurrentDictionary<Guid, HashSet<Guid>> MAP = new ConcurrentDictionary<Guid, HashSet<Guid>>();
 
-        public static void Add(Guid channelId, IEnumerable<Guid> contentIds)
-        {
-            var set = MAP.GetOrAdd(channelId, _ => new HashSet<Guid>());
-            lock (set)
-            {
-                set.UnionWith(contentIds);
-            }
-        }
-
         /// <summary>
         /// A channel left with no disabled content is dropped from the map.
         /// </summary>

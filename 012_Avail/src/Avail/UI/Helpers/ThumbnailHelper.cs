@@ -15,10 +15,9 @@ namespace Avail.UI.Helpers
         private static readonly HttpClient CLIENT = new HttpClient();
 
         /// <summary>
-        /// The image at the address as a frozen bitmap, so any thread may show it; decoded at the
-        /// given width when one is given (0 keeps the image's own size).
+        /// The image at the address as a frozen bitmap, so any thread may show it.
         /// </summary>
-        public static async Task<BitmapImage> GetImageAsync(Uri uri, int decodePixelWidth = 0, CancellationToken cancellationToken = default)
+        public static async Task<BitmapImage> GetImageAsync(Uri uri, CancellationToken cancellationToken = default)
         {
             using (var response = await CLIENT.GetAsync(uri, cancellationToken).ConfigureAwait(false))
             {
@@ -28,7 +27,6 @@ namespace Avail.UI.Helpers
                 var image = new BitmapImage();
                 image.BeginInit();
                 image.CacheOption = BitmapCacheOption.OnLoad;
-                image.DecodePixelWidth = decodePixelWidth;
                 image.StreamSource = new MemoryStream(bytes);
                 image.EndInit();
                 image.Freeze();

@@ -12,7 +12,7 @@ namespace Avail.UI.Lenses
         private readonly DefaultBrowserViewModel _viewModel;
 
         public DefaultBrowser(ILoginService loginService, IAccessTokenProvider accessTokenProvider, DefaultBrowserViewModel viewModel)
-            : base(loginService, accessTokenProvider)
+            : base(accessTokenProvider)
         {
             _viewModel = viewModel;
         }

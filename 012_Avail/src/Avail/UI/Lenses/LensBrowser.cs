@@ -14,7 +14,7 @@ namespace Avail.UI.Lenses
         private readonly LensSidePanelItemViewModel _item;
 
         public LensBrowser(ILoginService loginService, IAccessTokenProvider accessTokenProvider, LensSidePanelItemViewModel item)
-            : base(loginService, accessTokenProvider)
+            : base(accessTokenProvider)
         {
             _item = item;
             _item.IsBusy = true;

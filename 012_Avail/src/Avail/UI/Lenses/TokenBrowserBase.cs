@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using AVAIL.Infrastructure.Interfaces;
 using Common.Logging;
 using Hydrogen.Net.Services;
 using Microsoft.Web.WebView2.Core;
@@ -24,9 +23,8 @@ namespace Avail.UI.Lenses
         private readonly IAccessTokenProvider _accessTokenProvider;
         private bool _isInitialized;
 
-        protected TokenBrowserBase(ILoginService loginService, IAccessTokenProvider accessTokenProvider)
+        protected TokenBrowserBase(IAccessTokenProvider accessTokenProvider)
         {
-            LoginService = loginService;
             _accessTokenProvider = accessTokenProvider;
             WebView = new WebView2
             {
@@ -36,8 +34,6 @@ namespace Avail.UI.Lenses
             Content = WebView;
             Loaded += OnLoaded;
         }
-
-        protected ILoginService LoginService { get; }
 
         protected WebView2 WebView { get; private set; }
 

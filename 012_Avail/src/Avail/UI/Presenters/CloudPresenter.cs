@@ -54,8 +54,8 @@ namespace Avail.UI.Presenters
             PublishCommands.CancelPublishCommand.Register(_cancelPublishCommand = new RelayCommand(OnCancelPublish));
             PublishCommands.VirtualizeThumbnailsCommand.Register(_virtualizeThumbnailsCommand = new RelayCommand(async () => await UploadThumbnails(null)));
             PublishCommands.VirtualizeSelectedThumbnailsCommand.Register(_virtualizeSelectedThumbnailsCommand = new RelayCommand(async () => await UploadThumbnails(ViewModel.ContentItems)));
-            PublishCommands.DeleteVirtualizedThumbnailsCommand.Register(_deleteVirtualizedThumbnailsCommand = new RelayCommand(OnDeleteVirtualizedThumbnails));
-            PublishCommands.DeleteSelectedVirtualizedThumbnailsCommand.Register(_deleteSelectedVirtualizedThumbnailsCommand = new RelayCommand(OnDeleteSelectedVirtualizedThumbnails));
+            PublishCommands.DeleteVirtualizedThumbnailsCommand.Register(_deleteVirtualizedThumbnailsCommand = new RelayCommand(() => DeleteThumbnails(() => _channelService.DeleteVirtualizedThumbnailsAsync(ViewModel.LocalChannel))));
+            PublishCommands.DeleteSelectedVirtualizedThumbnailsCommand.Register(_deleteSelectedVirtualizedThumbnailsCommand = new RelayCommand(() => DeleteThumbnails(DeleteSelectedThumbnails)));
         }
 
         public override void UnregisterCommands()
@@ -287,12 +287,15 @@ namespace Avail.UI.Presenters
             }
         }
 
-        private async void OnDeleteVirtualizedThumbnails()
+        /// <summary>
+        /// Deletes the channel's uploaded thumbnails, or those of the selected content.
+        /// </summary>
+        private async void DeleteThumbnails(Func<Task> delete)
         {
             try
             {
                 SetBusy();
-                await _channelService.DeleteVirtualizedThumbnailsAsync(ViewModel.LocalChannel);
+                await delete();
                 EventAggregator.GetEvent<HasChanges>().Publish(ViewModel.LocalChannel);
                 OnCancelPublish();
             }
@@ -307,26 +310,11 @@ namespace Avail.UI.Presenters
             }
         }
 
-        private async void OnDeleteSelectedVirtualizedThumbnails()
+        private async Task DeleteSelectedThumbnails()
         {
-            try
+            foreach (var content in ViewModel.ContentItems)
             {
-                SetBusy();
-                foreach (var content in ViewModel.ContentItems)
-                {
-                    await _contentService.DeleteVirtualizedThumbnailAsync(content);
-                }
-                EventAggregator.GetEvent<HasChanges>().Publish(ViewModel.LocalChannel);
-                OnCancelPublish();
-            }
-            catch (Exception e)
-            {
-                LOG.Error("Failed to delete the thumbnails - ERROR ", e);
-                ShowError(e);
-            }
-            finally
-            {
-                SetNotBusy();
+                await _contentService.DeleteVirtualizedThumbnailAsync(content);
             }
         }
 

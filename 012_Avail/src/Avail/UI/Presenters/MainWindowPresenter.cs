@@ -43,8 +43,6 @@ namespace Avail.UI.Presenters
         private ICommand _manageApplicationsCommand;
         private ICommand _managePortalCommand;
 
-        public static string[] Args => _args;
-
         public MainWindowPresenter(IErrorCodeMapService errorCodeMapService, IServiceProvider serviceProvider, LoginPresenter loginPresenter, MainChannelsPresenter mainChannelsPresenter, StatusBarPresenter statusBarPresenter) : base(errorCodeMapService)
         {
             _serviceProvider = serviceProvider;

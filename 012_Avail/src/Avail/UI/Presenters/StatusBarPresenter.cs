@@ -45,10 +45,10 @@ namespace Avail.UI.Presenters
             StatusBarViewModel.OpenChannel -= StatusBarViewModel_OpenChannel;
         }
 
-        private Guid JobId(string kind, Guid channelId, bool isNew)
+        private Guid JobId(string kind, Guid channelId)
         {
             var key = kind + channelId;
-            if (isNew || !_jobIds.TryGetValue(key, out var id))
+            if (!_jobIds.TryGetValue(key, out var id))
             {
                 id = Guid.NewGuid();
                 _jobIds[key] = id;
@@ -60,12 +60,11 @@ namespace Avail.UI.Presenters
         {
             try
             {
-                var key = "index" + args.Channel.Id;
                 ViewModel.HandleJobs(new JobStatus
                 {
                     ChannelId = args.Channel.Id,
                     ChannelName = args.Channel.Name,
-                    JobStatusId = JobId("index", args.Channel.Id, !_jobIds.ContainsKey(key)),
+                    JobStatusId = JobId("index", args.Channel.Id),
                     JobType = "Index",
                     JobStatusEnum = IndexJobStatusEnum.Running,
                     TotalJobs = args.Content?.Count() ?? 0,
@@ -87,7 +86,7 @@ namespace Avail.UI.Presenters
                 {
                     ChannelId = args.Channel.Id,
                     ChannelName = args.Channel.Name,
-                    JobStatusId = JobId("index", args.Channel.Id, false),
+                    JobStatusId = JobId("index", args.Channel.Id),
                     JobType = "Index",
                     JobStatusEnum = IndexJobStatusEnum.Completed,
                     PercentageComplete = 100,
@@ -111,7 +110,7 @@ namespace Avail.UI.Presenters
                 ViewModel.HandleJobs(new JobStatus
                 {
                     ChannelId = args.ChannelId,
-                    JobStatusId = JobId("upload", args.ChannelId, args.IsUploading && !_jobIds.ContainsKey(key)),
+                    JobStatusId = JobId("upload", args.ChannelId),
                     JobType = args.JobType,
                     IsUploadJob = true,
                     JobStatusEnum = status,

@@ -31,11 +31,8 @@ namespace Avail.UI.ViewModels
             {
                 Set(ref _fullViewContent, value);
                 NotifyPropertyChanged(nameof(FullViewVisibility));
-                NotifyPropertyChanged(nameof(IsFullViewOpen));
             }
         }
-
-        public bool IsFullViewOpen => _fullViewContent != null;
 
         public Visibility FullViewVisibility => _fullViewContent != null ? Visibility.Visible : Visibility.Collapsed;
     }

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using AVAIL.Infrastructure.Interfaces;
+using Avail.WebAPI.SDK.Clients;
 using Avail.WebAPI.SDK.Exceptions;
 using Common.Logging;
 
@@ -46,6 +47,14 @@ namespace Hydrogen.Net.Services
         public void Dispose() { }
 
         /// <summary>
+        /// A fresh client on the current local credentials, so a new sign-in applies to the next call.
+        /// </summary>
+        protected AvailClient Clients()
+        {
+            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity);
+        }
+
+        /// <summary>
         /// Runs the work on the thread pool, without opening a database session for it.
         /// </summary>
         protected Task<T> StartNewNoDB<T>(Func<T> work)
@@ -59,6 +68,23 @@ namespace Hydrogen.Net.Services
         protected Task StartNewNoDB(Action work)
         {
             return Task.Factory.StartNew(work, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
+        }
+
+        /// <summary>
+        /// Runs the web call; false, and logged, when the server refuses it.
+        /// </summary>
+        protected async Task<bool> SucceedsAsync(Func<Task> call)
+        {
+            try
+            {
+                await call().ConfigureAwait(false);
+                return true;
+            }
+            catch (AvailWebException e)
+            {
+                LogAvailWebException(e);
+                return false;
+            }
         }
 
         /// <summary>

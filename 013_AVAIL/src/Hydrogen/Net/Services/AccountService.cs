@@ -21,59 +21,54 @@ namespace Hydrogen.Net.Services
         #endregion
 
         #region methods
-        private AvailClient CreateClient()
-        {
-            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity);
-        }
-
         private static Guid AccountId => ApplicationContext.LocalCredentials.AccountId.GetValueOrDefault();
 
         public Task<IUser> GetUser(Guid availUserId, CancellationToken ct = default)
         {
-            return CreateClient().Users.GetUser(availUserId, ct);
+            return Clients().Users.GetUser(availUserId, ct);
         }
 
         public async Task<IList<IParameterDefinition>> GetAllPlanKeysAsync(CancellationToken ct = default)
         {
-            var keys = await CreateClient().Plans.GetPlanKeysAsync(AccountId, ct).ConfigureAwait(false);
+            var keys = await Clients().Plans.GetPlanKeysAsync(AccountId, ct).ConfigureAwait(false);
             return keys.Cast<IParameterDefinition>().ToList();
         }
 
         public Task DeleteKeyFromPlanAsync(List<string> key, CancellationToken ct = default)
         {
-            return CreateClient().Plans.DeleteKeysAsync(AccountId, key, ct);
+            return Clients().Plans.DeleteKeysAsync(AccountId, key, ct);
         }
 
         public Task AddKeyToPlanAsync(List<string> key, CancellationToken ct = default)
         {
-            return CreateClient().Plans.AddKeysAsync(AccountId, key, ct);
+            return Clients().Plans.AddKeysAsync(AccountId, key, ct);
         }
 
         public async Task<List<IUser>> SearchPlanUsersAsync(string query, bool isGroupSearch = false, bool excludeEveryone = false, CancellationToken ct = default)
         {
-            var users = await CreateClient().Plans.SearchPlanUsersAsync(AccountId, query, isGroupSearch, excludeEveryone, ct).ConfigureAwait(false);
+            var users = await Clients().Plans.SearchPlanUsersAsync(AccountId, query, isGroupSearch, excludeEveryone, ct).ConfigureAwait(false);
             return users.Cast<IUser>().ToList();
         }
 
         public Task InviteMembersToPlanAsync(List<IUser> users, CancellationToken ct = default)
         {
-            return CreateClient().Plans.InviteMembersAsync(AccountId, users, ct);
+            return Clients().Plans.InviteMembersAsync(AccountId, users, ct);
         }
 
         public Task<IPlan> GetAsync(CancellationToken ct = default)
         {
-            return CreateClient().Plans.GetPlanAsync(AccountId, ct);
+            return Clients().Plans.GetPlanAsync(AccountId, ct);
         }
 
         public async Task<IList<IFlagConfiguration>> GetPlanFlagConfigurationsAsync(CancellationToken ct = default)
         {
-            var flags = await CreateClient().Plans.GetFlagConfigurationsAsync(AccountId, ct).ConfigureAwait(false);
+            var flags = await Clients().Plans.GetFlagConfigurationsAsync(AccountId, ct).ConfigureAwait(false);
             return flags.Cast<IFlagConfiguration>().ToList();
         }
 
         public async Task<IEnumerable<IGlobalExclusionFilter>> GetPlanGlobalExclusionsAsync(CancellationToken ct = default)
         {
-            var filters = await CreateClient().Plans.GetGlobalFiltersAsync(AccountId, ct).ConfigureAwait(false);
+            var filters = await Clients().Plans.GetGlobalFiltersAsync(AccountId, ct).ConfigureAwait(false);
             return filters.Cast<IGlobalExclusionFilter>().ToList();
         }
         #endregion

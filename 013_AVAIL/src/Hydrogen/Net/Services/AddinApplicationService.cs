@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Interfaces;
 using Avail.WebAPI.SDK.Clients;
-using Avail.WebAPI.SDK.Exceptions;
 
 namespace Hydrogen.Net.Services
 {
@@ -24,7 +23,7 @@ namespace Hydrogen.Net.Services
         #region methods
         private ApplicationsClient CreateClient()
         {
-            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity).Applications;
+            return Clients().Applications;
         }
 
         public Task<AddinApplication> GetAsync(Guid addinId, CancellationToken ct = default)
@@ -42,46 +41,19 @@ namespace Hydrogen.Net.Services
             return CreateClient().GetChannelGroupsAsync(addinId, ct);
         }
 
-        public async Task<bool> UpdateChannelGroupsAsync(Guid addinId, AddinApplication application, CancellationToken ct = default)
+        public Task<bool> UpdateChannelGroupsAsync(Guid addinId, AddinApplication application, CancellationToken ct = default)
         {
-            try
-            {
-                await CreateClient().UpdateChannelGroupsAsync(addinId, application, ct).ConfigureAwait(false);
-                return true;
-            }
-            catch (AvailWebException e)
-            {
-                LogAvailWebException(e);
-                return false;
-            }
+            return SucceedsAsync(() => CreateClient().UpdateChannelGroupsAsync(addinId, application, ct));
         }
 
-        public async Task<bool> AddChannelGroupAsync(Guid addinId, Guid channelGroupId, CancellationToken ct = default)
+        public Task<bool> AddChannelGroupAsync(Guid addinId, Guid channelGroupId, CancellationToken ct = default)
         {
-            try
-            {
-                await CreateClient().AddChannelGroupAsync(addinId, channelGroupId, ct).ConfigureAwait(false);
-                return true;
-            }
-            catch (AvailWebException e)
-            {
-                LogAvailWebException(e);
-                return false;
-            }
+            return SucceedsAsync(() => CreateClient().AddChannelGroupAsync(addinId, channelGroupId, ct));
         }
 
-        public async Task<bool> RemoveChannelGroupAsync(Guid addinId, Guid channelGroupId, CancellationToken ct = default)
+        public Task<bool> RemoveChannelGroupAsync(Guid addinId, Guid channelGroupId, CancellationToken ct = default)
         {
-            try
-            {
-                await CreateClient().RemoveChannelGroupAsync(addinId, channelGroupId, ct).ConfigureAwait(false);
-                return true;
-            }
-            catch (AvailWebException e)
-            {
-                LogAvailWebException(e);
-                return false;
-            }
+            return SucceedsAsync(() => CreateClient().RemoveChannelGroupAsync(addinId, channelGroupId, ct));
         }
         #endregion
     }

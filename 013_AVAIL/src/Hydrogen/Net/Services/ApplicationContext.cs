@@ -34,14 +34,6 @@ namespace Hydrogen.Net.Services
             }
         }
 
-        public static object GetProperty(string name)
-        {
-            lock (_properties)
-            {
-                return _properties.TryGetValue(name, out var value) ? value : null;
-            }
-        }
-
 
 
         #endregion

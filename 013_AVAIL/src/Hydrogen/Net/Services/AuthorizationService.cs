@@ -93,17 +93,12 @@ namespace Hydrogen.Net.Services
             switch (activity)
             {
                 case AuthorizeActivities.LoadClaims:
-                    {
-                        var loadArgs = (LoadClaimsAuthArgs)args;
-                        await LoadClaimsAsync(loadArgs.Credentials, loadArgs.TargetChannel, true, ct).ConfigureAwait(false);
-                        return AuthorizationResult.Allow();
-                    }
                 case AuthorizeActivities.PerformAction:
                     {
-                        // The claims already known for the channel are used; a failed load
-                        // throws to the caller.
+                        // PerformAction uses the claims already known for the channel; a failed
+                        // load throws to the caller.
                         var loadArgs = (LoadClaimsAuthArgs)args;
-                        await LoadClaimsAsync(loadArgs.Credentials, loadArgs.TargetChannel, false, ct).ConfigureAwait(false);
+                        await LoadClaimsAsync(loadArgs.Credentials, loadArgs.TargetChannel, activity == AuthorizeActivities.LoadClaims, ct).ConfigureAwait(false);
                         return AuthorizationResult.Allow();
                     }
                 case AuthorizeActivities.AccessDataChannel:

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Interfaces;
 using Avail.WebAPI.SDK.Clients;
-using Avail.WebAPI.SDK.Exceptions;
 
 namespace Hydrogen.Net.Services
 {
@@ -24,7 +23,7 @@ namespace Hydrogen.Net.Services
         #region methods
         private ChannelGroupsClient CreateClient()
         {
-            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity).ChannelGroups;
+            return Clients().ChannelGroups;
         }
 
         public Task<IEnumerable<ChannelGroup>> GetChannelGroupsAsync(CancellationToken ct = default)
@@ -50,18 +49,9 @@ namespace Hydrogen.Net.Services
         /// <summary>
         /// False when the server refuses the delete (e.g. no such group).
         /// </summary>
-        public async Task<bool> DeleteChannelGroupAsync(Guid groupId, CancellationToken ct = default)
+        public Task<bool> DeleteChannelGroupAsync(Guid groupId, CancellationToken ct = default)
         {
-            try
-            {
-                await CreateClient().DeleteChannelGroupAsync(groupId, ct).ConfigureAwait(false);
-                return true;
-            }
-            catch (AvailWebException e)
-            {
-                LogAvailWebException(e);
-                return false;
-            }
+            return SucceedsAsync(() => CreateClient().DeleteChannelGroupAsync(groupId, ct));
         }
 
         public Task<ChannelGroup> AddChannelAsync(ChannelGroup group, IChannel channel, CancellationToken ct = default)

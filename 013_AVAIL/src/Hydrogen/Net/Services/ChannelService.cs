@@ -11,7 +11,6 @@ using AVAIL.Infrastructure.Models;
 using AVAIL.Infrastructure.Models.Channels;
 using AVAIL.Infrastructure.Models.Requests;
 using Avail.WebAPI.SDK.Clients;
-using Avail.WebAPI.SDK.Exceptions;
 using Hydrogen.Net.Core.Models;
 
 namespace Hydrogen.Net.Services
@@ -42,11 +41,6 @@ namespace Hydrogen.Net.Services
         #endregion
 
         #region methods
-        private AvailClient CreateClient()
-        {
-            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity);
-        }
-
         /// <summary>
         /// The service keeps no task factory of its own; its calls run on the clients' tasks.
         /// </summary>
@@ -58,7 +52,7 @@ namespace Hydrogen.Net.Services
         /// Sends the content to the server with the channel among the channels each item is added
         /// to. False when the server refuses the request.
         /// </summary>
-        public async Task<bool> AddContentAsync(IIndexChannel channel, IIndexContent[] content, CancellationToken ct = default)
+        public Task<bool> AddContentAsync(IIndexChannel channel, IIndexContent[] content, CancellationToken ct = default)
         {
             var requests = new List<CreateOrUpdateContentRequest>();
             for (int i = 0; i < content.Length; i++)
@@ -71,33 +65,15 @@ namespace Hydrogen.Net.Services
                 requests.Add(request);
             }
 
-            try
-            {
-                await CreateClient().Content.BulkCreateAsync(requests, true, ct).ConfigureAwait(false);
-                return true;
-            }
-            catch (AvailWebException e)
-            {
-                LogAvailWebException(e);
-                return false;
-            }
+            return SucceedsAsync(() => Clients().Content.BulkCreateAsync(requests, true, ct));
         }
 
         /// <summary>
         /// False when the server refuses the channel (e.g. its name is taken).
         /// </summary>
-        public async Task<bool> CreateChannelAsync(IChannel channel, CancellationToken ct = default)
+        public Task<bool> CreateChannelAsync(IChannel channel, CancellationToken ct = default)
         {
-            try
-            {
-                await CreateClient().Channels.CreateAsync(channel, ct).ConfigureAwait(false);
-                return true;
-            }
-            catch (AvailWebException e)
-            {
-                LogAvailWebException(e);
-                return false;
-            }
+            return SucceedsAsync(() => Clients().Channels.CreateAsync(channel, ct));
         }
 
         /// <summary>
@@ -112,27 +88,27 @@ namespace Hydrogen.Net.Services
                 SourceChannelId = localChannel.Id
             };
 
-            return WithThumbnails(await CreateClient().Channels.CreatePublishedChannelAsync(channel, ct).ConfigureAwait(false));
+            return WithThumbnails(await Clients().Channels.CreatePublishedChannelAsync(channel, ct).ConfigureAwait(false));
         }
 
         public Task<ChannelChangeItems> GetChannelChangeLogAsync(IChannel channel, int skip, int count, CancellationToken ct = default)
         {
-            return CreateClient().Channels.GetChannelChangeLogAsync(channel, skip, count, ct);
+            return Clients().Channels.GetChannelChangeLogAsync(channel, skip, count, ct);
         }
 
         public Task<Tuple<string, string>> GetThumbnailCloudInfoAsync(Guid accountId, Guid channelId, CancellationToken ct = default)
         {
-            return CreateClient().Channels.GetThumbnailCloudInfoAsync(accountId, channelId, ct);
+            return Clients().Channels.GetThumbnailCloudInfoAsync(accountId, channelId, ct);
         }
 
         public Task PublishChannelChangeAsync(Guid channelId, ChangeItem change, CancellationToken ct = default)
         {
-            return CreateClient().Channels.PublishChannelChangeAsync(channelId, change, ct);
+            return Clients().Channels.PublishChannelChangeAsync(channelId, change, ct);
         }
 
         public Task DeleteVirtualizedThumbnailsAsync(IChannel channel, CancellationToken ct = default)
         {
-            return CreateClient().Channels.DeleteVirtualizedThumbnailsAsync(channel, ct);
+            return Clients().Channels.DeleteVirtualizedThumbnailsAsync(channel, ct);
         }
 
         /// <summary>
@@ -160,13 +136,13 @@ namespace Hydrogen.Net.Services
 
         private async Task<IEnumerable<IChannel>> GetAllAsync(ChannelStatusEnum status, ChannelPermissionEnum permission, CancellationToken ct)
         {
-            var channels = await CreateClient().Channels.GetAllAsync(status, permission, ct).ConfigureAwait(false);
+            var channels = await Clients().Channels.GetAllAsync(status, permission, ct).ConfigureAwait(false);
             return channels.Select(WithThumbnails).ToList();
         }
 
         public async Task<IChannelSearchResult> GetGlobalChannelsResultAsync(int page, int count, string pagingState, CancellationToken ct = default)
         {
-            var result = await CreateClient().Channels.GetGlobalChannelsResultAsync(page, count, pagingState, ct).ConfigureAwait(false);
+            var result = await Clients().Channels.GetGlobalChannelsResultAsync(page, count, pagingState, ct).ConfigureAwait(false);
             foreach (var channel in result.Results)
             {
                 WithThumbnails(channel);
@@ -179,7 +155,7 @@ namespace Hydrogen.Net.Services
         /// </summary>
         public async Task<IAdvancedContentSearchResult> SearchAsync(SearchRequest searchRequest, CancellationToken ct = default, params string[] claims)
         {
-            var result = await CreateClient().Channels.SearchAsync(searchRequest, ct).ConfigureAwait(false);
+            var result = await Clients().Channels.SearchAsync(searchRequest, ct).ConfigureAwait(false);
             return WithThumbnails(result, claims);
         }
 
@@ -189,7 +165,7 @@ namespace Hydrogen.Net.Services
         /// </summary>
         public async Task<IAdvancedContentSearchResult> SearchAsync(IChannel channel, SearchRequest searchRequest, CancellationToken ct = default, params string[] claims)
         {
-            var result = await CreateClient().Channels.V1Channel.GetContentResultScrollAsync(channel, searchRequest.Query, searchRequest.From, searchRequest.Size, searchRequest.ScrollId, ct).ConfigureAwait(false);
+            var result = await Clients().Channels.V1Channel.GetContentResultScrollAsync(channel, searchRequest.Query, searchRequest.From, searchRequest.Size, searchRequest.ScrollId, ct).ConfigureAwait(false);
             return WithThumbnails(result, claims);
         }
 
@@ -199,7 +175,7 @@ namespace Hydrogen.Net.Services
         /// </summary>
         public async Task<ICrossChannelSearchResult> GetCrossChannelSearchResultAsync(SearchRequest searchRequest, CancellationToken ct = default, params string[] claims)
         {
-            var dto = await CreateClient().Content.SearchAsync(searchRequest, ct).ConfigureAwait(false);
+            var dto = await Clients().Content.SearchAsync(searchRequest, ct).ConfigureAwait(false);
 
             var results = new ContentSearchResult(dto.Page, dto.PageSize, dto.ResultSize, dto.Results.Cast<IContent>().ToList(), dto.PagingState);
             WithThumbnails(results, claims);
@@ -209,48 +185,30 @@ namespace Hydrogen.Net.Services
 
         public Task RemoveContentFromChannelAsync(IChannel channel, IContent[] content, CancellationToken ct = default)
         {
-            return CreateClient().Channels.RemoveContentAsync(channel, content, ct);
+            return Clients().Channels.RemoveContentAsync(channel, content, ct);
         }
 
-        public async Task<bool> DeleteChannelAsync(IChannel channel, CancellationToken ct = default)
+        public Task<bool> DeleteChannelAsync(IChannel channel, CancellationToken ct = default)
         {
-            try
-            {
-                await CreateClient().Channels.DeleteAsync(channel, ct).ConfigureAwait(false);
-                return true;
-            }
-            catch (AvailWebException e)
-            {
-                LogAvailWebException(e);
-                return false;
-            }
+            return SucceedsAsync(() => Clients().Channels.DeleteAsync(channel, ct));
         }
 
         /// <summary>
         /// Writes the new name, description and download location into the channel and saves it.
         /// False when the server refuses the update.
         /// </summary>
-        public async Task<bool> UpdateAsync(IChannel channel, string channelName, string channelDescription, string channelDownloadLocation, CancellationToken ct = default)
+        public Task<bool> UpdateAsync(IChannel channel, string channelName, string channelDescription, string channelDownloadLocation, CancellationToken ct = default)
         {
             channel.Name = channelName;
             channel.Description = channelDescription;
             channel.DownloadLocation = channelDownloadLocation;
 
-            try
-            {
-                await CreateClient().Channels.UpdateChannelAsync(channel, ct).ConfigureAwait(false);
-                return true;
-            }
-            catch (AvailWebException e)
-            {
-                LogAvailWebException(e);
-                return false;
-            }
+            return SucceedsAsync(() => Clients().Channels.UpdateChannelAsync(channel, ct));
         }
 
         public Task SubscribeChannelGroupAsync(Guid channelGroupId, CancellationToken ct = default)
         {
-            return CreateClient().Channels.SubscribeChannelsByChannelGroupAsync(channelGroupId, ct);
+            return Clients().Channels.SubscribeChannelsByChannelGroupAsync(channelGroupId, ct);
         }
 
         /// <summary>
@@ -258,13 +216,13 @@ namespace Hydrogen.Net.Services
         /// </summary>
         public async Task<int> GetContentCount(IChannel channel, CancellationToken ct = default)
         {
-            var current = await CreateClient().Channels.GetAsync(channel.Id, ct).ConfigureAwait(false);
+            var current = await Clients().Channels.GetAsync(channel.Id, ct).ConfigureAwait(false);
             return current.ContentCount;
         }
 
         public async Task<List<ISharedUser>> GetSharedUsersAsync(IChannel channel, CancellationToken ct = default)
         {
-            var users = await CreateClient().Channels.GetSharedUsersAsync(channel.Id, ct).ConfigureAwait(false);
+            var users = await Clients().Channels.GetSharedUsersAsync(channel.Id, ct).ConfigureAwait(false);
             return users.Cast<ISharedUser>().ToList();
         }
 
@@ -273,7 +231,7 @@ namespace Hydrogen.Net.Services
         /// </summary>
         public async Task<List<ISharedUser>> ShareChannelAsync(IChannel channel, List<ISharedUser> user, CancellationToken ct = default)
         {
-            var users = await CreateClient().Channels.ShareChannelAsync(channel, user, ct).ConfigureAwait(false);
+            var users = await Clients().Channels.ShareChannelAsync(channel, user, ct).ConfigureAwait(false);
             return users.Cast<ISharedUser>().ToList();
         }
 
@@ -283,35 +241,35 @@ namespace Hydrogen.Net.Services
         /// </summary>
         public async Task<bool> SetChannelIsSubscribedAsync(IChannel channel, bool isSubscribed, CancellationToken ct = default)
         {
-            var updated = await CreateClient().Channels.SetIsSubscribedAsync(channel, isSubscribed, ct).ConfigureAwait(false);
+            var updated = await Clients().Channels.SetIsSubscribedAsync(channel, isSubscribed, ct).ConfigureAwait(false);
             channel.IsSubscribed = updated.IsSubscribed;
             return updated.IsSubscribed == isSubscribed;
         }
 
         public async Task<IChannel> SetIsSubscribedGetChannelAsync(IChannel channel, bool isSubscribed, CancellationToken ct = default)
         {
-            return WithThumbnails(await CreateClient().Channels.SetIsSubscribedAsync(channel, isSubscribed, ct).ConfigureAwait(false));
+            return WithThumbnails(await Clients().Channels.SetIsSubscribedAsync(channel, isSubscribed, ct).ConfigureAwait(false));
         }
 
         public Task CopyContentAsync(IChannel source, IChannel destination, IList<IContent> content, CancellationToken ct = default)
         {
-            return CreateClient().Channels.CopyContentAsync(source, destination, content, ct);
+            return Clients().Channels.CopyContentAsync(source, destination, content, ct);
         }
 
         public async Task<List<IFlagConfiguration>> GetFlagConfigurationsAsync(IChannel channel, CancellationToken ct = default)
         {
-            var flags = await CreateClient().Channels.GetFlagConfigurationsAsync(channel, ct).ConfigureAwait(false);
+            var flags = await Clients().Channels.GetFlagConfigurationsAsync(channel, ct).ConfigureAwait(false);
             return flags.Cast<IFlagConfiguration>().ToList();
         }
 
         public Task<string> UnlockChannelAsync(IChannel channel, CancellationToken ct = default)
         {
-            return CreateClient().Channels.UnlockChannelAsync(channel, ct);
+            return Clients().Channels.UnlockChannelAsync(channel, ct);
         }
 
         public Task<IConnectorService> GetConnectorAsync(IChannel channel, CancellationToken ct = default)
         {
-            return CreateClient().Channels.GetConnectorAsync(channel.ConnectorId, ct);
+            return Clients().Channels.GetConnectorAsync(channel.ConnectorId, ct);
         }
 
         /// <summary>
@@ -319,17 +277,17 @@ namespace Hydrogen.Net.Services
         /// </summary>
         public Task<bool> AuthorizeConnectorAsync(IChannel channel, CancellationToken ct = default)
         {
-            return CreateClient().Connectors.AuthorizeConnectorAsync(channel.ConnectorId, ct);
+            return Clients().Connectors.AuthorizeConnectorAsync(channel.ConnectorId, ct);
         }
 
         public Task<bool> AuthorizeConnectorWithCredentialsAsync(IChannel channel, string username, string password, CancellationToken ct = default)
         {
-            return CreateClient().Connectors.AuthorizeConnectorWithCredentialsAsync(channel.ConnectorId, username, password, ct);
+            return Clients().Connectors.AuthorizeConnectorWithCredentialsAsync(channel.ConnectorId, username, password, ct);
         }
 
         public async Task<IChannel> GetChannelAsync(Guid channelId, CancellationToken ct = default)
         {
-            return WithThumbnails(await CreateClient().Channels.GetAsync(channelId, ct).ConfigureAwait(false));
+            return WithThumbnails(await Clients().Channels.GetAsync(channelId, ct).ConfigureAwait(false));
         }
 
         public async Task<ChannelModel> GetChannelAsync(ChannelRequest id, CancellationToken ct = default)

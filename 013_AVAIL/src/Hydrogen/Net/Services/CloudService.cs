@@ -24,11 +24,6 @@ namespace Hydrogen.Net.Services
             ContentService = contentService;
         }
 
-        private AvailClient Clients()
-        {
-            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity);
-        }
-
         /// <summary>
         /// Puts the job's content in the cloud channel, with its previews, then uploads the
         /// previews that are files on this machine.

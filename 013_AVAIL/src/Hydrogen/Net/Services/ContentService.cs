@@ -21,11 +21,6 @@ namespace Hydrogen.Net.Services
     {
         public ContentService(ILoginService loginService) : base(loginService) { }
 
-        private AvailClient Clients()
-        {
-            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity);
-        }
-
         #region Content
         public Task<IContent> GetAsync(Guid id, CancellationToken ct = default)
         {

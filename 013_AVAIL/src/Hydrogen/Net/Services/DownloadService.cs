@@ -39,11 +39,6 @@ namespace Hydrogen.Net.Services
             AddinService = addinService;
         }
 
-        private AvailClient Clients()
-        {
-            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity);
-        }
-
         /// <summary>
         /// Never throws: a failure (or cancellation) is the Result's error, and is published as a
         /// finished download with that error.

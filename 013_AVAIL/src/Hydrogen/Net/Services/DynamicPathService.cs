@@ -17,7 +17,7 @@ namespace Hydrogen.Net.Services
 
         private DynamicPathsClient DynamicPaths()
         {
-            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity).DynamicPaths;
+            return Clients().DynamicPaths;
         }
 
         public async Task<IList<IDynamicPathConfig>> GetDynamicPathConfigAsync(CancellationToken ct = default)

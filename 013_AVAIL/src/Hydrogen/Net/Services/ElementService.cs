@@ -121,7 +121,7 @@ namespace Hydrogen.Net.Services
 
         private ElementClient Elements()
         {
-            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity).Elements;
+            return Clients().Elements;
         }
 
         private void OnError(string message)

@@ -9,6 +9,7 @@ using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
 using Hydrogen.Net.Core.Events;
+using Hydrogen.Net.Core.Extensions;
 using Hydrogen.Net.Core.Models;
 
 namespace Hydrogen.Net.Services
@@ -177,7 +178,7 @@ namespace Hydrogen.Net.Services
         {
             foreach (var item in items)
             {
-                if (IsWebUrl(item))
+                if (item.IsValidUrl())
                 {
                     yield return new ScanItem(item, null, true);
                 }
@@ -199,14 +200,9 @@ namespace Hydrogen.Net.Services
             }
         }
 
-        private static bool IsWebUrl(string item)
-        {
-            return Uri.TryCreate(item, UriKind.Absolute, out var uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
-        }
-
         private static string FileType(string path)
         {
-            return IsWebUrl(path) ? URL_FILE_TYPE : Path.GetExtension(path).TrimStart('.').ToLowerInvariant();
+            return path.IsValidUrl() ? URL_FILE_TYPE : Path.GetExtension(path).TrimStart('.').ToLowerInvariant();
         }
 
         private static string HashFile(string path)

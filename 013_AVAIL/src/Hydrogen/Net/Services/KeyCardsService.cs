@@ -22,7 +22,7 @@ namespace Hydrogen.Net.Services
         #region methods
         public async Task<IEnumerable<KeyCardLayout>> GetLayoutsByChannel(Guid channelId, CancellationToken ct = default)
         {
-            var client = new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity).KeyCards;
+            var client = Clients().KeyCards;
             return await client.GetByChannelIdAsync(channelId, ct).ConfigureAwait(false);
         }
         #endregion

@@ -30,7 +30,7 @@ namespace Hydrogen.Net.Services
 
         private LinksClient Links()
         {
-            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity).Links;
+            return Clients().Links;
         }
         #endregion
     }

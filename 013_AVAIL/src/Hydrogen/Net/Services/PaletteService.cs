@@ -16,7 +16,7 @@ namespace Hydrogen.Net.Services
 
         private PaletteClient Palettes()
         {
-            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity).Palette;
+            return Clients().Palette;
         }
 
         #region Palette

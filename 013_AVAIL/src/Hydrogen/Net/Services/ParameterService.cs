@@ -15,11 +15,6 @@ namespace Hydrogen.Net.Services
     {
         public ParameterService(ILoginService loginService) : base(loginService) { }
 
-        private AvailClient Clients()
-        {
-            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity);
-        }
-
         /// <summary>
         /// A channel without tags gives an empty list.
         /// </summary>

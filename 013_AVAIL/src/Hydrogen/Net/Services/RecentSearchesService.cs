@@ -21,11 +21,6 @@ namespace Hydrogen.Net.Services
 
         public RecentSearchesService(ILoginService loginService) : base(loginService) { }
 
-        private AvailClient Clients()
-        {
-            return new AvailClient(AuthenticationService, ApplicationContext.LocalCredentials.ClaimsIdentity);
-        }
-
         /// <summary>
         /// Terms and channel id are escaped for the query string; a missing one is sent empty.
         /// </summary>

@@ -329,12 +329,10 @@ namespace Avail.RevitPlugin.UI.ViewModels
         ///     Gets if the item has any element instances
         /// </summary>
         public bool HasInstances => InstanceCount > 0;
-        public bool IsSheetItem => ItemType == ItemType.Sheet;
         /// <summary>
         ///     The sheet number of a sheet item
         /// </summary>
         public string ItemNumber { get; set; }
-        public bool IsTemplateItem => ItemType == ItemType.DraftingView;
         #endregion Public Properties
 
         #region Private Variables

@@ -14,8 +14,6 @@ namespace AVAIL.UI.Core.Commands
 
         public CancellationToken Token => _source.Token;
 
-        public bool IsCancellationRequested => _source.IsCancellationRequested;
-
         public void Cancel()
         {
             _source.Cancel();

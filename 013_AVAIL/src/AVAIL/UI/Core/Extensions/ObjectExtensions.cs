@@ -24,15 +24,7 @@ namespace AVAIL.UI.Core.Extensions
             using (var stream = new MemoryStream())
             {
                 bitmap.Save(stream, ImageFormat.Png);
-                stream.Position = 0;
-
-                var image = new BitmapImage();
-                image.BeginInit();
-                image.CacheOption = BitmapCacheOption.OnLoad;
-                image.StreamSource = stream;
-                image.EndInit();
-                image.Freeze();
-                return image;
+                return ToFrozenImage(stream);
             }
         }
 
@@ -56,16 +48,21 @@ namespace AVAIL.UI.Core.Extensions
             using (var stream = new MemoryStream())
             {
                 encoder.Save(stream);
-                stream.Position = 0;
-
-                var image = new BitmapImage();
-                image.BeginInit();
-                image.CacheOption = BitmapCacheOption.OnLoad;
-                image.StreamSource = stream;
-                image.EndInit();
-                image.Freeze();
-                return image;
+                return ToFrozenImage(stream);
             }
+        }
+
+        private static BitmapImage ToFrozenImage(MemoryStream stream)
+        {
+            stream.Position = 0;
+
+            var image = new BitmapImage();
+            image.BeginInit();
+            image.CacheOption = BitmapCacheOption.OnLoad;
+            image.StreamSource = stream;
+            image.EndInit();
+            image.Freeze();
+            return image;
         }
 
         /// <summary>
@@ -73,11 +70,6 @@ namespace AVAIL.UI.Core.Extensions
         /// </summary>
         public static string ToDescription(this Enum value)
         {
-            if (value == null)
-            {
-                return string.Empty;
-            }
-
             var name = value.ToString();
             var field = value.GetType().GetField(name);
             var attribute = field?.GetCustomAttribute<DescriptionAttribute>();

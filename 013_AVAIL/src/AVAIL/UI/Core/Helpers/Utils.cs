@@ -51,7 +51,7 @@ namespace AVAIL.UI.Core.Helpers
                     {
                         using (var key = hive.OpenSubKey(path))
                         {
-                            if (key != null && FindSubKeyByDisplayName(key, displayName) != null)
+                            if (key != null && FindProgramByDisplayName(key, displayName) != null)
                             {
                                 return true;
                             }
@@ -66,15 +66,6 @@ namespace AVAIL.UI.Core.Helpers
             return false;
         }
 
-        /// <summary>
-        /// The InstallLocation of the sub key of key whose DisplayName matches (case ignored), or
-        /// null when there is none.
-        /// </summary>
-        public static string FindProgramByDisplayName(RegistryKey key, string displayName)
-        {
-            return FindSubKeyByDisplayName(key, displayName);
-        }
-
         public static bool IsValidURL(string url)
         {
             return Uri.TryCreate(url, UriKind.Absolute, out var uri)
@@ -82,9 +73,10 @@ namespace AVAIL.UI.Core.Helpers
         }
 
         /// <summary>
-        /// Returns the matching entry's InstallLocation, or an empty string when it has none.
+        /// The InstallLocation of the sub key of key whose DisplayName matches (case ignored): an
+        /// empty string when the entry has none, null when no entry matches.
         /// </summary>
-        private static string FindSubKeyByDisplayName(RegistryKey key, string displayName)
+        public static string FindProgramByDisplayName(RegistryKey key, string displayName)
         {
             foreach (var name in key.GetSubKeyNames())
             {

@@ -9,7 +9,7 @@ namespace AVAIL.UI.Core.ViewModels
         /// </summary>
         public static bool FileExists(string path)
         {
-            return !string.IsNullOrWhiteSpace(path) && File.Exists(path);
+            return File.Exists(path);
         }
     }
 }

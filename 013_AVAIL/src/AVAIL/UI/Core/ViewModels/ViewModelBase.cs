@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Common.Logging;
 
@@ -34,7 +33,7 @@ namespace AVAIL.UI.Core.ViewModels
         /// </summary>
         protected bool SetObject<T>(ref T field, T newValue = default, [CallerMemberName] string propertyName = null)
         {
-            if (!EqualityComparer<T>.Default.Equals(field, newValue) || !ReferenceEquals(field, newValue))
+            if (!ReferenceEquals(field, newValue))
             {
                 field = newValue;
                 NotifyPropertyChanged(propertyName);

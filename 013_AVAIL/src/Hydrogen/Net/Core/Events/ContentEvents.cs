@@ -156,8 +156,6 @@ namespace Hydrogen.Net.Core.Events
             public DownloadFinishedEventArgs(IContent content, string location, IChannel destinationChannel = null)
             {
                 this.Cancelled = false;
-                this.Status = DownloadStatus.Complete;
-                this.RequestId = content?.Id.ToString();
                 this.Content = content;
                 this.DestinationChannel = destinationChannel;
                 DownloadLocation = location;
@@ -173,8 +171,6 @@ namespace Hydrogen.Net.Core.Events
             public DownloadFinishedEventArgs(bool cancelled, Exception error, IContent content, IChannel destinationChannel = null)
             {
                 this.Cancelled = cancelled;
-                this.Status = cancelled ? DownloadStatus.Cancelled : error != null ? DownloadStatus.Failed : DownloadStatus.Complete;
-                this.RequestId = content?.Id.ToString();
                 this.Error = error;
                 this.Content = content;
                 this.DestinationChannel = destinationChannel;
@@ -223,9 +219,9 @@ namespace Hydrogen.Net.Core.Events
             /// <summary>
             /// The string form of the downloaded content's Id.
             /// </summary>
-            public string RequestId { get; set; }
+            public string RequestId => Content?.Id.ToString();
 
-            public DownloadStatus Status { get; set; }
+            public DownloadStatus Status => Cancelled ? DownloadStatus.Cancelled : Error != null ? DownloadStatus.Failed : DownloadStatus.Complete;
 
             /// <summary>
             /// The downloaded file's path.

@@ -55,21 +55,10 @@ namespace Avail.RevitPlugin.UI.Helpers
                                 continue;
                             }
 
-                            foreach (var name in key.GetSubKeyNames())
+                            var installLocation = AVAIL.UI.Core.Helpers.Utils.FindProgramByDisplayName(key, displayName);
+                            if (installLocation != null)
                             {
-                                using (var subKey = key.OpenSubKey(name))
-                                {
-                                    var value = subKey?.GetValue("DisplayName") as string;
-                                    if (string.Equals(value, displayName, StringComparison.OrdinalIgnoreCase))
-                                    {
-                                        return new AvailDesktopInfo
-                                        {
-                                            DisplayName = value,
-                                            DisplayVersion = subKey.GetValue("DisplayVersion") as string,
-                                            InstallLocation = subKey.GetValue("InstallLocation") as string ?? string.Empty,
-                                        };
-                                    }
-                                }
+                                return new AvailDesktopInfo { InstallLocation = installLocation };
                             }
                         }
                     }

@@ -7,10 +7,6 @@ namespace Avail.RevitPlugin.UI.Helpers
     /// </summary>
     public class AvailDesktopInfo
     {
-        public string DisplayName { get; set; }
-
-        public string DisplayVersion { get; set; }
-
         public string InstallLocation { get; set; }
 
         public string ExecutablePath => Path.Combine(InstallLocation ?? string.Empty, AvailDesktop.PROCESS_NAME + ".exe");

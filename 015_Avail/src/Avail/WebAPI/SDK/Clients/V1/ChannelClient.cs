@@ -261,7 +261,7 @@ namespace Avail.WebAPI.SDK.Clients.V1
             string pagingState = null,
             CancellationToken ct = default)
         {
-            // The path gets the channel id, page, count and paging state. The paging state from an
+            // The path gets the channel id, query, page, count and paging state. The paging state from an
             // earlier result continues the scroll, and null starts it from the beginning.
             var path = ChannelPaths.GetContentResultScrollPath(channel.Id.ToString(), query, page, count, pagingState);
 

@@ -1,26 +1,29 @@
 using System;
 using System.Security.Claims;
 using System.Threading.Tasks;
-using Avail.Tests.WebApi;
 using AVAIL.Infrastructure.Interfaces;
 using Hydrogen.Net.Core.Models;
 using Hydrogen.Net.Services;
 using Xunit;
 
-namespace Avail.Tests.ServicesContent
+namespace Avail.Tests.WebApi
 {
     /// <summary>
-    /// A user signed in at the stand-in web API and made the desktop's current user, with a
-    /// channel of their own to put content in (through the real ChannelService).
+    /// Signs a user in at the stand-in web API and makes them the desktop's current user
+    /// (ApplicationContext.LocalCredentials), as the login does before any service is used; the
+    /// user's channels go through the real ChannelService.
     /// </summary>
-    internal sealed class ContentTestUser
+    internal sealed class SignedInUser
     {
-        private ContentTestUser(ClaimsIdentity identity)
+        private SignedInUser(ClaimsIdentity identity)
         {
+            Identity = identity;
             Credentials = new LocalCredentials(identity);
             LoginService = new TestLoginService(identity);
             Channels = new ChannelService(LoginService);
         }
+
+        public ClaimsIdentity Identity { get; }
 
         public LocalCredentials Credentials { get; }
 
@@ -28,16 +31,21 @@ namespace Avail.Tests.ServicesContent
 
         public ChannelService Channels { get; }
 
-        public static async Task<ContentTestUser> SignInAsync(WebApiFixture api, string email)
+        public static async Task<SignedInUser> SignInAsync(WebApiFixture api, string email)
         {
-            var user = new ContentTestUser(await api.LoginAsync(email));
-            ApplicationContext.LocalCredentials = user.Credentials;
+            var user = new SignedInUser(await api.LoginAsync(email));
+            user.MakeCurrent();
             return user;
         }
 
-        public async Task<IChannel> CreateChannelAsync(string name)
+        public void MakeCurrent()
         {
-            var channel = Channels.ChannelFactory.CreateChannel(name, name + " description", false, Credentials.AvailUserId, Credentials.Email);
+            ApplicationContext.LocalCredentials = Credentials;
+        }
+
+        public async Task<IChannel> CreateChannelAsync(string name, bool isGlobal = false)
+        {
+            var channel = Channels.ChannelFactory.CreateChannel(name, name + " description", isGlobal, Credentials.AvailUserId, Credentials.Email);
             Assert.True(await Channels.CreateChannelAsync(channel));
             return channel;
         }
