@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Avail.Sync.DataStore.RefData;
 using Xunit;
 
@@ -36,10 +37,19 @@ namespace Avail.Tests.Sync
         }
 
         [Fact]
-        public void PostedChangeIsFoundByTheFiltersOfPackagerAndPoster()
+        public void PostedChangeIsWrittenToAQueueFileThatPackagerAndPosterFind()
         {
             var objectKey = Guid.NewGuid();
-            mDomain.Runner.PostChange("Content", mUser, objectKey, "Name", "Chair");
+            mDomain.Runner.PostChange("Content", mUser, objectKey, "Name", "Chair & Table");
+
+            var segment = Directory.GetFiles(MessageSegment.BuildDirectory(MessageSegment.DIR_OUTBOUND_CHANGES), "*.pdcs")
+                                   .SelectMany(File.ReadAllLines)
+                                   .Select(MessageSegment.Deserialize)
+                                   .Single(s => s.UserID == mUser);
+            Assert.Equal("Content", segment.AgentID);
+            Assert.Equal(SegmentStatus.New, segment.Status);
+            Assert.True(segment.IsOutbound);
+            Assert.Equal(new Change("Name", "Chair & Table"), Assert.Single(segment.Changes));
 
             // PackageController.BuildTransmit
             var source = MessageSegment.GetSegmentsWithFileInfo(new List<string> { mUser }, true, new List<RefData<SegmentStatus>> { SegmentStatus.New });
@@ -49,6 +59,16 @@ namespace Avail.Tests.Sync
             var pending = MessageSegment.GetSegments("Content", new List<string> { mUser }, objectKey, true,
                 new List<RefData<SegmentType>> { SegmentType.Change }, new List<RefData<SegmentStatus>> { SegmentStatus.New });
             Assert.Equal(objectKey, Assert.Single(pending).ObjectKey);
+        }
+
+        [Fact]
+        public void ConflictIsLoadedWithoutAUserList()
+        {
+            var objectKey = Guid.NewGuid();
+            mDomain.Runner.PostChange("Content", mUser, objectKey, "Name", "Chair");
+
+            // DataSyncController.LoadConflict asks for the queued segments with no user list.
+            Assert.Null(Record.Exception(() => mDomain.Runner.LoadConflict(objectKey)));
         }
     }
 }

@@ -80,6 +80,11 @@ namespace Avail.Tests.Sync
             sync.StopService();
         }
 
+        public bool LoadConflict(Guid objectKey)
+        {
+            return DataSyncController.Instance.LoadConflict(objectKey, out _, out _, out _, out _, out _, out _);
+        }
+
         public void RegisterApp(string appId, string userId)
         {
             DataSyncController.Instance.RegisterApp(appId, userId);

@@ -32,6 +32,7 @@ namespace Avail.Sync
         private ISegmentProcessor _transactionSegmentProcessor;
         private MessageSegmentProcessorPipeline _messageSegmentProcessorPipeline;
         private object _syncObject = new object();
+        private Timer mListeningTimer;
 
         #endregion Per instance members
 
@@ -44,9 +45,11 @@ namespace Avail.Sync
         /// <param name="interval">The interval.</param>
         public InboundMessageListener(bool isClient, long interval)
         {
-            // An interval below MIN_INTERVAL is raised to it, e.g. 1000 becomes 5000; the clamped
-            // value is not stored anywhere in this constructor.
+            // An interval below MIN_INTERVAL is raised to it, e.g. 1000 becomes 5000; the listening
+            // timer polls the inbound queue at the clamped interval.
             interval = interval < MIN_INTERVAL ? MIN_INTERVAL : interval;
+            mListeningTimer = new Timer(interval);
+            mListeningTimer.Elapsed += ListeningTimer_Elapsed;
             _compOutboundStrategy = new OutboundSegmentCompStrategy();
             _inventorySelectBehavior = new SelectInventoryBehavior();
 
@@ -278,10 +281,12 @@ namespace Avail.Sync
 
         internal void Start()
         {
+            mListeningTimer.Start();
         }
 
         internal void Stop()
         {
+            mListeningTimer.Stop();
             mPostingBehavior.Shutdown();
         }
 

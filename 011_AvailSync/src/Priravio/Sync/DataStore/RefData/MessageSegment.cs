@@ -561,9 +561,9 @@ namespace Avail.Sync.DataStore.RefData
 			bool fileValidForUser = false;
 			if (file != null)
 			{
-				// Count() on a null list throws, so callers must pass a list; an empty list makes
-				// every file fail the user check.
-				int iUserCount = userIds.Count();
+				// A missing list means no user filter; an empty list makes every file fail the
+				// user check.
+				int iUserCount = userIds == null ? 0 : userIds.Count();
 				try
 				{
 					using (FileStream stream = new FileStream(file.FullName, FileMode.Open))
@@ -577,12 +577,12 @@ namespace Avail.Sync.DataStore.RefData
 							if (!string.IsNullOrWhiteSpace(segment))
 							{
 								MessageSegment curSeg = Deserialize(segment);
-								if (curSeg != null && iUserCount > 0)
+								if (curSeg != null && (userIds == null || iUserCount > 0))
 								{
 									// When the first segment's user is not in the list, the oldest
 									// file is left where it is and no later file is tried, so the
 									// queue stays blocked until a caller asks for that user.
-									if (userIds.Contains(curSeg.UserID))
+									if (userIds == null || userIds.Contains(curSeg.UserID))
 									{
 										fileValidForUser = true;
 									}
