@@ -40,8 +40,14 @@ namespace AvailWebApi
                 : ApiResponse.NotFound("User");
         }
 
+        /// <summary>
+        /// Only the caller's own plan is answered.
+        /// </summary>
         private ApiResponse GetPlan(ApiRequest request)
         {
+            if (!Json.IdEquals(request["accountId"], request.User.AccountId.ToString()))
+                return ApiResponse.Error(System.Net.HttpStatusCode.Forbidden, "The plan belongs to another account.");
+
             var plan = Store.Get(PLANS, request["accountId"]);
             return plan == null ? ApiResponse.NotFound("Plan") : ApiResponse.Ok(plan);
         }

@@ -311,8 +311,9 @@ namespace AvailWebApi
         }
 
         /// <summary>
-        /// channels/{source}/publish: a copy of the posted channel, listed in the marketplace, holding
-        /// the source channel's content.
+        /// channels/{source}/publish: the posted channel (under its Id when it has one: the source's
+        /// cloud channel), in the marketplace when IsGlobal, holding the source channel's content;
+        /// the source channel's CloudChannelId names it.
         /// </summary>
         private ApiResponse PublishChannel(ApiRequest request)
         {
@@ -324,18 +325,18 @@ namespace AvailWebApi
                 return ApiResponse.BadRequest("A channel is required.");
 
             var sourceId = ChannelId(source);
-            var id = Guid.NewGuid();
+            var id = ChannelId(channel) == Guid.Empty ? Guid.NewGuid() : ChannelId(channel);
             var now = DateTime.UtcNow;
             channel.Set("Id", id.ToString());
             channel.Set("SourceChannelId", sourceId.ToString());
-            channel.Set("IsGlobal", true);
             channel.Set("CreatorUserId", request.User.Id.ToString());
             channel.Set("DateCreated", now);
             channel.Set("DateModified", now);
             Store.Put(CHANNELS, id.ToString(), channel);
+            source.Set("CloudChannelId", id.ToString());
 
             foreach (var content in _content.Where(c => c.Channels.Contains(sourceId)))
-                content.AddChannel(id);
+                SetInChannel(content, id, true, request.User);
 
             return ApiResponse.Ok(ChannelJson(channel, request.User));
         }
@@ -382,6 +383,31 @@ namespace AvailWebApi
             Store.Put(CHANGES + channelId, Guid.NewGuid().ToString(), change);
         }
 
+        /// <summary>
+        /// Puts the content into the channel (add) or takes it out, and records the change in the
+        /// channel's change log when the channel's content changed.
+        /// </summary>
+        private void SetInChannel(ContentRecord content, Guid channelId, bool add, UserRecord user)
+        {
+            if (content == null || channelId == Guid.Empty || content.Channels.Contains(channelId) == add)
+                return;
+
+            if (add)
+                content.Channels.Add(channelId);
+            else
+                content.Channels.Remove(channelId);
+
+            AddChange(channelId, new JObject
+            {
+                ["accountId"] = user.AccountId.ToString(),
+                ["contentId"] = content.Id.ToString(),
+                ["contentName"] = content.Title,
+                ["user"] = user.DisplayName,
+                ["operation"] = add ? "Add" : "Remove",
+                ["upload"] = false
+            });
+        }
+
         private ApiResponse DeleteChannelThumbnails(ApiRequest request)
         {
             var channel = FindChannel(request["id"]);
@@ -410,8 +436,7 @@ namespace AvailWebApi
             var id = ChannelId(channel);
             foreach (var key in Keys(request.BodyArray))
             {
-                var content = FindContent(key);
-                content?.Channels.Remove(id);
+                SetInChannel(FindContent(key), id, false, request.User);
             }
 
             return ApiResponse.NoContent();
@@ -432,7 +457,7 @@ namespace AvailWebApi
             foreach (var key in Keys(request.BodyArray))
             {
                 var content = _content.FirstOrDefault(c => c.IsKey(key) && c.Channels.Contains(sourceId)) ?? FindContent(key);
-                content?.AddChannel(destinationId);
+                SetInChannel(content, destinationId, true, request.User);
             }
 
             return ApiResponse.NoContent();
@@ -453,16 +478,20 @@ namespace AvailWebApi
         }
 
         /// <summary>
-        /// Body: shared users, merged by Email into the channel's list; answers the whole list. The
-        /// plans client posts plan invitations to the same route with the account id in place of the
-        /// channel id; those become shared users of the plan.
+        /// Body: shared users, which replace the channel's list; answers the whole list. The plans
+        /// client posts plan invitations to the same route with the account id in place of the
+        /// channel id; those are merged by Email into the shared users of the plan.
         /// </summary>
         private ApiResponse ShareChannel(ApiRequest request)
         {
             var channel = FindChannel(request["id"]);
             string collection;
             if (channel != null)
+            {
                 collection = SHARED_USERS + ChannelId(channel);
+                foreach (var shared in Store.All(collection))
+                    Store.Remove(collection, shared.Str("Email"));
+            }
             else if (Store.Get(PLANS, request["id"]) != null)
                 collection = GroupsCollection + request["id"];
             else
@@ -515,9 +544,13 @@ namespace AvailWebApi
             return ApiResponse.Ok(new JValue(channel.Str("AuthorizationUrl") ?? channel.Str("PurchaseUrl") ?? channel.Str("InfoUrl") ?? string.Empty));
         }
 
+        /// <summary>
+        /// The seeded connector, with isConnectedToAccount for the caller.
+        /// </summary>
         private ApiResponse GetConnector(ApiRequest request)
         {
-            var connector = Store.Get(ConnectorsCollection, request["id"]);
+            var connector = (JObject)Store.Get(ConnectorsCollection, request["id"])?.DeepClone();
+            connector?.Set("isConnectedToAccount", IsConnected(request.User, request["id"]));
             return connector == null ? ApiResponse.NotFound("Connector") : ApiResponse.Ok(connector);
         }
 

@@ -95,6 +95,7 @@ namespace AvailWebApi
                 ["Channels"] = new JArray(content.Channels.Select(ChannelRef)),
                 ["Parameters"] = new JArray(content.Tags.Select(TagJson)),
                 ["Locations"] = new JArray(content.Locations.Select(l => new JObject { ["Value"] = l })),
+                ["Thumbnail"] = new JObject { ["LargePreview"] = content.LargePreview, ["SmallPreview"] = content.SmallPreview },
                 ["IsDynamicPath"] = content.IsDynamicPath,
                 ["IsFlagged"] = content.IsFlagged,
                 ["HasRelatedContent"] = content.HasRelatedContent,
@@ -369,7 +370,7 @@ namespace AvailWebApi
             foreach (var parameter in (item.Arr("Parameters") ?? new JArray()).OfType<JObject>())
                 content.AddTag(parameter.Str("Key"), parameter.Str("Value"));
 
-            content.AddChannel(ChannelId(channel));
+            SetInChannel(content, ChannelId(channel), true, request.User);
             return ApiResponse.NoContent();
         }
 
@@ -498,9 +499,9 @@ namespace AvailWebApi
                 foreach (var location in (item.Arr("Locations") ?? new JArray()).OfType<JObject>())
                     content.AddLocation(location.Str("Value"));
                 foreach (var channel in (item.Arr("ChannelsToAdd") ?? new JArray()).OfType<JObject>())
-                    content.AddChannel(Guid.TryParse(channel.Str("Id"), out var id) ? id : Guid.Empty);
+                    SetInChannel(content, Guid.TryParse(channel.Str("Id"), out var id) ? id : Guid.Empty, true, request.User);
                 foreach (var channel in (item.Arr("ChannelsToRemove") ?? new JArray()).OfType<JObject>())
-                    content.Channels.Remove(Guid.TryParse(channel.Str("Id"), out var id) ? id : Guid.Empty);
+                    SetInChannel(content, Guid.TryParse(channel.Str("Id"), out var id) ? id : Guid.Empty, false, request.User);
                 foreach (var tag in (item.Arr("TagsToAdd") ?? new JArray()).OfType<JObject>())
                     content.AddTag(tag.Str("Key"), tag.Str("Value"));
                 foreach (var tag in (item.Arr("TagsToRemove") ?? new JArray()).OfType<JObject>())
@@ -526,7 +527,7 @@ namespace AvailWebApi
             {
                 var content = FindContent(item.Str("ContentId"));
                 if (content != null)
-                    ApplyPatches(content, item.Arr("ContentPatch"));
+                    ApplyPatches(content, item.Arr("ContentPatch"), request.User);
 
                 statuses.Add(Status(item.Prop("RequestId"), content?.Id ?? Guid.Empty, content == null ? STATUS_FAILED : STATUS_SUCCEEDED));
             }
@@ -543,7 +544,7 @@ namespace AvailWebApi
             if (content == null)
                 return ApiResponse.NotFound("Content");
 
-            ApplyPatches(content, request.BodyArray);
+            ApplyPatches(content, request.BodyArray, request.User);
             return ApiResponse.Ok(new JArray(Status(new JValue(0), content.Id, STATUS_SUCCEEDED)));
         }
 
@@ -560,7 +561,7 @@ namespace AvailWebApi
         /// <summary>
         /// Paths: /tags and /channels (add, remove), /images, /avaid, /name, /displayName (replace).
         /// </summary>
-        private static void ApplyPatches(ContentRecord content, JArray patches)
+        private void ApplyPatches(ContentRecord content, JArray patches, UserRecord user)
         {
             foreach (var patch in (patches ?? new JArray()).OfType<JObject>())
             {
@@ -584,11 +585,7 @@ namespace AvailWebApi
                     case "/channels":
                         foreach (var channel in values.Where(v => v != null))
                         {
-                            var id = Guid.TryParse(channel.Str("Id"), out var guid) ? guid : Guid.Empty;
-                            if (op == "remove")
-                                content.Channels.Remove(id);
-                            else
-                                content.AddChannel(id);
+                            SetInChannel(content, Guid.TryParse(channel.Str("Id"), out var id) ? id : Guid.Empty, op != "remove", user);
                         }
                         break;
 

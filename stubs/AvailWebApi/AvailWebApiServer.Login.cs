@@ -195,11 +195,17 @@ namespace AvailWebApi
         /// <summary>
         /// An unsigned JWT: base64url(header) "." base64url(payload) "." with an empty signature.
         /// </summary>
+        private static string UnsignedJwt(JObject payload)
+        {
+            var header = new JObject { ["alg"] = "none", ["typ"] = "JWT" };
+            return Json.Base64UrlEncode(Encoding.UTF8.GetBytes(Json.Write(header))) + "."
+                + Json.Base64UrlEncode(Encoding.UTF8.GetBytes(Json.Write(payload))) + ".";
+        }
+
         private string CreateAccessToken(UserRecord user)
         {
             var now = DateTimeOffset.UtcNow;
-            var header = new JObject { ["alg"] = "none", ["typ"] = "JWT" };
-            var payload = new JObject
+            return UnsignedJwt(new JObject
             {
                 ["iss"] = BaseAddress.ToString(),
                 ["sub"] = user.Id.ToString(),
@@ -211,10 +217,7 @@ namespace AvailWebApi
                 ["iat"] = now.ToUnixTimeSeconds(),
                 ["nbf"] = now.ToUnixTimeSeconds(),
                 ["exp"] = now.Add(TokenLifetime).ToUnixTimeSeconds()
-            };
-
-            return Json.Base64UrlEncode(Encoding.UTF8.GetBytes(Json.Write(header))) + "."
-                + Json.Base64UrlEncode(Encoding.UTF8.GetBytes(Json.Write(payload))) + ".";
+            });
         }
 
         /// <summary>

@@ -131,7 +131,9 @@ namespace AvailWebApi
         private void RegisterRoutes()
         {
             RegisterLoginRoutes();
+            RegisterSignInRoutes();
             RegisterChannelRoutes();
+            RegisterConnectorRoutes();
             RegisterContentRoutes();
             RegisterSearchRoutes();
             RegisterAccountRoutes();

@@ -151,12 +151,6 @@ namespace AvailWebApi
             Tags.RemoveAll(t => t.Is(key, value));
         }
 
-        public void AddChannel(Guid channelId)
-        {
-            if (channelId != Guid.Empty && !Channels.Contains(channelId))
-                Channels.Add(channelId);
-        }
-
         public void AddLocation(string location)
         {
             if (!string.IsNullOrEmpty(location) && !Locations.Contains(location, StringComparer.OrdinalIgnoreCase))

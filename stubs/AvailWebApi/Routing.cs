@@ -14,6 +14,7 @@ namespace AvailWebApi
     {
         private JToken _body;
         private bool _bodyParsed;
+        private Dictionary<string, List<string>> _form;
 
         public string Method { get; set; }
 
@@ -65,6 +66,20 @@ namespace AvailWebApi
             return Query.TryGetValue(key, out var values) ? values.LastOrDefault() : null;
         }
 
+        /// <summary>
+        /// A value of an application/x-www-form-urlencoded body.
+        /// </summary>
+        public string FormValue(string key)
+        {
+            if (_form == null)
+            {
+                _form = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+                AddPairs(_form, BodyBytes == null ? string.Empty : Encoding.UTF8.GetString(BodyBytes));
+            }
+
+            return _form.TryGetValue(key, out var values) ? values.LastOrDefault() : null;
+        }
+
         public int QueryInt(string key, int defaultValue)
         {
             return int.TryParse(QueryValue(key), out var value) ? value : defaultValue;
@@ -91,17 +106,24 @@ namespace AvailWebApi
             }
 
             Segments = segments.ToArray();
+            AddPairs(Query, query);
+        }
 
-            foreach (var pair in query.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+        /// <summary>
+        /// Adds the unescaped "key=value" pairs of a query string or form body.
+        /// </summary>
+        private static void AddPairs(Dictionary<string, List<string>> into, string text)
+        {
+            foreach (var pair in text.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var eq = pair.IndexOf('=');
                 var key = Unescape(eq < 0 ? pair : pair.Substring(0, eq));
                 var value = eq < 0 ? string.Empty : Unescape(pair.Substring(eq + 1));
 
-                if (!Query.TryGetValue(key, out var values))
+                if (!into.TryGetValue(key, out var values))
                 {
                     values = new List<string>();
-                    Query.Add(key, values);
+                    into.Add(key, values);
                 }
 
                 values.Add(value);
@@ -166,6 +188,13 @@ namespace AvailWebApi
         {
             var response = Error(HttpStatusCode.Unauthorized, message);
             response.Headers["WWW-Authenticate"] = "Bearer";
+            return response;
+        }
+
+        public static ApiResponse Redirect(string location)
+        {
+            var response = new ApiResponse { Status = 302 };
+            response.Headers["Location"] = location;
             return response;
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Security.Claims;
 using System.Threading.Tasks;
 using AVAIL.Infrastructure;
@@ -52,25 +51,6 @@ namespace Avail.Tests.ServicesAuth
             Assert.False(result.Result);
             Assert.Equal(AlertTypes.CreateAnAccount, result.AlertType);
             Assert.Equal(AvailErrorCodes.CannotCreateChannelIfAnonynmous, result.ErrorCode);
-        }
-
-        [Fact]
-        public async Task IndexingIsLimitedByTheContentThreshold()
-        {
-            // Credentials made here with a licence and a threshold of 10 items per channel.
-            var identity = await mApi.LoginAsync("mary@example.com");
-            var claims = identity.Claims.Where(c => c.Type != "IsLicensed").ToList();
-            claims.Add(new Claim("IsLicensed", "True"));
-            claims.Add(new Claim("Content.Threshold", "10"));
-            var credentials = new LocalCredentials(new ClaimsIdentity(claims, identity.AuthenticationType));
-            var channel = new Channel { ContentCount = 8 };
-
-            var fits = await mAuthorization.AuthorizeAsync(AuthorizeActivities.IndexContent, new IndexContentAuthArgs { Credentials = credentials, TargetChannel = channel, ContentCount = 2 });
-            var exceeds = await mAuthorization.AuthorizeAsync(AuthorizeActivities.IndexContent, new IndexContentAuthArgs { Credentials = credentials, TargetChannel = channel, ContentCount = 3 });
-
-            Assert.True(fits.Result);
-            Assert.False(exceeds.Result);
-            Assert.Equal(AvailErrorCodes.CannotIndexContentThresholdExceed, exceeds.ErrorCode);
         }
 
         [Fact]

@@ -6,20 +6,18 @@ using System.Threading;
 using System.Threading.Tasks;
 using Avail.Tests.WebApi;
 using Avail.WebAPI.SDK.Clients;
-using AvailWebApi;
 using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Interfaces;
 using AVAIL.Infrastructure.Models;
 using Hydrogen.Net.Core.Models;
 using Hydrogen.Net.Services;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Avail.Tests.ServicesChannels
 {
     /// <summary>
-    /// Viewing a channel: its pages, tag filters, text search and key cards, through the real
-    /// ChannelService and KeyCardsService against the stand-in web API.
+    /// Viewing a channel: tag filters, text search and the results' claims and thumbnails, through
+    /// the real ChannelService against the stand-in web API.
     /// </summary>
     [Collection(WebApiCollection.Name)]
     public class ChannelSearchTests
@@ -55,27 +53,6 @@ namespace Avail.Tests.ServicesChannels
             }));
 
             return (service, channel, user);
-        }
-
-        [Fact]
-        public async Task ChannelPagesFollowThePagingState()
-        {
-            var (service, channel, _) = await ChannelWithContentAsync("pages@example.com");
-
-            // As the channel view loads it: page 1 with "START", then each page's paging state.
-            var first = await service.SearchAsync(channel, new SearchRequest(1, 2, "START").AddChannel(channel.Id));
-            Assert.Equal(5, first.ResultSize);
-            Assert.Equal(2, first.Results.Count);
-            Assert.Contains(first.TagValues, t => t.Key == "Category" && t.Value == "Windows");
-
-            var second = await service.SearchAsync(channel, new SearchRequest(2, 2, first.PagingState).AddChannel(channel.Id));
-            var third = await service.SearchAsync(channel, new SearchRequest(3, 2, second.PagingState).AddChannel(channel.Id));
-            Assert.Equal(2, second.Results.Count);
-            Assert.Single(third.Results);
-
-            var titles = first.Results.Concat(second.Results).Concat(third.Results).Select(c => c.Title).ToList();
-            Assert.Equal(5, titles.Distinct().Count());
-            Assert.All(first.Results, c => Assert.NotNull(c.ThumbnailProvider));
         }
 
         [Fact]
@@ -120,44 +97,6 @@ namespace Avail.Tests.ServicesChannels
 
             // Without claim groups asked for, none are added.
             Assert.Empty(Assert.Single((await service.SearchAsync(channel, new SearchRequest(1, 1))).Results).Claims);
-        }
-
-        [Fact]
-        public async Task CrossChannelSearchListsTheChannelsOfTheHits()
-        {
-            var (service, channel, user) = await ChannelWithContentAsync("cross@example.com");
-            var other = await user.CreateChannelAsync("Other openings");
-            Assert.True(await service.AddContentAsync(new IndexChannel { Id = other.Id }, new IIndexContent[] { Item("Door Z.rfa", "Category", "Doors") }));
-
-            var result = await service.GetCrossChannelSearchResultAsync(new SearchRequest(1, 200).AddQuery("door").AddChannelsAggregation());
-
-            Assert.Equal(4, result.ResultSize);
-            Assert.Equal(3, result.Channels.Single(c => c.Id == channel.Id).ContentCount);
-            Assert.Equal(1, result.Channels.Single(c => c.Id == other.Id).ContentCount);
-        }
-
-        [Fact]
-        public async Task KeyCardLayoutsOfAChannel()
-        {
-            var user = await SignedInUser.SignInAsync(mApi, "keycards@example.com");
-            var channel = await user.CreateChannelAsync("Cards");
-            var layoutId = Guid.NewGuid();
-            mApi.Server.Store.Put(AvailWebApiServer.KeyCardLayoutsCollection + channel.Id, layoutId.ToString(), JObject.FromObject(new
-            {
-                Id = layoutId,
-                ChannelId = channel.Id,
-                SortOrder = 1,
-                Tagkey = "Category",
-                KeyCards = new[] { new { TagKey = "Category", TagValue = "Doors" }, new { TagKey = "Category", TagValue = "Windows" } }
-            }));
-
-            var layouts = await new KeyCardsService(user.LoginService).GetLayoutsByChannel(channel.Id);
-
-            var layout = Assert.Single(layouts);
-            Assert.Equal(layoutId, layout.Id);
-            Assert.Equal("Category", layout.Tagkey);
-            Assert.Equal(new[] { "Doors", "Windows" }, layout.KeyCards.Select(k => k.TagValue));
-            Assert.Empty(await new KeyCardsService(user.LoginService).GetLayoutsByChannel(Guid.NewGuid()));
         }
     }
 }

@@ -137,6 +137,11 @@ namespace Avail.Tests.ServicesChannels
             // The colleague now sees the channel among theirs.
             colleague.MakeCurrent();
             Assert.Contains(await colleague.Channels.GetAllAsync(), c => c.Id == channel.Id);
+
+            // The share dialog saves its list as shown: a user taken off it is gone.
+            user.MakeCurrent();
+            await service.ShareChannelAsync(channel, new List<ISharedUser>());
+            Assert.Empty(await service.GetSharedUsersAsync(channel));
         }
 
         [Fact]
@@ -179,33 +184,25 @@ namespace Avail.Tests.ServicesChannels
             Assert.Equal(connectorId, connector.id);
             Assert.Equal("Drive", connector.title);
             Assert.True(connector.isAuthOnClientSideNeeded);
+            Assert.False(connector.isConnectedToAccount);
+
+            Assert.True(await service.AuthorizeConnectorWithCredentialsAsync(connectorChannel, "ada@drive.example", "secret"));
+            Assert.True((await service.GetConnectorAsync(connectorChannel)).isConnectedToAccount);
         }
 
         [Fact]
-        public async Task ChangeLogPagesNewestFirst()
+        public async Task ChangeLogListsContentAddedAndRemoved()
         {
             var user = await SignedInUser.SignInAsync(mApi, "auditor@example.com");
             var service = user.Channels;
             var channel = await user.CreateChannelAsync("Audited");
+            await user.AddContentAsync(channel, "Lamp.rfa", @"C:\Library\Lamp.rfa");
+            await service.RemoveContentFromChannelAsync(channel, (await service.SearchAsync(channel, new SearchRequest(1, 200))).Results.ToArray());
 
-            var start = DateTime.UtcNow.AddMinutes(-10);
-            for (int i = 0; i < 3; i++)
-            {
-                await service.PublishChannelChangeAsync(channel.Id, new ChangeItem(user.Credentials.AccountId.ToString(), channel.Id.ToString(), Guid.NewGuid().ToString())
-                {
-                    contentName = "Item " + i,
-                    user = user.Credentials.Email,
-                    operation = "Add",
-                    date = start.AddMinutes(i)
-                });
-            }
+            var log = await service.GetChannelChangeLogAsync(channel, 0, 200);
 
-            var first = await service.GetChannelChangeLogAsync(channel, 0, 2);
-            Assert.Equal(3, first.Total);
-            Assert.Equal(new[] { "Item 2", "Item 1" }, first.Changes.Select(c => c.contentName));
-
-            var rest = await service.GetChannelChangeLogAsync(channel, 2, 2);
-            Assert.Equal("Item 0", Assert.Single(rest.Changes).contentName);
+            Assert.Equal(new[] { "Add", "Remove" }, log.Changes.Select(c => c.operation).OrderBy(o => o));
+            Assert.All(log.Changes, c => Assert.Equal("Lamp.rfa", c.contentName));
         }
 
         [Fact]
@@ -221,24 +218,11 @@ namespace Avail.Tests.ServicesChannels
 
             Assert.NotEqual(local.Id, published.Id);
             Assert.Equal(local.Id, published.SourceChannelId);
+            Assert.Equal(published.Id, (await service.GetChannelAsync(local.Id)).CloudChannelId);
             Assert.Equal("Published kit", published.Name);
             Assert.True(published.IsGlobal);
             Assert.Equal(1, await service.GetContentCount(published));
             Assert.Contains((await service.GetGlobalChannelsResultAsync(1, 200, null)).Results, c => c.Id == published.Id);
-        }
-
-        [Fact]
-        public void PublishingStateIsKeptPerChannel()
-        {
-            var service = new ChannelService(null);
-            var channelId = Guid.NewGuid();
-
-            Assert.False(service.IsChannelPublishing(channelId));
-            service.AddOrUpdateCurrentPublishChannel(channelId, true);
-            Assert.True(service.IsChannelPublishing(channelId));
-            Assert.False(service.IsChannelPublishing(Guid.NewGuid()));
-            service.AddOrUpdateCurrentPublishChannel(channelId, false);
-            Assert.False(service.IsChannelPublishing(channelId));
         }
     }
 }

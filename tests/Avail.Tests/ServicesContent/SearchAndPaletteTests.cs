@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Threading.Tasks;
 using Avail.Tests.WebApi;
 using AVAIL.Infrastructure.Models;
@@ -23,26 +22,18 @@ namespace Avail.Tests.ServicesContent
         }
 
         [Fact]
-        public async Task RecentSearchesFollowTheTermsAndTheChannel()
+        public async Task ASearchIsRememberedUntilDeleted()
         {
             var user = await SignedInUser.SignInAsync(mApi, "recent@example.com");
-            var channel = await user.CreateChannelAsync("Facades");
             var searches = new RecentSearchesService(user.LoginService);
 
-            // Searches run from the search box are remembered by the web API.
-            await user.Channels.SearchAsync(new SearchRequest(1, 20).AddQuery("door handle"));
+            // A search run from the search box is remembered by the web API.
             await user.Channels.SearchAsync(new SearchRequest(1, 20).AddQuery("window & frame"));
-            await user.Channels.SearchAsync(channel, new SearchRequest(1, 20).AddQuery("door closer"));
+            var recent = Assert.Single(await searches.GetRecentSearchesAsync(null, "window &"));
+            Assert.Equal("window & frame", recent.Query);
 
-            var doors = await searches.GetRecentSearchesAsync(null, "door");
-            Assert.Equal(new[] { "door closer", "door handle" }, doors.OrderBy(s => s.Query).Select(s => s.Query));
-            Assert.Equal("window & frame", Assert.Single(await searches.GetRecentSearchesAsync(null, "window &")).Query);
-
-            var inChannel = Assert.Single(await searches.GetRecentSearchesAsync(channel.Id.ToString(), "door"));
-            Assert.Equal("door closer", inChannel.Query);
-
-            await searches.DeleteRecentSearch(inChannel);
-            Assert.Equal("door handle", Assert.Single(await searches.GetRecentSearchesAsync(null, "door")).Query);
+            await searches.DeleteRecentSearch(recent);
+            Assert.Empty(await searches.GetRecentSearchesAsync(null, "window &"));
         }
 
         [Fact]

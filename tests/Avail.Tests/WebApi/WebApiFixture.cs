@@ -21,13 +21,22 @@ namespace Avail.Tests.WebApi
         public WebApiFixture()
         {
             Server = AvailWebApiServer.Start(0);
+            PointTheSdkAt(Server.BaseAddress);
+        }
 
-            Configuration.AVAIL_WEB_SERVICE = Server.BaseAddress;
-            Configuration.AVAIL_V2_WEB_SERVICE = Server.BaseAddress;
-            Configuration.AVAIL_LOCAL_V2_WEB_SERVICE = Server.BaseAddress;
-            Configuration.AVAIL_V2_AUTH_SERVICE = Server.BaseAddress;
-            Configuration.AVAIL_LOCAL_V2_AUTH_SERVICE = Server.BaseAddress;
-            Configuration.AVAIL_WEB_SIGNALR = new Uri(Server.BaseAddress, "signalr").ToString();
+        public AvailWebApiServer Server { get; }
+
+        /// <summary>
+        /// Points the SDK's base addresses at the server (in the calling application domain).
+        /// </summary>
+        public static void PointTheSdkAt(Uri baseAddress)
+        {
+            Configuration.AVAIL_WEB_SERVICE = baseAddress;
+            Configuration.AVAIL_V2_WEB_SERVICE = baseAddress;
+            Configuration.AVAIL_LOCAL_V2_WEB_SERVICE = baseAddress;
+            Configuration.AVAIL_V2_AUTH_SERVICE = baseAddress;
+            Configuration.AVAIL_LOCAL_V2_AUTH_SERVICE = baseAddress;
+            Configuration.AVAIL_WEB_SIGNALR = new Uri(baseAddress, "signalr").ToString();
 
             // The desktop's start sets these converters before any client runs; a login reply is a
             // ClaimsIdentity only through them.
@@ -36,8 +45,6 @@ namespace Avail.Tests.WebApi
                 Converters = new List<JsonConverter> { new ClaimsIdentityConverter(), new ClaimConverter() }
             };
         }
-
-        public AvailWebApiServer Server { get; }
 
         /// <summary>
         /// Signs in through the real LoginClient.
