@@ -9,6 +9,7 @@ using Avail.UI.Views;
 using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
 using AVAIL.Infrastructure.Models;
+using Hydrogen.Net.Core.Events;
 using Hydrogen.Net.Core.Models;
 using static Hydrogen.Net.Core.Events.ChannelEvents;
 
@@ -67,12 +68,22 @@ namespace Avail.UI.Presenters
         {
             EventAggregator.GetEvent<AddChannel>().Subscribe(AddChannelHandler, ThreadOption.UIThread);
             EventAggregator.GetEvent<HasChanges>().Subscribe(ViewModel.UpdateChannel, ThreadOption.UIThread);
+            EventAggregator.GetEvent<AuthenticationStatusChangeEvent>().Subscribe(AuthenticationStatusChangeHandler, ThreadOption.UIThread);
         }
 
         protected override void UnregisterEvents()
         {
             EventAggregator.GetEvent<AddChannel>().Unsubscribe(AddChannelHandler);
             EventAggregator.GetEvent<HasChanges>().Unsubscribe(ViewModel.UpdateChannel);
+            EventAggregator.GetEvent<AuthenticationStatusChangeEvent>().Unsubscribe(AuthenticationStatusChangeHandler);
+        }
+
+        /// <summary>
+        /// The channels of the user who just signed in.
+        /// </summary>
+        private async void AuthenticationStatusChangeHandler(AuthenticationStatusChangeEventArgs args)
+        {
+            await LoadChannels();
         }
 
         public override async void OnLoad()

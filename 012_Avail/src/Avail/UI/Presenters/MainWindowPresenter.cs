@@ -15,8 +15,9 @@ using static Hydrogen.Net.Core.Events.NavigationEvents;
 namespace Avail.UI.Presenters
 {
     /// <summary>
-    /// The main window: places the channels view and the status bar, shows full views (login,
-    /// publish, manage portal...) over them, and handles the window, tray and account commands.
+    /// The main window: places the channels view, the marketplace and the status bar, shows full
+    /// views (login, publish, manage portal...) over them, and handles the window, tray and account
+    /// commands.
     /// </summary>
     public class MainWindowPresenter : PresenterBase<MainWindow, MainWindowViewModel>
     {
@@ -62,6 +63,7 @@ namespace Avail.UI.Presenters
             base.OnInitialize();
             ViewModel.MainContent = _mainChannelsPresenter.View;
             ViewModel.StatusBarContent = _statusBarPresenter.View;
+            ViewModel.MarketplaceContent = _serviceProvider.GetRequiredService<BrowseChannelsPresenter>().View;
             // A second start brings this window to the front after handing over its link.
             View.Activated += async (sender, e) => await _mainChannelsPresenter.OpenStoredLink();
         }
@@ -102,12 +104,22 @@ namespace Avail.UI.Presenters
         {
             EventAggregator.GetEvent<FullViewOpenEvent>().Subscribe(FullViewOpenHandler, ThreadOption.UIThread);
             EventAggregator.GetEvent<FullViewCloseEvent>().Subscribe(CloseFullView, ThreadOption.UIThread);
+            EventAggregator.GetEvent<AuthenticationStatusChangeEvent>().Subscribe(AuthenticationStatusChangeHandler, ThreadOption.UIThread);
         }
 
         protected override void UnregisterEvents()
         {
             EventAggregator.GetEvent<FullViewOpenEvent>().Unsubscribe(FullViewOpenHandler);
             EventAggregator.GetEvent<FullViewCloseEvent>().Unsubscribe(CloseFullView);
+            EventAggregator.GetEvent<AuthenticationStatusChangeEvent>().Unsubscribe(AuthenticationStatusChangeHandler);
+        }
+
+        /// <summary>
+        /// A successful sign-in closes the login page.
+        /// </summary>
+        private void AuthenticationStatusChangeHandler(AuthenticationStatusChangeEventArgs args)
+        {
+            CloseFullView();
         }
 
         /// <summary>

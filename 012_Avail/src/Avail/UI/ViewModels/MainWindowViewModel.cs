@@ -3,12 +3,13 @@ using System.Windows;
 namespace Avail.UI.ViewModels
 {
     /// <summary>
-    /// The main window's regions: the channels view, the status bar and a full view (login,
-    /// publish, manage portal...) shown over both while it is open.
+    /// The main window's regions: the channels view, the marketplace, the status bar and a full
+    /// view (login, publish, manage portal...) shown over them while it is open.
     /// </summary>
     public class MainWindowViewModel : ViewModelBase
     {
         private object _mainContent;
+        private object _marketplaceContent;
         private object _statusBarContent;
         private object _fullViewContent;
 
@@ -16,6 +17,12 @@ namespace Avail.UI.ViewModels
         {
             get => _mainContent;
             set => Set(ref _mainContent, value);
+        }
+
+        public object MarketplaceContent
+        {
+            get => _marketplaceContent;
+            set => Set(ref _marketplaceContent, value);
         }
 
         public object StatusBarContent

@@ -237,6 +237,21 @@ namespace Avail.UI.Views
         }
 
 
+        private void ChannelsListBox_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            var viewModel = (CrossChannelViewModel)DataContext;
+            BuildChannelContextMenu(viewModel.SelectedChannel, viewModel);
+        }
+
+        /// <summary>
+        /// The "All" group can be neither edited nor deleted.
+        /// </summary>
+        private void ChannelGroupsListView_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            var group = ChannelGroupsListView.SelectedItem as ChannelGroupViewModel;
+            BuildChannelGroupContextMenu(group, group?.IsAll == false);
+        }
+
         private void ScrollLeftButton_Click(object sender, RoutedEventArgs e)
         {
             var button = sender as System.Windows.Controls.Primitives.RepeatButton;

@@ -69,6 +69,11 @@ namespace Avail.UI.Views
         }
 
         #region Window Events
+        private void cLeftSidePanel_ExpandedChanged(object sender, RoutedEventArgs e)
+        {
+            MainChannelsCommand.NavigationPanelToggleCommand.TryExecute(cLeftSidePanel.IsExpanded);
+        }
+
         private void SidePanelSplitter_DragCompleted(object sender, DragCompletedEventArgs e)
         {
             double _ = this.SidePanelView.ActualWidth;

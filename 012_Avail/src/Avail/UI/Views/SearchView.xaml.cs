@@ -23,6 +23,11 @@ namespace Avail.UI.Views
             InitializeComponent();
         }
 
+        private void SearchTextBox_GotFocus(object sender, RoutedEventArgs e)
+        {
+            SearchCommands.LaunchSearchBoxCommand.TryExecute();
+        }
+
         private void ClearTextButton_Click(object sender, RoutedEventArgs e)
         {
             SearchCommands.ClearSearchCommand.TryExecute();

@@ -1,5 +1,7 @@
 using System;
+using System.Windows;
 using System.Windows.Controls;
+using Avail.UI.Commands;
 using Avail.UI.ViewModels;
 
 namespace Avail.UI.Views
@@ -15,6 +17,19 @@ namespace Avail.UI.Views
         public StreamMainView()
         {
             InitializeComponent();
+        }
+
+        private void DefinitionsListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            StreamMainCommands.StreamDefinitionSelected.TryExecute(((ListView)sender).SelectedItem);
+        }
+
+        /// <summary>
+        /// The slider has written the ratio to the view model when the drag ends.
+        /// </summary>
+        private void IconSlider_DragCompleted(object sender, RoutedEventArgs e)
+        {
+            StreamMainCommands.IconSliderChangedCommand.TryExecute();
         }
 
         /// <summary>
