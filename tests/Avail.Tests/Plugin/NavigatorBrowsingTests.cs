@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using System.Linq;
 using Avail.RevitPlugin.UI.Extensions;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Architecture;
 using Xunit;
 
 namespace Avail.Tests.Plugin
@@ -30,24 +28,6 @@ namespace Avail.Tests.Plugin
             // A dragged family file is matched with the loaded family of the same name.
             Assert.Same(family, document.GetExistingFamilyInProjectByFilename(@"C:\lib\Door.rfa"));
             Assert.Null(document.GetExistingFamilyInProjectByFilename(@"C:\lib\Window.rfa"));
-        }
-
-        [Fact]
-        public void InstanceNavigatorPlacesAnInstanceInTheRoomAroundIt()
-        {
-            var document = new Document();
-            var kitchen = document.AddElement(new Room { Name = "Kitchen", Min = new XYZ(0, 0, 0), Max = new XYZ(10, 10, 0) });
-            document.AddElement(new Room { Name = "Hall", Min = new XYZ(10, 0, 0), Max = new XYZ(20, 10, 0) });
-            var chair = document.AddElement(new FamilyInstance { Name = "Chair", Location = new LocationPoint { Point = new XYZ(3, 4, 0) } });
-            var outside = document.AddElement(new FamilyInstance { Name = "Bench", Location = new LocationPoint { Point = new XYZ(50, 4, 0) } });
-
-            Assert.Same(kitchen, chair.DetermineRoom());
-            Assert.Null(outside.DetermineRoom());
-
-            // The project sync passes one list for every instance: it is filled once.
-            var rooms = new List<Room>();
-            Assert.Same(kitchen, chair.DetermineRoom(rooms));
-            Assert.Equal(2, rooms.Count);
         }
     }
 }

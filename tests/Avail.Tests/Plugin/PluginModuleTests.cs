@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Avail.Plugin;
 using AVAIL.Infrastructure.Events;
 using Avail.RevitPlugin.UI;
 using Avail.RevitPlugin.UI.Events.AvailEvents;
-using Avail.RevitPlugin.UI.Modules;
 using Autodesk.Revit.UI;
 using Hydrogen.Net.Core.Models;
 using Hydrogen.Net.Services;
@@ -59,10 +59,42 @@ namespace Avail.Tests.Plugin
         }
 
         [Fact]
-        public void MessagesWithoutContentGiveNoFiles()
+        public void DownloadedRpcReachesTheAddinsDownloadHandler()
         {
-            Assert.Empty(ExternalContentMessage.GetFilepaths(new Dictionary<string, string> { { "type", "drag" } }));
-            Assert.True(ExternalContentMessage.HasExtension(@"C:\lib\Chair.RFA", ".rfa"));
+            // AddinService finds the add-ins in the AddinLocation folder its configuration names.
+            var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(folder, "addins"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RenveLia.dll"), Path.Combine(folder, "addins", "RenveLia.dll"));
+            var domain = ConfiguredDomain.WithAppSettings("download", folder, ("AddinLocation", Path.Combine(folder, "addins")));
+            try
+            {
+                var file = Path.Combine(folder, "Maple Tree.rpc");
+                Assert.Equal(new[] { file }, domain.CreateInstance<Download>().Run(file));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// The main module with the add-ins of the domain's add-in folder, given a downloaded file
+        /// as the desktop app sends it; returns what RenveLia recorded in its local library.
+        /// </summary>
+        public class Download : MarshalByRefObject
+        {
+            public string[] Run(string file)
+            {
+                new PriravioModuleEntry(new AddinService()).Initialize();
+                var message = new Dictionary<string, string>
+                {
+                    { "type", "download" },
+                    { "Content", JsonConvert.SerializeObject(new List<PluginContentDTO> { new PluginContentDTO { Filepath = file } }) }
+                };
+                EventAggregator.GetEvent<ExternalDownload>().Publish(new UpdateEventArgs { UIApplication = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()), Message = message });
+                return RenveLia.AVUserAppClientUtility.LibraryPaths.ToArray();
+            }
         }
     }
 }

@@ -99,7 +99,7 @@ namespace Avail.RevitPlugin
 
                 RibbonPanel ribbonPanel = CreateRibbonPanel(application);
 
-                AvailDesktopInfo priravioDesktopInfo = AvailDesktop.GetAvailDesktopInfo("PRIRAVIO");
+                AvailDesktopInfo priravioDesktopInfo = AvailDesktop.GetAvailDesktopInfo(AvailDesktop.DISPLAY_NAME);
 
                 RevitApp.HasAvailInstalled = priravioDesktopInfo != null;
 

@@ -35,12 +35,12 @@ namespace Avail.RevitPlugin.UI
             _addinService.StartAddins();
             FamilyLoader.Initialize();
 
-            EventAggregator.GetEvent<ExternalDrag>().Subscribe(args => OnExternalContent(args, true));
-            EventAggregator.GetEvent<ExternalDoubleClick>().Subscribe(args => OnExternalContent(args, false));
-            EventAggregator.GetEvent<ExternalDownload>().Subscribe(args => OnExternalContent(args, false));
+            EventAggregator.GetEvent<ExternalDrag>().Subscribe(args => OnExternalContent(args, _addinService.Drag));
+            EventAggregator.GetEvent<ExternalDoubleClick>().Subscribe(args => OnExternalContent(args, _addinService.Load));
+            EventAggregator.GetEvent<ExternalDownload>().Subscribe(args => OnExternalContent(args, file => _addinService.DownloadFinished(null, file)));
         }
 
-        private void OnExternalContent(UpdateEventArgs args, bool isDrag)
+        private void OnExternalContent(UpdateEventArgs args, Func<string, bool> handle)
         {
             try
             {
@@ -52,8 +52,7 @@ namespace Avail.RevitPlugin.UI
                     }
                     else if (!ExternalContentMessage.HasExtension(file, FabricationModuleEntry.FABRICATION_PART_EXTENSION))
                     {
-                        var handled = isDrag ? _addinService.Drag(file) : _addinService.Load(file);
-                        if (!handled)
+                        if (!handle(file))
                         {
                             LOG.Warn($"No handler for '{file}'");
                         }

@@ -1047,7 +1047,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             try
             {
-                ViewModel.IsAvailInstalled = AVAIL.UI.Core.Helpers.Utils.IsProgramInstalled("PRIRAVIO");
+                ViewModel.IsAvailInstalled = AVAIL.UI.Core.Helpers.Utils.IsProgramInstalled(AvailDesktop.DISPLAY_NAME);
                 if (ViewModel.IsAvailInstalled)
                 {
                     _priravioInstalledTimer.Stop();

@@ -207,11 +207,12 @@ namespace Avail.RevitPlugin.UI.ViewModels
                 Filepath = _document.GetFilePath();
                 documentType = _document.GetDocumentType();
 
-                // Maps the document type and the family-document flag to a file type. For example,
-                // DocumentType.Family with IsFamilyDocument false gives Project.
+                // Maps the document type and the family-document flag to a file type. A project
+                // document (.rvt) gives Project, which is what gets synced to the desktop.
                 RevitFileType = documentType == DocumentType.Family
                     ? _document.IsFamilyDocument ? RevitFileType.NonSharedFamily : RevitFileType.Project
-                    : _document.IsFamilyDocument ? RevitFileType.SharedFamily : RevitFileType.Link;
+                    : _document.IsFamilyDocument ? RevitFileType.SharedFamily
+                    : documentType == DocumentType.Project ? RevitFileType.Project : RevitFileType.Link;
 
                 //Build the ListItems for the data pane.
                 ProjectData.Clear();

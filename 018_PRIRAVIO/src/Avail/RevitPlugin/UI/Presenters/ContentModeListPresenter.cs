@@ -173,7 +173,7 @@ namespace Avail.RevitPlugin.UI.Presenters
             }
             else if (item.FileType == RevitFileType.RPC)
             {
-                _addinService.Load(filepath);
+                _addinService.DownloadFinished(null, filepath);
             }
             else
             {
