@@ -12,7 +12,7 @@ namespace AVAIL.RevitPlugin.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Resources {
+    public class Resources {
         
         /// <summary>
         /// Created on first use of ResourceManager and then reused for every lookup through this
@@ -93,7 +93,7 @@ namespace AVAIL.RevitPlugin.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Cancel.
         /// </summary>
-        internal static string Label_cancel {
+        public static string Label_cancel {
             get {
                 return ResourceManager.GetString("Label_cancel", resourceCulture);
             }
@@ -195,7 +195,7 @@ namespace AVAIL.RevitPlugin.Properties {
         /// <summary>
         ///   Looks up a localized string similar to OK.
         /// </summary>
-        internal static string Label_ok {
+        public static string Label_ok {
             get {
                 return ResourceManager.GetString("Label_ok", resourceCulture);
             }

@@ -177,6 +177,17 @@ public partial class ProjectNavigatorView : Page, IView, IDockablePaneProvider
         });
     }
 
+    private void CommandListView_MouseMove(object sender, MouseEventArgs e)
+    {
+        // A move with the left button down drags the selected items.
+        if (e.LeftButton == MouseButtonState.Pressed
+            && this.DataContext is ProjectNavigatorViewModel { CurrentProject: { } project }
+            && project.ProjectData.SelectedListItems.Count > 0)
+        {
+            AvailCommands.DragCommand.TryExecute(project.ProjectData.SelectedListItems);
+        }
+    }
+
     private void ToggleButton_Checked(object sender, RoutedEventArgs e)
     {
         if (sender is ToggleButton { DataContext: ItemViewModel itemViewModel })

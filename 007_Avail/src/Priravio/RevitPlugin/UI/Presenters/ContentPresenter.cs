@@ -82,6 +82,7 @@ namespace Avail.RevitPlugin.UI.Presenters
 
             RegisterEvents();
             this.ViewModel = _contentModeListPresenter.ViewModel;
+            View.DataContext = ViewModel;
         }
 
         public override void Dispose()
