@@ -5,5 +5,14 @@ namespace AVAIL.Infrastructure.Models
     /// </summary>
     public class PaletteContent
     {
+        /// <summary>
+        /// The id of the content item.
+        /// </summary>
+        public string Id { get; set; }
+
+        /// <summary>
+        /// The content's title, shown for the item.
+        /// </summary>
+        public string Title { get; set; }
     }
 }

@@ -22,5 +22,7 @@ public class ModuleEntry : IModule
     }
     public void Initialize()
     {
+        // The views read the user settings, so they are loaded before the first view is shown.
+        UserSettings.UserSettingsHelper.Init();
     }
 }

@@ -251,6 +251,12 @@ namespace Avail.UI.Commands
 
 		///Event raised when we want to navigate to the related content by ContentIndex
 		public static CompositeCommand ShowRelatedContentCommand = new CompositeCommand();
+
+		///Event raised when content is dropped as related content (an AddRelatedContentRequest)
+		public static CompositeCommand AddRelatedContentCommand = new CompositeCommand();
+
+		///Event raised when we want to create, rename, hide or delete related content categories
+		public static CompositeCommand ManageRelatedContentCategoriesCommand = new CompositeCommand();
 		#endregion Commands
 	}
 }

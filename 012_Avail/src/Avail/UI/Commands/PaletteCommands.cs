@@ -22,6 +22,11 @@ namespace Avail.UI.Commands
         public static readonly CompositeCommand RemoveUserCommand = new CompositeCommand();
 
         /// <summary>
+        /// Shows the users of the palette (the parameter) to add and remove them.
+        /// </summary>
+        public static readonly CompositeCommand ManageUsersCommand = new CompositeCommand();
+
+        /// <summary>
         /// The navigate to single palette command.
         /// </summary>
         public static readonly CompositeCommand NavigateToSinglePaletteCommand = new CompositeCommand();

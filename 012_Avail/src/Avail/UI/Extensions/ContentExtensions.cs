@@ -45,7 +45,7 @@ namespace Avail.UI.Extensions
         }
 
         /// <summary>
-        /// The first location is a file system path (drive or network share).
+        /// The first location is a file on a drive or network share that is there.
         /// </summary>
         public static bool IsLocalFile(this IContent content)
         {
@@ -57,7 +57,8 @@ namespace Avail.UI.Extensions
 
             try
             {
-                return Path.IsPathRooted(Environment.ExpandEnvironmentVariables(location));
+                var path = Environment.ExpandEnvironmentVariables(location);
+                return Path.IsPathRooted(path) && File.Exists(path);
             }
             catch (ArgumentException)
             {

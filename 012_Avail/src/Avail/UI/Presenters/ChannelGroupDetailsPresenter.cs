@@ -61,6 +61,8 @@ namespace Avail.UI.Presenters
                     TextColor = group.TextColor,
                     SortOrder = group.SortOrder
                 };
+                // An edited group keeps its channels; a new one has none yet.
+                model.Channels = group.ChannelGroup?.Channels ?? model.Channels;
                 var saved = group.Id == Guid.Empty
                     ? await _channelGroupService.CreateChannelGroupAsync(model)
                     : await _channelGroupService.UpdateChannelGroupAsync(model);

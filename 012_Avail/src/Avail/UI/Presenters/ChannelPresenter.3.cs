@@ -183,6 +183,9 @@ namespace Avail.UI.Presenters
                     return;
                 }
 
+                localChannelVM.SetKeyCardLayouts(await KeyCardsService.GetLayoutsByChannel(localChannelVM.Channel.Id, ct).ConfigureAwait(true));
+                cloudChannelVM?.SetKeyCardLayouts(await KeyCardsService.GetLayoutsByChannel(cloudChannelVM.Channel.Id, ct).ConfigureAwait(true));
+
                 if (cloudChannelVM != null)
                 {
                     // Both view models are set when a cloud counterpart exists, so the view can

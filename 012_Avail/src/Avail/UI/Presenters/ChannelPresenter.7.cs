@@ -633,11 +633,12 @@ namespace Avail.UI.Presenters
         }
 
         /// <summary>
-        /// Downloads the content into the channel's download folder; the download service
-        /// announces start and end.
+        /// Downloads the content into the channel's download folder as the channel shows it (the
+        /// Downloads folder when none is set); the download service announces start and end.
         /// </summary>
         private async Task OnDownload(CancellationToken ct, ContentViewModel content)
         {
+            ViewModel.CurrentChannel.Channel.DownloadLocation = ViewModel.CurrentChannel.DownloadLocation;
             var result = await DownloadService.DownloadContent(new DownloadContentRequest(content.Content, ViewModel.CurrentChannel.Channel, content.Id.ToString()), ct);
             if (result != null && !result.IsSuccess)
             {

@@ -167,7 +167,7 @@ namespace Avail.UI.Presenters
                 SetBusy();
                 foreach (var content in contentToUpload.OfType<ContentViewModel>().Select(x => x.Content))
                 {
-                    await _contentService.AddContentToPublishedChannelAsync(ViewModel.LocalChannel.Id, content, new List<string>());
+                    await _contentService.AddContentToPublishedChannelAsync(ViewModel.LocalChannel.CloudChannelId, content, new List<string>());
                 }
                 EventAggregator.GetEvent<HasChanges>().Publish(ViewModel.LocalChannel);
             }

@@ -249,13 +249,25 @@ namespace Avail.UI.Presenters
             ShowMain(palettesPresenter.View, AVAIL.Infrastructure.MainRegionMode.Palettes);
         }
 
-        private void OnCreateChannel()
+        /// <summary>
+        /// On OK the channel is created from the dialog's name and description, and the lists are
+        /// told of it.
+        /// </summary>
+        private async void OnCreateChannel()
         {
             try
             {
                 using var scope = _serviceScopeFactory.CreateScope();
                 var createChannelPresenter = scope.ServiceProvider.GetRequiredService<CreateChannelPresenter>();
-                createChannelPresenter.ShowDialog(System.Windows.Application.Current.MainWindow);
+                if (createChannelPresenter.ShowDialog(System.Windows.Application.Current.MainWindow) == true)
+                {
+                    var credentials = Hydrogen.Net.Services.ApplicationContext.LocalCredentials;
+                    var channel = _channelService.ChannelFactory.CreateChannel(createChannelPresenter.ViewModel.Name, createChannelPresenter.ViewModel.Description, false, credentials.AvailUserId, credentials.Email);
+                    if (await _channelService.CreateChannelAsync(channel))
+                    {
+                        EventAggregator.GetEvent<ChannelEvents.AddChannel>().Publish(channel);
+                    }
+                }
             }
             catch (Exception e)
             {

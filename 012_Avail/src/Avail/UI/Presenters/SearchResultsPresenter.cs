@@ -147,7 +147,7 @@ namespace Avail.UI.Presenters
                 return;
             }
             ViewModel.CurrentSelectedContent = selectedItems.OfType<ContentViewModel>().Last();
-            EventAggregator.GetEvent<SelectionChange>().Publish(new ContentSelectionArgs(content, null));
+            EventAggregator.GetEvent<SelectionChange>().Publish(new ContentSelectionArgs(content, content.Last().Channels?.FirstOrDefault()));
         }
     }
 }

@@ -9,6 +9,7 @@ using Avail.UI.ViewModels;
 using Avail.UI.Views;
 using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
+using Hydrogen.Net.Core.Models;
 using static Hydrogen.Net.Core.Events.NavigationEvents;
 
 namespace Avail.UI.Presenters
@@ -27,6 +28,9 @@ namespace Avail.UI.Presenters
         private ICommand _cancelCommand;
         private ICommand _removeUserCommand;
         private ICommand _addSearchResultUserCommand;
+        private ICommand _addInvitationCommand;
+        private ICommand _removeInvitationCommand;
+        private ICommand _addInvitationsToUserListCommand;
 
         public SharePresenter(IErrorCodeMapService errorCodeMapService, IChannelService channelService, IAccountService accountService) : base(errorCodeMapService)
         {
@@ -42,6 +46,9 @@ namespace Avail.UI.Presenters
             ShareCommands.CancelCommand.Register(_cancelCommand = new RelayCommand(OnCancel));
             ShareCommands.RemoveUserCommand.Register(_removeUserCommand = new RelayCommand<EditSharedUsersViewModel>(user => ViewModel.UsersList.Remove(user)));
             ShareCommands.AddSearchResultUserCommand.Register(_addSearchResultUserCommand = new RelayCommand<ISharedUser>(OnAddSearchResultUser));
+            ShareCommands.AddInvitationCommand.Register(_addInvitationCommand = new RelayCommand<string>(OnAddInvitation));
+            ShareCommands.RemoveInvitationCommand.Register(_removeInvitationCommand = new RelayCommand<EditSharedUsersViewModel>(user => ViewModel.Invitations.Remove(user)));
+            ShareCommands.AddInvitationsToUserListCommand.Register(_addInvitationsToUserListCommand = new RelayCommand(OnAddInvitationsToUserList));
         }
 
         public override void UnregisterCommands()
@@ -51,6 +58,9 @@ namespace Avail.UI.Presenters
             ShareCommands.CancelCommand.Unregister(_cancelCommand);
             ShareCommands.RemoveUserCommand.Unregister(_removeUserCommand);
             ShareCommands.AddSearchResultUserCommand.Unregister(_addSearchResultUserCommand);
+            ShareCommands.AddInvitationCommand.Unregister(_addInvitationCommand);
+            ShareCommands.RemoveInvitationCommand.Unregister(_removeInvitationCommand);
+            ShareCommands.AddInvitationsToUserListCommand.Unregister(_addInvitationsToUserListCommand);
         }
 
         /// <summary>
@@ -107,6 +117,29 @@ namespace Avail.UI.Presenters
         }
 
         /// <summary>
+        /// An email typed in the form becomes a pending invitation, once.
+        /// </summary>
+        private void OnAddInvitation(string email)
+        {
+            if (!string.IsNullOrWhiteSpace(email) && !ViewModel.Invitations.Concat(ViewModel.UsersList).Any(x => x.User.Email == email))
+            {
+                ViewModel.Invitations.Add(new EditSharedUsersViewModel(new SharedUser(email, ShareStatus.Invited) { DisplayName = ViewModel.PendingInvitation }, true));
+            }
+        }
+
+        /// <summary>
+        /// The pending invitations join the list that Save sends.
+        /// </summary>
+        private void OnAddInvitationsToUserList()
+        {
+            foreach (var invitation in ViewModel.Invitations)
+            {
+                ViewModel.UsersList.Add(invitation);
+            }
+            ViewModel.Invitations.Clear();
+        }
+
+        /// <summary>
         /// Saves the list as shown (users and their permissions) and closes the view.
         /// </summary>
         private async Task OnSave(CancellationToken ct)
@@ -114,6 +147,12 @@ namespace Avail.UI.Presenters
             try
             {
                 ViewModel.IsBusy = true;
+                // The rows hold the permission and membership chosen for each user.
+                foreach (var row in ViewModel.UsersList)
+                {
+                    row.User.Permission = row.Permission.PermissionEnum;
+                    row.User.Membership = row.Membership.MemberType;
+                }
                 var users = ViewModel.UsersList.Select(x => x.User).ToList();
                 await _channelService.ShareChannelAsync(ViewModel.Channel, users, ct);
                 OnCancel();

@@ -11,6 +11,7 @@ using Avail.UI.ViewModels;
 using Avail.UI.Views;
 using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
+using Hydrogen.Net.Core.Models;
 using Microsoft.Extensions.DependencyInjection;
 using static Hydrogen.Net.Core.Events.ContentEvents;
 
@@ -87,7 +88,7 @@ namespace Avail.UI.Presenters
                 if (_content.Count == 1)
                 {
                     var parameters = await _parameterService.GetParametersAsync(ViewModel.Channel, _content[0].Id);
-                    ViewModel.SetParameters(parameters.Select(p => new ParameterViewModel(p)).ToList());
+                    ViewModel.SetParameters(parameters.Select(p => new ParameterViewModel(p) { OriginalParameter = new Parameter(p) }).ToList());
                 }
                 ViewModel.LoadParameterTemplate();
             }
@@ -110,8 +111,21 @@ namespace Avail.UI.Presenters
             try
             {
                 ViewModel.Status = Status.Busy;
+                // A changed tag replaces its original value, so the original is removed first.
+                var changed = ViewModel.Parameters.Where(p => p.OriginalParameter != null && (p.OriginalParameter.Key != p.Key || p.OriginalParameter.Value != p.Value)).Select(p => p.OriginalParameter).ToList();
+                if (changed.Count > 0)
+                {
+                    foreach (var content in _content)
+                    {
+                        await _contentService.RemoveParametersAsync(ViewModel.Channel, content, changed, ct);
+                    }
+                }
                 var parameters = ViewModel.Parameters.Select(p => p.Parameter).Where(p => p != null).ToList();
                 await _contentService.AddParametersAsync(ViewModel.Channel, _content, parameters, ct);
+                foreach (var saved in ViewModel.Parameters.Where(p => p.Parameter != null))
+                {
+                    saved.OriginalParameter = new Parameter(saved.Parameter);
+                }
                 ViewModel.PersistParameterTemplate();
             }
             catch (Exception e)

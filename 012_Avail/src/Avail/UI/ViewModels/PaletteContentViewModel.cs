@@ -12,6 +12,7 @@ namespace Avail.UI.ViewModels
         public PaletteContentViewModel(PaletteContent content)
         {
             Content = content;
+            Name = content.Title;
         }
 
         public PaletteContent Content { get; }

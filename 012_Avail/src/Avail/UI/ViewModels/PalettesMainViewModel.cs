@@ -4,7 +4,8 @@ using AVAIL.Infrastructure.Models;
 namespace Avail.UI.ViewModels
 {
     /// <summary>
-    /// The palettes page: the user's palettes shown as cards in a number of columns.
+    /// The palettes page: the user's palettes shown as cards in a number of columns, and the
+    /// content of the palette opened.
     /// </summary>
     public class PalettesMainViewModel : ViewModelBase
     {
@@ -14,6 +15,8 @@ namespace Avail.UI.ViewModels
         private ViewMode _viewMode = ViewMode.LargeIcon;
 
         public ObservableCollection<Palette> Palettes { get; } = new ObservableCollection<Palette>();
+
+        public ObservableCollection<PaletteContentViewModel> Content { get; } = new ObservableCollection<PaletteContentViewModel>();
 
         public int Columns
         {

@@ -84,6 +84,7 @@ namespace Hydrogen.Net.Services
         {
             var channel = new Channel(publishChannel)
             {
+                Type = publishChannel.Type,
                 Id = localChannel.CloudChannelId,
                 SourceChannelId = localChannel.Id
             };
