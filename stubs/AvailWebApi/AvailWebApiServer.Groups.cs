@@ -358,7 +358,7 @@ namespace AvailWebApi
         }
 
         /// <summary>
-        /// PaletteContentResponse: { Value: [{ Id }] }, the content ids in the order they were added.
+        /// PaletteContentResponse: { Value: [{ Id, Title }] }, the content in the order it was added.
         /// </summary>
         private ApiResponse GetPaletteContent(ApiRequest request)
         {
@@ -366,7 +366,8 @@ namespace AvailWebApi
             if (palette == null)
                 return ApiResponse.NotFound("Palette");
 
-            return ApiResponse.Ok(new JObject { ["Value"] = new JArray(Store.All(PALETTE_CONTENT + palette.Str("Id"))) });
+            return ApiResponse.Ok(new JObject { ["Value"] = new JArray(Store.All(PALETTE_CONTENT + palette.Str("Id"))
+                .Select(item => new JObject { ["Id"] = item.Str("Id"), ["Title"] = FindContent(item.Str("Id"))?.Name })) });
         }
 
         /// <summary>

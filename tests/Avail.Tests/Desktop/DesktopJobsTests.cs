@@ -81,6 +81,7 @@ namespace Avail.Tests.Desktop
 
             var item = Assert.Single(await palettes.GetPaletteContentAsync(palette));
             Assert.Equal(ramp.Id.ToString(), item.Id);
+            Assert.Equal("Ramp", item.Title);
         }
     }
 }

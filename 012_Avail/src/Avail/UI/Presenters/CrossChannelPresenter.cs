@@ -23,6 +23,7 @@ namespace Avail.UI.Presenters
     {
         private readonly IChannelService _channelService;
         private readonly IChannelGroupService _channelGroupService;
+        private readonly SearchPresenter _searchPresenter;
 
         private ICommand _channelSelectionCommand;
         private ICommand _channelFavoriteCommand;
@@ -33,10 +34,11 @@ namespace Avail.UI.Presenters
         private ICommand _deleteChannelGroupCommand;
         private ICommand _showEditChannelGroupCommand;
 
-        public CrossChannelPresenter(IErrorCodeMapService errorCodeMapService, IChannelService channelService, IChannelGroupService channelGroupService) : base(errorCodeMapService)
+        public CrossChannelPresenter(IErrorCodeMapService errorCodeMapService, IChannelService channelService, IChannelGroupService channelGroupService, SearchPresenter searchPresenter) : base(errorCodeMapService)
         {
             _channelService = channelService;
             _channelGroupService = channelGroupService;
+            _searchPresenter = searchPresenter;
             OnInitialize();
         }
 
@@ -111,6 +113,10 @@ namespace Avail.UI.Presenters
                 ViewModel.AddChannels(channels.Select(channel => new ChannelViewModel(channel)));
                 ViewModel.AddChannelGroups(groups);
                 ViewModel.SetUserSettings(UserSettingsHelper.GetMainViewMode(), UserSettingsHelper.GetMainIconRatio(), UserSettingsHelper.GetPinnedChannels(), UserSettingsHelper.GetCrossChannelSortSettings());
+
+                // The search box offers the same channels and groups, and the add-in applications.
+                var applications = await _searchPresenter.AddinApplicationService.GetAsync();
+                _searchPresenter.LoadSearchableItems(ViewModel.Channels, ViewModel.ChannelGroups, applications.Select(application => new ApplicationViewModel(application)));
             }
             catch (Exception e)
             {
