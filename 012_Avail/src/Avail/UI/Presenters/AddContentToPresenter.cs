@@ -1,6 +1,8 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Input;
+using Avail.UI.Commands;
 using Avail.UI.ViewModels;
 using Avail.UI.Views;
 using AVAIL.Infrastructure.Interfaces;
@@ -15,12 +17,41 @@ namespace Avail.UI.Presenters
     {
         private readonly IChannelService _channelService;
         private readonly IPaletteService _paletteService;
+        private ICommand _copyContentCommand;
+        private ICommand _moveContentCommand;
+        private ICommand _cancelCopyContentCommand;
 
         public AddContentToPresenter(IErrorCodeMapService errorCodeMapService, IChannelService channelService, IPaletteService paletteService) : base(errorCodeMapService)
         {
             _channelService = channelService;
             _paletteService = paletteService;
             OnInitialize();
+        }
+
+        /// <summary>
+        /// Copy and move need a destination; move only where the content may be moved.
+        /// </summary>
+        public override void RegisterCommands()
+        {
+            AddToCommands.CopyContentCommand.Register(_copyContentCommand = new RelayCommand(() => OnChoose(false), () => ViewModel.Destination != null));
+            AddToCommands.MoveContentCommand.Register(_moveContentCommand = new RelayCommand(() => OnChoose(true), () => ViewModel.Destination != null && ViewModel.CanMoveContent));
+            AddToCommands.CancelCopyContentCommand.Register(_cancelCopyContentCommand = new RelayCommand(() => View.DialogResult = false));
+        }
+
+        public override void UnregisterCommands()
+        {
+            AddToCommands.CopyContentCommand.Unregister(_copyContentCommand);
+            AddToCommands.MoveContentCommand.Unregister(_moveContentCommand);
+            AddToCommands.CancelCopyContentCommand.Unregister(_cancelCopyContentCommand);
+        }
+
+        /// <summary>
+        /// IsMove is set before DialogResult, which closes the dialog.
+        /// </summary>
+        private void OnChoose(bool move)
+        {
+            ViewModel.IsMove = move;
+            View.DialogResult = true;
         }
 
         /// <summary>

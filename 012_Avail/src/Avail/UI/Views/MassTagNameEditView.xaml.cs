@@ -1,8 +1,11 @@
 using Avail.UI.Controls;
 using Avail.UI.Interfaces;
 using Avail.UI.ViewModels;
+using AVAIL.Infrastructure.Interfaces;
+using Hydrogen.Net.Core.Models;
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -42,15 +45,14 @@ namespace Avail.UI.Views
 
         /// <summary>
         /// Empty or whitespace search text keeps every row. Otherwise Name needs a case-insensitive
-        /// substring match, e.g. "vol" matches "Volume". Items must be
-        /// ParameterDefinitionViewModel.
+        /// substring match, e.g. "vol" matches "Volume". Items must be IParameterDefinition.
         /// </summary>
         private bool AddListFilter(object item)
         {
             if (string.IsNullOrWhiteSpace(addTxtBox.Text))
                 return true;
             else
-                return ((item as ParameterDefinitionViewModel).Name.IndexOf(addTxtBox.Text, StringComparison.OrdinalIgnoreCase) >= 0);
+                return ((item as IParameterDefinition).Name.IndexOf(addTxtBox.Text, StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
         
@@ -99,6 +101,29 @@ namespace Avail.UI.Views
                     textBox.Text = string.Empty;
             }
                
+        }
+
+        /// <summary>
+        /// Adds the typed key unless a key of that name (in any case) is already listed.
+        /// </summary>
+        private void AddKey_Click(object sender, RoutedEventArgs e)
+        {
+            var keys = (DataContext as TagViewModel)?.ParameterDefinitions;
+            var name = addTxtBox.Text.Trim();
+            if (keys != null && name.Length > 0 && !keys.Any(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase)))
+            {
+                keys.Add(new ParameterDefinition { Name = name });
+            }
+        }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = false;
         }
         #endregion Event Handlers
         
