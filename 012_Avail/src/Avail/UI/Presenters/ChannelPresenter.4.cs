@@ -692,7 +692,7 @@ namespace Avail.UI.Presenters
         {
             // Tags can be added or removed only when exactly one item is selected and it is a
             // ContentViewModel.
-            if (list.Count == 1 && list[0] is ContentViewModel contentViewModel && contentViewModel is not null)
+            if (list?.Count == 1 && list[0] is ContentViewModel contentViewModel && contentViewModel is not null)
             {
                 return contentViewModel is not null;
             }
