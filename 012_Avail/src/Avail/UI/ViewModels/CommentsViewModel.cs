@@ -97,6 +97,11 @@ namespace Avail.UI.ViewModels
         }
 
         /// <summary>
+        /// Gets the channel's flags, to set on the content or cancel.
+        /// </summary>
+        public IList<FlagViewModel> Flags { get; private set; } = new List<FlagViewModel>();
+
+        /// <summary>
         /// Gets the delete visibility
         /// </summary>
         /// <value>
@@ -180,6 +185,8 @@ namespace Avail.UI.ViewModels
         public void SetFlagConfigurations(IList<IFlagConfiguration> flags)
         {
             _flagConfigurations = flags;
+            Flags = flags.Select(x => new FlagViewModel(x)).ToList();
+            NotifyPropertyChanged(nameof(Flags));
         }
 
         /// <summary>

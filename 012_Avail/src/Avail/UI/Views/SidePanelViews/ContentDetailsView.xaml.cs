@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
+using Avail.UI.Commands;
 
 namespace Avail.UI.Views.SidePanelViews
 {
@@ -36,6 +37,14 @@ namespace Avail.UI.Views.SidePanelViews
                 Duration = TimeSpan.FromSeconds(0.2)
             };
             ClipboardGrid.BeginAnimation(OpacityProperty, animation);
+        }
+
+        /// <summary>
+        /// An image dropped on the preview becomes the content's thumbnail.
+        /// </summary>
+        private void Preview_Drop(object sender, DragEventArgs e)
+        {
+            ContentDetailsCommands.PreviewDropCommand.TryExecute(e);
         }
     }
 }
