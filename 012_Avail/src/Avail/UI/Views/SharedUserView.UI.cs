@@ -219,5 +219,17 @@ namespace Avail.UI.Views
         {
             this.SearchAddUserTextBox.Text = string.Empty;
         }
+
+        /// <summary>
+        /// The membership chosen in a row's list becomes the row's membership.
+        /// </summary>
+        private void Membership_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var comboBox = (ComboBox)sender;
+            if (comboBox.DataContext is EditSharedUsersViewModel row && comboBox.SelectedItem is MemberTypeViewModel membership)
+            {
+                row.Membership = membership;
+            }
+        }
     }
 }
