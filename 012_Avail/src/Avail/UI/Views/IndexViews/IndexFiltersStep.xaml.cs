@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using System.Windows.Input;
 using Avail.UI.Interfaces;
 
 namespace Avail.UI.Views.IndexViews
@@ -12,6 +13,14 @@ namespace Avail.UI.Views.IndexViews
         {
             InitializeComponent();
             DataContext = vm;
+        }
+
+        /// <summary>
+        /// A press anywhere in a group selects it first, so its buttons act on that group.
+        /// </summary>
+        private void FilterGroup_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ((ListBoxItem)sender).IsSelected = true;
         }
     }
 }
