@@ -425,7 +425,7 @@ namespace Avail.UI.Presenters
         #region Copy, move, remove
 
         /// <summary>
-        /// Asks where content goes (a channel or a palette); null when the dialog was cancelled.
+        /// Asks where content goes (a palette); null when the dialog was cancelled.
         /// Remembers whether the user chose to move rather than copy.
         /// </summary>
         private AddContentToItemViewModel GetAddToDestination(AddToType type, bool canMoveContent)
@@ -445,10 +445,14 @@ namespace Avail.UI.Presenters
             {
                 return;
             }
-            var destination = GetAddToDestination(AddToType.Channel, ViewModel.CurrentChannel.IsAuthor);
-            if (destination?.Channel != null)
+            // The add-to-library dialog lists the channels the user may write to and can create one.
+            using var scope = _serviceScopeFactory.CreateScope();
+            var presenter = scope.ServiceProvider.GetRequiredService<AddToLibraryPresenter>();
+            presenter.ViewModel.CurrentChannel = ViewModel.CurrentChannel;
+            if (presenter.ShowDialog(Application.Current.MainWindow) == true && presenter.ViewModel.DestinationChannel != null)
             {
-                await CopyOrMoveContentAsync(ct, destination.Channel, content);
+                _moveSelected = presenter.ViewModel.MoveContentSelected;
+                await CopyOrMoveContentAsync(ct, presenter.ViewModel.DestinationChannel.Channel, content);
             }
         }
 

@@ -9,6 +9,7 @@ using Avail.UI.Views;
 using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
+using Hydrogen.Net.Core.Authorization;
 using Hydrogen.Net.Core.Events;
 using static Hydrogen.Net.Core.Events.NavigationEvents;
 
@@ -29,6 +30,7 @@ namespace Avail.UI.Presenters
         private readonly SearchResultsPresenter _searchResultsPresenter;
         private readonly ILinkNavigationService _linkNavigationService;
         private readonly IElementService _elementService;
+        private readonly IAuthorizationService _authorizationService;
         private bool _elementSyncStarted;
 
         private ICommand _homeCommand;
@@ -45,7 +47,7 @@ namespace Avail.UI.Presenters
 
         public SidePanelPresenter SidePanelPresenter { get; private set; }
 
-        public MainChannelsPresenter(IErrorCodeMapService errorCodeMapService, IServiceScopeFactory serviceScopeFactory, IServiceProvider serviceProvider, ILoginService loginService, IChannelService channelService, ILinkNavigationService linkNavigationService, IElementService elementService,
+        public MainChannelsPresenter(IErrorCodeMapService errorCodeMapService, IServiceScopeFactory serviceScopeFactory, IServiceProvider serviceProvider, ILoginService loginService, IChannelService channelService, ILinkNavigationService linkNavigationService, IElementService elementService, IAuthorizationService authorizationService,
             SearchPresenter searchPresenter, CrossChannelPresenter crossChannelPresenter, ChannelPresenter channelPresenter, SearchResultsPresenter searchResultsPresenter) : base(errorCodeMapService)
         {
             _serviceScopeFactory = serviceScopeFactory;
@@ -57,6 +59,7 @@ namespace Avail.UI.Presenters
             _searchResultsPresenter = searchResultsPresenter;
             _linkNavigationService = linkNavigationService;
             _elementService = elementService;
+            _authorizationService = authorizationService;
             OnInitialize();
 
             // The side panel view is part of this view; its presenter is made here with it.
@@ -257,11 +260,19 @@ namespace Avail.UI.Presenters
         {
             try
             {
+                // Creating a channel is authorized first; a refusal shows why (sign in, upgrade).
+                var credentials = Hydrogen.Net.Services.ApplicationContext.LocalCredentials;
+                var authResult = await _authorizationService.AuthorizeAsync(AuthorizeActivities.CreateChannel, new CreateChannelAuthArgs { Credentials = credentials });
+                if (!authResult.Result)
+                {
+                    if (authResult.AlertType != AlertTypes.None)
+                        new UpgradeAvailAlert(ErrorCodeMapService, authResult) { Owner = System.Windows.Application.Current.MainWindow }.ShowDialog();
+                    return;
+                }
                 using var scope = _serviceScopeFactory.CreateScope();
                 var createChannelPresenter = scope.ServiceProvider.GetRequiredService<CreateChannelPresenter>();
                 if (createChannelPresenter.ShowDialog(System.Windows.Application.Current.MainWindow) == true)
                 {
-                    var credentials = Hydrogen.Net.Services.ApplicationContext.LocalCredentials;
                     var channel = _channelService.ChannelFactory.CreateChannel(createChannelPresenter.ViewModel.Name, createChannelPresenter.ViewModel.Description, false, credentials.AvailUserId, credentials.Email);
                     if (await _channelService.CreateChannelAsync(channel))
                     {

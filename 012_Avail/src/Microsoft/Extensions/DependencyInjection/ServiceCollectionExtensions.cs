@@ -43,6 +43,7 @@ public static class ServiceCollectionExtensions
         services.AddTransient<ManageApplicationMappingsPresenter>();
         services.AddTransient<TagEditorPresenter>();
         services.AddTransient<CreateChannelPresenter>();
+        services.AddTransient<AddToLibraryPresenter>();
         services.AddTransient<AddContentToPresenter>();
         services.AddTransient<PaletteUserManagementPresenter>();
         services.AddTransient<RequestAccessPresenter>();
