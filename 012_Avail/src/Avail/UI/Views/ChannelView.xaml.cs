@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Avail.UI.Commands;
+using Avail.UI.Models;
 using Avail.UI.ViewModels;
 using static Hydrogen.Net.Core.Events.ContentEvents;
 
@@ -91,6 +92,16 @@ namespace Avail.UI.Views
             }
             _dragSent = true;
             ChannelCommands.DragCommand.TryExecute(ContentListView.SelectedItems);
+            // Within the app the selection can be dropped on the related content panel.
+            var related = new AvailRelatedContentDragFormat();
+            foreach (var item in ContentListView.SelectedItems)
+            {
+                if (item is ContentViewModel content)
+                {
+                    related.ContentIds.Add(content.Id);
+                }
+            }
+            DragDrop.DoDragDrop(ContentListView, new DataObject(typeof(AvailRelatedContentDragFormat), related), DragDropEffects.Link);
         }
 
         private void Thumbnail_ImageFailed(object sender, ExceptionRoutedEventArgs e)

@@ -1,4 +1,8 @@
+using System.Windows;
 using System.Windows.Controls;
+using Avail.UI.Commands;
+using Avail.UI.Models;
+using Avail.UI.ViewModels;
 
 namespace Avail.UI.Views
 {
@@ -10,6 +14,17 @@ namespace Avail.UI.Views
         public RelatedContentView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Content dragged from a channel becomes related to the content shown.
+        /// </summary>
+        private void RelatedContentView_Drop(object sender, DragEventArgs e)
+        {
+            if (e.Data.GetData(typeof(AvailRelatedContentDragFormat)) is AvailRelatedContentDragFormat data)
+            {
+                ChannelCommands.AddRelatedContentCommand.TryExecute(new AddRelatedContentRequest(data));
+            }
         }
     }
 }
