@@ -44,7 +44,7 @@ namespace Autodesk.Revit.ApplicationServices
             var open = Documents.Cast<Document>().FirstOrDefault(d => string.Equals(d.PathName, fileName, StringComparison.OrdinalIgnoreCase));
             if (open != null) return open;
 
-            DocumentOpening?.Invoke(this, new DocumentOpeningEventArgs(fileName, DocumentTypeOf(fileName)));
+            DocumentOpening?.Invoke(this, new DocumentOpeningEventArgs());
             var document = new Document(this)
             {
                 PathName = fileName,
@@ -64,7 +64,7 @@ namespace Autodesk.Revit.ApplicationServices
 
         public Document NewProjectDocument(string templateFileName)
         {
-            DocumentCreating?.Invoke(this, new DocumentCreatingEventArgs(DocumentType.Project, templateFileName));
+            DocumentCreating?.Invoke(this, new DocumentCreatingEventArgs(DocumentType.Project));
             var document = new Document(this) { Title = "Project" + (Documents.Size) };
             DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(document));
             return document;
@@ -72,7 +72,7 @@ namespace Autodesk.Revit.ApplicationServices
 
         public Document NewFamilyDocument(string templateFileName)
         {
-            DocumentCreating?.Invoke(this, new DocumentCreatingEventArgs(DocumentType.Family, templateFileName));
+            DocumentCreating?.Invoke(this, new DocumentCreatingEventArgs(DocumentType.Family));
             var document = new Document(this) { Title = "Family" + (Documents.Size), IsFamilyDocument = true };
             document.OwnerFamily = new Family { Name = document.Title };
             DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(document));
@@ -82,15 +82,8 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>Raises ApplicationInitialized as the host does once start-up is over.</summary>
         public void RaiseApplicationInitialized() => ApplicationInitialized?.Invoke(this, new ApplicationInitializedEventArgs());
 
-        /// <summary>Synchronizes a workshared document with its central model (nothing to send in memory) and raises the two events.</summary>
-        public void SynchronizeWithCentral(Document document)
-        {
-            DocumentSynchronizingWithCentral?.Invoke(this, new DocumentSynchronizingWithCentralEventArgs(document));
-            DocumentSynchronizedWithCentral?.Invoke(this, new DocumentSynchronizedWithCentralEventArgs(document));
-        }
-
         internal void OnDocumentSaved(Document document) => DocumentSaved?.Invoke(this, new DocumentSavedEventArgs(document));
-        internal void OnDocumentSavingAs(Document document, string path) => DocumentSavingAs?.Invoke(this, new DocumentSavingAsEventArgs(document, path));
+        internal void OnDocumentSavingAs() => DocumentSavingAs?.Invoke(this, new DocumentSavingAsEventArgs());
         internal void OnDocumentSavedAs(Document document) => DocumentSavedAs?.Invoke(this, new DocumentSavedAsEventArgs(document));
         internal void OnDocumentChanged(DocumentChangedEventArgs args) => DocumentChanged?.Invoke(this, args);
         internal FailureProcessingResult OnFailuresProcessing(FailuresAccessor accessor)
@@ -101,7 +94,7 @@ namespace Autodesk.Revit.ApplicationServices
         }
 
         internal void OnDocumentClosing(Document document) => DocumentClosing?.Invoke(this, new DocumentClosingEventArgs(document));
-        internal void OnDocumentClosed(Document document) => DocumentClosed?.Invoke(this, new DocumentClosedEventArgs(document.GetHashCode()));
+        internal void OnDocumentClosed() => DocumentClosed?.Invoke(this, new DocumentClosedEventArgs());
 
         private static DocumentType DocumentTypeOf(string fileName)
         {
@@ -127,7 +120,6 @@ namespace Autodesk.Revit.ApplicationServices
         public string VersionBuild => _application.VersionBuild;
         public string RecordingJournalFilename => _application.RecordingJournalFilename;
 
-        public event EventHandler<FailuresProcessingEventArgs> FailuresProcessing { add => _application.FailuresProcessing += value; remove => _application.FailuresProcessing -= value; }
         public event EventHandler<DocumentOpeningEventArgs> DocumentOpening { add => _application.DocumentOpening += value; remove => _application.DocumentOpening -= value; }
         public event EventHandler<DocumentOpenedEventArgs> DocumentOpened { add => _application.DocumentOpened += value; remove => _application.DocumentOpened -= value; }
         public event EventHandler<DocumentClosingEventArgs> DocumentClosing { add => _application.DocumentClosing += value; remove => _application.DocumentClosing -= value; }

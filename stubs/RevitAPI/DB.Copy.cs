@@ -1,13 +1,14 @@
 // Plain stand-in for the CAD host's API (namespace Autodesk.Revit.DB, copying elements): only what
 // the project's code calls. Copying makes detached copies of the elements in the target document,
-// maps the ids they refer to (type, owner view, family) to the copies, and asks the duplicate-type
-// handler what to do when the target already has a type of the same class and name.
+// maps the ids they refer to (type, owner view, family) to the copies, and tells the duplicate-type
+// handler when the target already has a type of the same class and name (its one answer: use the
+// target's type).
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum DuplicateTypeAction { Abort, UseDestinationTypes }
+    public enum DuplicateTypeAction { UseDestinationTypes }
 
     public interface IDuplicateTypeNamesHandler
     {
@@ -16,9 +17,7 @@ namespace Autodesk.Revit.DB
 
     public class DuplicateTypeNamesHandlerArgs
     {
-        private readonly ICollection<ElementId> _typeIds;
-        internal DuplicateTypeNamesHandlerArgs(ICollection<ElementId> typeIds) { _typeIds = typeIds; }
-        public ICollection<ElementId> GetTypeIds() => _typeIds;
+        internal DuplicateTypeNamesHandlerArgs() { }
     }
 
     public class CopyPasteOptions
@@ -47,9 +46,7 @@ namespace Autodesk.Revit.DB
                 .ToList();
             if (duplicates.Any())
             {
-                var action = options?.Handler?.OnDuplicateTypeNamesFound(new DuplicateTypeNamesHandlerArgs(duplicates.Select(d => d.Source.Id).ToList()))
-                             ?? DuplicateTypeAction.UseDestinationTypes;
-                if (action == DuplicateTypeAction.Abort) throw new Exceptions.OperationCanceledException("Copying was cancelled because of duplicate type names.");
+                options?.Handler?.OnDuplicateTypeNamesFound(new DuplicateTypeNamesHandlerArgs());
                 foreach (var d in duplicates) map[d.Source.Id] = d.Target.Id;
             }
 

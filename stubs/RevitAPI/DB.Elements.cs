@@ -18,7 +18,6 @@ namespace Autodesk.Revit.DB
         public bool IsAssemblyView { get; set; }
         public int Scale { get; set; } = 100;
         public string Title => Name;
-        public ElementId ViewTemplateId { get; set; } = ElementId.InvalidElementId;
         public Level GenLevel { get; set; }
         public ElementId PrimaryViewId { get; set; } = ElementId.InvalidElementId;
 
@@ -87,8 +86,8 @@ namespace Autodesk.Revit.DB
         public ElementId CutBackgroundPatternId { get; private set; } = ElementId.InvalidElementId;
         public ElementId ProjectionLinePatternId { get; private set; } = ElementId.InvalidElementId;
         public ElementId CutLinePatternId { get; private set; } = ElementId.InvalidElementId;
-        public bool Halftone { get; private set; }
-        public int Transparency { get; private set; }
+        public bool Halftone { get; }
+        public int Transparency { get; }
 
         public OverrideGraphicSettings SetSurfaceForegroundPatternId(ElementId id) { SurfaceForegroundPatternId = id; return this; }
         public OverrideGraphicSettings SetSurfaceBackgroundPatternId(ElementId id) { SurfaceBackgroundPatternId = id; return this; }
@@ -96,8 +95,6 @@ namespace Autodesk.Revit.DB
         public OverrideGraphicSettings SetCutBackgroundPatternId(ElementId id) { CutBackgroundPatternId = id; return this; }
         public OverrideGraphicSettings SetProjectionLinePatternId(ElementId id) { ProjectionLinePatternId = id; return this; }
         public OverrideGraphicSettings SetCutLinePatternId(ElementId id) { CutLinePatternId = id; return this; }
-        public OverrideGraphicSettings SetHalftone(bool halftone) { Halftone = halftone; return this; }
-        public OverrideGraphicSettings SetSurfaceTransparency(int transparency) { Transparency = transparency; return this; }
     }
 
     public class DocumentPreviewSettings
@@ -191,9 +188,6 @@ namespace Autodesk.Revit.DB
                 FamilyName = value?.Name ?? string.Empty;
             }
         }
-
-        public bool IsActive { get; private set; }
-        public void Activate() => IsActive = true;
     }
 
     public class FamilyInstance : Element
@@ -215,16 +209,6 @@ namespace Autodesk.Revit.DB
         /// <summary>The detail group types attached to this model group type.</summary>
         internal ISet<ElementId> AttachedDetailGroupTypeIds { get; } = new HashSet<ElementId>();
         public ISet<ElementId> GetAvailableAttachedDetailGroupTypeIds() => new HashSet<ElementId>(AttachedDetailGroupTypeIds);
-        public GroupSet Groups => new GroupSet(Document.Elements.OfType<Group>().Where(g => g.GroupType == this));
-    }
-
-    public class GroupSet : System.Collections.IEnumerable
-    {
-        private readonly List<Group> _groups;
-        internal GroupSet(IEnumerable<Group> groups) { _groups = groups.ToList(); }
-        public int Size => _groups.Count;
-        public bool IsEmpty => _groups.Count == 0;
-        public System.Collections.IEnumerator GetEnumerator() => _groups.GetEnumerator();
     }
 
     public class Group : Element
@@ -247,10 +231,9 @@ namespace Autodesk.Revit.DB
     public class ScheduleSheetInstance : Element
     {
         public ElementId ScheduleId { get; set; } = ElementId.InvalidElementId;
-        public XYZ Point { get; set; } = XYZ.Zero;
 
         public static ScheduleSheetInstance Create(Document document, ElementId viewSheetId, ElementId scheduleId, XYZ origin)
-            => document.AddElement(new ScheduleSheetInstance { OwnerViewId = viewSheetId, ScheduleId = scheduleId, Point = origin, Name = document.GetElement(scheduleId)?.Name ?? string.Empty });
+            => document.AddElement(new ScheduleSheetInstance { OwnerViewId = viewSheetId, ScheduleId = scheduleId, Name = document.GetElement(scheduleId)?.Name ?? string.Empty });
     }
 
     public class Viewport : Element
@@ -268,29 +251,19 @@ namespace Autodesk.Revit.DB
         public XYZ GetBoxCenter() => Center;
     }
 
-    public class ImportInstance : Element
-    {
-        public bool IsLinked { get; set; }
-    }
+    public class ImportInstance : Element { }
 
     public class ImageType : ElementType
     {
-        public string Path { get; set; } = string.Empty;
         public System.Drawing.Bitmap GetImage() => new System.Drawing.Bitmap(1, 1);
     }
 
     public class ImageInstance : Element { }
 
-    public class CADLinkType : ElementType
-    {
-        /// <summary>The linked file (stand-in for the external file reference's path).</summary>
-        public string PathName { get; set; } = string.Empty;
-    }
+    public class CADLinkType : ElementType { }
 
     public class RevitLinkType : ElementType
     {
-        /// <summary>The linked file (stand-in for the external file reference's path).</summary>
-        public string PathName { get; set; } = string.Empty;
         public bool Loaded { get; set; } = true;
         public static bool IsLoaded(Document document, ElementId typeId) => (document.GetElement(typeId) as RevitLinkType)?.Loaded ?? false;
 
@@ -314,7 +287,7 @@ namespace Autodesk.Revit.DB
     {
         public string MaterialClass { get; set; } = string.Empty;
         public string MaterialCategory { get; set; } = string.Empty;
-        public Color Color { get; set; } = new Color(0, 0, 0);
+        public Color Color { get; set; } = new Color();
         public int Shininess { get; set; }
         public int Smoothness { get; set; }
         public int Transparency { get; set; }
@@ -326,25 +299,13 @@ namespace Autodesk.Revit.DB
         public ElementId CutForegroundPatternId { get; set; } = ElementId.InvalidElementId;
         public ElementId SurfaceBackgroundPatternId { get; set; } = ElementId.InvalidElementId;
         public ElementId SurfaceForegroundPatternId { get; set; } = ElementId.InvalidElementId;
-        public Color CutBackgroundPatternColor { get; set; } = new Color(0, 0, 0);
-        public Color CutForegroundPatternColor { get; set; } = new Color(0, 0, 0);
-        public Color SurfaceBackgroundPatternColor { get; set; } = new Color(0, 0, 0);
-        public Color SurfaceForegroundPatternColor { get; set; } = new Color(0, 0, 0);
+        public Color CutBackgroundPatternColor { get; set; } = new Color();
+        public Color CutForegroundPatternColor { get; set; } = new Color();
+        public Color SurfaceBackgroundPatternColor { get; set; } = new Color();
+        public Color SurfaceForegroundPatternColor { get; set; } = new Color();
     }
 
-    public class Color
-    {
-        public Color(byte red, byte green, byte blue)
-        {
-            Red = red;
-            Green = green;
-            Blue = blue;
-        }
-
-        public byte Red { get; }
-        public byte Green { get; }
-        public byte Blue { get; }
-    }
+    public class Color { }
 
     public class AppearanceAssetElement : Element
     {
@@ -370,8 +331,6 @@ namespace Autodesk.Revit.DB
 
     public class Level : Element
     {
-        public double Elevation { get; set; }
-
         public ElementId FindAssociatedPlanViewId()
             => Document.Elements.OfType<ViewPlan>().FirstOrDefault(v => v.GenLevel == this && !v.IsTemplate)?.Id ?? ElementId.InvalidElementId;
     }
@@ -393,18 +352,12 @@ namespace Autodesk.Revit.DB
     public class ProjectInfo : Element
     {
         public string Number { get; set; } = string.Empty;
-        public string Status { get; set; } = string.Empty;
     }
 
-    public class SpatialElement : Element
-    {
-        public string Number { get; set; } = string.Empty;
-        public double Area { get; set; }
-    }
+    public class SpatialElement : Element { }
 
     public class XYZ
     {
-        public XYZ() : this(0, 0, 0) { }
         public XYZ(double x, double y, double z) { X = x; Y = y; Z = z; }
         public static XYZ Zero => new XYZ(0, 0, 0);
         public double X { get; }
@@ -419,11 +372,5 @@ namespace Autodesk.Revit.DB
     {
         public static Transform Identity => new Transform { Origin = XYZ.Zero };
         public XYZ Origin { get; set; }
-    }
-
-    public class Reference
-    {
-        public Reference(Element element) { ElementId = element.Id; }
-        public ElementId ElementId { get; }
     }
 }

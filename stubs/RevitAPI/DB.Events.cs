@@ -16,27 +16,14 @@ namespace Autodesk.Revit.DB.Events
         internal bool Cancelled { get; set; }
     }
 
-    public abstract class RevitAPIPreEventArgs : RevitAPIEventArgs
-    {
-        public void Cancel() => Cancelled = true;
-    }
+    public abstract class RevitAPIPreEventArgs : RevitAPIEventArgs { }
 
     public abstract class RevitAPIPostEventArgs : RevitAPIEventArgs
     {
         public RevitAPIEventStatus Status { get; protected set; } = RevitAPIEventStatus.Succeeded;
     }
 
-    public class DocumentOpeningEventArgs : RevitAPIPreEventArgs
-    {
-        public DocumentOpeningEventArgs(string pathName, DocumentType documentType)
-        {
-            PathName = pathName;
-            DocumentType = documentType;
-        }
-
-        public string PathName { get; }
-        public DocumentType DocumentType { get; }
-    }
+    public class DocumentOpeningEventArgs : RevitAPIPreEventArgs { }
 
     public class DocumentOpenedEventArgs : RevitAPIPostEventArgs
     {
@@ -50,22 +37,12 @@ namespace Autodesk.Revit.DB.Events
         public Document Document { get; }
     }
 
-    public class DocumentClosedEventArgs : RevitAPIPostEventArgs
-    {
-        public DocumentClosedEventArgs(int documentId) { DocumentId = documentId; }
-        public int DocumentId { get; }
-    }
+    public class DocumentClosedEventArgs : RevitAPIPostEventArgs { }
 
     public class DocumentCreatingEventArgs : RevitAPIPreEventArgs
     {
-        public DocumentCreatingEventArgs(DocumentType documentType, string template)
-        {
-            DocumentType = documentType;
-            Template = template;
-        }
-
+        public DocumentCreatingEventArgs(DocumentType documentType) { DocumentType = documentType; }
         public DocumentType DocumentType { get; }
-        public string Template { get; }
     }
 
     public class DocumentCreatedEventArgs : RevitAPIPostEventArgs
@@ -80,17 +57,7 @@ namespace Autodesk.Revit.DB.Events
         public Document Document { get; }
     }
 
-    public class DocumentSavingAsEventArgs : RevitAPIPreEventArgs
-    {
-        public DocumentSavingAsEventArgs(Document document, string pathName)
-        {
-            Document = document;
-            PathName = pathName;
-        }
-
-        public Document Document { get; }
-        public string PathName { get; }
-    }
+    public class DocumentSavingAsEventArgs : RevitAPIPreEventArgs { }
 
     public class DocumentSavedAsEventArgs : RevitAPIPostEventArgs
     {
@@ -104,17 +71,11 @@ namespace Autodesk.Revit.DB.Events
 
     public class DocumentSynchronizingWithCentralEventArgs : RevitAPIPreEventArgs
     {
-        public DocumentSynchronizingWithCentralEventArgs(Document document)
-        {
-            Document = document;
-        }
-
         public Document Document { get; }
     }
 
     public class DocumentSynchronizedWithCentralEventArgs : RevitAPIPostEventArgs
     {
-        public DocumentSynchronizedWithCentralEventArgs(Document document) { Document = document; }
         public Document Document { get; }
     }
 
@@ -155,16 +116,7 @@ namespace Autodesk.Revit.DB.Events
 
     public class ProgressChangedEventArgs : RevitAPIEventArgs
     {
-        public ProgressChangedEventArgs(string caption, int position, int upperRange)
-        {
-            Caption = caption;
-            Position = position;
-            UpperRange = upperRange;
-        }
-
         public string Caption { get; }
-        public int Position { get; }
-        public int UpperRange { get; }
         public void Cancel() => Cancelled = true;
     }
 

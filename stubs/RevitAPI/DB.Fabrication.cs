@@ -1,7 +1,7 @@
 // Plain stand-in for the CAD host's API (fabrication content in namespace Autodesk.Revit.DB): only
 // what the project's code calls. A configuration is a folder on disk: its item folders are the
-// sub-folders, their item files the files in them. Which configurations the machine has is recorded
-// with FabricationConfigurationInfo.Register (the host reads them from its installation).
+// sub-folders, their item files the files in them. No configuration is installed with the stand-in,
+// so the machine has none to offer.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -15,21 +15,10 @@ namespace Autodesk.Revit.DB
 {
     public class FabricationConfigurationInfo
     {
-        private static readonly List<FabricationConfigurationInfo> Configurations = new List<FabricationConfigurationInfo>();
-
-        public FabricationConfigurationInfo(string name, string path)
-        {
-            Name = name;
-            Path = path;
-        }
-
         public string Name { get; }
         public string Path { get; }
 
-        public static IList<FabricationConfigurationInfo> GetAllFabricationConfigurations() => Configurations.ToList();
-
-        /// <summary>Records a configuration the machine has.</summary>
-        public static void Register(FabricationConfigurationInfo info) => Configurations.Add(info);
+        public static IList<FabricationConfigurationInfo> GetAllFabricationConfigurations() => new List<FabricationConfigurationInfo>();
     }
 
     /// <summary>The fabrication configuration of one document.</summary>

@@ -1,6 +1,6 @@
 // Plain stand-in for the CAD host's API (namespace Autodesk.Revit.DB, family editing and loading):
 // only what the project's code calls. A family document's FamilyManager holds its types and
-// parameters as plain values.
+// parameters as plain values; the host reads them from the family file, so in memory there are none.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,20 +19,7 @@ namespace Autodesk.Revit.DB
         public FamilyTypeSet Types => new FamilyTypeSet(_types);
         public FamilyParameterSet Parameters => new FamilyParameterSet(_parameters);
 
-        public FamilyType NewType(string typeName)
-        {
-            var type = new FamilyType(typeName);
-            _types.Add(type);
-            CurrentType = type;
-            return type;
-        }
-
         public FamilyParameter get_Parameter(string name) => _parameters.FirstOrDefault(p => p.Definition.Name == name);
-
-        public void Set(FamilyParameter familyParameter, string value) => CurrentType?.SetValue(familyParameter, value);
-        public void Set(FamilyParameter familyParameter, int value) => CurrentType?.SetValue(familyParameter, value);
-        public void Set(FamilyParameter familyParameter, double value) => CurrentType?.SetValue(familyParameter, value);
-        public void Set(FamilyParameter familyParameter, ElementId value) => CurrentType?.SetValue(familyParameter, value);
     }
 
     public class FamilyType
@@ -43,13 +30,9 @@ namespace Autodesk.Revit.DB
 
         public string Name { get; internal set; }
 
-        internal void SetValue(FamilyParameter parameter, object value) => _values[parameter] = value;
-
-        public bool HasValue(FamilyParameter familyParameter) => _values.ContainsKey(familyParameter);
         public string AsString(FamilyParameter familyParameter) => _values.TryGetValue(familyParameter, out var v) ? v as string : null;
         public string AsValueString(FamilyParameter familyParameter) => _values.TryGetValue(familyParameter, out var v) ? v?.ToString() : null;
         public int? AsInteger(FamilyParameter familyParameter) => _values.TryGetValue(familyParameter, out var v) && v is int i ? i : (int?)null;
-        public double? AsDouble(FamilyParameter familyParameter) => _values.TryGetValue(familyParameter, out var v) && v is double d ? d : (double?)null;
         public ElementId AsElementId(FamilyParameter familyParameter) => _values.TryGetValue(familyParameter, out var v) ? v as ElementId : null;
     }
 
@@ -58,7 +41,6 @@ namespace Autodesk.Revit.DB
         private readonly List<FamilyType> _items;
         internal FamilyTypeSet(IEnumerable<FamilyType> items) { _items = items.ToList(); }
         public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
         public FamilyTypeSetIterator ForwardIterator() => new FamilyTypeSetIterator(_items);
     }
@@ -83,16 +65,12 @@ namespace Autodesk.Revit.DB
 
         public Definition Definition { get; }
         public StorageType StorageType { get; }
-        public bool IsReadOnly { get; set; }
-        public ElementId Id => new ElementId(System.Math.Abs(Definition.Name.GetHashCode()));
     }
 
     public class FamilyParameterSet : IEnumerable
     {
         private readonly List<FamilyParameter> _items;
         internal FamilyParameterSet(IEnumerable<FamilyParameter> items) { _items = items.ToList(); }
-        public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
@@ -102,5 +80,5 @@ namespace Autodesk.Revit.DB
         bool OnSharedFamilyFound(Family sharedFamily, bool familyInUse, out FamilySource source, out bool overwriteParameterValues);
     }
 
-    public enum FamilySource { Project, Family }
+    public enum FamilySource { Family }
 }

@@ -1,8 +1,11 @@
 // Plain stand-in for the CAD host's API (namespace Autodesk.Revit.DB, model paths and file options):
-// only what the project's code calls. No file format is read or written: paths and options are
-// plain values.
+// only what the project's code calls. Paths and options are plain values; of a model file (an OLE
+// compound file) only the release in its BasicFileInfo stream is read, with OpenMcdf.
 using System;
 using System.Collections.Generic;
+using System.Text;
+using System.Text.RegularExpressions;
+using OpenMcdf;
 
 namespace Autodesk.Revit.DB
 {
@@ -14,11 +17,6 @@ namespace Autodesk.Revit.DB
         internal Guid ModelGuid { get; set; }
         public Guid GetModelGUID() => ModelGuid;
         public bool Empty => UserVisiblePath.Length == 0;
-    }
-
-    public class FilePath : ModelPath
-    {
-        public FilePath(string path) : base(path) { }
     }
 
     public static class ModelPathUtils
@@ -40,7 +38,6 @@ namespace Autodesk.Revit.DB
     {
         private WorksharingSaveAsOptions _worksharingOptions;
         public bool OverwriteExistingFile { get; set; }
-        public ElementId PreviewViewId { get; set; } = ElementId.InvalidElementId;
         public void SetWorksharingOptions(WorksharingSaveAsOptions worksharingOptions) => _worksharingOptions = worksharingOptions;
     }
 
@@ -61,7 +58,6 @@ namespace Autodesk.Revit.DB
 
     public class WorksetConfiguration
     {
-        public WorksetConfiguration() : this(WorksetConfigurationOption.OpenAllWorksets) { }
         public WorksetConfiguration(WorksetConfigurationOption option) { Option = option; }
         internal WorksetConfigurationOption Option { get; }
         internal List<WorksetId> OpenWorksets { get; } = new List<WorksetId>();
@@ -70,34 +66,17 @@ namespace Autodesk.Revit.DB
 
     public class WorksetPreview
     {
-        public WorksetPreview(WorksetId id, string name)
-        {
-            Id = id;
-            Name = name;
-        }
-
         public WorksetId Id { get; }
         public string Name { get; }
     }
 
-    /// <summary>Local copies of a central model: a file copy, and the worksets recorded for a path.</summary>
+    /// <summary>Local copies of a central model: a file copy. The worksets are read from the file by the host; none are read here.</summary>
     public static class WorksharingUtils
     {
-        private static readonly Dictionary<string, IList<WorksetPreview>> Worksets = new Dictionary<string, IList<WorksetPreview>>(StringComparer.OrdinalIgnoreCase);
-
         public static void CreateNewLocal(ModelPath sourcePath, ModelPath targetPath)
-        {
-            var source = ModelPathUtils.ConvertModelPathToUserVisiblePath(sourcePath);
-            var target = ModelPathUtils.ConvertModelPathToUserVisiblePath(targetPath);
-            System.IO.File.Copy(source, target, true);
-            if (Worksets.TryGetValue(source, out var worksets)) Worksets[target] = worksets;
-        }
+            => System.IO.File.Copy(ModelPathUtils.ConvertModelPathToUserVisiblePath(sourcePath), ModelPathUtils.ConvertModelPathToUserVisiblePath(targetPath), true);
 
-        public static IList<WorksetPreview> GetUserWorksetInfo(ModelPath path)
-            => Worksets.TryGetValue(ModelPathUtils.ConvertModelPathToUserVisiblePath(path), out var worksets) ? worksets : new List<WorksetPreview>();
-
-        /// <summary>Records the worksets a model file has (the host reads them from the file).</summary>
-        public static void SetUserWorksetInfo(ModelPath path, IList<WorksetPreview> worksets) => Worksets[ModelPathUtils.ConvertModelPathToUserVisiblePath(path)] = worksets;
+        public static IList<WorksetPreview> GetUserWorksetInfo(ModelPath path) => new List<WorksetPreview>();
     }
 
     public enum DetachFromCentralOption { DoNotDetach, DetachAndPreserveWorksets, DetachAndDiscardWorksets }
@@ -111,7 +90,7 @@ namespace Autodesk.Revit.DB
         public ExportRange ExportRange { get; set; }
         public FitDirectionType FitDirection { get; set; }
         public ZoomFitType ZoomType { get; set; }
-        public int PixelSize { get; set; }
+        public int PixelSize { get; set; } = 512;
         public int Zoom { get; set; }
         public bool ShouldCreateWebSite { get; set; }
         public void SetViewsAndSheets(IList<ElementId> viewsAndSheets) => ViewsAndSheets = viewsAndSheets;
@@ -119,16 +98,24 @@ namespace Autodesk.Revit.DB
         public static bool IsValidFileName(string fileName) => !string.IsNullOrEmpty(fileName) && fileName.IndexOfAny(System.IO.Path.GetInvalidPathChars()) < 0;
     }
 
-    /// <summary>Basic facts about a model file; without a file format, they are what the caller set or read from the name.</summary>
+    /// <summary>Basic facts about a model file, read from its "BasicFileInfo" stream (UTF-16 text).</summary>
     public class BasicFileInfo
     {
-        public string Format { get; set; } = string.Empty;
-        public bool IsWorkshared { get; set; }
+        /// <summary>The release the file was saved in: the first "Revit" and four-digit year of the stream; empty without one.</summary>
+        public string Format { get; private set; } = string.Empty;
 
+        /// <summary>Throws when the file is missing or not a compound file.</summary>
         public static BasicFileInfo Extract(string file)
         {
             if (!System.IO.File.Exists(file)) throw new System.IO.FileNotFoundException(file);
-            return new BasicFileInfo();
+            using (var root = RootStorage.OpenRead(file))
+            {
+                if (!root.TryOpenStream("BasicFileInfo", out var stream)) return new BasicFileInfo();
+                using (var reader = new System.IO.StreamReader(stream, Encoding.Unicode))
+                {
+                    return new BasicFileInfo { Format = Regex.Match(reader.ReadToEnd(), @"Revit\s+\d{4}").Value };
+                }
+            }
         }
 
         public static bool IsValidURL(string url) => Uri.TryCreate(url, UriKind.Absolute, out _);

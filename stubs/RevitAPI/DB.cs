@@ -1,7 +1,8 @@
 // Plain stand-in for the CAD host's API (namespace Autodesk.Revit.DB): only what the project's code
-// calls. No rendering and no file format: a Document is an in-memory store of elements keyed by
-// ElementId, FilteredElementCollector filters that store, and transactions start, commit and roll
-// back (a roll-back restores the set of elements). Elements, categories and parameters hold plain
+// calls. Nothing is rendered (an image export writes a blank image) and no model is read from a
+// file: a Document is an in-memory store of elements keyed by ElementId, FilteredElementCollector
+// filters that store, and transactions start, commit and roll back (a roll-back restores the set of
+// elements). Elements, categories and parameters hold plain
 // values; members whose result the code only passes on return a plain value. Additions for setting
 // up a model the way the host would: public constructors and setters, Document.AddElement (puts an
 // element into the store and gives it an id) and Element.AddParameter.
@@ -57,7 +58,6 @@ namespace Autodesk.Revit.DB
         public BoundingBoxXYZ Extent { get; set; }
         public BoundingBoxXYZ get_BoundingBox(View view) => Extent;
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
-        public bool IsValidObject => Document == null || Document.GetElement(Id) == this;
         public ParameterSet Parameters => new ParameterSet(_parameters);
         public ParameterMap ParametersMap => new ParameterMap(_parameters);
 
@@ -73,7 +73,7 @@ namespace Autodesk.Revit.DB
             var parameter = _parameters.FirstOrDefault(x => x.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
             if (parameter == null)
             {
-                parameter = new Parameter(this, new InternalDefinition(parameterId.ToString(), parameterId), StorageType.String);
+                parameter = new Parameter(new InternalDefinition(parameterId.ToString(), parameterId), StorageType.String);
                 _parameters.Add(parameter);
             }
             return parameter;
@@ -84,7 +84,7 @@ namespace Autodesk.Revit.DB
         /// <summary>Adds a parameter to this element (as the host does when it binds one).</summary>
         public Parameter AddParameter(string name, StorageType storageType)
         {
-            var parameter = new Parameter(this, new InternalDefinition(name, BuiltInParameter.INVALID), storageType);
+            var parameter = new Parameter(new InternalDefinition(name, BuiltInParameter.INVALID), storageType);
             _parameters.Add(parameter);
             return parameter;
         }
@@ -107,7 +107,7 @@ namespace Autodesk.Revit.DB
             var copy = (Element)MemberwiseClone();
             copy.Document = null;
             copy.Id = ElementId.InvalidElementId;
-            copy._parameters = _parameters.Select(p => p.CopyFor(copy)).ToList();
+            copy._parameters = _parameters.Select(p => p.Copy()).ToList();
             return copy;
         }
 
@@ -129,24 +129,14 @@ namespace Autodesk.Revit.DB
         public System.Drawing.Bitmap GetPreviewImage(System.Drawing.Size size) => new System.Drawing.Bitmap(Math.Max(1, size.Width), Math.Max(1, size.Height));
     }
 
-    public abstract class Location
-    {
-        public virtual bool Move(XYZ translation) => true;
-    }
+    public abstract class Location { }
 
     public class LocationPoint : Location
     {
         public XYZ Point { get; set; } = XYZ.Zero;
-        public double Rotation { get; set; }
     }
 
-    public class WorksetId
-    {
-        public WorksetId(int id) { IntegerValue = id; }
-        public int IntegerValue { get; }
-        public override bool Equals(object obj) => obj is WorksetId w && w.IntegerValue == IntegerValue;
-        public override int GetHashCode() => IntegerValue;
-    }
+    public class WorksetId { }
 
     /// <summary>The in-memory model: elements keyed by ElementId.</summary>
     public class Document : IDisposable
@@ -160,7 +150,6 @@ namespace Autodesk.Revit.DB
         public Document(ApplicationServices.Application application)
         {
             Application = application;
-            Settings = new Settings(this);
             FamilyManager = new FamilyManager(this);
             Create = new Creation.Document(this);
             ProjectInformation = AddElement(new ProjectInfo { Name = "Project Information" });
@@ -172,7 +161,6 @@ namespace Autodesk.Revit.DB
         internal Transaction OpenTransaction { get; set; }
 
         public ApplicationServices.Application Application { get; }
-        public Settings Settings { get; }
         public FamilyManager FamilyManager { get; }
         public Creation.Document Create { get; }
         public string Title { get; set; } = string.Empty;
@@ -182,7 +170,6 @@ namespace Autodesk.Revit.DB
         public bool IsDetached { get; set; }
         public bool IsLinked { get; set; }
         public bool IsModelInCloud { get; set; }
-        public bool IsReadOnly { get; set; }
         public bool IsModified { get; set; }
         public bool IsValidObject { get; private set; } = true;
         public Guid CreationGUID { get; } = Guid.NewGuid();
@@ -204,8 +191,6 @@ namespace Autodesk.Revit.DB
         }
 
         public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id.Value, out var element) ? element : null;
-        public Element GetElement(string uniqueId) => _elements.Values.FirstOrDefault(x => x.UniqueId == uniqueId);
-        public Element GetElement(Reference reference) => reference == null ? null : GetElement(reference.ElementId);
 
         public ICollection<ElementId> Delete(ElementId id)
         {
@@ -229,10 +214,8 @@ namespace Autodesk.Revit.DB
             return deleted;
         }
 
-        private readonly Dictionary<ElementTypeGroup, ElementId> _defaultTypes = new Dictionary<ElementTypeGroup, ElementId>();
-
-        public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) => _defaultTypes.TryGetValue(defaultTypeId, out var id) ? id : ElementId.InvalidElementId;
-        public void SetDefaultElementTypeId(ElementTypeGroup defaultTypeId, ElementId typeId) => _defaultTypes[defaultTypeId] = typeId;
+        /// <summary>The in-memory model keeps no default element types.</summary>
+        public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) => ElementId.InvalidElementId;
         public DocumentPreviewSettings GetDocumentPreviewSettings() => PreviewSettings;
         internal DocumentPreviewSettings PreviewSettings { get; } = new DocumentPreviewSettings();
 
@@ -241,14 +224,13 @@ namespace Autodesk.Revit.DB
         public void Regenerate() { }
         public bool Equals(Document other) => ReferenceEquals(this, other);
 
-        public bool Close() => Close(true);
         public bool Close(bool saveModified)
         {
             if (saveModified && IsModified) Save();
             Application?.OnDocumentClosing(this);
             IsValidObject = false;
             Application?.Documents.Erase(this);
-            Application?.OnDocumentClosed(this);
+            Application?.OnDocumentClosed();
             return true;
         }
 
@@ -261,7 +243,7 @@ namespace Autodesk.Revit.DB
         public void SaveAs(ModelPath path, SaveAsOptions options) => SaveAs(ModelPathUtils.ConvertModelPathToUserVisiblePath(path), options);
         public void SaveAs(string filepath, SaveAsOptions options)
         {
-            Application?.OnDocumentSavingAs(this, filepath);
+            Application?.OnDocumentSavingAs();
             PathName = filepath;
             Title = ModelPathUtils.FileTitle(filepath);
             IsModified = false;
@@ -280,8 +262,6 @@ namespace Autodesk.Revit.DB
             return familyDocument;
         }
 
-        public bool LoadFamily(string filename) => LoadFamily(filename, null, out _);
-        public bool LoadFamily(string filename, out Family family) => LoadFamily(filename, null, out family);
         public bool LoadFamily(string filename, IFamilyLoadOptions familyLoadOptions, out Family family)
         {
             var name = ModelPathUtils.FileTitle(filename);
@@ -314,7 +294,6 @@ namespace Autodesk.Revit.DB
             return family;
         }
 
-        public bool LoadFamilySymbol(string filename, string name) => LoadFamilySymbol(filename, name, null, out _);
         public bool LoadFamilySymbol(string filename, string name, out FamilySymbol symbol) => LoadFamilySymbol(filename, name, null, out symbol);
         public bool LoadFamilySymbol(string filename, string name, IFamilyLoadOptions familyLoadOptions, out FamilySymbol symbol)
         {
@@ -326,9 +305,17 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        /// <summary>
+        /// Nothing is rendered: writes a blank square image, PixelSize wide, in the requested format
+        /// (PNG, the only one) at the options' FilePath.
+        /// </summary>
         public void ExportImage(ImageExportOptions options)
         {
             if (options == null) throw new ArgumentNullException(nameof(options));
+            using (var image = new System.Drawing.Bitmap(options.PixelSize, options.PixelSize))
+            {
+                image.Save(options.FilePath, System.Drawing.Imaging.ImageFormat.Png);
+            }
         }
 
         internal void BeginTransaction(Transaction transaction)
@@ -365,35 +352,6 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
     }
 
-    public class Settings
-    {
-        internal Settings(Document document) { Categories = new Categories(document); }
-        public Categories Categories { get; }
-    }
-
-    /// <summary>The categories of a document, made on first use from BuiltInCategory (the id is the enum value).</summary>
-    public class Categories : IEnumerable
-    {
-        private readonly Dictionary<BuiltInCategory, Category> _categories = new Dictionary<BuiltInCategory, Category>();
-
-        internal Categories(Document document) { }
-
-        public int Size => _categories.Count;
-        public bool IsEmpty => _categories.Count == 0;
-
-        public Category get_Item(BuiltInCategory category)
-        {
-            if (!_categories.TryGetValue(category, out var result))
-            {
-                result = new Category(category);
-                _categories[category] = result;
-            }
-            return result;
-        }
-
-        public IEnumerator GetEnumerator() => _categories.Values.ToList().GetEnumerator();
-    }
-
     public class Category
     {
         public Category(BuiltInCategory builtInCategory)
@@ -406,31 +364,16 @@ namespace Autodesk.Revit.DB
         public BuiltInCategory BuiltInCategory { get; }
         public ElementId Id { get; }
         public string Name { get; set; }
-        public Category Parent { get; set; }
         public CategoryType CategoryType { get; set; } = CategoryType.Model;
         public bool IsTagCategory => Name.EndsWith("Tags");
     }
 
-    public class CategorySet : IEnumerable
-    {
-        private readonly List<Category> _items = new List<Category>();
-        public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
-        public bool Insert(Category category)
-        {
-            if (_items.Contains(category)) return false;
-            _items.Add(category);
-            return true;
-        }
-        public bool Contains(Category category) => _items.Contains(category);
-        public IEnumerator GetEnumerator() => _items.GetEnumerator();
-    }
+    public class CategorySet { }
 
     public class DocumentSet : IEnumerable
     {
         private readonly List<Document> _items = new List<Document>();
         public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
         public bool Insert(Document document)
         {
             if (_items.Contains(document)) return false;
@@ -438,25 +381,10 @@ namespace Autodesk.Revit.DB
             return true;
         }
         public int Erase(Document document) => _items.Remove(document) ? 1 : 0;
-        public bool Contains(Document document) => _items.Contains(document);
         public IEnumerator GetEnumerator() => _items.ToList().GetEnumerator();
     }
 
-    public class ElementSet : IEnumerable
-    {
-        private readonly List<Element> _items = new List<Element>();
-        public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
-        public bool Insert(Element element)
-        {
-            if (_items.Contains(element)) return false;
-            _items.Add(element);
-            return true;
-        }
-        public bool Contains(Element element) => _items.Contains(element);
-        public void Clear() => _items.Clear();
-        public IEnumerator GetEnumerator() => _items.GetEnumerator();
-    }
+    public class ElementSet { }
 
     #region Parameters
 
@@ -464,7 +392,6 @@ namespace Autodesk.Revit.DB
     {
         protected Definition(string name) { Name = name; }
         public string Name { get; }
-        public ParameterType ParameterType { get; set; }
         public ForgeTypeId GetDataType() => DataType ?? new ForgeTypeId();
         public ForgeTypeId DataType { get; set; }
     }
@@ -481,16 +408,14 @@ namespace Autodesk.Revit.DB
     {
         private object _value;
 
-        public Parameter(Element element, Definition definition, StorageType storageType)
+        internal Parameter(Definition definition, StorageType storageType)
         {
-            Element = element;
             Definition = definition;
             StorageType = storageType;
         }
 
-        internal Parameter CopyFor(Element element) => new Parameter(element, Definition, StorageType) { _value = _value, IsReadOnly = IsReadOnly };
+        internal Parameter Copy() => new Parameter(Definition, StorageType) { _value = _value, IsReadOnly = IsReadOnly };
 
-        public Element Element { get; }
         public Definition Definition { get; }
         public StorageType StorageType { get; set; }
         public ElementId Id => Definition is InternalDefinition d ? d.Id : new ElementId(Math.Abs(Definition.Name.GetHashCode()));
@@ -512,10 +437,7 @@ namespace Autodesk.Revit.DB
     public class ParameterSet : IEnumerable
     {
         private readonly List<Parameter> _items;
-        public ParameterSet() { _items = new List<Parameter>(); }
         internal ParameterSet(IEnumerable<Parameter> items) { _items = items.ToList(); }
-        public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
@@ -524,8 +446,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Parameter> _items;
         internal ParameterMap(IEnumerable<Parameter> items) { _items = items.ToList(); }
-        public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
         public bool Contains(string key) => _items.Any(p => p.Definition.Name == key);
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
@@ -535,7 +455,6 @@ namespace Autodesk.Revit.DB
         public ForgeTypeId() : this(string.Empty) { }
         public ForgeTypeId(string typeId) { TypeId = typeId ?? string.Empty; }
         public string TypeId { get; }
-        public bool Empty() => TypeId.Length == 0;
         public bool Equals(ForgeTypeId other) => !(other is null) && other.TypeId == TypeId;
         public override bool Equals(object obj) => Equals(obj as ForgeTypeId);
         public override int GetHashCode() => TypeId.GetHashCode();
@@ -553,7 +472,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly Document _document;
         private readonly List<Func<Element, bool>> _filters = new List<Func<Element, bool>>();
-        private readonly ICollection<ElementId> _scope;
         private readonly ElementId _viewId;
 
         public FilteredElementCollector(Document document)
@@ -566,11 +484,6 @@ namespace Autodesk.Revit.DB
             _viewId = viewId;
             // Elements visible in a view: those it owns and the model elements (not owned by another view).
             _filters.Add(e => !(e is ElementType) && (e.OwnerViewId == viewId || !e.ViewSpecific) && e.Id != viewId);
-        }
-
-        public FilteredElementCollector(Document document, ICollection<ElementId> elementIds) : this(document)
-        {
-            _scope = elementIds;
         }
 
         private FilteredElementCollector Add(Func<Element, bool> filter)
@@ -587,22 +500,11 @@ namespace Autodesk.Revit.DB
         public FilteredElementCollector WherePasses(ElementFilter filter) => Add(filter.PassesFilter);
         public FilteredElementCollector OwnedByView(ElementId viewId) => Add(e => e.OwnerViewId == viewId);
 
-        public FilteredElementCollector UnionWith(FilteredElementCollector other)
-        {
-            var mine = this.ToList();
-            var ids = new HashSet<ElementId>(mine.Select(x => x.Id).Concat(other.Select(x => x.Id)));
-            _filters.Clear();
-            return Add(e => ids.Contains(e.Id));
-        }
-
-        public IList<Element> ToElements() => this.ToList();
         public ICollection<ElementId> ToElementIds() => this.Select(x => x.Id).ToList();
 
         public IEnumerator<Element> GetEnumerator()
         {
-            IEnumerable<Element> elements = _document.Elements;
-            if (_scope != null) elements = elements.Where(e => _scope.Contains(e.Id));
-            return elements.Where(e => _filters.All(f => f(e))).OrderBy(e => e.Id.Value).GetEnumerator();
+            return _document.Elements.Where(e => _filters.All(f => f(e))).OrderBy(e => e.Id.Value).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -616,7 +518,6 @@ namespace Autodesk.Revit.DB
         protected ElementFilter(bool inverted) { _inverted = inverted; }
         protected abstract bool Matches(Element element);
         public bool PassesFilter(Element element) => Matches(element) != _inverted;
-        public bool PassesFilter(Document document, ElementId id) => PassesFilter(document.GetElement(id));
     }
 
     public abstract class ElementQuickFilter : ElementFilter
@@ -649,7 +550,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly ElementId _categoryId;
         public ElementCategoryFilter(BuiltInCategory category) : this(new ElementId(category), false) { }
-        public ElementCategoryFilter(BuiltInCategory category, bool inverted) : this(new ElementId(category), inverted) { }
         public ElementCategoryFilter(ElementId categoryId) : this(categoryId, false) { }
         public ElementCategoryFilter(ElementId categoryId, bool inverted) : base(inverted) { _categoryId = categoryId; }
         protected override bool Matches(Element element) => (element.Category?.Id ?? ElementId.InvalidElementId) == _categoryId;
@@ -660,29 +560,24 @@ namespace Autodesk.Revit.DB
         private readonly List<ElementId> _categoryIds;
         public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories) : this(categories, false) { }
         public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories, bool inverted) : base(inverted) { _categoryIds = categories.Select(c => new ElementId(c)).ToList(); }
-        public ElementMulticategoryFilter(ICollection<ElementId> categoryIds) : this(categoryIds, false) { }
-        public ElementMulticategoryFilter(ICollection<ElementId> categoryIds, bool inverted) : base(inverted) { _categoryIds = categoryIds.ToList(); }
         protected override bool Matches(Element element) => element.Category != null && _categoryIds.Contains(element.Category.Id);
     }
 
     public class ElementOwnerViewFilter : ElementQuickFilter
     {
         private readonly ElementId _viewId;
-        public ElementOwnerViewFilter(ElementId viewId) : this(viewId, false) { }
         public ElementOwnerViewFilter(ElementId viewId, bool inverted) : base(inverted) { _viewId = viewId; }
         protected override bool Matches(Element element) => element.OwnerViewId == _viewId;
     }
 
     public class LogicalOrFilter : ElementLogicalFilter
     {
-        public LogicalOrFilter(ElementFilter filter1, ElementFilter filter2) : this(new List<ElementFilter> { filter1, filter2 }) { }
         public LogicalOrFilter(IList<ElementFilter> filters) : base(filters) { }
         protected override bool Matches(Element element) => Filters.Any(f => f.PassesFilter(element));
     }
 
     public class LogicalAndFilter : ElementLogicalFilter
     {
-        public LogicalAndFilter(ElementFilter filter1, ElementFilter filter2) : this(new List<ElementFilter> { filter1, filter2 }) { }
         public LogicalAndFilter(IList<ElementFilter> filters) : base(filters) { }
         protected override bool Matches(Element element) => Filters.All(f => f.PassesFilter(element));
     }
@@ -698,7 +593,6 @@ namespace Autodesk.Revit.DB
         private readonly List<FilterRule> _rules;
         public ElementParameterFilter(FilterRule rule) : this(rule, false) { }
         public ElementParameterFilter(FilterRule rule, bool inverted) : this(new List<FilterRule> { rule }, inverted) { }
-        public ElementParameterFilter(IList<FilterRule> rules) : this(rules, false) { }
         public ElementParameterFilter(IList<FilterRule> rules, bool inverted) : base(inverted) { _rules = rules.ToList(); }
         protected override bool Matches(Element element) => _rules.All(r => r.Matches(element));
     }
@@ -758,9 +652,6 @@ namespace Autodesk.Revit.DB
             _value = ruleString;
         }
 
-        public FilterStringRule(ParameterValueProvider valueProvider, FilterStringRuleEvaluator evaluator, string ruleString, bool caseSensitive)
-            : this(valueProvider, evaluator, ruleString) { }
-
         internal override bool Matches(Element element) => _evaluator.Compare(_provider.Find(element)?.AsString(), _value);
     }
 
@@ -768,10 +659,6 @@ namespace Autodesk.Revit.DB
     {
         public static FilterRule CreateEqualsRule(ElementId parameter, ElementId value)
             => new FilterElementIdRule(new ParameterValueProvider(parameter), new FilterNumericEquals(), value);
-        public static FilterRule CreateEqualsRule(ElementId parameter, string value, bool caseSensitive)
-            => new FilterStringRule(new ParameterValueProvider(parameter), new FilterStringEquals(), value);
-        public static FilterRule CreateEqualsRule(ElementId parameter, string value)
-            => new FilterStringRule(new ParameterValueProvider(parameter), new FilterStringEquals(), value);
     }
 
     #endregion
@@ -783,8 +670,6 @@ namespace Autodesk.Revit.DB
         private FailureHandlingOptions _failureHandlingOptions = new FailureHandlingOptions();
         private TransactionStatus _status = TransactionStatus.Uninitialized;
 
-        public Transaction(Document document) : this(document, string.Empty) { }
-
         public Transaction(Document document, string name)
         {
             Document = document;
@@ -793,7 +678,6 @@ namespace Autodesk.Revit.DB
 
         protected Document Document { get; }
         public string Name { get; private set; }
-        public bool IsValidObject => true;
 
         public string GetName() => Name;
         public TransactionStatus GetStatus() => _status;
@@ -855,7 +739,6 @@ namespace Autodesk.Revit.DB
         private readonly Document _document;
         private TransactionStatus _status = TransactionStatus.Uninitialized;
 
-        public TransactionGroup(Document document) : this(document, string.Empty) { }
         public TransactionGroup(Document document, string name)
         {
             _document = document;
@@ -865,11 +748,8 @@ namespace Autodesk.Revit.DB
         public string Name { get; private set; }
         public string GetName() => Name;
         public bool IsFailureHandlingForcedModal { get; set; } = true;
-        public bool IsValidObject => true;
-        public TransactionStatus GetStatus() => _status;
         public bool HasEnded() => _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack;
         public TransactionStatus Start() { _status = TransactionStatus.Started; return _status; }
-        public TransactionStatus Start(string name) { Name = name; return Start(); }
         public TransactionStatus Assimilate() { _status = TransactionStatus.Committed; return _status; }
         public TransactionStatus Commit() { _status = TransactionStatus.Committed; return _status; }
         public TransactionStatus RollBack() { _status = TransactionStatus.RolledBack; return _status; }
@@ -918,7 +798,6 @@ namespace Autodesk.Revit.DB
             _options = transaction.GetFailureHandlingOptions();
         }
 
-        public Document GetDocument() => Document;
         internal Document Document { get; }
         public IList<FailureMessageAccessor> GetFailureMessages() => _messages.ToList();
         public void DeleteAllWarnings() => _messages.RemoveAll(m => m.GetSeverity() == FailureSeverity.Warning);

@@ -6,20 +6,14 @@ namespace Autodesk.Revit.Exceptions
 {
     public class ArgumentException : Exception
     {
-        public ArgumentException() { }
         public ArgumentException(string message) : base(message) { }
     }
 
     public class InvalidOperationException : Exception
     {
-        public InvalidOperationException() { }
         public InvalidOperationException(string message) : base(message) { }
     }
 
     /// <summary>Thrown when the user cancels an interactive operation (e.g. placement with Esc).</summary>
-    public class OperationCanceledException : Exception
-    {
-        public OperationCanceledException() { }
-        public OperationCanceledException(string message) : base(message) { }
-    }
+    public class OperationCanceledException : Exception { }
 }

@@ -26,14 +26,12 @@ namespace Autodesk.Revit.UI.Events
 
     public class ViewActivatingEventArgs : RevitAPIPreEventArgs
     {
-        public ViewActivatingEventArgs(Document document, DB.View currentActiveView, DB.View newActiveView)
+        public ViewActivatingEventArgs(DB.View currentActiveView, DB.View newActiveView)
         {
-            Document = document;
             CurrentActiveView = currentActiveView;
             NewActiveView = newActiveView;
         }
 
-        public Document Document { get; }
         public DB.View CurrentActiveView { get; }
         public DB.View NewActiveView { get; }
     }
@@ -42,24 +40,12 @@ namespace Autodesk.Revit.UI.Events
 
     public class DockableFrameFocusChangedEventArgs : RevitAPIEventArgs
     {
-        public DockableFrameFocusChangedEventArgs(DockablePaneId paneId, bool focusGained)
-        {
-            PaneId = paneId;
-            FocusGained = focusGained;
-        }
-
         public DockablePaneId PaneId { get; }
         public bool FocusGained { get; }
     }
 
     public class DockableFrameVisibilityChangedEventArgs : RevitAPIEventArgs
     {
-        public DockableFrameVisibilityChangedEventArgs(DockablePaneId paneId, bool dockableFrameShown)
-        {
-            PaneId = paneId;
-            DockableFrameShown = dockableFrameShown;
-        }
-
         public DockablePaneId PaneId { get; }
         public bool DockableFrameShown { get; }
     }

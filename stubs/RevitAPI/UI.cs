@@ -1,13 +1,15 @@
 // Plain stand-in for the CAD host's API (namespace Autodesk.Revit.UI): only what the project's code
-// calls. Nothing is drawn: ribbon panels and buttons, dockable panes, context menus, posted commands,
-// drag-and-drop requests and event subscriptions are recorded on the application objects so a caller
-// can see what was asked (RegisteredDockablePanes, PostedCommands, DragDropRequests, ...). The host
-// raises its events by itself; here the Raise... methods do it. ExternalEvent.Raise calls its
-// handler's Execute straight away with the session's UIApplication. TaskDialog.Show returns the
-// default button: nobody is there to click.
+// calls. Nothing is drawn: ribbon panels and buttons, dockable panes, drag-and-drop requests and event
+// subscriptions are kept on the application objects; context menus, posted commands and placement
+// prompts, which only change the host's screen, do nothing. The host raises Idling when it has
+// nothing to do; here UIControlledApplication.RaiseIdling does it. ExternalEvent.Raise queues the
+// event, and its handler's Execute runs at the next Idling with the session's UIApplication.
+// TaskDialog.Show returns the default button: nobody is there to click.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using System.Windows.Media;
 using Autodesk.Revit.DB;
@@ -99,8 +101,6 @@ namespace Autodesk.Revit.UI
         internal Application Application { get; }
         internal List<RibbonPanel> RibbonPanels { get; } = new List<RibbonPanel>();
         internal IDictionary<DockablePaneId, DockablePaneRegistration> DockablePanes { get; } = new Dictionary<DockablePaneId, DockablePaneRegistration>();
-        internal IDictionary<string, IContextMenuCreator> ContextMenus { get; } = new Dictionary<string, IContextMenuCreator>();
-        internal IList<RevitCommandId> PostedCommands { get; } = new List<RevitCommandId>();
         internal IDictionary<RevitCommandId, AddInCommandBinding> CommandBindings { get; } = new Dictionary<RevitCommandId, AddInCommandBinding>();
         internal UIDocument ActiveUIDocument { get; set; }
         internal IntPtr MainWindowHandle { get; set; } = IntPtr.Zero;
@@ -125,16 +125,14 @@ namespace Autodesk.Revit.UI
             if (DockablePanes.ContainsKey(id)) throw new Exceptions.InvalidOperationException("A dockable pane with this id is already registered.");
             var data = new DockablePaneProviderData();
             provider.SetupDockablePane(data);
-            DockablePanes[id] = new DockablePaneRegistration(id, title, provider, data);
+            DockablePanes[id] = new DockablePaneRegistration(title, data);
         }
     }
 
-    /// <summary>The application an add-in sees at start-up; records ribbon, pane and context-menu registrations.</summary>
+    /// <summary>The application an add-in sees at start-up; keeps ribbon and pane registrations.</summary>
     public class UIControlledApplication
     {
         private readonly UISession _session;
-
-        public UIControlledApplication() : this(new Application()) { }
 
         public UIControlledApplication(Application application)
         {
@@ -144,40 +142,31 @@ namespace Autodesk.Revit.UI
 
         public ControlledApplication ControlledApplication { get; }
         public ApplicationSet LoadedApplications => _session.LoadedApplications;
-        public IDictionary<DockablePaneId, DockablePaneRegistration> RegisteredDockablePanes => _session.DockablePanes;
-        public IDictionary<string, IContextMenuCreator> RegisteredContextMenus => _session.ContextMenus;
 
         public event EventHandler<IdlingEventArgs> Idling { add => _session.Idling += value; remove => _session.Idling -= value; }
         public event EventHandler<ViewActivatedEventArgs> ViewActivated { add => _session.ViewActivated += value; remove => _session.ViewActivated -= value; }
-        public event EventHandler<ViewActivatingEventArgs> ViewActivating { add => _session.ViewActivating += value; remove => _session.ViewActivating -= value; }
         public event EventHandler<ApplicationClosingEventArgs> ApplicationClosing { add => _session.ApplicationClosing += value; remove => _session.ApplicationClosing -= value; }
         public event EventHandler<DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged { add => _session.DockableFrameFocusChanged += value; remove => _session.DockableFrameFocusChanged -= value; }
         public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged { add => _session.DockableFrameVisibilityChanged += value; remove => _session.DockableFrameVisibilityChanged -= value; }
 
         public RibbonPanel CreateRibbonPanel(string panelName) => _session.CreateRibbonPanel(Tab.AddIns.ToString(), panelName);
-        public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => _session.CreateRibbonPanel(tabName, panelName);
-        public List<RibbonPanel> GetRibbonPanels(Tab tab) => _session.RibbonPanels.Where(p => p.TabName == tab.ToString()).ToList();
 
         public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => _session.RegisterDockablePane(id, title, provider);
-        public DockablePane GetDockablePane(DockablePaneId id) => DockablePane.For(_session.DockablePanes, id);
-        public void RegisterContextMenu(string applicationName, IContextMenuCreator creator) => _session.ContextMenus[applicationName] = creator;
+        public void RegisterContextMenu(string applicationName, IContextMenuCreator creator) { }
 
-        /// <summary>Raises Idling as the host does when it has nothing to do; the sender is a UIApplication of this session.</summary>
-        public void RaiseIdling() => _session.Idling?.Invoke(new UIApplication(_session.Application), new IdlingEventArgs());
-
-        /// <summary>Raises DockableFrameFocusChanged as the host does when a pane gains or loses focus.</summary>
-        public void RaiseDockableFrameFocusChanged(DockablePaneId paneId, bool focusGained)
-            => _session.DockableFrameFocusChanged?.Invoke(this, new DockableFrameFocusChangedEventArgs(paneId, focusGained));
-
-        /// <summary>Raises DockableFrameVisibilityChanged as the host does when a pane is shown or hidden.</summary>
-        public void RaiseDockableFrameVisibilityChanged(DockablePaneId paneId, bool shown)
-            => _session.DockableFrameVisibilityChanged?.Invoke(this, new DockableFrameVisibilityChangedEventArgs(paneId, shown));
-
-        /// <summary>Raises ApplicationClosing as the host does before it exits.</summary>
-        public void RaiseApplicationClosing() => _session.ApplicationClosing?.Invoke(new UIApplication(_session.Application), new ApplicationClosingEventArgs());
+        /// <summary>
+        /// Raises Idling as the host does when it has nothing to do, then runs the external events
+        /// raised since the last time; the sender is a UIApplication of this session.
+        /// </summary>
+        public void RaiseIdling()
+        {
+            var application = new UIApplication(_session.Application);
+            _session.Idling?.Invoke(application, new IdlingEventArgs());
+            ExternalEvent.RunRaised(application);
+        }
     }
 
-    /// <summary>The running session: active document, ribbon, panes, posted commands and drags.</summary>
+    /// <summary>The running session: active document, ribbon, panes, command bindings and drags.</summary>
     public class UIApplication
     {
         private readonly UISession _session;
@@ -193,14 +182,10 @@ namespace Autodesk.Revit.UI
         public Application Application { get; }
         public UIDocument ActiveUIDocument => _session.ActiveUIDocument;
         public IntPtr MainWindowHandle { get => _session.MainWindowHandle; set => _session.MainWindowHandle = value; }
-        public IList<RevitCommandId> PostedCommands => _session.PostedCommands;
-        public IDictionary<RevitCommandId, AddInCommandBinding> CommandBindings => _session.CommandBindings;
-        public ApplicationSet LoadedApplications => _session.LoadedApplications;
 
         /// <summary>The data and handler of every DoDragDrop call, in order.</summary>
         public static IList<KeyValuePair<object, IDropHandler>> DragDropRequests { get; } = new List<KeyValuePair<object, IDropHandler>>();
 
-        public event EventHandler<IdlingEventArgs> Idling { add => _session.Idling += value; remove => _session.Idling -= value; }
         public event EventHandler<ViewActivatedEventArgs> ViewActivated { add => _session.ViewActivated += value; remove => _session.ViewActivated -= value; }
         public event EventHandler<ViewActivatingEventArgs> ViewActivating { add => _session.ViewActivating += value; remove => _session.ViewActivating -= value; }
         public event EventHandler<ApplicationClosingEventArgs> ApplicationClosing { add => _session.ApplicationClosing += value; remove => _session.ApplicationClosing -= value; }
@@ -210,15 +195,12 @@ namespace Autodesk.Revit.UI
         public UIDocument OpenAndActivateDocument(ModelPath modelPath, OpenOptions openOptions, bool detachAndPrompt)
             => Activate(Application.OpenDocumentFile(modelPath, openOptions));
 
-        public UIDocument OpenAndActivateDocument(string fileName, OpenOptions openOptions, bool detachAndPrompt)
-            => Activate(Application.OpenDocumentFile(ModelPathUtils.ConvertUserVisiblePathToModelPath(fileName), openOptions));
-
         /// <summary>Makes the document the active one, as opening or switching to it in the host does; raises ViewActivating and ViewActivated.</summary>
         public UIDocument Activate(Document document)
         {
             var previousView = _session.ActiveUIDocument?.Document.ActiveView;
             if (previousView != null || document.ActiveView != null)
-                _session.ViewActivating?.Invoke(this, new ViewActivatingEventArgs(document, previousView, document.ActiveView));
+                _session.ViewActivating?.Invoke(this, new ViewActivatingEventArgs(previousView, document.ActiveView));
             _session.ActiveUIDocument = new UIDocument(document);
             if (document.ActiveView != null)
                 _session.ViewActivated?.Invoke(this, new ViewActivatedEventArgs(document, previousView, document.ActiveView));
@@ -229,23 +211,20 @@ namespace Autodesk.Revit.UI
 
         public bool CanPostCommand(RevitCommandId commandId) => commandId != null;
 
-        public void PostCommand(RevitCommandId commandId) => _session.PostedCommands.Add(commandId);
+        /// <summary>The host runs the command once the add-in returns; no host command runs here.</summary>
+        public void PostCommand(RevitCommandId commandId) { }
 
         public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId)
         {
             if (_session.CommandBindings.ContainsKey(revitCommandId)) throw new Exceptions.InvalidOperationException("The command is already bound.");
-            var binding = new AddInCommandBinding(revitCommandId);
+            var binding = new AddInCommandBinding();
             _session.CommandBindings[revitCommandId] = binding;
             return binding;
         }
 
         public List<RibbonPanel> GetRibbonPanels(Tab tab) => _session.RibbonPanels.Where(p => p.TabName == tab.ToString()).ToList();
 
-        public RibbonPanel CreateRibbonPanel(string panelName) => _session.CreateRibbonPanel(Tab.AddIns.ToString(), panelName);
-
         public DockablePane GetDockablePane(DockablePaneId id) => DockablePane.For(_session.DockablePanes, id);
-
-        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => _session.RegisterDockablePane(id, title, provider);
     }
 
     /// <summary>The add-in applications the host has loaded.</summary>
@@ -253,8 +232,6 @@ namespace Autodesk.Revit.UI
     {
         private readonly List<object> _items = new List<object>();
         public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
-        public void Insert(object application) => _items.Add(application);
         public ApplicationSetIterator ForwardIterator() => new ApplicationSetIterator(_items);
         public System.Collections.IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
@@ -278,8 +255,6 @@ namespace Autodesk.Revit.UI
         public Document Document { get; }
         public UIApplication Application => Document.Application != null ? new UIApplication(Document.Application) : UIApplication.Current;
         public Selection.Selection Selection { get; } = new Selection.Selection();
-        public IList<ElementId> ShownElements { get; } = new List<ElementId>();
-        public IList<ElementType> PlacementRequests { get; } = new List<ElementType>();
 
         public DB.View ActiveView
         {
@@ -293,7 +268,7 @@ namespace Autodesk.Revit.UI
             var previous = Document.ActiveView;
             var session = Document.Application != null ? UISession.Of(Document.Application) : null;
             var sender = Application;
-            session?.ViewActivating?.Invoke(sender, new ViewActivatingEventArgs(Document, previous, view));
+            session?.ViewActivating?.Invoke(sender, new ViewActivatingEventArgs(previous, view));
             Document.ActiveView = view;
             if (!_views.Any(v => v.ViewId == view.Id)) _views.Add(new UIView(view.Id));
             session?.ViewActivated?.Invoke(sender, new ViewActivatedEventArgs(Document, previous, view));
@@ -305,22 +280,19 @@ namespace Autodesk.Revit.UI
             return _views.ToList();
         }
 
-        public void ShowElements(ElementId elementId) => ShownElements.Add(elementId);
+        public void ShowElements(ElementId elementId) { }
 
-        public void ShowElements(ICollection<ElementId> elementIds)
-        {
-            foreach (var id in elementIds) ShownElements.Add(id);
-        }
+        public void ShowElements(ICollection<ElementId> elementIds) { }
 
         public void RefreshActiveView() { }
 
         public bool CanPlaceElementType(ElementType type) => type != null && type.Document == Document;
 
-        public void PostRequestForElementTypePlacement(ElementType elementType) => PlacementRequests.Add(elementType);
+        public void PostRequestForElementTypePlacement(ElementType elementType) { }
 
-        public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol) => PlacementRequests.Add(familySymbol);
+        public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol) { }
 
-        public void PromptToPlaceViewOnSheet(DB.View view, bool allowReplaceExistingSheetViewport) => ShownElements.Add(view.Id);
+        public void PromptToPlaceViewOnSheet(DB.View view, bool allowReplaceExistingSheetViewport) { }
 
         public static IFamilyLoadOptions GetRevitUIFamilyLoadOptions() => new OverwritingFamilyLoadOptions();
 
@@ -356,14 +328,7 @@ namespace Autodesk.Revit.UI
 
     public class ContextualHelp
     {
-        public ContextualHelp(ContextualHelpType helpType, string helpPath)
-        {
-            HelpType = helpType;
-            HelpPath = helpPath;
-        }
-
-        public ContextualHelpType HelpType { get; }
-        public string HelpPath { get; }
+        public ContextualHelp(ContextualHelpType helpType, string helpPath) { }
     }
 
     #endregion
@@ -372,10 +337,15 @@ namespace Autodesk.Revit.UI
 
     public enum ExternalEventRequest { Accepted }
 
-    /// <summary>Raise calls the handler's Execute straight away with the session's UIApplication.</summary>
+    /// <summary>
+    /// Raise queues the event (once while it is pending); the host runs the handlers of the queued
+    /// events when it is idle (UIControlledApplication.RaiseIdling), in the order they were raised.
+    /// </summary>
     public class ExternalEvent : IDisposable
     {
+        private static readonly ConcurrentQueue<ExternalEvent> Raised = new ConcurrentQueue<ExternalEvent>();
         private readonly IExternalEventHandler _handler;
+        private int _isPending;
 
         private ExternalEvent(IExternalEventHandler handler) { _handler = handler; }
 
@@ -385,12 +355,22 @@ namespace Autodesk.Revit.UI
             return new ExternalEvent(handler);
         }
 
-        public bool IsPending => false;
+        public bool IsPending => _isPending == 1;
 
         public ExternalEventRequest Raise()
         {
-            _handler.Execute(UIApplication.Current);
+            if (Interlocked.Exchange(ref _isPending, 1) == 0) Raised.Enqueue(this);
             return ExternalEventRequest.Accepted;
+        }
+
+        /// <summary>Runs the events queued so far; one raised again by its handler waits for the next time.</summary>
+        internal static void RunRaised(UIApplication application)
+        {
+            for (var count = Raised.Count; count > 0 && Raised.TryDequeue(out var raised); count--)
+            {
+                raised._isPending = 0;
+                raised._handler.Execute(application);
+            }
         }
 
         public void Dispose() { }
@@ -412,8 +392,6 @@ namespace Autodesk.Revit.UI
 
         public string Name { get; set; }
         internal string TabName { get; }
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
 
         public RibbonItem AddItem(RibbonItemData itemData)
         {
@@ -450,17 +428,10 @@ namespace Autodesk.Revit.UI
 
     public class PushButtonData : ButtonData
     {
-        public PushButtonData(string name, string text, string assemblyName, string className) : base(name, text)
-        {
-            AssemblyName = assemblyName;
-            ClassName = className;
-        }
+        public PushButtonData(string name, string text, string assemblyName, string className) : base(name, text) { }
 
-        public string AssemblyName { get; set; }
-        public string ClassName { get; set; }
         public string AvailabilityClassName { get; set; }
-        public ContextualHelp ContextualHelp { get; private set; }
-        public void SetContextualHelp(ContextualHelp contextualHelp) => ContextualHelp = contextualHelp;
+        public void SetContextualHelp(ContextualHelp contextualHelp) { }
 
         internal override RibbonItem CreateItem() => new PushButton(this);
     }
@@ -472,7 +443,6 @@ namespace Autodesk.Revit.UI
         public string ItemText { get; set; }
         public string ToolTip { get; set; }
         public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
     }
 
     public class PushButton : RibbonItem
@@ -483,14 +453,8 @@ namespace Autodesk.Revit.UI
             ToolTip = data.ToolTip;
             Image = data.Image;
             LargeImage = data.LargeImage;
-            AssemblyName = data.AssemblyName;
-            ClassName = data.ClassName;
-            AvailabilityClassName = data.AvailabilityClassName;
         }
 
-        public string AssemblyName { get; }
-        public string ClassName { get; }
-        public string AvailabilityClassName { get; set; }
         public ImageSource Image { get; set; }
         public ImageSource LargeImage { get; set; }
     }
@@ -501,8 +465,7 @@ namespace Autodesk.Revit.UI
 
     public class ContextMenu
     {
-        public IList<MenuItem> Items { get; } = new List<MenuItem>();
-        public void AddItem(MenuItem menuItem) => Items.Add(menuItem);
+        public void AddItem(MenuItem menuItem) { }
     }
 
     public abstract class MenuItem { }
@@ -511,18 +474,9 @@ namespace Autodesk.Revit.UI
 
     public class CommandMenuItem : MenuItem
     {
-        public CommandMenuItem(string name, string className, string assemblyName)
-        {
-            Name = name;
-            ClassName = className;
-            AssemblyName = assemblyName;
-        }
+        public CommandMenuItem(string name, string className, string assemblyName) { }
 
-        public string Name { get; }
-        public string ClassName { get; }
-        public string AssemblyName { get; }
-        public string AvailabilityClassName { get; private set; }
-        public void SetAvailabilityClassName(string availabilityClassName) => AvailabilityClassName = availabilityClassName;
+        public void SetAvailabilityClassName(string availabilityClassName) { }
     }
 
     #endregion
@@ -564,22 +518,16 @@ namespace Autodesk.Revit.UI
     }
 
     /// <summary>What a RegisterDockablePane call asked for.</summary>
-    public class DockablePaneRegistration
+    internal class DockablePaneRegistration
     {
-        internal DockablePaneRegistration(DockablePaneId id, string title, IDockablePaneProvider provider, DockablePaneProviderData data)
+        internal DockablePaneRegistration(string title, DockablePaneProviderData data)
         {
-            Id = id;
             Title = title;
-            Provider = provider;
-            Data = data;
             IsShown = data.VisibleByDefault;
         }
 
-        public DockablePaneId Id { get; }
-        public string Title { get; }
-        public IDockablePaneProvider Provider { get; }
-        public DockablePaneProviderData Data { get; }
-        public bool IsShown { get; internal set; }
+        internal string Title { get; }
+        internal bool IsShown { get; set; }
     }
 
     public class DockablePane
@@ -587,20 +535,15 @@ namespace Autodesk.Revit.UI
         private readonly DockablePaneRegistration _registration;
         private bool _builtInShown = true;
 
-        private DockablePane(DockablePaneId id, DockablePaneRegistration registration)
-        {
-            Id = id;
-            _registration = registration;
-        }
+        private DockablePane(DockablePaneRegistration registration) { _registration = registration; }
 
         internal static DockablePane For(IDictionary<DockablePaneId, DockablePaneRegistration> registered, DockablePaneId id)
         {
-            if (registered.TryGetValue(id, out var registration)) return new DockablePane(id, registration);
-            if (id == DockablePanes.BuiltInDockablePanes.ProjectBrowser) return new DockablePane(id, null);
+            if (registered.TryGetValue(id, out var registration)) return new DockablePane(registration);
+            if (id == DockablePanes.BuiltInDockablePanes.ProjectBrowser) return new DockablePane(null);
             throw new Exceptions.InvalidOperationException("No dockable pane is registered with this id.");
         }
 
-        public DockablePaneId Id { get; }
         public string GetTitle() => _registration?.Title ?? "Project Browser";
         public bool IsShown() => _registration?.IsShown ?? _builtInShown;
 
@@ -626,32 +569,21 @@ namespace Autodesk.Revit.UI
 
     public class RevitCommandId : IEquatable<RevitCommandId>
     {
-        private RevitCommandId(string name, int id)
-        {
-            Name = name;
-            Id = id;
-        }
+        private RevitCommandId(string name) { Name = name; }
 
         public string Name { get; }
-        public int Id { get; }
 
-        public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand) => new RevitCommandId("ID_" + postableCommand, (int)postableCommand);
+        public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand) => new RevitCommandId("ID_" + postableCommand);
 
         public bool Equals(RevitCommandId other) => !(other is null) && other.Name == Name;
         public override bool Equals(object obj) => Equals(obj as RevitCommandId);
         public override int GetHashCode() => Name.GetHashCode();
     }
 
-    /// <summary>Binds an add-in to a host command; RaiseBeforeExecuted runs the handlers as the host does before the command.</summary>
+    /// <summary>Binds an add-in to a host command; the host raises BeforeExecuted before it runs the command.</summary>
     public class AddInCommandBinding
     {
-        internal AddInCommandBinding(RevitCommandId commandId) { RevitCommandId = commandId; }
-
-        public RevitCommandId RevitCommandId { get; }
-
         public event EventHandler<BeforeExecutedEventArgs> BeforeExecuted;
-
-        public void RaiseBeforeExecuted() => BeforeExecuted?.Invoke(this, new BeforeExecutedEventArgs());
     }
 
     #endregion
@@ -665,16 +597,13 @@ namespace Autodesk.Revit.UI
 
     public enum TaskDialogCommandLinkId { CommandLink1, CommandLink2, CommandLink3 }
 
-    /// <summary>A dialog that is never drawn: Show returns the default button and records the dialog.</summary>
+    /// <summary>A dialog that is never drawn: Show returns the default button.</summary>
     public class TaskDialog
     {
         private readonly Dictionary<TaskDialogCommandLinkId, string> _commandLinks = new Dictionary<TaskDialogCommandLinkId, string>();
 
-        public TaskDialog(string title) { Title = title; }
+        public TaskDialog(string title) { }
 
-        public static IList<TaskDialog> Shown { get; } = new List<TaskDialog>();
-
-        public string Title { get; }
         public string MainInstruction { get; set; }
         public string MainContent { get; set; }
         public TaskDialogCommonButtons CommonButtons { get; set; }
@@ -682,25 +611,13 @@ namespace Autodesk.Revit.UI
 
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => _commandLinks[id] = mainContent;
 
-        public TaskDialogResult Show()
-        {
-            Shown.Add(this);
-            return DefaultButton;
-        }
-
+        public TaskDialogResult Show() => DefaultButton;
     }
 
     /// <summary>A preview of a view; a plain WPF control that shows nothing.</summary>
     public class PreviewControl : System.Windows.Controls.ContentControl, IDisposable
     {
-        public PreviewControl(Document document, ElementId viewId)
-        {
-            PreviewDocument = document;
-            ViewId = viewId;
-        }
-
-        public Document PreviewDocument { get; }
-        public ElementId ViewId { get; }
+        public PreviewControl(Document document, ElementId viewId) { }
 
         public void Dispose() { }
     }
@@ -719,8 +636,10 @@ namespace Autodesk.Revit.UI.Selection
         public ICollection<ElementId> GetElementIds() => _ids.ToList();
         public void SetElementIds(ICollection<ElementId> elementIds) => _ids = elementIds.ToList();
 
-        /// <summary>Picking needs a user; the stand-in has none, so it is cancelled.</summary>
-        public XYZ PickPoint() => throw new Exceptions.OperationCanceledException();
-        public XYZ PickPoint(string statusPrompt) => throw new Exceptions.OperationCanceledException();
+        /// <summary>
+        /// Nobody picks here: the point is the origin of the active view's plane, which is the model's
+        /// origin for every view of the stand-in (views have no placement).
+        /// </summary>
+        public XYZ PickPoint() => XYZ.Zero;
     }
 }

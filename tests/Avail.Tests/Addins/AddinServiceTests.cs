@@ -64,8 +64,10 @@ namespace Avail.Tests.Addins
             Assert.True(runner.DownloadFinished(mRpcFile));
             Assert.Equal(new[] { mRpcFile }, runner.LibraryPaths);
 
-            // The RPC is not yet in the selection table: the drag resyncs it from the library first.
+            // The RPC is not yet in the selection table: the drag raises a resync from the library,
+            // which the host runs when it is idle.
             Assert.True(runner.Drag(mRpcFile));
+            runner.Idle();
             Assert.True(runner.InSelectionTable(mRpcFile));
             Assert.Equal(new[] { "Maple Tree", mRpcId, mRpcFile }, runner.DragDropData());
             Assert.False(runner.Drag(Path.Combine(mFolder, "missing.rpc")));
@@ -106,6 +108,8 @@ namespace Avail.Tests.Addins
             public bool Drag(string file) => mService.Drag(file);
 
             public string[] LibraryPaths => RenveLia.AVUserAppClientUtility.LibraryPaths.ToArray();
+
+            public void Idle() => new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application()).RaiseIdling();
 
             public bool InSelectionTable(string file) => FamilyUtility.IsRpcPathInSelectionTable(file);
 
