@@ -11,8 +11,9 @@ using Xunit;
 namespace Avail.Tests.Plugin
 {
     /// <summary>
-    /// The plug-in's pipe to the desktop is named per Windows session: tests that serve it run alone,
-    /// so no other test's client reaches their server.
+    /// The plug-in's pipe to the desktop has one name per Windows session, and a server keeps
+    /// listening once started: a test that serves it runs alone, so no other test's client reaches
+    /// its server.
     /// </summary>
     [CollectionDefinition(Name, DisableParallelization = true)]
     public class PluginPipeCollection
