@@ -307,14 +307,22 @@ namespace Autodesk.Revit.DB
 
         /// <summary>
         /// Nothing is rendered: writes a blank square image, PixelSize wide, in the requested format
-        /// (PNG, the only one) at the options' FilePath.
+        /// (PNG, the only one) at the options' FilePath; for a set of views, one image a view, named
+        /// FilePath, " - " and the view's name (a sheet's number, " - " and its name).
         /// </summary>
         public void ExportImage(ImageExportOptions options)
         {
             if (options == null) throw new ArgumentNullException(nameof(options));
-            using (var image = new System.Drawing.Bitmap(options.PixelSize, options.PixelSize))
+            var paths = options.ViewsAndSheets.Select(GetElement).OfType<View>()
+                .Select(view => view is ViewSheet sheet ? sheet.SheetNumber + " - " + sheet.Name : view.Name)
+                .Select(name => System.IO.Path.ChangeExtension(options.FilePath, null) + " - " + string.Join("-", name.Split(System.IO.Path.GetInvalidFileNameChars())) + ".png")
+                .DefaultIfEmpty(options.FilePath);
+            foreach (var path in paths)
             {
-                image.Save(options.FilePath, System.Drawing.Imaging.ImageFormat.Png);
+                using (var image = new System.Drawing.Bitmap(options.PixelSize, options.PixelSize))
+                {
+                    image.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+                }
             }
         }
 
