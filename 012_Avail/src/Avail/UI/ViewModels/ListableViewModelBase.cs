@@ -1,4 +1,4 @@
-namespace Avail.UI.ViewModels
+namespace AVAIL.UI.Core.ViewModels
 {
     /// <summary>
     /// Base for view models shown in lists that need a bindable selection flag.

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Common.Logging;
-using Avail.UI.Interfaces;
-using Avail.UI.Models;
+using AVAIL.UI.Core;
 
-namespace Avail.UI.ViewModels
+namespace AVAIL.UI.Core.ViewModels
 {
     public class ViewModelBase : ObservableObject, IViewModel, System.IDisposable
     {
