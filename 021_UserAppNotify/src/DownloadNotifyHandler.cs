@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Reflection;
 using System.Security.Principal;
 using System.ServiceModel;
 using System.Threading.Tasks;
@@ -82,9 +84,11 @@ namespace UserAppNotify
         MaxBufferPoolSize = System.Int32.MaxValue,
       };
       Log.DebugFormat("[{0}] Establishing local TCP connection with AVCLS...", processName);
-      // The endpoint is fixed to the local machine; the port and path must match where the library
+      // The LibraryServiceAddress setting in this assembly's .config file names where the library
       // service listens.
-      var endpoint = new EndpointAddress("net.tcp://localhost:8523/Service");
+      var endpoint = new EndpointAddress(ConfigurationManager
+        .OpenExeConfiguration(Assembly.GetExecutingAssembly().Location)
+        .AppSettings.Settings["LibraryServiceAddress"]?.Value);
       return new ChannelFactory<IContentService>(binding, endpoint);
     }
 

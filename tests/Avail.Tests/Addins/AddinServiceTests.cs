@@ -1,13 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
+using System.Net;
+using System.Net.Sockets;
 using ArchVision.Ghost.Net.Utility;
 using Autodesk.Revit.UI;
 using Hydrogen.Net.Services;
-using log4net;
-using log4net.Appender;
-using log4net.Repository.Hierarchy;
 using Xunit;
 
 namespace Avail.Tests.Addins
@@ -40,20 +38,31 @@ namespace Avail.Tests.Addins
         }
 
         [Fact]
-        public void UserAppNotifyHandlesADownloadedRpc()
+        public void UserAppNotifyConnectsToTheLibraryServiceForADownloadedRpc()
         {
-            // The add-in reads its log level from its own .config file.
-            File.WriteAllText(Path.Combine(mFolder, "addins", "ArchVision", "UserAppNotify.dll.config"),
-                "<configuration><appSettings><add key=\"LoggerLevel\" value=\"DEBUG\" /></appSettings></configuration>");
-            var runner = StartAddins("UserAppNotify.dll");
+            var library = new TcpListener(IPAddress.Loopback, 0);
+            library.Start();
+            try
+            {
+                // The add-in reads the library service's address from its own .config file.
+                var address = "net.tcp://localhost:" + ((IPEndPoint)library.LocalEndpoint).Port + "/Service";
+                File.WriteAllText(Path.Combine(mFolder, "addins", "ArchVision", "UserAppNotify.dll.config"),
+                    $"<configuration><appSettings><add key=\"LibraryServiceAddress\" value=\"{address}\" /></appSettings></configuration>");
+                var runner = StartAddins("UserAppNotify.dll");
 
-            Assert.True(runner.DownloadFinished(mRpcFile));
-            Assert.False(runner.DownloadFinished(Path.Combine(mFolder, "other.rfa")));
+                Assert.True(runner.DownloadFinished(mRpcFile));
+                Assert.False(runner.DownloadFinished(Path.Combine(mFolder, "other.rfa")));
 
-            // The handler reads the RPC and sends it to the local library service on a pool thread
-            // (no such service runs here); its debug log shows it ran for the file.
-            Assert.True(runner.WaitForLog("End download handler for path: " + mRpcFile));
-            Assert.True(runner.WaitForLog("Start async download handler for path: " + mRpcFile));
+                // The handler connects to the library service on a pool thread. (Under Mono it stops
+                // there: WindowsIdentity.User, which gives the record's SID, is not implemented.)
+                var accept = library.AcceptTcpClientAsync();
+                Assert.True(accept.Wait(TimeSpan.FromSeconds(60)));
+                accept.Result.Close();
+            }
+            finally
+            {
+                library.Stop();
+            }
         }
 
         [Fact]
@@ -85,7 +94,6 @@ namespace Avail.Tests.Addins
         /// </summary>
         public class Runner : MarshalByRefObject
         {
-            private readonly MemoryAppender mLog = new MemoryAppender();
             private AddinService mService;
 
             public void Start()
@@ -93,12 +101,6 @@ namespace Avail.Tests.Addins
                 mService = new AddinService();
                 Assert.Empty(mService.GetFailedAddins());
                 mService.StartAddins();
-                ((Hierarchy)LogManager.GetRepository()).Root.AddAppender(mLog);
-            }
-
-            public bool WaitForLog(string text)
-            {
-                return SpinWait.SpinUntil(() => mLog.GetEvents().Any(e => e.RenderedMessage.Contains(text)), TimeSpan.FromSeconds(60));
             }
 
             public bool DownloadFinished(string file) => mService.DownloadFinished(null, file);

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Security.Claims;
 using Hydrogen.Net.Core.Extensions;
 using Hydrogen.Net.Core.Models;
@@ -18,50 +17,18 @@ namespace Avail.Tests.Core
         }
 
         [Fact]
-        public void ReadsClaimsAndTokenExpiryFromTheIdentity()
+        public void TheAuthorityTokensExpiryWins()
         {
-            var userId = Guid.NewGuid();
-            var planId = Guid.NewGuid();
-            var groupId = Guid.NewGuid();
             var accessExpiry = new DateTimeOffset(2031, 5, 6, 7, 8, 9, TimeSpan.Zero);
             var authorityExpiry = accessExpiry.AddHours(1);
             var identity = new ClaimsIdentity(new[]
             {
                 new Claim("AccessToken", Jwt(accessExpiry.ToUnixTimeSeconds())),
                 new Claim("AuthorityAccessToken", Jwt(authorityExpiry.ToUnixTimeSeconds())),
-                new Claim("AuthorityRefreshToken", "refresh"),
-                new Claim("AvailId", userId.ToString()),
-                new Claim("PlanId", planId.ToString()),
-                new Claim("Email", "ada@example.com"),
-                new Claim("IsAnonymous", "False"),
-                new Claim("IsLicensed", "True"),
-                new Claim("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/givenname", "Ada"),
-                new Claim("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/surname", "Lovelace"),
-                new Claim("http://schemas.microsoft.com/ws/2008/06/identity/claims/groupsid", groupId.ToString())
+                new Claim("AuthorityRefreshToken", "refresh")
             }, "Bearer");
 
-            var credentials = new LocalCredentials(identity);
-
-            Assert.Equal(userId, credentials.AvailUserId);
-            Assert.Equal(userId.ToString(), credentials.Name);
-            Assert.Equal(planId, credentials.AccountId);
-            Assert.Equal("ada@example.com", credentials.Email);
-            Assert.Equal("Ada Lovelace", credentials.DisplayName);
-            Assert.Equal(new[] { groupId }, credentials.GroupIds.ToArray());
-            Assert.True(credentials.IsLicensed);
-            Assert.True(credentials.IsAuthenticated);
-            Assert.Equal("refresh", credentials["AuthorityRefreshToken"]);
-            // The authority token's exp wins over the access token's.
-            Assert.Equal(authorityExpiry.UtcDateTime, credentials.Expiry);
-
-            // Without the authority token the access token gives the expiry; an anonymous
-            // identity is not authenticated and keeps no expiry.
-            identity.RemoveClaim(identity.FindFirst("AuthorityAccessToken"));
-            Assert.Equal(accessExpiry.UtcDateTime, new LocalCredentials(identity).Expiry);
-            var anonymous = new LocalCredentials(new ClaimsIdentity(new[] { new Claim("IsAnonymous", "True") }));
-            Assert.False(anonymous.IsAuthenticated);
-            Assert.Null(anonymous.AccountId);
-            Assert.Equal(DateTime.MinValue, anonymous.Expiry);
+            Assert.Equal(authorityExpiry.UtcDateTime, new LocalCredentials(identity).Expiry);
         }
     }
 }

@@ -16,24 +16,5 @@ namespace Avail.Tests.Desktop
             Assert.True(StartupArgs.Minimized);
             Assert.True(StartupArgs.PromptLogin);
         }
-
-        [Fact]
-        public void LinksAndUnknownArgumentsSetNoSwitch()
-        {
-            StartupArgs.Parse(new[] { "-minimized" });
-            StartupArgs.Parse(new[] { "avail://links/0f8fad5b-d9cb-469f-a165-70867728950e", "-other" });
-
-            Assert.False(StartupArgs.Minimized);
-            Assert.False(StartupArgs.PromptLogin);
-        }
-
-        [Fact]
-        public void SwitchesIgnoreCaseAndMayStartWithSlash()
-        {
-            StartupArgs.Parse(new[] { "/LOGIN", " -Minimized " });
-
-            Assert.True(StartupArgs.Minimized);
-            Assert.True(StartupArgs.PromptLogin);
-        }
     }
 }

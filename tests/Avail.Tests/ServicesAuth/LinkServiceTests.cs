@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Avail.Tests.WebApi;
+using Avail.UI;
 using Hydrogen.Net.Core.Models;
 using Hydrogen.Net.Services;
 using Xunit;
@@ -8,7 +9,8 @@ using Xunit;
 namespace Avail.Tests.ServicesAuth
 {
     /// <summary>
-    /// Get a link, then open it as the command line hands it over.
+    /// Get a link, then open it as the command line hands it over: the running app's LinkHandler
+    /// keeps it until the link navigation service resolves it by its last path segment, once.
     /// </summary>
     [Collection(WebApiCollection.Name)]
     public class LinkServiceTests : IDisposable
@@ -29,7 +31,7 @@ namespace Avail.Tests.ServicesAuth
             var contentId = Guid.NewGuid().ToString();
 
             var id = await linkService.CreateLinkAsync(new Link { ChannelId = channelId, ContentId = contentId, Query = "door" });
-            LinkNavigationService.Store("priravio:" + id);
+            new LinkHandler().HandleLink("avail://app.example/links/" + id);
             var navigation = new LinkNavigationService(linkService);
             var link = await navigation.Get();
 

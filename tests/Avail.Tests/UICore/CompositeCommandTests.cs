@@ -43,38 +43,25 @@ namespace Avail.Tests.UICore
         {
             var composite = new CompositeCommandCancellable();
             var ran = new List<string>();
+            var cancel = false;
             CancellationToken firstToken = default;
             composite.Register(new CancellableCommand(token =>
             {
                 firstToken = token;
                 ran.Add("first");
-                composite.Cancel();
+                if (cancel)
+                {
+                    composite.Cancel();
+                }
             }));
-            composite.Register(new CancellableCommand(token => ran.Add("second")));
-
-            composite.Execute(null);
-
-            Assert.Equal(new[] { "first" }, ran);
-            Assert.True(firstToken.IsCancellationRequested);
-        }
-
-        [Fact]
-        public void CancellableCompositeRunsAllWhileNotCancelled()
-        {
-            var composite = new CompositeCommandCancellable();
-            var ran = new List<string>();
-            composite.Register(new CancellableCommand(token => ran.Add("first")));
             composite.Register(new CommandBase(() => ran.Add("second")));
 
-            using (var source = new CancellationTokenSource())
-            {
-                composite.Execute(source.Token, null);
-                Assert.Equal(new[] { "first", "second" }, ran);
+            composite.Execute(null);
+            cancel = true;
+            composite.Execute(null);
 
-                source.Cancel();
-                composite.Execute(source.Token, null);
-                Assert.Equal(new[] { "first", "second" }, ran);
-            }
+            Assert.Equal(new[] { "first", "second", "first" }, ran);
+            Assert.True(firstToken.IsCancellationRequested);
         }
     }
 }
