@@ -24,8 +24,8 @@ namespace Hydrogen.Net.Core.Models
     }
 
     /// <summary>
-    /// Defaults to an exclusion on Name using Like with an empty parameter, no association, and Not
-    /// as the previous function.
+    /// Defaults to excluding file names containing an empty parameter, no association, and Not as
+    /// the previous function.
     /// </summary>
     public IndexFilter()
     {

@@ -11,10 +11,10 @@ namespace Avail.UI.Commands
 
         public static CompositeCommand CancelCopyContentCommand = new CompositeCommand();
 
-        /// Shows the fields for a new channel.
+        /// Creates the new channel from the fields OnAddNewChannelCommand shows.
         public static CompositeCommand AddNewChannelCommand = new CompositeCommand();
 
-        /// Creates the new channel from those fields.
+        /// Shows the fields for a new channel.
         public static CompositeCommand OnAddNewChannelCommand = new CompositeCommand();
 
         public static CompositeCommand CancelNewChannelCommand = new CompositeCommand();

@@ -11,21 +11,16 @@ using Newtonsoft.Json;
 namespace Avail.UI.Lenses
 {
     /// <summary>
-    /// A web page hosted in the app that works for the signed-in user: after each navigation the
-    /// page receives a web message {"type":"context", "accessToken", "context", "content"}; the page
-    /// may answer {"type":"token"} (send the context again with a fresh token),
-    /// {"type":"canClose","value":bool} and {"type":"refresh"}.
+    /// A web page hosted in the app. The page may post {"type":"canClose","value":bool}.
     /// </summary>
     public abstract class TokenBrowserBase : UserControl
     {
         protected static readonly ILog LOG = LogManager.GetLogger("Avail.UI");
 
-        private readonly IAccessTokenProvider _accessTokenProvider;
         private bool _isInitialized;
 
-        protected TokenBrowserBase(IAccessTokenProvider accessTokenProvider)
+        protected TokenBrowserBase()
         {
-            _accessTokenProvider = accessTokenProvider;
             WebView = new WebView2
             {
                 HorizontalAlignment = HorizontalAlignment.Stretch,
@@ -44,15 +39,7 @@ namespace Avail.UI.Lenses
 
         protected abstract string Address { get; }
 
-        protected abstract object Context { get; }
-
-        protected virtual object SelectedContent => null;
-
         protected virtual void OnDocumentLoaded()
-        {
-        }
-
-        protected virtual void OnRefreshRequested()
         {
         }
 
@@ -84,64 +71,24 @@ namespace Avail.UI.Lenses
             }
         }
 
-        private async void CoreWebView2_NavigationCompleted(object sender, CoreWebView2NavigationCompletedEventArgs e)
+        private void CoreWebView2_NavigationCompleted(object sender, CoreWebView2NavigationCompletedEventArgs e)
         {
             OnDocumentLoaded();
-            await SendContextAsync();
         }
 
-        private async void CoreWebView2_WebMessageReceived(object sender, CoreWebView2WebMessageReceivedEventArgs e)
+        private void CoreWebView2_WebMessageReceived(object sender, CoreWebView2WebMessageReceivedEventArgs e)
         {
             try
             {
                 var message = JsonConvert.DeserializeObject<Dictionary<string, object>>(e.WebMessageAsJson);
-                if (message == null || !message.TryGetValue("type", out var type))
+                if (message != null && message.TryGetValue("type", out var type) && type?.ToString() == "canClose")
                 {
-                    return;
-                }
-                switch (type?.ToString())
-                {
-                    case "token":
-                        await SendContextAsync();
-                        break;
-                    case "canClose":
-                        CanClose = message.TryGetValue("value", out var value) && Convert.ToBoolean(value);
-                        break;
-                    case "refresh":
-                        OnRefreshRequested();
-                        break;
+                    CanClose = message.TryGetValue("value", out var value) && Convert.ToBoolean(value);
                 }
             }
             catch (Exception ex)
             {
                 LOG.Error(ex);
-            }
-        }
-
-        /// <summary>
-        /// Sends the token, the context and the selected content to the page.
-        /// </summary>
-        protected async System.Threading.Tasks.Task SendContextAsync()
-        {
-            try
-            {
-                if (WebView?.CoreWebView2 == null)
-                {
-                    return;
-                }
-                var token = await _accessTokenProvider.GetAccessTokenAsync();
-                var message = JsonConvert.SerializeObject(new Dictionary<string, object>
-                {
-                    { "type", "context" },
-                    { "accessToken", token },
-                    { "context", Context },
-                    { "content", SelectedContent }
-                });
-                WebView.CoreWebView2.PostWebMessageAsJson(message);
-            }
-            catch (Exception ex)
-            {
-                LOG.Error("Failed to send the context to the page - ERROR ", ex);
             }
         }
 

@@ -40,8 +40,8 @@ namespace Avail.UI.Presenters
 
       DetailsPresenter item = scope.ServiceProvider.GetRequiredService<DetailsPresenter>();
     
-      // AddItem<T> resolves DetailsPresenter in its own new scope, so the instance shown may
-      // differ from item, which receives the sub-presenters below.
+      // DetailsPresenter is a singleton, so the instance AddItem<T> shows is item, which receives
+      // the sub-presenters below.
       @this.AddItem<DetailsPresenter>(
         "InformationOutline",
         Properties.Resources.Label_details,

@@ -1,15 +1,12 @@
 using System;
 using System.IO;
-using System.Security.Cryptography;
-using System.Text;
 using Hydrogen.Net.Core.Models;
 using Newtonsoft.Json;
 
 namespace Hydrogen.Net.Services
 {
     /// <summary>
-    /// Keeps the login between runs in one file: the user id and refresh token, encrypted for the
-    /// current Windows user.
+    /// Keeps the login between runs in one file: the user id and refresh token.
     /// </summary>
     internal class LoginStore
     {
@@ -39,17 +36,15 @@ namespace Hydrogen.Net.Services
                 return null;
             }
 
-            var data = ProtectedData.Unprotect(File.ReadAllBytes(_path), null, DataProtectionScope.CurrentUser);
-            return JsonConvert.DeserializeObject<RefreshLoginDTO>(Encoding.UTF8.GetString(data));
+            return JsonConvert.DeserializeObject<RefreshLoginDTO>(File.ReadAllText(_path));
         }
 
         public void Save(Guid availUserId, string refreshToken)
         {
             var login = new RefreshLoginDTO { AvailUserId = availUserId, RefreshToken = refreshToken };
-            var data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(login));
 
             Directory.CreateDirectory(Path.GetDirectoryName(_path));
-            File.WriteAllBytes(_path, ProtectedData.Protect(data, null, DataProtectionScope.CurrentUser));
+            File.WriteAllText(_path, JsonConvert.SerializeObject(login));
         }
 
         public void Delete()

@@ -172,7 +172,7 @@ namespace Avail.WebAPI.SDK.Clients.V1
         /// <returns>List of existing parameters for a content</returns>
         public Task<List<Parameter>> GetParametersAsync(IChannel channel, Guid contentId, CancellationToken ct = default)
         {
-            // assets:false asks for the content's own parameters, not those of its assets.
+            // restricted:false asks for the content's unrestricted parameters.
             var path = ChannelPaths.GetContentParametersPath(channel.Id.ToString(), contentId.ToString(), restricted:false);
 
             var req = new V1HttpRequest { Uri = path };

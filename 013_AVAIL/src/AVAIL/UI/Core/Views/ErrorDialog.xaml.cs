@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Controls;
 using AVAIL.Infrastructure.Interfaces;
 using AVAIL.UI.Core.Controls;
 
@@ -9,39 +8,25 @@ namespace AVAIL.UI.Core.Views
     /// Modal window that shows one error: the text mapped from the error code, or the call's own
     /// message when the code maps to nothing. Initialize fills it; OK closes it.
     /// </summary>
-    public class ErrorDialog : DialogBase
+    public partial class ErrorDialog : DialogBase
     {
-        private readonly TextBlock _messageText;
         private string _message;
 
         public ErrorDialog()
         {
-            Title = "Error";
-            Width = 420;
-            SizeToContent = SizeToContent.Height;
-            WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            ResizeMode = ResizeMode.NoResize;
-
-            _messageText = new TextBlock { TextWrapping = TextWrapping.Wrap, Margin = new Thickness(16) };
-            var okButton = new Button { Content = "OK", IsDefault = true, IsCancel = true, MinWidth = 80, Margin = new Thickness(16, 0, 16, 16), HorizontalAlignment = HorizontalAlignment.Right };
-            okButton.Click += (sender, e) => DialogResult = true;
-
-            var panel = new StackPanel();
-            panel.Children.Add(_messageText);
-            panel.Children.Add(okButton);
-            Content = panel;
+            InitializeComponent();
+            DataContext = this;
         }
 
         public string Message
         {
             get => _message;
-            set
-            {
-                if (Set(ref _message, value))
-                {
-                    _messageText.Text = value;
-                }
-            }
+            set => Set(ref _message, value);
+        }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
         }
 
         /// <summary>
