@@ -1,7 +1,8 @@
 namespace Avail.UI.Commands
 {
     /// <summary>
-    /// Commands of the add-to-library dialog; AddToLibraryPresenter registers their handlers.
+    /// Commands of the add-to dialogs: AddToLibraryPresenter (channels) registers their handlers,
+    /// AddContentToPresenter (palettes) those of copy, move and cancel.
     /// </summary>
     public static class AddToCommands
     {
