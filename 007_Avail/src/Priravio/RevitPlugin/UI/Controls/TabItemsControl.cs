@@ -446,6 +446,8 @@ namespace Avail.RevitPlugin.UI.Controls
         {
             try
             {
+                // The presenter finds a tab's list by this name to expand or collapse its groups.
+                ((FrameworkElement)sender).Name = $"m{TabContentType}ListView";
                 var scrollViewer = (sender as DependencyObject).FindVisualChild<ScrollViewer>();
                 scrollViewer.ScrollChanged += ScrollViewer_ScrollChanged;
                 scrollViewer.Unloaded += ScrollViewer_Unloaded;
