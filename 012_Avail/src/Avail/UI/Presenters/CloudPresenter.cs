@@ -145,6 +145,7 @@ namespace Avail.UI.Presenters
                 ViewModel.PopulateChanges(_changes, true);
                 ViewModel.TotalChanges = changes?.Total ?? 0;
                 ViewModel.SetCurrentStep((int)PublishSteps.Changes);
+                ViewModel.CurrentStep = (int)PublishSteps.Changes;
             }
             catch (Exception e)
             {
