@@ -5,7 +5,6 @@ using Avail.Tests.WebApi;
 using Avail.UI;
 using Avail.UI.Extensions;
 using Avail.UI.UserSettings;
-using AVAIL.Infrastructure;
 using Hydrogen.Net.Services;
 using Xunit;
 
@@ -34,19 +33,6 @@ namespace Avail.Tests.Desktop
         }
 
         [Fact]
-        public async Task PublishedChannelKeepsItsType()
-        {
-            var user = await SignedInUser.SignInAsync(mApi, "publish-type@example.com");
-            var local = await user.CreateChannelAsync("Lighting");
-            var publish = user.Channels.ChannelFactory.CreateChannel("Lighting", "Fixtures", true, user.Credentials.AvailUserId, user.Credentials.Email);
-            publish.Type = ChannelTypeEnum.Community;
-
-            var published = await user.Channels.CreatePublishedChannelAsync(local, publish);
-
-            Assert.Equal(ChannelTypeEnum.Community, published.Type);
-        }
-
-        [Fact]
         public async Task AuditTellsAPresentFileFromAMissingOne()
         {
             var present = Path.GetTempFileName();
@@ -68,20 +54,5 @@ namespace Avail.Tests.Desktop
             }
         }
 
-        [Fact]
-        public async Task PaletteContentIsTheContentAdded()
-        {
-            var user = await SignedInUser.SignInAsync(mApi, "palette-content@example.com");
-            var channel = await user.CreateChannelAsync("Ramps");
-            var ramp = await new ContentService(user.LoginService).GetAsync(await user.AddContentAsync(channel, "Ramp", @"C:\Library\Ramp.rfa"));
-            var palettes = new PaletteService(user.LoginService);
-            var palette = await palettes.CreatePaletteAsync("Access", "Ramps");
-
-            await palettes.AddContentAsync(palette, new[] { ramp });
-
-            var item = Assert.Single(await palettes.GetPaletteContentAsync(palette));
-            Assert.Equal(ramp.Id.ToString(), item.Id);
-            Assert.Equal("Ramp", item.Title);
-        }
     }
 }

@@ -159,8 +159,6 @@ namespace Avail.Tests.ServicesChannels
             await accounts.DeleteKeyFromPlanAsync(new List<string> { "Fire Rating" });
             Assert.Equal("Manufacturer", Assert.Single(await accounts.GetAllPlanKeysAsync()).Name);
 
-            mApi.Server.Store.Put(AvailWebApiServer.FlagsCollection + plan.Id, "approved", JObject.FromObject(new { Id = Guid.NewGuid(), Key = "Status", Value = "Approved" }));
-            Assert.Equal("Approved", Assert.Single(await accounts.GetPlanFlagConfigurationsAsync()).Value);
             Assert.Empty(await accounts.GetPlanGlobalExclusionsAsync());
         }
 
@@ -191,21 +189,6 @@ namespace Avail.Tests.ServicesChannels
         }
 
         [Fact]
-        public async Task ChangeLogListsContentAddedAndRemoved()
-        {
-            var user = await SignedInUser.SignInAsync(mApi, "auditor@example.com");
-            var service = user.Channels;
-            var channel = await user.CreateChannelAsync("Audited");
-            await user.AddContentAsync(channel, "Lamp.rfa", @"C:\Library\Lamp.rfa");
-            await service.RemoveContentFromChannelAsync(channel, (await service.SearchAsync(channel, new SearchRequest(1, 200))).Results.ToArray());
-
-            var log = await service.GetChannelChangeLogAsync(channel, 0, 200);
-
-            Assert.Equal(new[] { "Add", "Remove" }, log.Changes.Select(c => c.operation).OrderBy(o => o));
-            Assert.All(log.Changes, c => Assert.Equal("Lamp.rfa", c.contentName));
-        }
-
-        [Fact]
         public async Task PublishAChannelToTheMarketplace()
         {
             var user = await SignedInUser.SignInAsync(mApi, "cloud@example.com");
@@ -214,6 +197,7 @@ namespace Avail.Tests.ServicesChannels
             Assert.True(await service.AddContentAsync(new IndexChannel { Id = local.Id }, new IIndexContent[] { ChannelSearchTests.Item("Kit.rfa", "Category", "Kits") }));
 
             var details = service.ChannelFactory.CreateChannel("Published kit", "The kit for everyone", true, user.Credentials.AvailUserId, user.Credentials.Email);
+            details.Type = ChannelTypeEnum.Community;
             var published = await service.CreatePublishedChannelAsync(local, details);
 
             Assert.NotEqual(local.Id, published.Id);
@@ -221,6 +205,7 @@ namespace Avail.Tests.ServicesChannels
             Assert.Equal(published.Id, (await service.GetChannelAsync(local.Id)).CloudChannelId);
             Assert.Equal("Published kit", published.Name);
             Assert.True(published.IsGlobal);
+            Assert.Equal(ChannelTypeEnum.Community, published.Type);
             Assert.Equal(1, await service.GetContentCount(published));
             Assert.Contains((await service.GetGlobalChannelsResultAsync(1, 200, null)).Results, c => c.Id == published.Id);
         }

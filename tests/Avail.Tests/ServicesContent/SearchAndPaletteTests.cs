@@ -52,7 +52,9 @@ namespace Avail.Tests.ServicesContent
             Assert.Equal("Vertical circulation", (await palettes.UpdatePaletteAsync(palette)).Name);
 
             await palettes.AddContentAsync(palette, new[] { stair });
-            Assert.Single(await palettes.GetPaletteContentAsync(palette));
+            var item = Assert.Single(await palettes.GetPaletteContentAsync(palette));
+            Assert.Equal(stair.Id.ToString(), item.Id);
+            Assert.Equal("Stair.rfa", item.Title);
             await palettes.RemoveContentAsync(palette, stair.Id.ToString());
             Assert.Empty(await palettes.GetPaletteContentAsync(palette));
 

@@ -2,7 +2,7 @@ namespace Avail.UI.Commands
 {
     /// <summary>
     /// Commands of the add-to dialogs: AddToLibraryPresenter (channels) registers their handlers,
-    /// AddContentToPresenter (palettes) those of copy, move and cancel.
+    /// AddContentToPresenter (palettes, and channels for the audit's move) those of copy, move and cancel.
     /// </summary>
     public static class AddToCommands
     {

@@ -425,7 +425,8 @@ namespace Avail.UI.Presenters
         #region Copy, move, remove
 
         /// <summary>
-        /// Asks where content goes (a palette); null when the dialog was cancelled.
+        /// Asks where content goes (a palette, or a channel for the audit's move); null when the dialog
+        /// was cancelled.
         /// Remembers whether the user chose to move rather than copy.
         /// </summary>
         private AddContentToItemViewModel GetAddToDestination(AddToType type, bool canMoveContent)
