@@ -684,19 +684,27 @@ namespace Avail.UI.Presenters
         /// </summary>
         private async void OnGetLink(ContentViewModel content)
         {
+            if (await CopyLinkAsync(LinkService, ViewModel.CurrentChannel.Id, content?.Id.ToString()))
+            {
+                TrackContentActivity("Get Link", "Content", content?.Title, 1, content?.Content);
+            }
+        }
+
+        /// <summary>
+        /// Puts a link to the channel, or to the content in it, on the clipboard; false when the
+        /// link could not be created.
+        /// </summary>
+        internal static async Task<bool> CopyLinkAsync(ILinkService linkService, Guid channelId, string contentId = null)
+        {
             try
             {
-                var link = await LinkService.CreateLinkAsync(new Link
-                {
-                    ChannelId = ViewModel.CurrentChannel.Id.ToString(),
-                    ContentId = content?.Id.ToString()
-                });
-                Clipboard.SetText(link);
-                TrackContentActivity("Get Link", "Content", content?.Title, 1, content?.Content);
+                Clipboard.SetText(await linkService.CreateLinkAsync(new Link { ChannelId = channelId.ToString(), ContentId = contentId }));
+                return true;
             }
             catch (Exception e)
             {
                 LOG.Error("Failed to create the link - ERROR ", e);
+                return false;
             }
         }
 

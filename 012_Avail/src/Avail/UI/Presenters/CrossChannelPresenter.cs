@@ -23,6 +23,7 @@ namespace Avail.UI.Presenters
     {
         private readonly IChannelService _channelService;
         private readonly IChannelGroupService _channelGroupService;
+        private readonly ILinkService _linkService;
         private readonly SearchPresenter _searchPresenter;
 
         private ICommand _channelSelectionCommand;
@@ -33,11 +34,15 @@ namespace Avail.UI.Presenters
         private ICommand _removeFromChannelGroupCommand;
         private ICommand _deleteChannelGroupCommand;
         private ICommand _showEditChannelGroupCommand;
+        private ICommand _showHideChannelCommand;
+        private ICommand _getLinkCommand;
+        private ICommand _showEditChannelCommand;
 
-        public CrossChannelPresenter(IErrorCodeMapService errorCodeMapService, IChannelService channelService, IChannelGroupService channelGroupService, SearchPresenter searchPresenter) : base(errorCodeMapService)
+        public CrossChannelPresenter(IErrorCodeMapService errorCodeMapService, IChannelService channelService, IChannelGroupService channelGroupService, ILinkService linkService, SearchPresenter searchPresenter) : base(errorCodeMapService)
         {
             _channelService = channelService;
             _channelGroupService = channelGroupService;
+            _linkService = linkService;
             _searchPresenter = searchPresenter;
             OnInitialize();
         }
@@ -52,6 +57,9 @@ namespace Avail.UI.Presenters
             CrossChannelCommands.RemoveFromChannelGroupCommand.Register(_removeFromChannelGroupCommand = new RelayCommand<ChannelGroupViewModel>(OnRemoveFromChannelGroup));
             CrossChannelCommands.DeleteChannelGroupCommand.Register(_deleteChannelGroupCommand = new RelayCommand<ChannelGroupViewModel>(OnDeleteChannelGroup));
             CrossChannelCommands.ShowEditChannelGroupCommand.Register(_showEditChannelGroupCommand = new RelayCommand<ChannelGroupViewModel>(OnShowEditChannelGroup));
+            CrossChannelCommands.ShowHideChannelCommand.Register(_showHideChannelCommand = new RelayCommand<ChannelViewModel>(OnShowHideChannel));
+            MainChannelsCommand.GetLinkCommand.Register(_getLinkCommand = new RelayCommand<ChannelViewModel>(OnGetLink));
+            CrossChannelCommands.ShowEditChannelCommand.Register(_showEditChannelCommand = new RelayCommand(OnShowEditChannel));
         }
 
         public override void UnregisterCommands()
@@ -64,6 +72,9 @@ namespace Avail.UI.Presenters
             CrossChannelCommands.RemoveFromChannelGroupCommand.Unregister(_removeFromChannelGroupCommand);
             CrossChannelCommands.DeleteChannelGroupCommand.Unregister(_deleteChannelGroupCommand);
             CrossChannelCommands.ShowEditChannelGroupCommand.Unregister(_showEditChannelGroupCommand);
+            CrossChannelCommands.ShowHideChannelCommand.Unregister(_showHideChannelCommand);
+            MainChannelsCommand.GetLinkCommand.Unregister(_getLinkCommand);
+            CrossChannelCommands.ShowEditChannelCommand.Unregister(_showEditChannelCommand);
         }
 
         protected override void RegisterEvents()
@@ -149,6 +160,33 @@ namespace Avail.UI.Presenters
                 UserSettingsHelper.RemovePinnedChannel(channel.Channel.Id);
             }
             ViewModel.SetFavorite(channel.Channel.Id, isFavorite);
+        }
+
+        /// <summary>
+        /// Hiding a channel unsubscribes it; the row takes the server's state, so the hidden
+        /// channels filter hides or shows it.
+        /// </summary>
+        private async void OnShowHideChannel(ChannelViewModel channel)
+        {
+            try
+            {
+                ViewModel.UpdateChannel(await _channelService.SetIsSubscribedGetChannelAsync(channel.Channel, !channel.IsSubscribed));
+            }
+            catch (Exception e)
+            {
+                LOG.Error(e);
+            }
+        }
+
+        private async void OnGetLink(ChannelViewModel channel)
+        {
+            await ChannelPresenter.CopyLinkAsync(_linkService, channel.Id);
+        }
+
+        private void OnShowEditChannel()
+        {
+            SidePanelCommands.OpenPanelCommand.TryExecute(SidePanelMode.Details);
+            DetailsCommands.SelectionChangeCommand.TryExecute(ViewModel.SelectedChannel);
         }
 
         /// <summary>

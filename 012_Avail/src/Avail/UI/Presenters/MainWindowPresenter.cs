@@ -115,11 +115,13 @@ namespace Avail.UI.Presenters
         }
 
         /// <summary>
-        /// A successful sign-in closes the login page.
+        /// A successful sign-in closes the login page and starts the marketplace, whose first
+        /// showing then loads its channels.
         /// </summary>
         private void AuthenticationStatusChangeHandler(AuthenticationStatusChangeEventArgs args)
         {
             CloseFullView();
+            BrowseChannelsCommands.HomeCommand.TryExecute(null);
         }
 
         /// <summary>

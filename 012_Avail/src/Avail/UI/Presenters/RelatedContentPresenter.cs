@@ -7,21 +7,21 @@ using System.Windows.Input;
 using Avail.UI.Commands;
 using Avail.UI.ViewModels;
 using Avail.UI.Views;
-using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
 using AVAIL.Infrastructure.Models;
-using static Hydrogen.Net.Core.Events.ContentEvents;
 
 namespace Avail.UI.Presenters
 {
     /// <summary>
-    /// The related content side panel: loads the content related to the selected item, relates
-    /// dropped content to it and manages the categories relations are filed under.
+    /// The related content side panel: loads the content related to the item it is opened for
+    /// (and keeps that item while other content is selected or dragged onto it), relates dropped
+    /// content to it and manages the categories relations are filed under.
     /// </summary>
     public class RelatedContentPresenter : SidePanelPresenterBase<RelatedContentView, RelatedContentPanelViewModel>
     {
         private readonly IContentService _contentService;
 
+        private ICommand _showRelatedContentCommand;
         private ICommand _addRelatedContentCommand;
         private ICommand _manageCategoriesCommand;
 
@@ -34,33 +34,23 @@ namespace Avail.UI.Presenters
 
         public override void RegisterCommands()
         {
+            ChannelCommands.ShowRelatedContentCommand.Register(_showRelatedContentCommand = new RelayCommand<ContentViewModel>(OnShowRelatedContent));
             ChannelCommands.AddRelatedContentCommand.Register(_addRelatedContentCommand = new RelayCommand<AddRelatedContentRequest>(OnAddRelatedContent));
             ChannelCommands.ManageRelatedContentCategoriesCommand.Register(_manageCategoriesCommand = new RelayCommand(OnManageCategories));
         }
 
         public override void UnregisterCommands()
         {
+            ChannelCommands.ShowRelatedContentCommand.Unregister(_showRelatedContentCommand);
             ChannelCommands.AddRelatedContentCommand.Unregister(_addRelatedContentCommand);
             ChannelCommands.ManageRelatedContentCategoriesCommand.Unregister(_manageCategoriesCommand);
         }
 
-        protected override void RegisterEvents()
-        {
-            EventAggregator.GetEvent<SelectionChange>().TrySubscribe(SelectionChangeHandler, ThreadOption.UIThread);
-            EventAggregator.GetEvent<DeselectionChange>().Subscribe(ViewModel.Reset, ThreadOption.UIThread);
-        }
-
-        protected override void UnregisterEvents()
-        {
-            EventAggregator.GetEvent<SelectionChange>().Unsubscribe(SelectionChangeHandler);
-            EventAggregator.GetEvent<DeselectionChange>().Unsubscribe(ViewModel.Reset);
-        }
-
-        private async void SelectionChangeHandler(ContentSelectionArgs args)
+        private async void OnShowRelatedContent(ContentViewModel item)
         {
             try
             {
-                var content = args?.content?.LastOrDefault();
+                var content = item?.Content;
                 ViewModel.Reset();
                 if (content == null)
                 {
@@ -68,7 +58,7 @@ namespace Avail.UI.Presenters
                 }
                 ViewModel.Content = content;
                 var response = await _contentService.GetRelatedContentAsync(content.Id);
-                // A later selection may have replaced the content while this one loaded.
+                // The panel may have been opened for other content while this one loaded.
                 if (ViewModel.Content != content || response?.Results == null)
                 {
                     return;
