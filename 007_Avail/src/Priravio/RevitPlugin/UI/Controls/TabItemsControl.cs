@@ -11,6 +11,8 @@ using AVAIL.UI.Core.Enums;
 using AVAIL.UI.Core.Extensions;
 using static System.Net.Mime.MediaTypeNames;
 using Avail.RevitPlugin.UI.Helpers;
+using Avail.RevitPlugin.UI.Commands;
+using AVAIL.UI.Core;
 
 namespace Avail.RevitPlugin.UI.Controls
 {
@@ -197,8 +199,9 @@ namespace Avail.RevitPlugin.UI.Controls
         #region MORE DEPENDENCY PROPERTY
 
         /// <summary>
-        /// While this is non-null, the XAML collapses the main list grid and shows this view model
-        /// through SubItemListTemplate. Setting it back to null shows the main list again.
+        /// While IsViewingTypes is true, the XAML collapses the main list grid and shows this view
+        /// model through SubItemListTemplate. Setting IsViewingTypes back to false shows the main list
+        /// again.
         /// </summary>
         public static readonly DependencyProperty SubItemListProperty =
             DependencyProperty.RegisterAttached("SubItemList", typeof(ItemListViewModel), typeof(TabItemsControl));
@@ -483,6 +486,41 @@ namespace Avail.RevitPlugin.UI.Controls
                 }
             }
             catch { }
+        }
+
+        /// <summary>
+        /// Serves the main list and the sub-list: a move with the left button down drags the
+        /// list's selected items.
+        /// </summary>
+        private void TabItemListView_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.LeftButton == MouseButtonState.Pressed && sender is ListView { SelectedItems.Count: > 0 } listView)
+            {
+                DragCommand.TryExecute(listView.SelectedItems);
+            }
+        }
+
+        private void TabItemListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (sender is ListView listView)
+            {
+                SelectionChangedCommand.TryExecute(listView.SelectedItems);
+            }
+        }
+
+        /// <summary>
+        /// A press on a row raises the click command with the row's item; the second press of a
+        /// double-click raises the double-click command instead.
+        /// </summary>
+        private void TabItem_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (sender is ListViewItem { DataContext: ItemViewModel item })
+            {
+                if (e.ClickCount == 2)
+                    ContentModeCommands.DoubleClickCommand.TryExecute(item);
+                else
+                    ContentModeCommands.ClickCommand.TryExecute(item);
+            }
         }
     }
 }
