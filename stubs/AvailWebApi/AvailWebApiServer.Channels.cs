@@ -361,6 +361,10 @@ namespace AvailWebApi
             });
         }
 
+        /// <summary>
+        /// Body: a ChangeItem. One naming a contentId with the operation Add or Remove puts that
+        /// content into the channel or takes it out (which logs it); any other is only logged.
+        /// </summary>
         private ApiResponse AddChannelChange(ApiRequest request)
         {
             var channel = FindChannel(request["id"]);
@@ -370,7 +374,12 @@ namespace AvailWebApi
             if (change == null)
                 return ApiResponse.BadRequest("A change item is required.");
 
-            AddChange(ChannelId(channel), change);
+            var operation = change.Str("operation");
+            var add = string.Equals(operation, "Add", StringComparison.OrdinalIgnoreCase);
+            if (!string.IsNullOrEmpty(change.Str("contentId")) && (add || string.Equals(operation, "Remove", StringComparison.OrdinalIgnoreCase)))
+                SetInChannel(FindContent(change.Str("contentId")), ChannelId(channel), add, request.User);
+            else
+                AddChange(ChannelId(channel), change);
             return ApiResponse.NoContent();
         }
 

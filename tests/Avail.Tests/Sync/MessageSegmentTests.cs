@@ -62,13 +62,12 @@ namespace Avail.Tests.Sync
         }
 
         [Fact]
-        public void ConflictIsLoadedWithoutAUserList()
+        public void NoConflictIsLoadedForAnObjectWhileAnotherObjectsChangesAreQueued()
         {
-            var objectKey = Guid.NewGuid();
-            mDomain.Runner.PostChange("Content", mUser, objectKey, "Name", "Chair");
+            mDomain.Runner.PostChange("Content", mUser, Guid.NewGuid(), "Name", "Chair");
 
             // DataSyncController.LoadConflict asks for the queued segments with no user list.
-            Assert.Null(Record.Exception(() => mDomain.Runner.LoadConflict(objectKey)));
+            Assert.False(mDomain.Runner.LoadConflict(Guid.NewGuid()));
         }
     }
 }

@@ -389,7 +389,7 @@ namespace Avail.Sync.DataStore.RefData
 		}
 
 		/// <summary>
-		/// Get's the oldest file pending for DCS work
+		/// Get's the segments of the oldest file pending for DCS work that match each filter given
 		/// </summary>
 		/// <param name="agentID"></param>
 		/// <param name="userID"></param>
@@ -406,7 +406,7 @@ namespace Avail.Sync.DataStore.RefData
 		}
 
 		/// <summary>
-		/// Get's the oldest file pending for DCS work
+		/// Get's the segments of the oldest file pending for DCS work that match each filter given
 		/// </summary>
 		/// <param name="agentID"></param>
 		/// <param name="userID"></param>
@@ -465,6 +465,14 @@ namespace Avail.Sync.DataStore.RefData
 			{
 				GetChangeFile(workingSet, userID);
 			}
+
+			// A null key, direction or transaction and a null or empty list leave that filter out.
+			workingSet.Segments.RemoveAll(seg => (objectKey.HasValue && seg.ObjectKey != objectKey)
+				|| (isOutbound.HasValue && seg.IsOutbound != isOutbound.Value)
+				|| (segTypesList.Count > 0 && !segTypesList.Contains(seg.Type.Name))
+				|| (statusCodesList.Count > 0 && !statusCodesList.Contains(seg.Status.Name))
+				|| (actionTypesList.Count > 0 && !actionTypesList.Contains(seg.ChangeAction.Name))
+				|| (transactionID.HasValue && seg.TransactionID != transactionID));
 
 			return workingSet;
 		}
