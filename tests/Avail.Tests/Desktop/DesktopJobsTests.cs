@@ -6,7 +6,11 @@ using Avail.UI;
 using Avail.UI.Extensions;
 using Avail.UI.UserSettings;
 using AVAIL.Infrastructure;
+using AVAIL.Infrastructure.Events;
+using AVAIL.Infrastructure.Interfaces;
+using Hydrogen.Net.Core.Models;
 using Hydrogen.Net.Services;
+using static Hydrogen.Net.Core.Events.NavigationEvents;
 using Xunit;
 
 namespace Avail.Tests.Desktop
@@ -82,6 +86,33 @@ namespace Avail.Tests.Desktop
             var item = Assert.Single(await palettes.GetPaletteContentAsync(palette));
             Assert.Equal(ramp.Id.ToString(), item.Id);
             Assert.Equal("Ramp", item.Title);
+        }
+
+        /// <summary>
+        /// The running app opens a link a second start hands over as soon as it is stored; the
+        /// subscriber takes it as the main channels presenter does.
+        /// </summary>
+        [Fact]
+        public async Task HandedOverLinkIsOpenedWhenStored()
+        {
+            var user = await SignedInUser.SignInAsync(mApi, "link-open@example.com");
+            var links = new LinkService(user.LoginService);
+            var id = await links.CreateLinkAsync(new Link { Query = "stair" });
+            var navigation = new LinkNavigationService(links);
+            Task<ILink> opening = null;
+            Action open = () => opening = navigation.Get();
+            EventAggregator.GetEvent<LinkNavigationEvent>().Subscribe(open);
+            try
+            {
+                new LinkHandler().HandleLink("avail://app.example/links/" + id);
+
+                Assert.NotNull(opening);
+                Assert.Equal("stair", (await opening).Query);
+            }
+            finally
+            {
+                EventAggregator.GetEvent<LinkNavigationEvent>().Unsubscribe(open);
+            }
         }
     }
 }

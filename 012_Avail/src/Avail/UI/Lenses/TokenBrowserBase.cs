@@ -11,16 +11,20 @@ using Newtonsoft.Json;
 namespace Avail.UI.Lenses
 {
     /// <summary>
-    /// A web page hosted in the app. The page may post {"type":"canClose","value":bool}.
+    /// A web page hosted in the app that works for the signed-in user: after each navigation the
+    /// page receives a web message {"type":"context", "accessToken", "context", "content"}; the page
+    /// may answer {"type":"canClose","value":bool} and {"type":"refresh"}.
     /// </summary>
     public abstract class TokenBrowserBase : UserControl
     {
         protected static readonly ILog LOG = LogManager.GetLogger("Avail.UI");
 
+        private readonly IAccessTokenProvider _accessTokenProvider;
         private bool _isInitialized;
 
-        protected TokenBrowserBase()
+        protected TokenBrowserBase(IAccessTokenProvider accessTokenProvider)
         {
+            _accessTokenProvider = accessTokenProvider;
             WebView = new WebView2
             {
                 HorizontalAlignment = HorizontalAlignment.Stretch,
@@ -39,7 +43,15 @@ namespace Avail.UI.Lenses
 
         protected abstract string Address { get; }
 
+        protected abstract object Context { get; }
+
+        protected virtual object SelectedContent => null;
+
         protected virtual void OnDocumentLoaded()
+        {
+        }
+
+        protected virtual void OnRefreshRequested()
         {
         }
 
@@ -71,9 +83,10 @@ namespace Avail.UI.Lenses
             }
         }
 
-        private void CoreWebView2_NavigationCompleted(object sender, CoreWebView2NavigationCompletedEventArgs e)
+        private async void CoreWebView2_NavigationCompleted(object sender, CoreWebView2NavigationCompletedEventArgs e)
         {
             OnDocumentLoaded();
+            await SendContextAsync();
         }
 
         private void CoreWebView2_WebMessageReceived(object sender, CoreWebView2WebMessageReceivedEventArgs e)
@@ -81,14 +94,50 @@ namespace Avail.UI.Lenses
             try
             {
                 var message = JsonConvert.DeserializeObject<Dictionary<string, object>>(e.WebMessageAsJson);
-                if (message != null && message.TryGetValue("type", out var type) && type?.ToString() == "canClose")
+                if (message == null || !message.TryGetValue("type", out var type))
                 {
-                    CanClose = message.TryGetValue("value", out var value) && Convert.ToBoolean(value);
+                    return;
+                }
+                switch (type?.ToString())
+                {
+                    case "canClose":
+                        CanClose = message.TryGetValue("value", out var value) && Convert.ToBoolean(value);
+                        break;
+                    case "refresh":
+                        OnRefreshRequested();
+                        break;
                 }
             }
             catch (Exception ex)
             {
                 LOG.Error(ex);
+            }
+        }
+
+        /// <summary>
+        /// Sends the token, the context and the selected content to the page.
+        /// </summary>
+        protected async System.Threading.Tasks.Task SendContextAsync()
+        {
+            try
+            {
+                if (WebView?.CoreWebView2 == null)
+                {
+                    return;
+                }
+                var token = await _accessTokenProvider.GetAccessTokenAsync();
+                var message = JsonConvert.SerializeObject(new Dictionary<string, object>
+                {
+                    { "type", "context" },
+                    { "accessToken", token },
+                    { "context", Context },
+                    { "content", SelectedContent }
+                });
+                WebView.CoreWebView2.PostWebMessageAsJson(message);
+            }
+            catch (Exception ex)
+            {
+                LOG.Error("Failed to send the context to the page - ERROR ", ex);
             }
         }
 

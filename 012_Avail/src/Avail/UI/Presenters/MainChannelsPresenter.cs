@@ -44,6 +44,7 @@ namespace Avail.UI.Presenters
         private ICommand _palettesHomeCommand;
         private ICommand _createChannelCommand;
         private ICommand _navigationPanelToggleCommand;
+        private ICommand _sidePanelViewModeChangeCommand;
 
         public SidePanelPresenter SidePanelPresenter { get; private set; }
 
@@ -89,6 +90,7 @@ namespace Avail.UI.Presenters
             MainChannelsCommand.PalettesHomeCommand.Register(_palettesHomeCommand = new RelayCommand(OnPalettesHome));
             MainChannelsCommand.CreateChannelCommand.Register(_createChannelCommand = new RelayCommand(OnCreateChannel));
             MainChannelsCommand.NavigationPanelToggleCommand.Register(_navigationPanelToggleCommand = new RelayCommand<bool>(UserSettingsHelper.SaveNavigationPanelState));
+            MainChannelsCommand.SidePanelViewModeChangeCommand.Register(_sidePanelViewModeChangeCommand = new RelayCommand<SidePanelViewMode>(OnSidePanelViewModeChange));
         }
 
         public override void UnregisterCommands()
@@ -104,23 +106,31 @@ namespace Avail.UI.Presenters
             MainChannelsCommand.PalettesHomeCommand.Unregister(_palettesHomeCommand);
             MainChannelsCommand.CreateChannelCommand.Unregister(_createChannelCommand);
             MainChannelsCommand.NavigationPanelToggleCommand.Unregister(_navigationPanelToggleCommand);
+            MainChannelsCommand.SidePanelViewModeChangeCommand.Unregister(_sidePanelViewModeChangeCommand);
         }
 
         protected override void RegisterEvents()
         {
             EventAggregator.GetEvent<ChannelNavigationEvent>().Subscribe(ChannelNavigationHandler, ThreadOption.UIThread);
             EventAggregator.GetEvent<AuthenticationStatusChangeEvent>().Subscribe(AuthenticationStatusChangeHandler, ThreadOption.UIThread);
+            EventAggregator.GetEvent<LinkNavigationEvent>().Subscribe(LinkNavigationHandler, ThreadOption.UIThread);
         }
 
         protected override void UnregisterEvents()
         {
             EventAggregator.GetEvent<ChannelNavigationEvent>().Unsubscribe(ChannelNavigationHandler);
             EventAggregator.GetEvent<AuthenticationStatusChangeEvent>().Unsubscribe(AuthenticationStatusChangeHandler);
+            EventAggregator.GetEvent<LinkNavigationEvent>().Unsubscribe(LinkNavigationHandler);
         }
 
         private async void AuthenticationStatusChangeHandler(AuthenticationStatusChangeEventArgs args)
         {
             StartElementSync();
+            await OpenStoredLink();
+        }
+
+        private async void LinkNavigationHandler()
+        {
             await OpenStoredLink();
         }
 
@@ -244,6 +254,16 @@ namespace Avail.UI.Presenters
             {
                 LOG.Error(e);
             }
+        }
+
+        /// <summary>
+        /// A full screen side panel hides the main window's header and its tab; any other mode
+        /// shows them.
+        /// </summary>
+        private void OnSidePanelViewModeChange(SidePanelViewMode mode)
+        {
+            MainWindow.SetHeaderIsVisible(View, mode != SidePanelViewMode.FullScreen);
+            MainWindow.SetHeaderTabIsVisible(View, mode != SidePanelViewMode.FullScreen);
         }
 
         private void OnPalettesHome()

@@ -64,7 +64,8 @@ namespace Avail.UI.Presenters
             ViewModel.MainContent = _mainChannelsPresenter.View;
             ViewModel.StatusBarContent = _statusBarPresenter.View;
             ViewModel.MarketplaceContent = _serviceProvider.GetRequiredService<BrowseChannelsPresenter>().View;
-            // A second start brings this window to the front after handing over its link.
+            // A second start brings this window to the front; a link it hands over is opened when
+            // stored, and one still stored is opened here.
             View.Activated += async (sender, e) => await _mainChannelsPresenter.OpenStoredLink();
         }
 

@@ -40,6 +40,8 @@ namespace Avail.UI.ViewModels
 
             // The lens context follows later channel selections, not just the channel passed in.
             EventAggregator.GetEvent<Hydrogen.Net.Core.Events.ChannelEvents.SelectionChange>().TrySubscribe(ChannelSelectionChangeHandler);
+            // The selected content goes to the lens page as it changes.
+            EventAggregator.GetEvent<Hydrogen.Net.Core.Events.ContentEvents.SelectionChange>().TrySubscribe(ContentSelectionChangeHandler);
         }
        
         public LensSidePanelItemViewModel(LensModel lensModel, Palette palette)

@@ -1,8 +1,10 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
 using Common.Logging;
+using static Hydrogen.Net.Core.Events.NavigationEvents;
 
 namespace Hydrogen.Net.Services
 {
@@ -34,12 +36,14 @@ namespace Hydrogen.Net.Services
 
         #region methods
         /// <summary>
-        /// Keeps the link until Get takes it; a later link replaces one not yet taken.
+        /// Keeps the link until Get takes it; a later link replaces one not yet taken. The app is
+        /// told at once, so it opens the link.
         /// </summary>
         public static void Store(string link)
         {
             LOG.Debug("Link stored: " + link);
             Interlocked.Exchange(ref _link, link);
+            EventAggregator.GetEvent<LinkNavigationEvent>().Publish();
         }
 
         /// <summary>

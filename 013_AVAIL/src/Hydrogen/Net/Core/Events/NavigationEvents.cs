@@ -19,5 +19,10 @@ namespace Hydrogen.Net.Core.Events
         /// The payload is the id of the channel to go to.
         /// </summary>
         public class ChannelNavigationEvent : PubSubEvent<Guid> { }
+
+        /// <summary>
+        /// A link was stored for the app to open; ILinkNavigationService.Get takes it.
+        /// </summary>
+        public class LinkNavigationEvent : PubSubEvent { }
     }
 }
