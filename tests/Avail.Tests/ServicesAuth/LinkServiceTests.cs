@@ -2,15 +2,19 @@ using System;
 using System.Threading.Tasks;
 using Avail.Tests.WebApi;
 using Avail.UI;
+using AVAIL.Infrastructure.Events;
+using AVAIL.Infrastructure.Interfaces;
 using Hydrogen.Net.Core.Models;
 using Hydrogen.Net.Services;
+using static Hydrogen.Net.Core.Events.NavigationEvents;
 using Xunit;
 
 namespace Avail.Tests.ServicesAuth
 {
     /// <summary>
     /// Get a link, then open it as the command line hands it over: the running app's LinkHandler
-    /// keeps it until the link navigation service resolves it by its last path segment, once.
+    /// stores it and tells the app, whose link navigation service resolves it by its last path
+    /// segment, once.
     /// </summary>
     [Collection(WebApiCollection.Name)]
     public class LinkServiceTests : IDisposable
@@ -31,9 +35,21 @@ namespace Avail.Tests.ServicesAuth
             var contentId = Guid.NewGuid().ToString();
 
             var id = await linkService.CreateLinkAsync(new Link { ChannelId = channelId, ContentId = contentId, Query = "door" });
-            new LinkHandler().HandleLink("avail://app.example/links/" + id);
             var navigation = new LinkNavigationService(linkService);
-            var link = await navigation.Get();
+            Task<ILink> opening = null;
+            Action open = () => opening = navigation.Get();
+            EventAggregator.GetEvent<LinkNavigationEvent>().Subscribe(open);
+            try
+            {
+                // The running app opens the link as soon as it is stored, as MainChannelsPresenter does.
+                new LinkHandler().HandleLink("avail://app.example/links/" + id);
+            }
+            finally
+            {
+                EventAggregator.GetEvent<LinkNavigationEvent>().Unsubscribe(open);
+            }
+            Assert.NotNull(opening);
+            var link = await opening;
 
             Assert.Equal(channelId, link.ChannelId);
             Assert.Equal(contentId, link.ContentId);
