@@ -363,7 +363,8 @@ namespace AvailWebApi
 
         /// <summary>
         /// Body: a ChangeItem. One naming a contentId with the operation Add or Remove puts that
-        /// content into the channel or takes it out (which logs it); any other is only logged.
+        /// content into the channel or takes it out and logs it, or does nothing when the content
+        /// is unknown or already in (or out of) the channel; any other is only logged.
         /// </summary>
         private ApiResponse AddChannelChange(ApiRequest request)
         {

@@ -118,7 +118,8 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public static bool IsValidURL(string url) => Uri.TryCreate(url, UriKind.Absolute, out _);
+        public static bool IsValidURL(string url) => Uri.TryCreate(url, UriKind.Absolute, out var uri)
+            && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
     }
 
 }

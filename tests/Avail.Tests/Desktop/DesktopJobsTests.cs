@@ -53,6 +53,5 @@ namespace Avail.Tests.Desktop
                 File.Delete(present);
             }
         }
-
     }
 }

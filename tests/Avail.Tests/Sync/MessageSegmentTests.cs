@@ -65,8 +65,6 @@ namespace Avail.Tests.Sync
         public void NoConflictIsLoadedForAnObjectWhileAnotherObjectsChangesAreQueued()
         {
             mDomain.Runner.PostChange("Content", mUser, Guid.NewGuid(), "Name", "Chair");
-
-            // DataSyncController.LoadConflict asks for the queued segments with no user list.
             Assert.False(mDomain.Runner.LoadConflict(Guid.NewGuid()));
         }
     }

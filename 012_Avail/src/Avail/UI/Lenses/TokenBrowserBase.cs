@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Common.Logging;
@@ -117,11 +118,11 @@ namespace Avail.UI.Lenses
         /// <summary>
         /// Sends the token, the context and the selected content to the page.
         /// </summary>
-        protected async System.Threading.Tasks.Task SendContextAsync()
+        protected async Task SendContextAsync()
         {
             try
             {
-                if (WebView?.CoreWebView2 == null)
+                if (WebView.CoreWebView2 == null)
                 {
                     return;
                 }

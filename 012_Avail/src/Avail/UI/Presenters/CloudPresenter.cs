@@ -203,7 +203,7 @@ namespace Avail.UI.Presenters
                 _channelService.AddOrUpdateCurrentPublishChannel(local.Id, true);
                 if (ViewModel.CurrentStep == (int)PublishSteps.Changes && ViewModel.PublishedChannel != null)
                 {
-                    foreach (var change in _changes)
+                    foreach (var change in _changes.OrderBy(x => x.date))
                     {
                         ct.ThrowIfCancellationRequested();
                         await _channelService.PublishChannelChangeAsync(ViewModel.PublishedChannel.Id, change, ct);

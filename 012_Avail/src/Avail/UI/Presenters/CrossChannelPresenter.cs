@@ -80,14 +80,14 @@ namespace Avail.UI.Presenters
         protected override void RegisterEvents()
         {
             EventAggregator.GetEvent<AddChannel>().Subscribe(AddChannelHandler, ThreadOption.UIThread);
-            EventAggregator.GetEvent<HasChanges>().Subscribe(ViewModel.UpdateChannel, ThreadOption.UIThread);
+            EventAggregator.GetEvent<HasChanges>().Subscribe(HasChangesHandler, ThreadOption.UIThread);
             EventAggregator.GetEvent<AuthenticationStatusChangeEvent>().Subscribe(AuthenticationStatusChangeHandler, ThreadOption.UIThread);
         }
 
         protected override void UnregisterEvents()
         {
             EventAggregator.GetEvent<AddChannel>().Unsubscribe(AddChannelHandler);
-            EventAggregator.GetEvent<HasChanges>().Unsubscribe(ViewModel.UpdateChannel);
+            EventAggregator.GetEvent<HasChanges>().Unsubscribe(HasChangesHandler);
             EventAggregator.GetEvent<AuthenticationStatusChangeEvent>().Unsubscribe(AuthenticationStatusChangeHandler);
         }
 
@@ -106,7 +106,7 @@ namespace Avail.UI.Presenters
         }
 
         /// <summary>
-        /// Reloads the subscribed channels and the channel groups, then applies the user's
+        /// Reloads the user's channels (hidden ones included) and the channel groups, then applies the user's
         /// favourites, view mode and sort.
         /// </summary>
         public async Task LoadChannels()
@@ -117,7 +117,7 @@ namespace Avail.UI.Presenters
                 {
                     return;
                 }
-                var channels = await _channelService.GetAllSubscribedAsync();
+                var channels = await _channelService.GetAllAsync();
                 var groups = await _channelGroupService.GetChannelGroupsAsync();
 
                 ViewModel.ClearChannels();
@@ -138,6 +138,17 @@ namespace Avail.UI.Presenters
         private void AddChannelHandler(IChannel channel)
         {
             ViewModel.AddChannels(new[] { new ChannelViewModel(channel) });
+        }
+
+        /// <summary>
+        /// A palette lens's refresh publishes HasChanges with no channel: there is no row to update.
+        /// </summary>
+        private void HasChangesHandler(IChannel channel)
+        {
+            if (channel != null)
+            {
+                ViewModel.UpdateChannel(channel);
+            }
         }
 
         private void OnChannelSelection(ChannelViewModel channel)

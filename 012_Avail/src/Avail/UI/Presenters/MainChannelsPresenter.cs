@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -24,6 +25,7 @@ namespace Avail.UI.Presenters
         private readonly IServiceScopeFactory _serviceScopeFactory;
         private readonly IServiceProvider _serviceProvider;
         private readonly IChannelService _channelService;
+        private readonly IContentService _contentService;
         private readonly SearchPresenter _searchPresenter;
         private readonly CrossChannelPresenter _crossChannelPresenter;
         private readonly ChannelPresenter _channelPresenter;
@@ -48,12 +50,13 @@ namespace Avail.UI.Presenters
 
         public SidePanelPresenter SidePanelPresenter { get; private set; }
 
-        public MainChannelsPresenter(IErrorCodeMapService errorCodeMapService, IServiceScopeFactory serviceScopeFactory, IServiceProvider serviceProvider, ILoginService loginService, IChannelService channelService, ILinkNavigationService linkNavigationService, IElementService elementService, IAuthorizationService authorizationService,
+        public MainChannelsPresenter(IErrorCodeMapService errorCodeMapService, IServiceScopeFactory serviceScopeFactory, IServiceProvider serviceProvider, ILoginService loginService, IChannelService channelService, IContentService contentService, ILinkNavigationService linkNavigationService, IElementService elementService, IAuthorizationService authorizationService,
             SearchPresenter searchPresenter, CrossChannelPresenter crossChannelPresenter, ChannelPresenter channelPresenter, SearchResultsPresenter searchResultsPresenter) : base(errorCodeMapService)
         {
             _serviceScopeFactory = serviceScopeFactory;
             _serviceProvider = serviceProvider;
             _channelService = channelService;
+            _contentService = contentService;
             _searchPresenter = searchPresenter;
             _crossChannelPresenter = crossChannelPresenter;
             _channelPresenter = channelPresenter;
@@ -149,7 +152,8 @@ namespace Avail.UI.Presenters
 
         /// <summary>
         /// Opens the link the app was started with (or that a second start handed over): its
-        /// channel, or a search for its query. Needs a signed-in user; a link is opened once.
+        /// channel, with its content selected when it names one, or a search for its query.
+        /// Needs a signed-in user; a link is opened once.
         /// </summary>
         public async Task OpenStoredLink()
         {
@@ -166,7 +170,17 @@ namespace Avail.UI.Presenters
                 }
                 if (Guid.TryParse(link.ChannelId, out var channelId))
                 {
-                    ChannelNavigationHandler(channelId);
+                    var channel = await _channelService.GetChannelAsync(channelId);
+                    if (channel == null)
+                    {
+                        return;
+                    }
+                    await SelectChannel(new ChannelViewModel(channel));
+                    if (Guid.TryParse(link.ContentId, out var contentId))
+                    {
+                        var content = await _contentService.GetAsync(contentId);
+                        EventAggregator.GetEvent<ContentEvents.SelectionChange>().Publish(new ContentEvents.ContentSelectionArgs(new List<IContent> { content }, channel));
+                    }
                 }
                 else if (!string.IsNullOrEmpty(link.Query))
                 {
@@ -192,6 +206,11 @@ namespace Avail.UI.Presenters
         }
 
         private async void OnChannelSelection(ChannelViewModel channel)
+        {
+            await SelectChannel(channel);
+        }
+
+        private async Task SelectChannel(ChannelViewModel channel)
         {
             if (channel == null)
             {

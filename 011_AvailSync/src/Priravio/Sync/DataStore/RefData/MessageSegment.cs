@@ -389,7 +389,7 @@ namespace Avail.Sync.DataStore.RefData
 		}
 
 		/// <summary>
-		/// Get's the segments of the oldest file pending for DCS work that match each filter given
+		/// Get's the segments of the oldest file pending for DCS work that match the object key, direction, types, statuses, actions and transaction given
 		/// </summary>
 		/// <param name="agentID"></param>
 		/// <param name="userID"></param>
@@ -406,7 +406,7 @@ namespace Avail.Sync.DataStore.RefData
 		}
 
 		/// <summary>
-		/// Get's the segments of the oldest file pending for DCS work that match each filter given
+		/// Get's the segments of the oldest file pending for DCS work that match the object key, direction, types, statuses, actions and transaction given
 		/// </summary>
 		/// <param name="agentID"></param>
 		/// <param name="userID"></param>
