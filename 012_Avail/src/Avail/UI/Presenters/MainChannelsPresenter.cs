@@ -170,13 +170,8 @@ namespace Avail.UI.Presenters
                 }
                 if (Guid.TryParse(link.ChannelId, out var channelId))
                 {
-                    var channel = await _channelService.GetChannelAsync(channelId);
-                    if (channel == null)
-                    {
-                        return;
-                    }
-                    await SelectChannel(new ChannelViewModel(channel));
-                    if (Guid.TryParse(link.ContentId, out var contentId))
+                    var channel = await OpenChannel(channelId);
+                    if (channel != null && Guid.TryParse(link.ContentId, out var contentId))
                     {
                         var content = await _contentService.GetAsync(contentId);
                         EventAggregator.GetEvent<ContentEvents.SelectionChange>().Publish(new ContentEvents.ContentSelectionArgs(new List<IContent> { content }, channel));
@@ -232,16 +227,25 @@ namespace Avail.UI.Presenters
         {
             try
             {
-                var channel = await _channelService.GetChannelAsync(channelId);
-                if (channel != null)
-                {
-                    OnChannelSelection(new ChannelViewModel(channel));
-                }
+                await OpenChannel(channelId);
             }
             catch (Exception e)
             {
                 LOG.Error(e);
             }
+        }
+
+        /// <summary>
+        /// Opens the channel with that id when there is one, and answers it (null when not).
+        /// </summary>
+        private async Task<IChannel> OpenChannel(Guid channelId)
+        {
+            var channel = await _channelService.GetChannelAsync(channelId);
+            if (channel != null)
+            {
+                await SelectChannel(new ChannelViewModel(channel));
+            }
+            return channel;
         }
 
         private async void OnSearch(SearchItem item)
