@@ -11,9 +11,10 @@ namespace Avail.Tests.ServicesAuth
     /// <summary>
     /// The analytics logger is bound to the adapter in place when an analytics service is first
     /// used, so every test that makes one runs in this collection, after its fixture has put one
-    /// capturing adapter in place.
+    /// capturing adapter in place. That adapter's logger table is not thread-safe, so the
+    /// collection runs alone.
     /// </summary>
-    [CollectionDefinition(Name)]
+    [CollectionDefinition(Name, DisableParallelization = true)]
     public class AnalyticsLogCollection : ICollectionFixture<AnalyticsLog>
     {
         public const string Name = "Analytics log";
