@@ -337,12 +337,17 @@ namespace AVAIL.Elements.Implementations
 		/// </summary>
 		private void DebounceTimerCallback(object state)
 		{
-			// Disarmed while the buffer is scanned so ticks never overlap, then re-armed once at
-			// the end.
-			_debounceTimer.Change(Timeout.Infinite, Timeout.Infinite);
-
 			lock (_watcherLock)
 			{
+				if (!_isWatching)
+				{
+					return;
+				}
+
+				// Disarmed while the buffer is scanned so ticks never overlap, then re-armed once at
+				// the end.
+				_debounceTimer.Change(Timeout.Infinite, Timeout.Infinite);
+
 				DateTime now = DateTime.UtcNow;
 				// A path qualifies only once no further change has arrived for NotificationTime,
 				// because each change resets its timestamp. Since the timer polls every
@@ -370,8 +375,12 @@ namespace AVAIL.Elements.Implementations
 						_ = _fileEventBuffer.TryAdd(filePath, timestamp);
 					}
 				}
+
+				if (_isWatching)
+				{
+					_debounceTimer.Change(_configuration.NotificationTime, Timeout.Infinite);
+				}
 			}
-			_debounceTimer.Change(_configuration.NotificationTime, Timeout.Infinite);
 		}
 	}
 }
