@@ -148,10 +148,11 @@ namespace AVAIL.Elements.Implementations {
                 // cancellation request ends the loop after the current round.
                 do {
                     // Rounds iterate over a copy so that writing to callbackAttempt does not
-                    // disturb the enumeration. Every snapshotted subscriber is invoked in each
-                    // round.
+                    // disturb the enumeration. Every snapshotted subscriber that has not yet
+                    // acknowledged is invoked in each round.
                     var v = new Dictionary<Func<ElementsRecievedArgs, CancellationToken, Task>, (int, bool)>(callbackAttempt);
                     foreach (var entry in v) {
+                        if (entry.Value.Item2) continue;
                         try {
                             var callback = entry.Key;
                             callbackAttempt[callback] = (attemptCount, false);
