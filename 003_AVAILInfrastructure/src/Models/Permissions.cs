@@ -51,8 +51,7 @@ namespace AVAIL.Infrastructure.Models
 			$"{Content}:{contentId}:{Permissions.RelatedContent}";
 
 		/// <summary>
-		/// This adds the related id to the resource that the one-argument overload builds, so a
-		/// prefix match on the shorter form also covers this one.
+		/// This adds the related id to the resource that the one-argument overload builds.
 		/// </summary>
 		public static string RelatedContentResource(Guid contentId, Guid relatedContentId) =>
 			$"{Content}:{contentId}:{Permissions.RelatedContent}:{relatedContentId}";

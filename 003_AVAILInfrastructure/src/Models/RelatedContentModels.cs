@@ -120,11 +120,11 @@ namespace AVAIL.Infrastructure.Models
 			{
 				return false;
 			}
-			// A resource matches when it starts with the given prefix. For example,
-			// "content:{id}:relatedcontent" also matches "content:{id}:relatedcontent:{other}".
+			// A resource matches only when it equals the given value. For example,
+			// "content:{id}:relatedcontent" does not match "content:{id}:relatedcontent:{other}".
 			// The action must match exactly. Permissions has no default here, so a response
 			// without it throws.
-			return result.Permissions.Any(x => x.Resource.Any(y => y.StartsWith(resource)) && x.Action.Any(y=>y==claimValue));
+			return result.Permissions.Any(x => x.Resource.Any(y => y == resource) && x.Action.Any(y=>y==claimValue));
 		}
 
 		/// <summary>
