@@ -28,8 +28,8 @@ namespace AVAIL.Infrastructure.Models.Requests
         }
 
         /// <summary>
-        /// Order of the patches is channel adds, channel removals, tag adds, images, avaid, then
-        /// name.
+        /// Order of the patches is channel adds, channel removals, tag adds, tag removals, images,
+        /// avaid, then name.
         /// </summary>
         public ContentUpdateRequest(CreateOrUpdateContentRequest currentContent, int index)
             : this(currentContent.Id)
@@ -46,7 +46,7 @@ namespace AVAIL.Infrastructure.Models.Requests
                         }));
             }
 
-            // TagsToRemove produces no patches here.
+            // TagsToRemove produces patches after the tag adds.
             foreach (var removeChannel in currentContent.ChannelsToRemove)
             {
                 ContentPatch.Add(
@@ -65,6 +65,17 @@ namespace AVAIL.Infrastructure.Models.Requests
                         {
                             Key = parameter.Key,
                             Value = parameter.Value
+                        }));
+            }
+
+            foreach (var removeParameter in currentContent.TagsToRemove)
+            {
+                ContentPatch.Add(
+                    new ContentTagJsonPatchDocument(OperationType.Remove,
+                        new ContentTagPatch
+                        {
+                            Key = removeParameter.Key,
+                            Value = removeParameter.Value
                         }));
             }
 
