@@ -12,7 +12,7 @@ namespace Avail.RevitPlugin.UI.Converters
         /// <summary>
         /// Splits the control width evenly among the tabs that have visible items, less 2 for
         /// spacing. For example, 300 wide with 3 tabs gives 98. Zero visible tabs, a missing
-        /// control or a non-ItemListViewModel item all give 0 through the catch.
+        /// control or a non-ItemListViewModel item all give 0, the last two through the catch.
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
@@ -20,6 +20,8 @@ namespace Avail.RevitPlugin.UI.Converters
             {
                 var tabControl = values[0] as TabControl;
                 var tabCount = tabControl.Items.Cast<ItemListViewModel>().Count(x => x.HasVisibleItems);
+                if (tabCount == 0)
+                    return 0;
 
                 var tabWidth = tabControl.ActualWidth/tabCount;
 
