@@ -102,10 +102,10 @@ namespace Avail.RevitPlugin.UI.DataAccess
 
         private void RemoveOldestProject()
         {
-            // Picks the project whose oldest entry is earliest. Min throws on a project with an
+            // Picks the project whose newest entry is earliest. Max throws on a project with an
             // empty list, for example one loaded from the file that way.
             var oldestProjectId = _recentViews
-                .OrderBy(p => p.Value.Min(v => v.LastViewed))
+                .OrderBy(p => p.Value.Max(v => v.LastViewed))
                 .First()
                 .Key;
 
