@@ -457,7 +457,7 @@ namespace Avail.RevitPlugin.UI.Utils
                         {
                             if (Viewport.CanAddViewToSheet(toDocument, toSheetView.Id, matchingView.Id))
                             {
-                                legendViewMapping.Add(view.Id, matchingView.Id);
+                                legendViewMapping[view.Id] = matchingView.Id;
                             }
                             else
                             {
@@ -2279,9 +2279,9 @@ namespace Avail.RevitPlugin.UI.Utils
             Element fromSheetGuide = fromDocument.GetElement(guideParameter.AsElementId());
             if (fromSheetGuide != null)
             {
-                // The copy is made only when FindGuide reports the name as found; the assignment
+                // The copy is made only when FindGuide does not find the name; the assignment
                 // step below depends on it being found afterwards.
-                if (toDocument.FindGuide(fromSheetGuide.Name, out Element existingSheetGuide))
+                if (!toDocument.FindGuide(fromSheetGuide.Name, out Element existingSheetGuide))
                 {
                     CopyPasteOptions copyPasteOptions = new CopyPasteOptions();
                     copyPasteOptions.SetDuplicateTypeNamesHandler(new HideAndAcceptDuplicateTypeNamesHandler());
