@@ -577,11 +577,15 @@ namespace Avail.RevitPlugin.UI.ViewModels
         public InstanceItemViewModel(InstanceItemViewModel instance)
             : base(instance)
         {
-            // Only HostId, LevelName and RoomName are copied here. RoomId, LevelId, OwnerViewId,
-            // HostName and OwnerViewName keep their defaults unless the base copy sets them.
+            // The ids and display names of room, level, host and owner view are copied here.
             HostId = instance.HostId;
+            RoomId = instance.RoomId;
+            LevelId = instance.LevelId;
+            OwnerViewId = instance.OwnerViewId;
             LevelName = instance.LevelName;
             RoomName = instance.RoomName;
+            HostName = instance.HostName;
+            OwnerViewName = instance.OwnerViewName;
         }
 
         /// <summary>Owner only.</summary>
