@@ -1126,9 +1126,11 @@ namespace Avail.RevitPlugin.UI.Extensions
                             var elementId = param.AsElementId();
                             if (elementId == ElementId.InvalidElementId) continue;
                             if (elementId != symbolId) continue;
+                            retType = viewType;
                             break;
                         }
 
+                        if (retType != null) break;
                     }
 
                     if (retType != null)
