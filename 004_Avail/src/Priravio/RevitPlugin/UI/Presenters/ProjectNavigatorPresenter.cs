@@ -1201,7 +1201,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 var activeProjects = new List<ProjectViewModel>();
                 foreach (var project in ViewModel.ActiveProjects)
                 {
-                    if (!openDocuments.Any(x => project.Document != x))
+                    if (!openDocuments.Any(x => x.Equals(project.Document)))
                     {
                         activeProjects.Add(project);
                     }
