@@ -768,8 +768,9 @@ namespace Avail.RevitPlugin.UI.ViewModels
             Children = instance.Children;
             CopiedIdMapping = instance.CopiedIdMapping;
             // This runs after CopiedIdMapping is shared, so it writes the source's id for the
-            // active document back into the same shared dictionary.
-            CurrentCopiedId = instance.CurrentCopiedId;
+            // active document, when it has one, back into the same shared dictionary.
+            if (instance.TryGetCopiedId(out var copiedId))
+                CurrentCopiedId = copiedId;
             InstanceIds = instance.InstanceIds;
             FamilySymbol = instance.FamilySymbol;
             FastBitmap  = instance.FastBitmap;
