@@ -93,8 +93,8 @@ public class DpiViewBox: Viewbox
 
             // ParentVisual is read again here and may have changed since the null check; a
             // non-Page throws and is logged.
-            Width = ((Page)ParentVisual).Width / ratioX;
-            Height = ((Page)ParentVisual).Height / ratioY;
+            Width = ((Page)ParentVisual).ActualWidth / ratioX;
+            Height = ((Page)ParentVisual).ActualHeight / ratioY;
         }
         catch (Exception ex)
         {
