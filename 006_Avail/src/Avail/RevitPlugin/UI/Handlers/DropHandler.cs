@@ -59,8 +59,8 @@ namespace Avail.RevitPlugin.UI.Handlers
                     _viewModel = dataObjects[0] as ContentModeViewModel;
                     _fromDocument = dataObjects[1] as Document;
                     _draggedItem = dataObjects[2] as ItemViewModel;
-                    // IsBusy is reset only on the normal path. If a drop method throws, the catch
-                    // below logs the error and IsBusy stays true.
+                    // IsBusy is reset on the normal path. If a drop method throws, the catch
+                    // below logs the error and resets IsBusy.
                     _viewModel.IsBusy = true;
                     // Elements added while IsPromptingForFamily is true are collected in
                     // AddedElementIds. Clearing the list here makes the "Place" counts reflect
@@ -139,6 +139,7 @@ namespace Avail.RevitPlugin.UI.Handlers
             catch (Exception e)
             {
                 LOG.Error(e);
+                if (_viewModel != null) _viewModel.IsBusy = false;
             }
         }
 
@@ -208,14 +209,14 @@ namespace Avail.RevitPlugin.UI.Handlers
             var isNew = FamilyUtils.InsertFamilySymbols(uiDocument.Application, _fromDocument, _viewModel.SubItemList, _viewModel.HasTypeCatalog);
 
             var placedFam = uiDocument.Document.GetExistingFamilyInProjectByFilename(_viewModel.Filename);
-            var previouslyPlacedSymbol = placedFam.FindMatchingFamilySymbol(_draggedItem.ItemTitle);
+            var previouslyPlacedSymbol = placedFam?.FindMatchingFamilySymbol(_draggedItem.ItemTitle);
             // With one selected type, the analytics label is that type's name. With more, it is
             // "Multiple Types" and the value carries the count, for example 4.
-            if (_viewModel.SubItemList.SelectedListItems.Count == 1)
+            if (placedFam != null && _viewModel.SubItemList.SelectedListItems.Count == 1)
             {
-                Track("Families", "Load", previouslyPlacedSymbol.Name, 1, placedFam.Name, null, true, placedFam.Id.ToString());
+                Track("Families", "Load", previouslyPlacedSymbol?.Name, 1, placedFam.Name, null, true, placedFam.Id.ToString());
             }
-            else
+            else if (placedFam != null)
             {
                 Track("Families", "Load", "Multiple Types", _viewModel.SubItemList.SelectedListItems.Count, placedFam.Name, null, true, placedFam.Id.ToString());
             }
@@ -1603,14 +1604,17 @@ namespace Avail.RevitPlugin.UI.Handlers
 
                             var currAsset = uiDocument.Document.GetElement(oldIds) as AppearanceAssetElement;
 
-                            var newAsset = currAsset.Duplicate(currAsset.Name);
+                            var newAsset = currAsset?.Duplicate(selectedItemModel.ItemTitle + " (1)");
 
                             // Uses the first id returned by the copy as the new material.
                             var newMat = uiDocument.Document.GetElement(newMaterialIds.First()) as Material;
 
                             newMat.Name = selectedItemModel.ItemTitle + " (1)";
 
-                            newMat.AppearanceAssetId = newAsset.Id;
+                            if (newAsset != null)
+                            {
+                                newMat.AppearanceAssetId = newAsset.Id;
+                            }
                         }
 
                         subT.Commit();
