@@ -576,15 +576,19 @@ namespace Avail.RevitPlugin.UI.Presenters
 		}
 		private void SetupFamilyLists(UIApplication application, Document document)
 		{
-			// The handler is attached only while the lists are built, and detached afterwards. If
-			// a build step throws, the detach is skipped.
+			// The handler is attached only while the lists are built, and detached afterwards. The
+			// detach also runs if a build step throws.
 			application.Application.FailuresProcessing += HideFamilyFailuresProcessing;
+			try
 			{
 				BuildFamilyTypesList(application, document);
 				BuildFamiliesList(application, document);
 				BuildRevitParametersList(document);
 			}
-			application.Application.FailuresProcessing -= HideFamilyFailuresProcessing;
+			finally
+			{
+				application.Application.FailuresProcessing -= HideFamilyFailuresProcessing;
+			}
 		}
 
 		private void InitializeProjectDocument(UIApplication application)
@@ -675,6 +679,7 @@ namespace Avail.RevitPlugin.UI.Presenters
 			// Nothing is listed when the (possibly upgraded) file path no longer exists on disk.
 			if (!IO.File.Exists(ViewModel.Filepath)) return;
 			application.Application.FailuresProcessing += HideFamilyFailuresProcessing;
+			try
 			{
 				BuildFamiliesList(application, document);
 				BuildDraftingViewList(application, document);
@@ -685,7 +690,10 @@ namespace Avail.RevitPlugin.UI.Presenters
 				BuildMaterialsList(application, document);
 				BuildRevitParametersList(document);
 			}
-			application.Application.FailuresProcessing -= HideFamilyFailuresProcessing;
+			finally
+			{
+				application.Application.FailuresProcessing -= HideFamilyFailuresProcessing;
+			}
 		}
 	}
 }
