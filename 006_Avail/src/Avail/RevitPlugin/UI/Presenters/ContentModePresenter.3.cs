@@ -152,8 +152,8 @@ namespace Avail.RevitPlugin.UI.Presenters
                 draftingViews = draftingViews.Where(element => listItems.Select(o => o.Id).Contains(element.Id)).ToList();
 
                 // Name clashes decide the path. When any source name already exists in the target,
-                // only confirmed clashes are copied, and views with new names in the same batch
-                // are left out. The else branch copies everything only when nothing clashes.
+                // clashes are copied only if confirmed, and views with new names in the same batch
+                // are copied as well. The else branch copies everything only when nothing clashes.
                 var targetMatches = currentDocDraftingViews.Where(x => draftingViews.Any(y => y.Name == x.Name)).ToList();
                 var addOrReplaceViews = new List<ViewDrafting>();
                 if (targetMatches.Any())
@@ -169,6 +169,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                             addOrReplaceViews.Add(matchFromViews);
                         }
                     }
+                    addOrReplaceViews.AddRange(draftingViews.Where(x => targetMatches.All(y => y.Name != x.Name)));
                 }
                 else
                 {
@@ -239,6 +240,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                                 addOrReplaceViews.Add(matchFromViews);
                             }
                         }
+                        addOrReplaceViews.AddRange(draftingViews.Where(x => targetMatches.All(y => y.Name != x.Name)));
                     }
                     else
                     {
