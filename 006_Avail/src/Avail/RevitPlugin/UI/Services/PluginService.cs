@@ -408,6 +408,14 @@ namespace Avail.RevitPlugin.UI.Services
                     _client.ServerMessage -= OnServerMessage;
                     _client.Disconnected -= OnDisconnected;
                     _client.Error -= Client_Error;
+                    try
+                    {
+                        _client.Stop();
+                    }
+                    catch (Exception stopException)
+                    {
+                        LOG.Error(stopException);
+                    }
                     _client = new NamedPipeClient<string>("AvailPluginV2" + Process.GetCurrentProcess().SessionId);
                     LOG.Info($"Reinitializing client - SessionId: {Process.GetCurrentProcess().SessionId}");
                     _client.ServerMessage += OnServerMessage;
