@@ -241,12 +241,14 @@ public class FamilyUtils
                 familyName + ".rfa");
             try
             {
-                // An existing temp file is reused as it is, so a family saved here under the same
-                // name and version earlier wins over the current contents.
-                if (!File.Exists(filepath))
+                // An existing temp file is deleted first, so the saved file always holds the
+                // current contents of the family.
+                if (File.Exists(filepath))
                 {
-                    familyDoc.SaveAs(filepath);
+                    File.Delete(filepath);
                 }
+
+                familyDoc.SaveAs(filepath);
             }
             catch (Exception e)
             {
@@ -324,7 +326,7 @@ public class FamilyUtils
                 }
                 else
                 {
-                    LOG.Warn($"PlaceFamily failed - Family: {mFamily.Name}, Symbol: {t}");
+                    LOG.Warn($"PlaceFamily failed - Family: {mFamily?.Name ?? itemViewModel.Parent.ItemTitle}, Symbol: {t}");
                 }
             }
         }
