@@ -21,7 +21,10 @@ namespace Avail.RevitPlugin.UI.ViewModels
                 foreach (ElementType type in systemFamilies)
                 {
                     ItemViewModel typeItem = BuildSystemFamilyItem(type);
-                    ProjectData.Add(typeItem);
+                    if (typeItem != null)
+                    {
+                        ProjectData.Add(typeItem);
+                    }
                 }
             }
             catch (Exception e)
@@ -44,8 +47,8 @@ namespace Avail.RevitPlugin.UI.ViewModels
                 ? "Annotation Symbols"
                 : systemFamily.GetCategoryName();
 
-            // Types with no family name get no item and return null. Callers below still add that
-            // null to ProjectData.
+            // Types with no family name get no item and return null. The caller skips that null
+            // rather than adding it to ProjectData.
             if (!string.IsNullOrEmpty(systemFamily.FamilyName))
             {
                 item = new ItemViewModel(systemFamily, categoryName);
