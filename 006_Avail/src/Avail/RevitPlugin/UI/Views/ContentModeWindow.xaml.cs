@@ -26,7 +26,7 @@ namespace Avail.RevitPlugin.UI.Views
     private Point _position;
     private Size _size;
     private bool _screenSwitched;
-    private bool _isRemoteSession;
+    private static bool _isRemoteSession = SystemInformation.TerminalServerSession;
 
     public ContentModeWindow(ContentModeListView view, ContentModeListViewModel viewModel)
     {
@@ -46,11 +46,11 @@ namespace Avail.RevitPlugin.UI.Views
       View = view;
       ViewModel = viewModel;
 
-      // The session kind is captured here so Initialize can tell whether the saved position came
-      // from a different kind of session.
-      _isRemoteSession = SystemInformation.TerminalServerSession;
       CollectScreenInfo();
       Initialize();
+      // The session kind is captured after Initialize so the next window can tell whether the saved
+      // position came from a different kind of session.
+      _isRemoteSession = SystemInformation.TerminalServerSession;
       MainControl.Content = View;
       DataContext = this;
 
