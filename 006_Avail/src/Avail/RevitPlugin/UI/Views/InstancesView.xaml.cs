@@ -30,6 +30,7 @@ namespace Avail.RevitPlugin.UI.Views
 
         private bool _screenSwitched = false;
         private bool _isRemoteSession = false;
+        private CommandListView _pendingSelector;
 
         public InstanceNavigatorViewModel ViewModel { get => _viewModel; set => Set(ref _viewModel, value); }
         public string ScreenName 
@@ -281,6 +282,7 @@ namespace Avail.RevitPlugin.UI.Views
                         {
                             // Until containers exist, waits for the generator instead. The handler
                             // detaches itself once generation completes.
+                            _pendingSelector = selector;
                             selector.ItemContainerGenerator.StatusChanged += ItemContainerGenerator_StatusChanged;
                         }
                     }
@@ -300,7 +302,7 @@ namespace Avail.RevitPlugin.UI.Views
         {
             try
             {
-                var selector = sender as CommandListView;
+                var selector = _pendingSelector;
                 if (selector != null)
                 {
                     if (selector.ItemContainerGenerator.Status != System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
