@@ -29,14 +29,14 @@ namespace Avail.RevitPlugin.UI.Views
             DataContext = this;
 
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            // Fields are set directly here, so no property-change notifications fire during
-            // construction.
-            _filename = filename;
-            _openCentralOption = OpenCentralOption.Detach;
+            // Values are set through the properties here, so property-change notifications fire
+            // during construction.
+            Filename = filename;
+            OpenCentralOption = OpenCentralOption.Detach;
             _modelPath = modelPath;            
             // IsCentralAvailable is set from ModelPath.Empty, so it is true when the path is
-            // empty.
-            _isCentralAvailable = modelPath.Empty;
+            // not empty.
+            IsCentralAvailable = !modelPath.Empty;
             DetachButton.IsChecked = true;
             Topmost = true;
         }        
