@@ -461,7 +461,7 @@ namespace
 
         /// <summary>
         /// Lists system element types that can be copied and have a category, titled "FamilyName:
-        /// TypeName", and flags those whose type name already exists in the active project.
+        /// TypeName", and flags those whose family and type name already exist in the active project.
         /// </summary>
         private void BuildSystemFamiliesList(UIApplication application, Document document)
         {
@@ -551,10 +551,9 @@ namespace
                             listItem.ItemImage = imageType;
                         }
 
-                        // A project type counts as present when its type name matches, whatever
-                        // family it belongs to, so types from different families that share a name
-                        // are all flagged as present.
-                        var projItem = projectSystemFamilies.FirstOrDefault(x => x.Name == item.Name);
+                        // A project type counts as present when both its family name and type name
+                        // match, so types from different families that share a name are kept apart.
+                        var projItem = projectSystemFamilies.FirstOrDefault(x => x.FamilyName == item.FamilyName && x.Name == item.Name);
 
                         if (projItem != null)
                         {
