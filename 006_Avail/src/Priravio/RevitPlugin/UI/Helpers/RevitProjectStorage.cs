@@ -26,10 +26,10 @@ namespace Avail.RevitPlugin.UI.Helpers
             bool result = false;
 
             guid = Guid.Empty;
-            // A linked document gets a new random Guid on every call, so the value is not stable.
+            // A linked document gets a Guid derived from its path or title, so the value is stable.
             if (document.IsLinked)
             {
-                guid = Guid.NewGuid();
+                guid = GenerateGuid(string.IsNullOrEmpty(document.PathName) ? document.GetTitle() : document.GetPathName());
                 return true;
             }
 
