@@ -99,10 +99,9 @@ namespace Avail.RevitPlugin.UI.Presenters
                         // dots replaced by hyphens, and moved onto the .png path beside the
                         // library file.
                         var newFileName = Avail.RevitPlugin.UI.Helpers.RevitThumbnail.CleanFileName(listItem.ItemTitle).Replace(".", "-");
-                        // The search covers all subdirectories and takes the first match, so a
-                        // title that is a substring of another file's name can pick up an
-                        // unrelated image.
-                        var filesWithNewName = Directory.GetFiles(Path.GetDirectoryName(ViewModel.OriginalFilepath), $"*{newFileName}*.png", SearchOption.AllDirectories);
+                        // The search covers only the library folder and matches names that start
+                        // with the library file name and end with the cleaned view title.
+                        var filesWithNewName = Directory.GetFiles(Path.GetDirectoryName(ViewModel.OriginalFilepath), $"{Path.GetFileNameWithoutExtension(filePath)}*{newFileName}.png", SearchOption.TopDirectoryOnly);
                         if (filesWithNewName.Any())
                         {
                             var oldFile = filesWithNewName.First();
@@ -380,9 +379,8 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             try
             {
-                // Schedules pass this check, but ShowPreviewControl has no case for them, so they
-                // open no preview.
-                if ((item.ItemType == ItemType.DraftingView) || (item.ItemType == ItemType.Sheet) || (item.ItemType == ItemType.Schedule))
+                // Only the item types that ShowPreviewControl handles open a preview.
+                if ((item.ItemType == ItemType.DraftingView) || (item.ItemType == ItemType.Sheet) || (item.ItemType == ItemType.Legend))
                 {
                     if (_fromDocument.GetElement(item.Id) != null)
                     {
