@@ -58,6 +58,7 @@ namespace Autodesk.Revit.DB
         public BoundingBoxXYZ Extent { get; set; }
         public BoundingBoxXYZ get_BoundingBox(View view) => Extent;
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
+        public bool IsValidObject => Document != null && Document.IsValidObject && Document.GetElement(Id) == this;
         public ParameterSet Parameters => new ParameterSet(_parameters);
         public ParameterMap ParametersMap => new ParameterMap(_parameters);
 

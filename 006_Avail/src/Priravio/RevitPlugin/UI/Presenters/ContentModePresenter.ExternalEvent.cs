@@ -474,8 +474,9 @@ namespace Avail.RevitPlugin.UI.Presenters
             try
             {
                 // Compares against the last view seen. A null value, as after the last document
-                // closed, counts as a different document.
-                bool isDifferentDocTitlePath = (_currentActiveView is null || _currentActiveView.Document.PathName != e.CurrentActiveView.Document.PathName);
+                // closed, or a view no longer valid, as after its document closed, counts as a
+                // different document.
+                bool isDifferentDocTitlePath = (_currentActiveView is null || !_currentActiveView.IsValidObject || _currentActiveView.Document.PathName != e.CurrentActiveView.Document.PathName);
                 // Updated before the reload check so the next comparison uses this view even when
                 // remapping is suppressed.
                 _currentActiveView = e.CurrentActiveView;
