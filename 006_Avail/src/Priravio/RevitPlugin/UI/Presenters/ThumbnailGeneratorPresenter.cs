@@ -43,6 +43,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         /// </summary>
         static Document ProjectDocument;
         static Document CurrentActiveDocument;
+        static bool IsReusedDocument;
         private ICommand mStartCommand;
         private ICommand mStopCommand;
         private ICommand mBrowseForProjectFileCommand;
@@ -123,9 +124,9 @@ namespace Avail.RevitPlugin.UI.Presenters
                 ViewModel.Message = "Cancelling...";
                 ViewModel.IsProcessing = false;
 
-                // Closing only applies when a chosen file was processed and another document is
-                // still open to fall back to.
-                if (ViewModel.CurrentOption == CurrentOption.SelectedFile && RevitApp.UIApplication.Application.Documents.Size > 1)
+                // Closing only applies when a chosen file was opened for the run, not found
+                // already open, and another document is still open to fall back to.
+                if (ViewModel.CurrentOption == CurrentOption.SelectedFile && !IsReusedDocument && RevitApp.UIApplication.Application.Documents.Size > 1)
                 {
                     // Revit cannot close the active document, so the original document is
                     // activated first when the processed one is in front.
@@ -320,6 +321,7 @@ namespace Avail.RevitPlugin.UI.Presenters
             // below.
             ProjectDocument = RevitApp.UIApplication.ActiveUIDocument.Document;
             CurrentActiveDocument = RevitApp.UIApplication.ActiveUIDocument.Document;
+            IsReusedDocument = false;
 
             try
             {
@@ -335,10 +337,11 @@ namespace Avail.RevitPlugin.UI.Presenters
                     {
                         // A document that is already open is reused instead of being opened a
                         // second time.
-                        var document = this.FindOpenDocumentByName(RevitApp.UIApplication, Path.GetFileName(ViewModel.ProjectFilepath));
+                        var document = this.FindOpenDocumentByName(RevitApp.UIApplication, ViewModel.ProjectFilepath);
                         if (document is object)
                         {
                             ProjectDocument = document;
+                            IsReusedDocument = true;
                         }
                         else
                         {
@@ -370,6 +373,8 @@ namespace Avail.RevitPlugin.UI.Presenters
 
                 if (!SetImageDirectory())
                 {
+                    ProjectDocument.Application.FailuresProcessing -= Application_FailuresProcessing;
+                    RevitApp.IsLoadingFromAvail = false;
                     View.Close();
                     return;
                 }
@@ -896,9 +901,9 @@ namespace Avail.RevitPlugin.UI.Presenters
             var bestFit = FitDirectionType.Horizontal;
             var isNon3DTheme = false;
 
+            Document doc = null;
             try
             {
-                Document doc;
                 // EditFamily opens a separate family document; the transaction and the export both
                 // work on that document.
                 using (Transaction transaction = new Transaction(doc = ProjectDocument.EditFamily(family), "PRIRAVIO T1"))
@@ -1082,12 +1087,15 @@ namespace Avail.RevitPlugin.UI.Presenters
                     failOps.SetClearAfterRollback(true);
                     transaction.RollBack(failOps);
                 }
-                // Closed without saving, so the family file never receives the view changes.
-                doc.Close(false);
             }
             catch 
             {
             
+            }
+            finally
+            {
+                // Closed without saving, so the family file never receives the view changes.
+                doc?.Close(false);
             }
         }   // ExportFamilyToImage
 
@@ -1134,11 +1142,11 @@ namespace Avail.RevitPlugin.UI.Presenters
                 {
                     documentExact = document;
                 }
-                else if (document.PathName.Contains(Path.GetFileName(fullPathName)))
+                else if (Path.GetFileName(document.PathName) == Path.GetFileName(fullPathName))
                 {
                     documentClose = document;
                 }
-                else if (document.PathName.Replace("_detached", string.Empty).Contains(Path.GetFileName(fullPathName.Replace("_detached", string.Empty))))
+                else if (Path.GetFileName(document.PathName).Replace("_detached", string.Empty) == Path.GetFileName(fullPathName).Replace("_detached", string.Empty))
                 {
                     documentClose = document;
                 }
