@@ -115,13 +115,24 @@ namespace Avail.RevitPlugin.UI.Services
                     // Elements in View
                     if (p2.Key == "Filter by")
                     {
-                        // "Not In View" contains "In View", so both values add an owner-view
-                        // filter, and the "Not" text inverts it.
+                        // "Not In View" contains "In View"; the "In View" case relies on the
+                        // view-scoped collector, and the "Not" text excludes the view's elements.
                         var inverted = p2.Value.Contains("Not");
                         if (p2.Value.Contains("In View"))
                         {
                             // Elements In View
-                            filters.Add(new ElementOwnerViewFilter(document.ActiveView.Id, inverted));
+                            if (inverted)
+                            {
+                                var inViewIds = new FilteredElementCollector(document, document.ActiveView.Id).ToElementIds();
+                                if (inViewIds.Count > 0)
+                                {
+                                    filters.Add(new ExclusionFilter(inViewIds));
+                                }
+                            }
+                            else
+                            {
+                                filters.Add(new ElementIsElementTypeFilter(true));
+                            }
                         }
                     }
                 }
