@@ -173,6 +173,7 @@ namespace Autodesk.Revit.DB
         public bool IsModelInCloud { get; set; }
         public bool IsModified { get; set; }
         public bool IsValidObject { get; private set; } = true;
+        public bool IsModifiable => OpenTransaction != null;
         public Guid CreationGUID { get; } = Guid.NewGuid();
         public View ActiveView { get; set; }
         public Family OwnerFamily { get; set; }

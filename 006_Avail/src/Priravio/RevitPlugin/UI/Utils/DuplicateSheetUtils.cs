@@ -53,6 +53,7 @@ namespace Avail.RevitPlugin.UI.Utils
                 {
                     LOG.Error(e);
                     tg.RollBack();
+                    newSheet = null;
                 }
             }
 
@@ -276,6 +277,7 @@ namespace Avail.RevitPlugin.UI.Utils
                         catch (Exception e)
                         {
                             txCreateSheet.RollBack();
+                            newView = null;
                             // The error is rethrown to the outer catch, which drops it without
                             // logging, so newView stays null and the caller logs the failed sheet.
                             throw e;
@@ -308,8 +310,9 @@ namespace Avail.RevitPlugin.UI.Utils
                         catch (Exception e)
                         {
                             txCreateSheet.RollBack();
-                            // The outer catch logs the error; newView may still point at the
-                            // rolled-back view, so the contents copy below runs against it.
+                            newView = null;
+                            // The outer catch logs the error; newView is cleared, so the contents
+                            // copy below is skipped.
                             throw e;
                         }
                     }
@@ -348,6 +351,7 @@ namespace Avail.RevitPlugin.UI.Utils
                             {
                                 LOG.Error(e);
                                 txCreateSheet.RollBack();
+                                newView = null;
                             }
                         }
                     }
@@ -452,19 +456,20 @@ namespace Avail.RevitPlugin.UI.Utils
                 // copy viewport type
                 using (Transaction txCopyGuide = new Transaction(toDocument, "PRIRAVIO Copy Viewport Types"))
                 {
-                    // start the transaction
-                    txCopyGuide.Start();
+                    // start the transaction unless the caller already has one open
+                    bool ownsTransaction = !toDocument.IsModifiable;
+                    if (ownsTransaction) txCopyGuide.Start();
                     try
                     {
                         ElementTransformUtils.CopyElements(fromDocument,
                             elementIds, toDocument,
                             null, pasteOptions);
-                        txCopyGuide.Commit();
+                        if (ownsTransaction) txCopyGuide.Commit();
                     }
                     catch (Exception e)
                     {
                         LOG.Error(e);
-                        txCopyGuide.RollBack();
+                        if (ownsTransaction) txCopyGuide.RollBack();
                     }
                 }
             }
@@ -585,9 +590,8 @@ namespace Avail.RevitPlugin.UI.Utils
 
         public static void CopySheetViewports(Document fromDocument, ViewSheet fromSheet, Document toDocument, ViewSheet toSheet)
         {
-            // The casts return the same ids the sheet gives back, so this is only the list of
-            // viewport ids on the sheet.
-            var currentViews = toSheet.GetAllViewports().Select(x => ((View)toDocument.GetElement(x)).Id).ToList();
+            // The list holds the ids of the views already placed on the sheet.
+            var currentViews = toSheet.GetAllViewports().Select(x => ((Viewport)toDocument.GetElement(x)).ViewId).ToList();
 
             // loop viewports in fromsheet
             foreach (ElementId viewportId in fromSheet.GetAllViewports())
@@ -610,8 +614,8 @@ namespace Avail.RevitPlugin.UI.Utils
                         continue;
                     }
 
-                    // The list holds viewport ids while toView.Id is a view id, so this check
-                    // compares two different kinds of id.
+                    // Both the list and toView.Id hold view ids, so a view already on the sheet
+                    // is skipped.
                     if (currentViews.Contains(toView.Id))
                     {
                         LOG.Warn("View '" + fromView.Name + "' already exists on the sheet.");
