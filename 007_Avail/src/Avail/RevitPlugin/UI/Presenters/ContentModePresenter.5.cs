@@ -176,6 +176,8 @@ namespace Avail.RevitPlugin.UI.Presenters
                             else
                                 importRun = false;
                         }
+                        else if (duplicateName != null)
+                            replaceText = "replaced";
 
                         if (importRun) using (var t = new Transaction(doc, "AVAIL Copying Material"))
                             {
@@ -444,7 +446,7 @@ namespace Avail.RevitPlugin.UI.Presenters
 
             // When an AVAIL project id is stored in the document, it takes priority over the
             // ProjectInformation UniqueId.
-            if (AvailRevitSchema.TryGetProjectId(uiDocument.Document, out var availProjectId)) 
+            if (uiDocument != null && AvailRevitSchema.TryGetProjectId(uiDocument.Document, out var availProjectId)) 
             {
                 projectUniqueID = availProjectId.ToString();
             }
