@@ -580,6 +580,19 @@ namespace Autodesk.Revit.DB
         protected override bool Matches(Element element) => element.OwnerViewId == _viewId;
     }
 
+    public class ElementIsElementTypeFilter : ElementQuickFilter
+    {
+        public ElementIsElementTypeFilter(bool inverted) : base(inverted) { }
+        protected override bool Matches(Element element) => element is ElementType;
+    }
+
+    public class ExclusionFilter : ElementQuickFilter
+    {
+        private readonly ICollection<ElementId> _ids;
+        public ExclusionFilter(ICollection<ElementId> ids) : base(false) { _ids = ids; }
+        protected override bool Matches(Element element) => !_ids.Contains(element.Id);
+    }
+
     public class LogicalOrFilter : ElementLogicalFilter
     {
         public LogicalOrFilter(IList<ElementFilter> filters) : base(filters) { }

@@ -79,8 +79,8 @@ namespace Avail.RevitPlugin.UI.Services
             FilteredElementCollector elements = new FilteredElementCollector(document);
 
             // Only "Filter by" parameters whose value is exactly "In View" narrow the collector to
-            // the active view; "Not In View" keeps the whole document so the owner-view filter
-            // below can exclude view-owned elements.
+            // the active view; "Not In View" keeps the whole document so the filter below can
+            // exclude elements visible in the active view.
             foreach(IRevitParameter parameter in selectedParams.Where(x=>x.Key == "Filter by"))
             {
                 if(parameter.Value == "In View")
@@ -129,15 +129,26 @@ namespace Avail.RevitPlugin.UI.Services
                 }
                 else if(param.Key == "Filter by")
                 {
-                    // A value such as "Not In View" sets isNot, which inverts the owner-view
-                    // filter.
+                    // A value such as "Not In View" sets isNot, which excludes elements
+                    // visible in the active view.
                     bool isNot = param.Value.Contains("Not");
 
                     if (param.Value.Contains("In View")) 
                     {
                         //isNot true/false
                         //This is already being scoped at the selection stage
-                        elementFilters.Add(new ElementOwnerViewFilter(document.ActiveView.Id, isNot));
+                        if (!isNot)
+                        {
+                            elementFilters.Add(new ElementIsElementTypeFilter(true));
+                        }
+                        else
+                        {
+                            ICollection<ElementId> inViewIds = new FilteredElementCollector(document, document.ActiveView.Id).WhereElementIsNotElementType().ToElementIds();
+                            if (inViewIds.Count > 0)
+                            {
+                                elementFilters.Add(new ExclusionFilter(inViewIds));
+                            }
+                        }
                     }
                 }
             }
