@@ -455,8 +455,9 @@ namespace Avail.RevitPlugin.UI.ViewModels
                 {
                     foreach (var harvestItem in detailsItemsToAdd)
                     {
-                        // Rows are tied to their file by the group key. Rows added later for files
-                        // with no harvest data use the resolved vm.Filepath instead.
+                        // Rows are tied to their file by the group key until the file's path is
+                        // normalized below. Rows added later for files with no harvest data use
+                        // the resolved vm.Filepath instead.
                         harvestItem.ParentFilePath = sheetPath;
                         HarvestListItems.Add(harvestItem);
                     }
@@ -475,7 +476,7 @@ namespace Avail.RevitPlugin.UI.ViewModels
 
                 // Only the extension is lower-cased, so the later EndsWith and REVIT_FILETYPES
                 // lookups match regardless of case. For example, "A\\B.RFA" becomes "A\\B.rfa".
-                primaryItemDto.Filepath = Path.ChangeExtension(primaryItemDto.Filepath, Path.GetExtension(primaryItemDto.Filepath).ToLowerInvariant());
+                primaryItemDto.Filepath = Path.ChangeExtension(primaryItemDto.Filepath, Path.GetExtension(primaryItemDto.Filepath)?.ToLowerInvariant());
 
                 if (string.IsNullOrEmpty(primaryItemDto.Filepath) || Autodesk.Revit.DB.BasicFileInfo.IsValidURL(primaryItemDto.Filepath))
                 {
@@ -498,6 +499,11 @@ namespace Avail.RevitPlugin.UI.ViewModels
 
                 primaryItemDto.Parameters = parameters.ToList();
 
+                foreach (var harvestItem in detailsItemsToAdd)
+                {
+                    harvestItem.ParentFilePath = primaryItemDto.Filepath;
+                }
+
                 // Reuses a view model that is still open in content mode for the same path. Its
                 // entry is re-added under DateTime.Now, so its key records when it was last used.
                 var keyValuePair = RevitApp.ContentModeDocuments
@@ -509,7 +515,10 @@ namespace Avail.RevitPlugin.UI.ViewModels
                     vm = keyValuePair.Value;
                     vm.ContentDto = primaryItemDto;
                     vm.Channel = Channel;
-                    vm.CheckForExistingFile(application.ActiveUIDocument.Document);
+                    if (application.ActiveUIDocument != null)
+                    {
+                        vm.CheckForExistingFile(application.ActiveUIDocument.Document);
+                    }
 
                     if (shouldClear)
                     {
@@ -517,9 +526,15 @@ namespace Avail.RevitPlugin.UI.ViewModels
                     }
 
                     // The entry is removed and re-added instead of updated, because the key is the
-                    // date opened. Two adds within the same clock tick would collide on the key.
+                    // date opened. A key already taken within the same clock tick is moved on by
+                    // one tick.
                     RevitApp.ContentModeDocuments.Remove(dateOpened);
-                    RevitApp.ContentModeDocuments.Add(DateTime.Now, vm);
+                    var dateUsed = DateTime.Now;
+                    while (RevitApp.ContentModeDocuments.ContainsKey(dateUsed))
+                    {
+                        dateUsed = dateUsed.AddTicks(1);
+                    }
+                    RevitApp.ContentModeDocuments.Add(dateUsed, vm);
                 }
                 else
                 {
@@ -572,10 +587,10 @@ namespace Avail.RevitPlugin.UI.ViewModels
                     vm.ImageSource = primaryItemDto.VirtualThumbnail;
                 }
 
-                // The membership test uses the DTO path with Contains, but the lookup uses the
+                // The membership test uses vm.Filepath with Contains, and the lookup uses the
                 // extension of vm.Filepath. The lookup throws if a resolved path's extension is
                 // not a key.
-                if (RevitApp.REVIT_FILETYPES.Keys.Any(fileExtension => primaryItemDto.Filepath.Contains(fileExtension)))
+                if (RevitApp.REVIT_FILETYPES.Keys.Any(fileExtension => vm.Filepath.Contains(fileExtension)))
                 {
                     vm.FileType = RevitApp.REVIT_FILETYPES[Path.GetExtension(vm.Filepath)];
                 }
@@ -638,8 +653,8 @@ namespace Avail.RevitPlugin.UI.ViewModels
             {
                 foreach (ContentModeViewModel availItem in AvailListItems)
                 {
-                    // This match uses ContentDto.Filepath, which can differ from the group key or
-                    // the cache-resolved Filepath. When they differ, a placeholder row is added.
+                    // This match uses ContentDto.Filepath, the same normalized path the file's
+                    // harvest rows carry. When no row matches, a placeholder row is added.
                     IEnumerable<HarvestItemViewModel> harvestObjects = HarvestListItems
                         .Where(x => x.ParentFilePath == availItem.ContentDto.Filepath);
 
@@ -858,47 +873,46 @@ namespace Avail.RevitPlugin.UI.ViewModels
 
             foreach (HarvestItemViewModel harvestItem in HarvestListItems)
             {
-                // Matching uses equality, but the element is taken with Contains. An earlier
-                // element whose text is a substring of the title can therefore be chosen instead.
+                // Matching and taking the element both use equality.
                 if (sheets.Any(x => harvestItem.Title == x.SheetNumber + " - " + x.Name))
                 {
-                    var item = sheets.FirstOrDefault(x => harvestItem.Title.Contains(x.SheetNumber + " - " + x.Name));
+                    var item = sheets.FirstOrDefault(x => harvestItem.Title == x.SheetNumber + " - " + x.Name);
                     harvestItem.ElementId = item.Id;
                     harvestItem.IsLoaded = true;
                 }
                 else if (drafting.Any(x => harvestItem.Title == x.Name))
                 {
-                    var item = drafting.FirstOrDefault(x => harvestItem.Title.Contains(x.Name));
+                    var item = drafting.FirstOrDefault(x => harvestItem.Title == x.Name);
                     harvestItem.ElementId = item.Id;
                     harvestItem.IsLoaded = true;
                 }
                 else if (schedules.Any(x => harvestItem.Title == x.Name))
                 {
-                    var item = schedules.FirstOrDefault(x => harvestItem.Title.Contains(x.Name));
+                    var item = schedules.FirstOrDefault(x => harvestItem.Title == x.Name);
                     harvestItem.ElementId = item.Id;
                     harvestItem.IsLoaded = true;
                 }
                 else if (groups.Any(x => harvestItem.Title == x.Name))
                 {
-                    var item = groups.FirstOrDefault(x => harvestItem.Title.Contains(x.Name));
+                    var item = groups.FirstOrDefault(x => harvestItem.Title == x.Name);
                     harvestItem.ElementId = item.Id;
                     harvestItem.IsLoaded = true;
                 }
                 else if (legends.Any(x => harvestItem.Title == x.Name))
                 {
-                    var item = legends.FirstOrDefault(x => harvestItem.Title.Contains(x.Name));
+                    var item = legends.FirstOrDefault(x => harvestItem.Title == x.Name);
                     harvestItem.ElementId = item.Id;
                     harvestItem.IsLoaded = true;
                 }
                 else if (viewTemplates.Any(x => harvestItem.Title == x.Name))
                 {
-                    var item = viewTemplates.FirstOrDefault(x => harvestItem.Title.Contains(x.Name));
+                    var item = viewTemplates.FirstOrDefault(x => harvestItem.Title == x.Name);
                     harvestItem.ElementId = item.Id;
                     harvestItem.IsLoaded = true;
                 }
                 else if (families.Any(x => harvestItem.Title == x.Name))
                 {
-                    var item = families.FirstOrDefault(x => harvestItem.Title.Contains(x.Name));
+                    var item = families.FirstOrDefault(x => harvestItem.Title == x.Name);
                     harvestItem.ElementId = item.Id;
                     harvestItem.IsLoaded = true;
                 }
