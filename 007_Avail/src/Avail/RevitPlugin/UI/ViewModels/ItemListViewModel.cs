@@ -1099,7 +1099,7 @@ namespace Avail.RevitPlugin.UI.ViewModels
                 ItemViewModel listItem = o as ItemViewModel;
 
                 // determine if we are searching
-                IsSearching = string.IsNullOrEmpty(TextSearch) ? false : true;
+                IsSearching = string.IsNullOrWhiteSpace(TextSearch) ? false : true;
 
                 // if there is nothing set that we are searching for, then return true
                 if (!IsSearching)
