@@ -142,6 +142,10 @@ public class ProjectNavigatorViewModel : ViewModelBase
 
             _activeProjects.Add(projectViewModel);
         }
+        else
+        {
+            _activeProjects.Add(projectViewModel);
+        }
 
         CurrentProject = projectViewModel;
     }
