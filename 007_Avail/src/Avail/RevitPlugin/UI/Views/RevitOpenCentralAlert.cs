@@ -18,7 +18,7 @@ namespace Avail.RevitPlugin.UI.Views
         private bool _isCentralAvailable;
 
         /// <summary>
-        /// The dialog starts on Detach. IsCentralAvailable takes the value of modelPath.Empty, so a
+        /// The dialog starts on Detach. IsCentralAvailable takes the negation of modelPath.Empty, so a
         /// null modelPath throws here.
         /// </summary>
         public RevitOpenCentralAlert(string filename, ModelPath? modelPath)
@@ -26,10 +26,10 @@ namespace Avail.RevitPlugin.UI.Views
             InitializeComponent();
             this.DataContext = this;
             this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            _filename = filename;
+            this.Filename = filename;
             _openCentralOption = OpenCentralOption.Detach;
             _modelPath = modelPath;
-            _isCentralAvailable = modelPath.Empty;
+            _isCentralAvailable = !modelPath.Empty;
             this.DetachButton.IsChecked = true; //Default to the safest option
             this.Topmost = true;
         }
@@ -56,8 +56,8 @@ namespace Avail.RevitPlugin.UI.Views
         }
 
         /// <summary>
-        /// The Cancel radio button never changes OpenCentralOption, so the last non-Cancel choice
-        /// stays in it. Read IsCancelled or DialogResult rather than this property.
+        /// The Cancel radio button stores Cancel in OpenCentralOption and sets IsCancelled.
+        /// Read IsCancelled or DialogResult rather than this property.
         /// </summary>
         private void RadioButton_Checked(object sender, RoutedEventArgs e)
         {
@@ -65,17 +65,14 @@ namespace Avail.RevitPlugin.UI.Views
             {
                 if (button.Tag is OpenCentralOption centralOption)
                 {
-                    if (centralOption != OpenCentralOption.Cancel)
-                    {
-                        OpenCentralOption = centralOption;
-                    }
+                    IsCancelled = centralOption == OpenCentralOption.Cancel;
+                    OpenCentralOption = centralOption;
                 }
             }
         }
         /// <summary>
-        /// DialogResult is true only when the stored option is not Cancel. Since the handler above
-        /// never stores Cancel, OK always returns true unless OpenCentralOption was set to Cancel
-        /// from code.
+        /// DialogResult is true only when the stored option is not Cancel. Choosing Cancel
+        /// therefore leaves DialogResult unset when OK is pressed.
         /// </summary>
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
