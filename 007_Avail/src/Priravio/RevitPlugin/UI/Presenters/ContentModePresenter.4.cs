@@ -179,6 +179,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                             allViewsToCopy.Add(template);
                         }
                     }
+                    allViewsToCopy.AddRange(draftingViews.Where(y => !viewsToKeep.Any(x => x.Name == y.Name)));
                 }
                 else
                 {
@@ -252,6 +253,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                                 allViewsToCopy.Add(template);
                             }
                         }
+                        allViewsToCopy.AddRange(draftingViews.Where(y => !viewsToKeep.Any(x => x.Name == y.Name)));
                     }
                     else
                     {
