@@ -64,10 +64,9 @@ public partial class ContentModePresenter : PresenterBase<ContentModeView, Conte
             {
                 // Sheet titles are expected as "number - name"; only the part after the first " -
                 // " is matched, by substring, against sheet names. For "A101 - Floor Plan" the
-                // lookup text is "Floor Plan". A title without the separator has no second
-                // element.
+                // lookup text is "Floor Plan". A title without the separator finds no sheet.
                 string[] sheetTitle = System.Text.RegularExpressions.Regex.Split(tempItem.ItemTitle, " - ");
-                loadedView = allDraftingViews.OfType<ViewSheet>()
+                loadedView = sheetTitle.Length < 2 ? null : allDraftingViews.OfType<ViewSheet>()
                     .FirstOrDefault(sheet => sheet.Name.Contains(sheetTitle[1]));
 
                 if (loadedView != null)
