@@ -92,13 +92,13 @@ namespace Avail.RevitPlugin.UI.Presenters
                 {
                     string modelFileName = RevitThumbnail.CleanFileName(listItem.ItemTitle).Replace(".", "-");
 
-                    // Revit's output name holds the cleaned view title with each dot turned into a
-                    // hyphen, so a title cleaned to "A.1" is searched as "*A-1*.png". The search
-                    // covers every subfolder of the model's folder, and if several files match,
-                    // the first one returned is used.
+                    // Revit's output name starts with the model's file name and ends with the
+                    // cleaned view title, each dot turned into a hyphen, so for "Model.rvt" a title
+                    // cleaned to "A.1" is searched as "Model*A-1.png". The search covers only the
+                    // model's folder, and if several files match, the first one returned is used.
                     string[] files = Directory.GetFiles(Path.GetDirectoryName(ViewModel.OriginalFilepath),
-                        $"*{modelFileName}*.png",
-                        SearchOption.AllDirectories);
+                        $"{Path.GetFileNameWithoutExtension(path)}*{modelFileName}.png",
+                        SearchOption.TopDirectoryOnly);
 
                     if (files.Length > 0)
                     {
@@ -382,7 +382,7 @@ namespace Avail.RevitPlugin.UI.Presenters
         {
             try
             {
-                if (item.ItemType == ItemType.DraftingView || item.ItemType == ItemType.Sheet || item.ItemType == ItemType.Schedule)
+                if (item.ItemType == ItemType.DraftingView || item.ItemType == ItemType.Sheet || item.ItemType == ItemType.Legend)
                 {
                     if (_fromDocument.GetElement(item.Id) != null)
                     {
