@@ -34,6 +34,7 @@ namespace Avail.RevitPlugin.UI.Utils
         const uint LB_SETCURSEL = 0x0186;
         const uint LB_GETCOUNT = 0x018b;
         const uint LB_GETTEXT = 0x0189;
+        const uint LB_GETTEXTLEN = 0x018A;
 
         /// <summary>
         /// These flags are written from background polling threads and read by loops on other
@@ -99,6 +100,7 @@ namespace Avail.RevitPlugin.UI.Utils
 
         private static void InsertCommandBinding_BeforeExecuted(object sender, Autodesk.Revit.UI.Events.BeforeExecutedEventArgs e)
         {
+            insertCommandBinding.BeforeExecuted -= InsertCommandBinding_BeforeExecuted;
             FindInsertViewsWindowAsync(_willLaunchWindow);
         }
 
@@ -270,8 +272,9 @@ namespace Avail.RevitPlugin.UI.Utils
 
             for (var i = 0; i < itemCount; i++)
             {
-                // Item text is read into a 256-character buffer, so longer names can overflow it.
-                StringBuilder sbListBoxText = new StringBuilder(256);
+                // Item text is read into a buffer sized from the item's reported text length.
+                int textLength = (int)User32.SendMessage(listBoxHwnd, LB_GETTEXTLEN, (IntPtr)i, null);
+                StringBuilder sbListBoxText = new StringBuilder(Math.Max(256, textLength + 1));
                 User32.SendMessage(listBoxHwnd, LB_GETTEXT, (IntPtr)i, sbListBoxText);
                 var listBoxItemText = sbListBoxText.ToString();
                 if (SelectedItems.Any(item => (listBoxItemText == item || listBoxItemText.Contains(item))))
@@ -312,6 +315,7 @@ namespace Avail.RevitPlugin.UI.Utils
         /// </summary>
         private static async void LoadGroupCommandBinding_BeforeExecuted(object sender, Autodesk.Revit.UI.Events.BeforeExecutedEventArgs e)
         {
+            mLoadGroupCommandBinding.BeforeExecuted -= LoadGroupCommandBinding_BeforeExecuted;
             await FindWindowAsync(Thread.CurrentThread.ManagedThreadId, "Load File as Group");
         }
 
@@ -331,6 +335,7 @@ namespace Avail.RevitPlugin.UI.Utils
 
         private static async void LoadFamilyCommandBinding_BeforeExecuted(object sender, Autodesk.Revit.UI.Events.BeforeExecutedEventArgs e)
         {
+            mLoadFamilyCommandBinding.BeforeExecuted -= LoadFamilyCommandBinding_BeforeExecuted;
             await FindWindowAsync(Thread.CurrentThread.ManagedThreadId, "Load Family");
         }
 
