@@ -59,7 +59,7 @@ namespace Avail.Stream
 
         public List<StreamDefinition> GetDefinitions(IStreamServer streamServer)
         {
-            var request = new V1HttpRequest() {Uri = STREAM_SERVER_DEFINITIONS, Payload = streamServer};
+            var request = new V1HttpRequest() {Uri = string.Format(STREAM_SERVER_DEFINITIONS, streamServer.Id, string.Empty), Payload = streamServer};
             return Post<List<StreamDefinition>>(request);
         }
 
@@ -157,7 +157,7 @@ namespace Avail.Stream
 
         public void UpdateLastSDCheck(IStreamServer streamServer, string version)
         {
-            var request = new V1HttpRequest { Uri = string.Format(STREAM_SERVER_HEARTBEAT, version), Payload = streamServer};
+            var request = new V1HttpRequest { Uri = string.Format(STREAM_SERVER_HEARTBEAT, streamServer.Id), Payload = streamServer};
             Post(request);
         }
 
