@@ -244,6 +244,7 @@ namespace Avail.Stream.NTFS
                 if (this.TryBuildPath(frn, out key))
                 {
                     mReverseCache.TryRemove(key, out removed);
+                    this.UpdateDescendantKeys(frn, false);
                 }
                 // FileReferenceNumber will stay the same -- unless a file delete occurs minor possible issue
                 mCache[frn].ParentFileReferenceNumber = newParentFrn; // may have changed due to the file/folder being moved
@@ -255,6 +256,7 @@ namespace Avail.Stream.NTFS
                     // TryAdd leaves an existing mapping in place if another FRN already owns the
                     // new path.
                     mReverseCache.TryAdd(key, frn);
+                    this.UpdateDescendantKeys(frn, true);
                 }
             }
         }
@@ -463,6 +465,28 @@ namespace Avail.Stream.NTFS
                     // MapSubDirectories gave it.
                     mCache[child].RemoveStreamID();
                     UnmapSubPaths(child);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Removes or adds the reverse keys of every cached descendant of an entry
+        /// </summary>
+        /// <param name="pFrn">Parent FRN</param>
+        /// <param name="add">true to add the current paths, false to remove them</param>
+        private void UpdateDescendantKeys(Guid pFrn, bool add)
+        {
+            foreach (Guid child in mCache[pFrn].Children())
+            {
+                string childKey;
+                if (this.TryBuildPath(child, out childKey))
+                {
+                    Guid childRemoved;
+                    if (add)
+                        mReverseCache.TryAdd(childKey, child);
+                    else
+                        mReverseCache.TryRemove(childKey, out childRemoved);
+                    UpdateDescendantKeys(child, add);
                 }
             }
         }
