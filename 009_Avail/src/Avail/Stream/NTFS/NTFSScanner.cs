@@ -115,7 +115,7 @@ namespace Avail.Stream.NTFS
         {
             // Files are yielded lazily, so OnCreate handlers run while the folder walk is still
             // going on.
-            foreach (FileInfo fi in GetFiles(new DirectoryInfo(folder)))
+            foreach (FileInfo fi in GetFiles(new DirectoryInfo(folder), subPaths))
             {
                 //format our output
                 if (ShouldInvoke(fi))
@@ -135,8 +135,9 @@ namespace Avail.Stream.NTFS
         /// Ignores Hidden files.
         /// </summary>
         /// <param name="root">The root.</param>
+        /// <param name="subPaths">if set to <c>false</c> only the root's own files are listed.</param>
         /// <returns></returns>
-        private static IEnumerable<FileInfo> GetFiles(DirectoryInfo root)
+        private static IEnumerable<FileInfo> GetFiles(DirectoryInfo root, bool subPaths)
         {
             //Queue of folders to recurse.
             Queue<DirectoryInfo> pending = new Queue<DirectoryInfo>();
@@ -154,7 +155,7 @@ namespace Avail.Stream.NTFS
                 try
                 {
                     dirs = current.GetDirectories("*", SearchOption.TopDirectoryOnly);
-                    foreach (DirectoryInfo dir in dirs)
+                    foreach (DirectoryInfo dir in subPaths ? dirs : new DirectoryInfo[0])
                     {
                         //add our subdirectories that we can see
                         if (dir.IsWithinLimits())
@@ -175,12 +176,22 @@ namespace Avail.Stream.NTFS
                 }
 
                 // Files are listed only when the subfolders could be listed; a folder that cannot
-                // be read gives no files. A GetFiles failure is not caught and ends the
-                // enumeration.
+                // be read gives no files. A GetFiles failure is logged and the folder gives no
+                // files.
                 if (dirs != null)
                 {
                     //add our files that we can see
-                    FileInfo[] files = current.GetFiles();
+                    FileInfo[] files;
+                    try
+                    {
+                        files = current.GetFiles();
+                    }
+                    catch (Exception e)
+                    {
+                        ScanLOG.ErrorFormat("Exception Retrieving Files for Scanning: {0}", current.FullName);
+                        ScanLOG.Debug(e.Message);
+                        files = new FileInfo[0];
+                    }
 
                     foreach (FileInfo file in files)
                     {
