@@ -39,15 +39,16 @@ namespace Avail.Stream.NTFS
         {
             _startupLOG.Debug("Initializing the NTFileSystemWatcher");
            
+            // Read by every handler below, so it is set before the agents' initial scans raise
+            // events.
+            _serverName = StreamService.GetStreamServer().DisplayName;
+
             // iterate through each NTFS Agent (one agent per drive)
             foreach (var item in Agents)
             {
                 // item.Init() already runs the agent's initial scan; the handlers below are
-                // attached after it, so creates that scan reports find no subscriber here.
+                // attached before it, so creates that scan reports reach subscribers here.
                 _startupLOG.DebugFormat("-Initializing NTFS Agent for drive \"{0}\"", item.GetDrive());
-
-                // init the agent
-                item.Init();
 
                 // set up the OnCreate/OnModify/etc Events that will refer back to this class and the parent FileSystemWatcher class' handlers
                 item.OnCreate += Agent_OnCreate;
@@ -55,12 +56,12 @@ namespace Avail.Stream.NTFS
                 item.OnModify += Agent_OnModify;
                 item.OnRename += Agent_OnRename;
 
+                // init the agent
+                item.Init();
+
                 _startupLOG.DebugFormat("FINISHED initializing NTFS Agent for drive \"{0}\"", item.GetDrive());
             }
 
-            // Read by every handler below, so Init must complete before Start lets agents raise
-            // events.
-            _serverName = StreamService.GetStreamServer().DisplayName;
         }
 
         /// <summary>
@@ -181,11 +182,12 @@ namespace Avail.Stream.NTFS
         private void Agent_OnCreate(object sender, FileSystemWatcherEventArgs args)
         {
             string path;
-            // Unlike the rename handler, these handlers do not fall back to the local path when
+            // Like the rename handler, these handlers fall back to the local path when
             // conversion fails; the error is logged and the event is still published.
             if (!PathConverter.TryGetAssociatedPathFromLocalPath(_serverName, args.Path, out path))
             {
                 _pathConverterLOG.ErrorFormat("Failed to get associated UNC path from path converter. LocalPath: {0}", args.Path);
+                path = args.Path;
             }
 
             // New args are built so subscribers see the shared path instead of the local one.
@@ -208,6 +210,7 @@ namespace Avail.Stream.NTFS
             if (!PathConverter.TryGetAssociatedPathFromLocalPath(_serverName, args.Path, out path))
             {
                 _pathConverterLOG.ErrorFormat("Failed to get associated UNC path from path converter. LocalPath: {0}", args.Path);
+                path = args.Path;
             }
 
             EventAggregator.GetEvent<FileSystemWatcherDeleteEvent>().Publish(
@@ -229,6 +232,7 @@ namespace Avail.Stream.NTFS
             if (!PathConverter.TryGetAssociatedPathFromLocalPath(_serverName, args.Path, out path))
             {
                 _pathConverterLOG.ErrorFormat("Failed to get associated UNC path from path converter. LocalPath: {0}", args.Path);
+                path = args.Path;
             }
             EventAggregator.GetEvent<FileSystemWatcherModifyEvent>().Publish(
                 new FileSystemWatcherEventArgs(
