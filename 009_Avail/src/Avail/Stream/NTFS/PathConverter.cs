@@ -220,12 +220,12 @@ namespace Avail.Stream.NTFS
             bool conversionSuccessful = true;
 
             string unc = path;
-            // If mapped drive conversion fails, unc keeps its null out value and the DirectoryInfo
-            // constructor below throws.
+            // If mapped drive conversion fails, the method returns false with a null local path.
             if (IsAMappedPath(path) && !TryConvertMappedNetworkToUNC(path, out unc))
             {
                 //failed to convert 
-                conversionSuccessful = false;
+                localPath = null;
+                return false;
             }
 
             if (!TryConvertUNCToLocalPath(new DirectoryInfo(unc), out localPath))
@@ -264,9 +264,11 @@ namespace Avail.Stream.NTFS
             //attempt to resolve the DFSN path
             if (IsAMappedPath(originalPath))
             {
-                // If conversion fails, pathToSave becomes null before it is passed on to
-                // Dfs.GetSharePath.
-                TryConvertMappedNetworkToUNC(originalPath, out pathToSave);
+                // If conversion fails, the original path is passed on to Dfs.GetSharePath.
+                if (!TryConvertMappedNetworkToUNC(originalPath, out pathToSave))
+                {
+                    pathToSave = originalPath;
+                }
             }
 
             pathToSave = Dfs.GetSharePath(pathToSave);
