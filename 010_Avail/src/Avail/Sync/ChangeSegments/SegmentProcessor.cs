@@ -31,6 +31,7 @@ namespace Avail.Sync.ChangeSegments
         /// </summary>
         private static HubConnection hubConnection = null;
         private static IHubProxy hubProxy = null;
+        private static SegmentProcessor hubOwner = null;
 
         /// <summary>
         /// Internal Member For The Owning Listener
@@ -56,10 +57,11 @@ namespace Avail.Sync.ChangeSegments
             {
                 // Handlers are detached from the old connection so its Closed event cannot start a
                 // second reconnect loop.
-                hubConnection.Closed -= HubConnection_Closed;
-                hubConnection.StateChanged -= HubConnection_StateChanged;
+                hubConnection.Closed -= hubOwner.HubConnection_Closed;
+                hubConnection.StateChanged -= hubOwner.HubConnection_StateChanged;
             }
 
+            hubOwner = this;
             hubConnection = new HubConnection(SIGNALR_URL);
             hubConnection.Closed += HubConnection_Closed;
             hubConnection.StateChanged += HubConnection_StateChanged;
@@ -74,9 +76,8 @@ namespace Avail.Sync.ChangeSegments
             catch(AggregateException e)
             {
                 LOG.ErrorFormat("Error starting hub connection", e.Flatten());
-                // A failed start goes through the same path as a drop, which waits 500 ms and
-                // tries again, with no limit on attempts.
-                HubConnection_Closed();
+                // A failed start also raises Closed, so it goes through the same path as a drop,
+                // which waits 500 ms and tries again, with no limit on attempts.
             }
         }
 
@@ -87,9 +88,14 @@ namespace Avail.Sync.ChangeSegments
 
         private void HubConnection_Closed()
         {
-            Thread.Sleep(500);
-            LOG.Debug("Hub Disconnected");
-            InitializeHubConnection();
+            // Closed is raised inside Start when it fails, so the new attempt runs on the thread
+            // pool and the failed Start returns.
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                Thread.Sleep(500);
+                LOG.Debug("Hub Disconnected");
+                InitializeHubConnection();
+            });
         }
 
         void ISegmentProcessor.ProcessSegments(List<MessageSegment> segments)
