@@ -63,6 +63,7 @@ namespace Avail.Sync.ChangeSegments
             }
 
             var removedSegments = new List<List<MessageSegment>>();
+            var pendingSegments = new List<MessageSegment>();
 
             foreach (var inboundSegment in inboundSegments)
             {
@@ -71,6 +72,8 @@ namespace Avail.Sync.ChangeSegments
                 segs = MessageSegment.GetSegments(inboundSegment.AgentID, new List<string>(){ inboundSegment.UserID }, inboundSegment.ObjectKey, true, new List<RefData<SegmentType>> { SegmentType.Change }, new List<RefData<SegmentStatus>> { SegmentStatus.New, SegmentStatus.Pending });
 
                 var pendingSegment = segs.FirstOrDefault(s => s.Status == SegmentStatus.Pending);
+
+                pendingSegments.AddRange(segs.Where(s => s.Status == SegmentStatus.Pending));
 
                 //. Mark as processing so subsequent segments don't get pulled
                 MessageSegment.MarkStatus(segs, SegmentStatus.Processing);
@@ -133,6 +136,14 @@ namespace Avail.Sync.ChangeSegments
                     changes.Add(inboundSegment, inboundSegment.Changes);
                 }
 
+            }
+
+            if (hasConflict)
+            {
+                // Local segments return to the status they held before this batch.
+                var heldSegments = removedSegments.SelectMany(l => l).ToList();
+                MessageSegment.MarkStatus(heldSegments.Except(pendingSegments).ToList(), SegmentStatus.New);
+                MessageSegment.MarkStatus(pendingSegments, SegmentStatus.Pending);
             }
 
             if (!hasConflict)
