@@ -51,7 +51,7 @@ namespace Avail.Sync.ChangeSegments
             }
 
             // This sequence is enumerated twice: once to apply, once to route after the commit.
-            var orderSegment = segs.OrderByDescending(seg => seg.Sequence);
+            var orderSegment = segs.OrderBy(seg => seg.Sequence);
 
             foreach (var item in orderSegment)
             {
