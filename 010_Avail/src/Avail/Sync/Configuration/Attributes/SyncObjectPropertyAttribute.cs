@@ -18,7 +18,7 @@ namespace Avail.Sync.Configuration.Attributes
         {
             // The interface is matched by simple name, so any interface called ISerializer passes,
             // whatever its namespace.
-            if (null == serializerType.GetInterface("ISerializer"))
+            if (null != serializerType && null == serializerType.GetInterface("ISerializer"))
             {
                 throw new ArgumentException(string.Format("Type: {0} does not implement ISerializer", serializerType.FullName));
             }
