@@ -412,7 +412,7 @@ namespace Avail.Sync
 
 		void IDataSyncServer.PostInventoryAsync(String userID)
 		{
-			ThreadPool.QueueUserWorkItem(delegate { PostInventoryInternal(null, userID, null, 0); });
+			ThreadPool.QueueUserWorkItem(delegate { PostInventoryInternal("Inventory", userID, null, 0); });
 		}
 
 		void IDataSync.PostInventoryResponse(string agentID, string userID, Guid objectKey, int sourceVersion)
@@ -540,12 +540,12 @@ namespace Avail.Sync
 
 		void IDataSync.RegisterChangeAgent(string agentID, Type receiver, bool doesInventory, Type router)
 		{
-			this.RegisterAgent(agentID, receiver, false, router, null);
+			this.RegisterAgent(agentID, receiver, doesInventory, router, null);
 		}
 
 		void IDataSync.RegisterChangeAgent(string agentID, Type receiver, bool doesInventory, Type router, Type conflictHelper)
 		{
-			this.RegisterAgent(agentID, receiver, false, router, conflictHelper);
+			this.RegisterAgent(agentID, receiver, doesInventory, router, conflictHelper);
 		}
 
 		private void RegisterAgent(string agentID, Type receiver, bool doesInventory, Type router, Type conflictHelper)
@@ -783,7 +783,8 @@ namespace Avail.Sync
 		{
 			IRoutable result = null;
 
-			lock (_syncObject)
+			mRouterLock.EnterWriteLock();
+			try
 			{
 				if (mRouterInstances.ContainsKey(agentID))
 				{
@@ -803,7 +804,11 @@ namespace Avail.Sync
 						mRegisteredRouters.Remove(agentID);
 					}
 				}
-		}
+			}
+			finally
+			{
+				mRouterLock.ExitWriteLock();
+			}
 
 			return result;
 		}
