@@ -28,6 +28,10 @@ namespace Avail.Sync.InventorySegments
             {
                 //Get the Processor instance for the agent
                 IChangeAgent processor = DataSyncController.InstanceIntern.GetProcessor(agentSegs.Key.agent);
+                if (processor == null)
+                {
+                    continue;
+                }
 
                 //Catalog() for the partner/transceiver and sync object
                 Dictionary<Guid, Int32> cSegs = processor.Catalog(agentSegs.Key.user);
