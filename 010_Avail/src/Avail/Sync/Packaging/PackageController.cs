@@ -236,7 +236,6 @@ namespace Avail.Sync.Packaging
             {
                 if (disposing)
                 {
-                    // Reaches DisableAllTimers, which needs the timers made by Initialize.
                     DisableAllTimers();
                 }
                 mDisposed = true;
@@ -356,13 +355,16 @@ namespace Avail.Sync.Packaging
         }
 
         /// <summary>
-        /// Both timers must exist, so this can only follow Init; locking on a null timer throws
-        /// ArgumentNullException. The lock object changes whenever Initialize replaces a timer.
+        /// Does nothing before Init has made both timers. The lock object changes whenever
+        /// Initialize replaces a timer.
         /// </summary>
         private void DisableTimers()
         {
-            DisableActiveTimer();
-            DisableStartupTimer();
+            if (mActiveTimer != null && mStartupTimer != null)
+            {
+                DisableActiveTimer();
+                DisableStartupTimer();
+            }
         }
 
         private void DisableAllTimers()
@@ -737,7 +739,7 @@ namespace Avail.Sync.Packaging
             var fileName = string.Empty;
             SegmentSourceFile sourceFile = MessageSegment.GetSegmentsWithFileInfo(mUsers, true, new List<RefData<SegmentStatus>> { SegmentStatus.New });
 
-            LOG.Debug($"Number of segments '{sourceFile.Segments.Count}'.");
+            LOG.Debug($"Number of segments '{sourceFile?.Segments?.Count}'.");
 
             if (sourceFile != null && sourceFile.Segments != null && sourceFile.Segments.Count > 0)
             {
