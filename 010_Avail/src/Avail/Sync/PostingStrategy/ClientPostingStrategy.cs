@@ -81,7 +81,12 @@ namespace Avail.Sync.PostingStrategy
             catch (Exception ex)
             {
                 LOG.Warn(ex);
-                (this as IPostingStrategy).PostChanges(agentID, userID, objectKey, sourceVersion, changes, action, transactionID, sequence, transactionCount, status);
+                if (segments != null)
+                {
+                    segments.Remove(temp);
+                    MessageSegment.MarkStatus(segments, SegmentStatus.New);
+                }
+                throw;
             }
             if (segments != null)
             {
