@@ -79,7 +79,7 @@ namespace Avail.Sync.PostingStrategy
             catch (Exception ex)
             {
                 LOG.Warn(ex);
-                (this as IPostingStrategy).PostChanges(agentID, userID, objectKey, sourceVersion, changes, action, transactionID, sequence, transactionCount, status);
+                throw;
             }
             if (segments != null)
             {
