@@ -149,7 +149,8 @@ namespace Avail.Sync
                     //transactional segments selection
                     if (changeSegments.Count() > 0)
                     {
-                        var transID = changeSegments.FirstOrDefault().TransactionID.Value;
+                        segment = changeSegments.FirstOrDefault();
+                        var transID = segment.TransactionID.Value;
                         var transSegments = mStop.Where(transSegs => transSegs.TransactionID.HasValue && transSegs.TransactionID.Value == transID);
 
                         // The transaction is processed only once all TransactionCount parts are
@@ -175,7 +176,7 @@ namespace Avail.Sync
 
                         #endregion Regular Processor
                     }
-                    // The lookup below uses the segment taken at the start of this pass, so it is
+                    // The lookup below uses the segment handled in this pass, so it is
                     // keyed by its transaction ID when it has one and otherwise by its object key.
                     transactionalSegments = null;
                     if (segment.TransactionID != null)
@@ -235,7 +236,7 @@ namespace Avail.Sync
                     segmentTypes: new List<RefData<SegmentType>> { SegmentType.Change },
                     segStatus: new List<RefData<SegmentStatus>> { SegmentStatus.Processing });
 
-                if (incorrectlyProcessedSegments.Count > 0)
+                if (incorrectlyProcessedSegments.Count > 0 && mStop != null)
                 {
                     // A segment already removed from mStop is not matched here and is left in
                     // Processing.
