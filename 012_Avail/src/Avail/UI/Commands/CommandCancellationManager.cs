@@ -14,7 +14,7 @@ namespace Avail.UI.Commands
     {
         /// <summary>
         /// Maps a command name to its live tokens keyed by each token's GUID. The outer map is a
-        /// plain Dictionary, so concurrent adds of a new name are not guarded here.
+        /// plain Dictionary, so every access to it takes a lock on the map itself.
         /// </summary>
         Dictionary<string, ConcurrentDictionary<Guid, CancellationTokenWrapper>> mTokenDictionary;
         private static CommandCancellationManager mInstance = null;
@@ -65,20 +65,23 @@ namespace Avail.UI.Commands
         {
             // An existing name keeps its bag and the token is added or replaces the one with the
             // same GUID.
-            if (mTokenDictionary.ContainsKey(name))
+            lock (mTokenDictionary)
             {
-                mTokenDictionary[name].AddOrUpdate(token.GUID, token, (key, existingVal) =>
+                if (mTokenDictionary.ContainsKey(name))
                 {
-                    return token;
-                });
-            }
-            else
-            {
-                // The first token for a name creates its bag. Names are never removed, so empty
-                // bags stay after cancellation.
-                ConcurrentDictionary<Guid, CancellationTokenWrapper> bag = new ConcurrentDictionary<Guid, CancellationTokenWrapper>();
-                bag.TryAdd(token.GUID, token);
-                mTokenDictionary.Add(name, bag);
+                    mTokenDictionary[name].AddOrUpdate(token.GUID, token, (key, existingVal) =>
+                    {
+                        return token;
+                    });
+                }
+                else
+                {
+                    // The first token for a name creates its bag. Names are never removed, so empty
+                    // bags stay after cancellation.
+                    ConcurrentDictionary<Guid, CancellationTokenWrapper> bag = new ConcurrentDictionary<Guid, CancellationTokenWrapper>();
+                    bag.TryAdd(token.GUID, token);
+                    mTokenDictionary.Add(name, bag);
+                }
             }
         }
 
@@ -89,13 +92,16 @@ namespace Avail.UI.Commands
         {
             // ConcurrentDictionary enumeration tolerates removal during the loop, so each token is
             // cancelled and dropped in one pass.
-            foreach (var item in mTokenDictionary)
+            lock (mTokenDictionary)
             {
-                foreach (var subItem in item.Value)
+                foreach (var item in mTokenDictionary)
                 {
-                    subItem.Value.Cancel();
-                    CancellationTokenWrapper _;
-                    item.Value.TryRemove(subItem.Key, out _);
+                    foreach (var subItem in item.Value)
+                    {
+                        subItem.Value.Cancel();
+                        CancellationTokenWrapper _;
+                        item.Value.TryRemove(subItem.Key, out _);
+                    }
                 }
             }
         }
@@ -110,9 +116,16 @@ namespace Avail.UI.Commands
             // skipped.
             foreach (string item in cancelLookup[type])
             {
-                if (mTokenDictionary.ContainsKey(item))
+                ConcurrentDictionary<Guid, CancellationTokenWrapper> dict = null;
+                lock (mTokenDictionary)
                 {
-                    ConcurrentDictionary<Guid, CancellationTokenWrapper> dict = mTokenDictionary[item];
+                    if (mTokenDictionary.ContainsKey(item))
+                    {
+                        dict = mTokenDictionary[item];
+                    }
+                }
+                if (dict != null)
+                {
                     // Tokens added by another thread during this loop may or may not be seen,
                     // since the enumeration is not a snapshot.
                     foreach (var subItem in dict)
@@ -131,11 +144,14 @@ namespace Avail.UI.Commands
         public bool RemoveCommand(Guid guid)
         {
             // find it and cancel it
-            mTokenDictionary
-                .SelectMany(tuples => tuples.Value, (tuples, tokens) => new { tuples, tokens })
-                .Where(a => a.tokens.Value.GUID.Equals(guid))
-                .Select(a => a.tokens.Value)
-                .FirstOrDefault()?.Cancel();
+            lock (mTokenDictionary)
+            {
+                mTokenDictionary
+                    .SelectMany(tuples => tuples.Value, (tuples, tokens) => new { tuples, tokens })
+                    .Where(a => a.tokens.Value.GUID.Equals(guid))
+                    .Select(a => a.tokens.Value)
+                    .FirstOrDefault()?.Cancel();
+            }
 
             // The result is true whether or not a token with this GUID was found.
             return true;
