@@ -144,6 +144,7 @@ namespace Avail.UI.Controls
 		public CommandComboBox()
 		{
 			Loaded += ComboBox_Loaded;
+			Unloaded += ComboBox_Unloaded;
 			// The weird thing here is that ItemSource doesn't fire a I'm Changed Event and PropertyChanged doesn't do anything
 			// anyway there you go
 			DependencyPropertyDescriptor.FromProperty(ItemsSourceProperty, typeof(ListView))?.AddValueChanged(this, ItemSourceChanged);
@@ -168,7 +169,15 @@ namespace Avail.UI.Controls
 
 		private void ComboBox_Loaded(object sender, RoutedEventArgs e)
 		{
+			var descriptor = DependencyPropertyDescriptor.FromProperty(ItemsSourceProperty, typeof(ListView));
+			descriptor?.RemoveValueChanged(this, ItemSourceChanged);
+			descriptor?.AddValueChanged(this, ItemSourceChanged);
 			SetupSorting();
+		}
+
+		private void ComboBox_Unloaded(object sender, RoutedEventArgs e)
+		{
+			DependencyPropertyDescriptor.FromProperty(ItemsSourceProperty, typeof(ListView))?.RemoveValueChanged(this, ItemSourceChanged);
 		}
 
 		private void ItemSourceChanged(object sender, EventArgs e)
