@@ -94,11 +94,12 @@ namespace Avail.UI.Controls
 
         /// <summary>
         /// Each change of state runs the same command and only the parameter differs. The command
-        /// is called directly, so ClickedCommand must be bound before the button is first toggled.
+        /// is skipped while ClickedCommand is unbound or cannot execute.
         /// </summary>
         private void ToggleButton_Checked(object sender, RoutedEventArgs e)
         {
-            ClickedCommand.Execute(CheckedParameter);
+            if (ClickedCommand != null && ClickedCommand.CanExecute(CheckedParameter))
+                ClickedCommand.Execute(CheckedParameter);
         }
         
         /// <summary>
@@ -106,7 +107,8 @@ namespace Avail.UI.Controls
         /// </summary>
         private void ToggleButton_Unchecked(object sender, RoutedEventArgs e)
         {
-            ClickedCommand.Execute(UnCheckedParameter);
+            if (ClickedCommand != null && ClickedCommand.CanExecute(UnCheckedParameter))
+                ClickedCommand.Execute(UnCheckedParameter);
         }
     }
 }
