@@ -315,7 +315,7 @@ namespace Avail.UI.Presenters
                     // Content is enabled when the channel has no disabled-content entries at all;
                     // otherwise the IsDisabled lookup decides. Changing either operand changes
                     // which items the user can act on for every channel in the map.
-                    contentViewModel.IsEnabled = !DisabledContentMap.HasDisabledContent(ViewModel.CurrentChannel.Id) || DisabledContentMap.IsDisabled(ViewModel.CurrentChannel.Id, content.Id);
+                    contentViewModel.IsEnabled = !DisabledContentMap.HasDisabledContent(ViewModel.CurrentChannel.Id) || !DisabledContentMap.IsDisabled(ViewModel.CurrentChannel.Id, content.Id);
                     contentViewModel.DoubleClickCommand = _doubleClickCommand;
                     contentViewModel.OpenLocationCommand = _openLocationCommand;
                     contentViewModel.DownloadCommand = _downloadCommand;
