@@ -182,11 +182,17 @@ namespace Avail.UI.Presenters
             CloudPresenter.SetLocalChannel(ViewModel.CurrentChannel.Channel);
             EventAggregator.GetEvent<FullViewOpenEvent>().Publish(CloudPresenter);
 
-            var contentList = await BuildSelectedList(contentToUpload, ct);
+            try
+            {
+                var contentList = await BuildSelectedList(contentToUpload, ct);
 
-            CloudPresenter.ViewModel.SetContentItems(contentList);
-            CloudPresenter.StartVirtualizeSelectedThumbnails();
-            CloudPresenter.SetNotBusy();
+                CloudPresenter.ViewModel.SetContentItems(contentList);
+                CloudPresenter.StartVirtualizeSelectedThumbnails();
+            }
+            finally
+            {
+                CloudPresenter.SetNotBusy();
+            }
         }
 
         private async void OnUploadContentToCloud(IList contentToUpload)
@@ -267,11 +273,17 @@ namespace Avail.UI.Presenters
             CloudPresenter.SetLocalChannel(ViewModel.CurrentChannel.Channel);
             EventAggregator.GetEvent<FullViewOpenEvent>().Publish(CloudPresenter);
 
-            var contentList = await BuildSelectedList(contentItems, ct);
+            try
+            {
+                var contentList = await BuildSelectedList(contentItems, ct);
 
-            CloudPresenter.ViewModel.SetContentItems(contentList);
-            CloudPresenter.StartDeleteSelectedVirtualizedThumbnails();
-            CloudPresenter.SetNotBusy();
+                CloudPresenter.ViewModel.SetContentItems(contentList);
+                CloudPresenter.StartDeleteSelectedVirtualizedThumbnails();
+            }
+            finally
+            {
+                CloudPresenter.SetNotBusy();
+            }
         }
 
         private void OnHostInCloud()
