@@ -163,7 +163,7 @@ namespace Avail.UI.Presenters
             {
                 // This error code is excluded from the alert. LaunchLoginErrorAlert also skips its
                 // own excluded code, so neither code ever produces a dialog.
-                if (status?.ErrorCode != "E0000000") LaunchLoginErrorAlert(status);
+                if (status != null && status.ErrorCode != "E0000000") LaunchLoginErrorAlert(status);
 
                 if (!_loginService.HasOwnLogin)
                 {
@@ -387,9 +387,9 @@ namespace Avail.UI.Presenters
 
         /// <summary>
         /// Runs on every ExpiredToken event, but only the first event after a reset triggers a
-        /// refresh. Later events just count up; on the 15th counted event both fields reset, so the
-        /// next expired-token event refreshes again. A refresh that throws leaves handled false, so
-        /// the next event retries it.
+        /// refresh. Later events just count up; on the 15th counted event, or the first one after
+        /// it, both fields reset, so the next expired-token event refreshes again. A refresh that
+        /// throws leaves handled false, so the next event retries it.
         /// </summary>
         private async void ExpiredTokenHandler(EventArgs args)
         {
@@ -405,9 +405,9 @@ namespace Avail.UI.Presenters
                 {
                     // queueTracker counts every event since the last reset, including the one that
                     // did the refresh, so the reset happens on the 15th event overall. The count
-                    // only matches 15 exactly, so a change to the reset path must keep it from
-                    // skipping past 15.
-                    if (queueTracker == 15)
+                    // is compared with 15 or more, so events counted while a refresh was failing
+                    // or pending cannot carry it past the reset.
+                    if (queueTracker >= 15)
                     {
                         handled = false;
                         queueTracker = 0;
