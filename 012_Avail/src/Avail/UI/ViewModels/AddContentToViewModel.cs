@@ -308,9 +308,11 @@ namespace Avail.UI.ViewModels
 
                 foreach (var searchItem in searchTestParts)
                 {
-                    // Only the last term decides the result, because each pass overwrites found;
-                    // searching "red blue" matches names containing "blue".
+                    // Every term must appear in the name; the first missing term ends the search,
+                    // so "red blue" matches only names containing both "red" and "blue".
                     found = appItem.Name.IndexOf(searchItem, StringComparison.CurrentCultureIgnoreCase) != -1;
+                    if (!found)
+                        break;
                 }
             }
             catch (Exception ex)
