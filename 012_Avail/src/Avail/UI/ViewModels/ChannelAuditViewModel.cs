@@ -72,24 +72,26 @@ namespace Avail.UI.ViewModels
 
         /// <summary>
         /// Fire-and-forget entry point for the command. AuditStep ends as UserAction when any
-        /// errors were found, otherwise Completed. Because the finally block runs even when Run
-        /// throws, a failed audit still ends in one of these two states.
+        /// errors were found or the run failed, otherwise Completed. Because the finally block runs
+        /// even when Run throws, a failed audit still ends in one of these two states.
         /// </summary>
         public async void OnRun()
         {
             AuditStep = AuditStep.PreProcess;
             IsBusy = true;
+            bool failed = false;
             try
             {
                 await Run();
             }
             catch (Exception)
             {
+                failed = true;
                 return;
             }
             finally
             {
-                if (Errors.Any())
+                if (failed || Errors.Any())
                 {
                     AuditStep = AuditStep.UserAction;
                 }
@@ -122,8 +124,8 @@ namespace Avail.UI.ViewModels
             
             while (nextPage <= maxPage)
             {
-                // A page that fails to load comes back empty with a null paging state. Its items
-                // are skipped rather than flagged, and the loop still moves on to the next page.
+                // A page that fails to load throws, which ends the run instead of skipping its
+                // items and moving on to the next page.
                 PageInformation pageInfo = await LoadPageOfContentNoFilters(nextPage, pagingState, ct);
                 foreach(IContent item in pageInfo.PageOfContent)
                 {
@@ -185,6 +187,7 @@ namespace Avail.UI.ViewModels
                 LOG.Debug("Error while getting page of content", ex);
                 pg.PageOfContent = new List<IContent>();
                 pg.ResultSize = 0;
+                throw;
             }
 
             return pg;
