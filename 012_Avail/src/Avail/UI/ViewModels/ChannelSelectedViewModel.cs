@@ -305,6 +305,7 @@ namespace Avail.UI.ViewModels
             Clear();
 
             _localChannelViewModel = channelVM;
+            _cloudChannelViewModel = null;
             _currentChannel = channelVM;
             // These two setters persist their values to user settings, so opening a channel writes
             // back the values it was loaded with.
@@ -497,13 +498,14 @@ namespace Avail.UI.ViewModels
         }
 
         /// <summary>
-        /// Layouts are appended to the existing tier list, which this method does not clear.
+        /// Layouts replace the existing tier list, which this method clears first.
         /// Layouts with a SortOrder of 0 or less are skipped, and the rest are kept in ascending
         /// SortOrder.
         /// </summary>
         public void SetKeyCardSetsForChannel(IEnumerable<KeyCardLayout> keyCards)
         {
             ClearCrumbs();
+            _keyCardSets.Clear();
 
             foreach (var card in keyCards.OrderBy(x => x.SortOrder).Where(x => x.SortOrder > 0))
             {
@@ -572,7 +574,7 @@ namespace Avail.UI.ViewModels
             }
 
             // The loop removes from the end so the remaining indices stay valid.
-            for (int start = cardlayout.SortOrder - 1, i = _breadCrumb.Count() - 1; i > start; i--)
+            for (int start = cardlayout.SortOrder - 1, i = _breadCrumb.Count() - 1; i >= start; i--)
             {
                 _breadCrumb.RemoveAt(i);
             }
