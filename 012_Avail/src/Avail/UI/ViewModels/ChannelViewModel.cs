@@ -760,17 +760,11 @@ namespace Avail.UI.ViewModels
         }
 
         /// <summary>
-        /// Id is a Guid, so comparing it with the boxed int 0 is never equal and the id is always
-        /// mixed into the hash, together with the base hash.
+        /// The hash comes from the Id alone, matching Equals.
         /// </summary>
         public override int GetHashCode()
         {
-            if (!Id.Equals(0))
-            {
-                return base.GetHashCode() * 31 + Id.GetHashCode();
-            }
-
-            return base.GetHashCode();
+            return Id.GetHashCode();
         }
 
         /// <summary>
