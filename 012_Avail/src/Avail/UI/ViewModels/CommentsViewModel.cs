@@ -194,7 +194,7 @@ namespace Avail.UI.ViewModels
         /// </summary>
         public void Reset()
         {
-            _commentBoxText = String.Empty;
+            CommentBoxText = String.Empty;
         }
 
         public void ResetContent(AVAIL.Infrastructure.PreviewResetSenderEnum sender = AVAIL.Infrastructure.PreviewResetSenderEnum.Default)
