@@ -1004,14 +1004,21 @@ namespace Avail.UI.ViewModels
         /// <param name="locations">collection of locations to add for this entity</param>
         public void SetLocations(IList<ILocation> locations)
         {
-            // Null keeps the current locations. Note that this path, unlike the constructor, does
-            // not expand environment variables.
+            // Null keeps the current locations. Environment variables are expanded in place, as in
+            // the constructor.
             if (locations == null)
             {
                 return;
             }
 
             this.Locations = locations.ToArray();
+            for (int i = 0; i < this.Locations.Length; i++)
+            {
+                if (this.Locations[i].Value != null)
+                {
+                    this.Locations[i].Value = System.Environment.ExpandEnvironmentVariables(this.Locations[i].Value);
+                }
+            }
             SetFirstAccessibleLocation();
         }
 
