@@ -96,10 +96,10 @@ namespace Avail.UI.ViewModels
                         currentDlItem.CurrentProgress = (int)e.ProgressPercentage;
 
                         currentDlItem.Minimum = 0;
-                        currentDlItem.Maximum = (int)e.TotalBytesToReceive;
+                        currentDlItem.Maximum = 100;
 
                         // A total of -1 turns the bar back to indeterminate.
-                        currentDlItem.IsIndeterminate = currentDlItem.Maximum == -1;
+                        currentDlItem.IsIndeterminate = e.TotalBytesToReceive == -1;
                     }
                 }
                 catch (Exception ex)
