@@ -194,6 +194,11 @@ namespace Avail.UI.ViewModels
         {
             var curCount = 0;
 
+            if (JobItemsList == null)
+            {
+                JobItemsList = new HashSet<Guid>();
+            }
+
             if (IsUploadJob)
             {
                 curCount = _currentCount;
