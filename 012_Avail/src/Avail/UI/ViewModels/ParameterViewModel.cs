@@ -62,6 +62,7 @@ namespace Avail.UI.ViewModels
             set
             {
                 _count = value;
+                NotifyPropertyChanged(nameof(Count));
             }
         }
 
