@@ -80,10 +80,12 @@ namespace Avail.UI.ViewModels
         }
 
         /// <summary>
-        /// Compares against the source Category only; Sort is ignored, and new or delete-marked
-        /// items never count as modified.
+        /// Compares against the source Category or ContentCategory; Sort is ignored, and new, delete-marked
+        /// or sourceless items never count as modified.
         /// </summary>
-        public bool IsModified => !IsNew && !IsMarkedForDelete && (_category.Name != _name || !(_category.VisibilityState == _visibilityState));
+        public bool IsModified => !IsNew && !IsMarkedForDelete && (_category != null
+            ? (_category.Name != _name || !(_category.VisibilityState == _visibilityState))
+            : _contentCategory != null && (_contentCategory.Name != _name || !(_contentCategory.VisibilityState == _visibilityState)));
 
         public bool IsHidden
         {
