@@ -89,8 +89,8 @@ namespace Avail.UI.ViewModels
 
                 if (_typingTimer == null)
                 {
-                    // The timer is created once and is static, so every instance shares it; 400 ms
-                    // is the pause after the last keystroke before filtering runs.
+                    // The timer is created once per instance; 400 ms is the pause after the last
+                    // keystroke before filtering runs.
                     _typingTimer = new TimersForms.Timer
                     {
                         Interval = 400
@@ -152,7 +152,7 @@ namespace Avail.UI.ViewModels
 
         private const int MAX_RESULT_COUNT = 5;
 
-        private static TimersForms.Timer _typingTimer;
+        private TimersForms.Timer _typingTimer;
         private Visibility _filterOptionsVisibility;
         private SearchScopeViewModel _searchScope;
         private int _channelCount = 0;
@@ -218,7 +218,10 @@ namespace Avail.UI.ViewModels
             StaticSearchBoxItems.AddRange(newTags.Except(oldTags));
 
             if (refresh)
+            {
+                ResetResultCounts();
                 StaticSearchBoxListCollectionView.Refresh();
+            }
         }
 
         public void AddChannels(IEnumerable<ChannelViewModel> channels, bool refresh = false)
@@ -230,7 +233,10 @@ namespace Avail.UI.ViewModels
             StaticSearchBoxItems.AddRange(newChannels);
 
             if (refresh)
+            {
+                ResetResultCounts();
                 StaticSearchBoxListCollectionView.Refresh();
+            }
         }
 
         public void AddChannelGroups(IEnumerable<ChannelGroupViewModel> channelGroups, bool refresh = false)
@@ -241,7 +247,10 @@ namespace Avail.UI.ViewModels
             StaticSearchBoxItems.AddRange(newChannelGroups);
 
             if (refresh)
+            {
+                ResetResultCounts();
                 StaticSearchBoxListCollectionView.Refresh();
+            }
         }
 
         public void AddApplications(IEnumerable<ApplicationViewModel> applications, bool refresh = false)
@@ -252,7 +261,18 @@ namespace Avail.UI.ViewModels
             StaticSearchBoxItems.AddRange(newapplications);
 
             if (refresh)
+            {
+                ResetResultCounts();
                 StaticSearchBoxListCollectionView.Refresh();
+            }
+        }
+
+        private void ResetResultCounts()
+        {
+            _channelCount = 0;
+            _channelGroupCount = 0;
+            _applicationCount = 0;
+            _noMaxResultsCount = false;
         }
 
         /// <summary>
