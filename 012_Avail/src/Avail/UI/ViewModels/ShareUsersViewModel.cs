@@ -70,9 +70,12 @@ namespace Avail.UI.ViewModels
         {
             RecentUsers.Clear();
             AllRecentUsers.Clear();
-            // The old instance is emptied before the property is pointed at a fresh copy of the
-            // input, so anything still holding the old one sees it empty.
-            AllRecentUsers = new ObservableCollection<ISharedUser>(recentUsers);
+            // The same instance is refilled with a copy of the input, so anything bound to it
+            // sees the new entries.
+            foreach (var user in recentUsers)
+            {
+                AllRecentUsers.Add(user);
+            }
 
             foreach (var rUser in recentUsers)
             {
