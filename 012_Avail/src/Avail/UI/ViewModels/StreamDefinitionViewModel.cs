@@ -95,6 +95,7 @@ namespace Avail.UI.ViewModels
       _email = other.Author.Email;
       _includeDirectoryTags = other.IncludeDirectoryTags;
       _name = other.Name;
+      _startTime = other.StartTime;
       _streamServer = other.StreamServer;
       _targetChannel = new ChannelViewModel(other.TargetChannel);
       IsPaused = other.IsPaused;
