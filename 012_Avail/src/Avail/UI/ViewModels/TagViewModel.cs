@@ -459,10 +459,9 @@ namespace Avail.UI.ViewModels
 
             CurrentSelectedParameter = ParameterTemplateItems.FirstOrDefault();
 
-            // The (int) cast throws if SharedNumberRows is still null, which happens when the
-            // template is null or IsAll is true. Inside this branch, ParameterTemplate is
-            // dereferenced without a null check.
-            if ((Channel.ParameterTemplate != null && Channel.ParameterTemplate.IsAll) || ((int)SharedNumberRows) == 0)
+            // The (int) cast is reached only when the template exists and IsAll is false, in which
+            // case SharedNumberRows was set above. Inside this branch, ParameterTemplate is not null.
+            if (Channel.ParameterTemplate != null && (Channel.ParameterTemplate.IsAll || ((int)SharedNumberRows) == 0))
             {
                 if (ParameterTemplateItems.Count != Channel.ParameterTemplate.ParameterTemplateItems.Count)
                 {
