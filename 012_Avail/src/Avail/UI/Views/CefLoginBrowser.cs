@@ -105,7 +105,11 @@ namespace Avail.UI.Views
                 }
             }
 
-            return await _tcs.Task;
+            var tcs = _tcs;
+            using (cancellationToken.Register(() => tcs.TrySetCanceled(cancellationToken)))
+            {
+                return await tcs.Task;
+            }
         }
 
         private void WebView_CoreWebView2InitializationCompleted(object sender, CoreWebView2InitializationCompletedEventArgs e)
@@ -165,7 +169,7 @@ namespace Avail.UI.Views
             catch { }
         }
         // Handle Login Closing From Un-Authenticated
-        private void LoginCancelHandler() => _tcs.TrySetCanceled(_cancellationToken);
+        private void LoginCancelHandler() => _tcs?.TrySetCanceled(_cancellationToken);
 
         private bool BrowserIsNavigatingToRedirectUri(string uri)
         {
