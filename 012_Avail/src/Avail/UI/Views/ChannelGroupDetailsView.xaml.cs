@@ -56,6 +56,10 @@ namespace Avail.UI.Views {
         private void ColorTextBox_GotFocus(object sender, System.Windows.RoutedEventArgs e) {
             // Typing in the colour box counts as an edit even before the value changes, so save
             // and cancel become relevant at once.
+            if (!IsInEditModeColor) {
+                var context = this.DataContext as ViewModels.ManageChannelGroupViewModel;
+                _lastKnownSelectedColor = context.SelectedChannelGroup.Color;
+            }
             IsInEditModeColor = true;
             e.Handled = true;
         }
@@ -74,8 +78,8 @@ namespace Avail.UI.Views {
         private void Reset() {
             IsInEditModeColor = false;
             var context = this.DataContext as ViewModels.ManageChannelGroupViewModel;
-            // Writes the captured colour back into the view model. If the picker was never opened,
-            // this is the initial empty string.
+            // Writes the captured colour back into the view model. It is captured when the picker
+            // opens or when the colour box takes focus outside edit mode.
             context.SelectedChannelGroup.Color = _lastKnownSelectedColor;
         }
 
