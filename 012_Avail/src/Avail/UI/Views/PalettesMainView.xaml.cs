@@ -106,12 +106,13 @@ namespace Avail.UI.Views
                 var itemWidth = (int)this.ActualWidth / cols;
                 if (itemWidth > MAX_CARD_WIDTH)
                 {
-                    itemWidth = (int)this.ActualWidth / cols++;
+                    itemWidth = (int)this.ActualWidth / ++cols;
                 }
-                if (itemWidth < MIN_CARD_WIDTH)
+                if (itemWidth < MIN_CARD_WIDTH && cols > 1)
                 {
-                    itemWidth = (int)this.ActualWidth / cols--;
+                    itemWidth = (int)this.ActualWidth / --cols;
                 }
+                vm.Columns = cols;
                 var newWidth = itemWidth - 32;
                 var newHeight = 9 * newWidth / 16; // 16 by 9 Aspect Ration
                 vm.IconItemHeight = newHeight;
@@ -148,12 +149,13 @@ namespace Avail.UI.Views
                 var itemWidth = (int)this.ActualWidth / cols;
                 if (itemWidth > MAX_CARD_WIDTH)
                 {
-                    itemWidth = (int)this.ActualWidth / cols++;
+                    itemWidth = (int)this.ActualWidth / ++cols;
                 }
-                if (itemWidth < MIN_CARD_WIDTH)
+                if (itemWidth < MIN_CARD_WIDTH && cols > 1)
                 {
-                    itemWidth = (int)this.ActualWidth / cols--;
+                    itemWidth = (int)this.ActualWidth / --cols;
                 }
+                vm.Columns = cols;
 
                 //when this changes we need to resize the thumbnails
                 var newWidth = itemWidth - 32;
