@@ -222,7 +222,10 @@ public class Metadata : ICollection<OwnersMetadata>
 
     public OwnersMetadata this[int index] => _metadata.ElementAt(index);
 
-    public bool Equals(Metadata other) => _metadata.Equals(other._metadata);
+    public bool Equals(Metadata other) => _metadata.SetEquals(other._metadata)
+        && _metadata.All(x => other.ByOwner(x.Owner) is { } o
+            && x.Collection.Count() == o.Collection.Count()
+            && x.Collection.All(i => o.Collection.Contains(i)));
 
     public bool ContainsValue(string owner, string key, string value)
     {
