@@ -110,7 +110,7 @@ namespace Hydrogen.Net.Core.Models
         /// <summary>
         /// Returns the first claim of that exact type, or an empty string when none matches.
         /// </summary>
-        public virtual string this[string claimType] => Claims.Where(x => x.Type == claimType).FirstOrDefault()?.Value ?? string.Empty;
+        public virtual string this[string claimType] => Claims?.Where(x => x.Type == claimType).FirstOrDefault()?.Value ?? string.Empty;
         public virtual Guid SharedWithUserId { get => mSharedWithUserId; set => mSharedWithUserId = value; }
         public virtual Guid ConnectorId { get => mConnectorId; set => mConnectorId = value; }
         public virtual Guid CloudChannelId { get => mCloudChannelId; set => mCloudChannelId = value; }
