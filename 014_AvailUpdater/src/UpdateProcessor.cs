@@ -39,7 +39,8 @@ namespace Avail.Updater
             if (File.Exists(fileName))
             {
                 var fileInfo = FileVersionInfo.GetVersionInfo(fileName);
-                if (CompareVersions(fileInfo.FileVersion, UpdateInfo.Ver.FileVersion()) >= 0)
+                if (!string.IsNullOrEmpty(fileInfo.FileVersion) &&
+                    CompareVersions(fileInfo.FileVersion, UpdateInfo.Ver.FileVersion()) >= 0)
                 {
                     IsLocalUpdate = true;
                 }
