@@ -152,12 +152,12 @@ namespace Avail.WebAPI.SDK
         {
             // Example: page 2, pageSize 20, null state gives
             // "channels/marketplace/?page=2&count=20&pagingState=".
-            return string.Format(GET_MARKETPLACE_CHANNELS_RESULT, page, pageSize, pagingState);
+            return string.Format(GET_MARKETPLACE_CHANNELS_RESULT, page, pageSize, HttpUtility.UrlEncode(pagingState));
         }
 
         public static string GetShareChannelResultPath(int page, int pageSize, string pagingState)
         {
-            return string.Format(GET_SHARE_CHANNEL_RESULT, page, pageSize, pagingState);
+            return string.Format(GET_SHARE_CHANNEL_RESULT, page, pageSize, HttpUtility.UrlEncode(pagingState));
         }
 
         public static string GetChannelPath(string channelId)
@@ -185,7 +185,7 @@ namespace Avail.WebAPI.SDK
             // The query is URL-encoded so reserved characters such as & or = cannot split the
             // query string; a null query is left empty.
             if (query != null) query = HttpUtility.UrlEncode(query);
-            return string.Format(GET_CONTENT_RESULT, channelId, query, page, pageSize, pagingState);
+            return string.Format(GET_CONTENT_RESULT, channelId, query, page, pageSize, HttpUtility.UrlEncode(pagingState));
         }
 
         public static string GetContentResultTagSearchPath(string channelId, int page, int pageSize)
@@ -195,14 +195,15 @@ namespace Avail.WebAPI.SDK
 
         public static string GetContentResultTagTextSearchPath(string channelId, int page, int pageSize, string query)
         {
-            // Unlike the other search paths, the query here is inserted without URL encoding.
+            // The query is URL-encoded like the other search paths; a null query is left empty.
+            if (query != null) query = HttpUtility.UrlEncode(query);
             return string.Format(GET_CONTENT_RESULT_TAG_TEXT_SEARCH, channelId, page, pageSize, query);
         }
 
         public static string GetContentResultScrollPath(string channelId, string query, int page, int pageSize, string pagingState)
         {
             if (query != null) query = HttpUtility.UrlEncode(query);
-            return string.Format(GET_CONTENT_SCROLL_RESULT, channelId, query, page, pageSize, pagingState);
+            return string.Format(GET_CONTENT_SCROLL_RESULT, channelId, query, page, pageSize, HttpUtility.UrlEncode(pagingState));
         }
 
         /// <summary>
@@ -239,7 +240,8 @@ namespace Avail.WebAPI.SDK
         /// <returns>Returns his HTTP post path for a channel content search request.</returns>
         public static string GetChannelContentSearchPath(string channelId, string query, int page, int pageSize, bool includeTags = true)
         {
-            // The query is not encoded here, and includeTags formats as "True" or "False".
+            // The query is URL-encoded here, and includeTags formats as "True" or "False".
+            if (query != null) query = HttpUtility.UrlEncode(query);
             return string.Format(CHANNEL_CONTENT_SEARCH_PATH, channelId, page, pageSize, query, includeTags);
         }
 
@@ -254,7 +256,9 @@ namespace Avail.WebAPI.SDK
         /// <returns>Returns his HTTP post path for a channel content scroll request.</returns>
         public static string GetChannelContentScrollPath(string channelId, string query, int page, int pageSize, string pagingState)
         {
-            // Neither the query nor pagingState is encoded before formatting.
+            // Both the query and pagingState are URL-encoded before formatting.
+            if (query != null) query = HttpUtility.UrlEncode(query);
+            if (pagingState != null) pagingState = HttpUtility.UrlEncode(pagingState);
             return string.Format(CHANNEL_CONTENT_SCROLL_PATH, channelId, page, pageSize, query, pagingState);
         }
 
