@@ -30,9 +30,8 @@ namespace Avail.WebAPI.SDK
 
         public static string GetAuthorizePath(Guid connectorId, string redirectUrl)
         {
-            // redirectUrl is inserted without encoding, so any & or ? inside it becomes part of
-            // this query string.
-            return string.Format(AUTHORIZE_CONNECTOR, connectorId.ToString().ToUpper(), redirectUrl);
+            // redirectUrl is URL-encoded so any & or ? inside it stays part of the value.
+            return string.Format(AUTHORIZE_CONNECTOR, connectorId.ToString().ToUpper(), HttpUtility.UrlEncode(redirectUrl));
         }
 
         public static string GetAuthorizeWithCredentialsPath(Guid connectorId, string username, string password)
@@ -43,8 +42,8 @@ namespace Avail.WebAPI.SDK
 
         public static string GetConfirmAndStoreCodePath(Guid connectorId, string code, string redirectUrl)
         {
-            // The code and redirectUrl are inserted without encoding.
-            return string.Format(CONFIRM_CODE, connectorId.ToString().ToUpper(), code, redirectUrl);
+            // The code and redirectUrl are URL-encoded.
+            return string.Format(CONFIRM_CODE, connectorId.ToString().ToUpper(), HttpUtility.UrlEncode(code), HttpUtility.UrlEncode(redirectUrl));
         }
     }
 }
