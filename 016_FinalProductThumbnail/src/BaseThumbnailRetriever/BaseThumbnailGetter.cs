@@ -3,6 +3,7 @@ using System.IO;
 using System.Drawing;
 using Microsoft.WindowsAPICodePack.Shell;
 using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 
 
 
@@ -10,6 +11,22 @@ namespace BaseThumbnailRetriever
 {
 	public static class BaseThumbnailGetter
 	{
+		[DllImport("gdi32.dll")]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		private static extern bool DeleteObject(System.IntPtr hObject);
+
+		private static Image fromHbitmapCopy(Bitmap source)
+		{
+			System.IntPtr hBitmap = source.GetHbitmap();
+			try
+			{
+				return Image.FromHbitmap(hBitmap);
+			}
+			finally
+			{
+				DeleteObject(hBitmap);
+			}
+		}
 		private static string getThumbnailFromTemp(string inFilePath)
 		{
 			// Files are copied into a fixed temp folder so the shell can be asked again on a local
@@ -52,7 +69,7 @@ namespace BaseThumbnailRetriever
 				graphics.DrawImage(bitmap, destRect, 0, 0, destRect.Width, destRect.Height, GraphicsUnit.Pixel, imageAttributes);
 				// FromHbitmap makes a separate GDI copy, so the result stays valid after the
 				// bitmap is disposed.
-				image = Image.FromHbitmap(bitmap.GetHbitmap());
+				image = fromHbitmapCopy(bitmap);
 			}
 			return image;
 		}
@@ -126,7 +143,10 @@ namespace BaseThumbnailRetriever
 				else
 				{
 					File.Delete(tempThumbnail);
-					return Image.FromHbitmap(tempBmp.GetHbitmap());
+					using (tempBmp)
+					{
+						return fromHbitmapCopy(tempBmp);
+					}
 				}
 			}
 			return bmp;
