@@ -84,10 +84,9 @@ namespace Hydrogen.Net.Core.Models
     public override int GetHashCode()
     {
       int hashCode = -1145315958;
-      // Both lines hash the same list by reference, so two equal groups with different list
-      // instances can get different hash codes.
-      hashCode = hashCode * -1521134295 + EqualityComparer<IEnumerable<IIndexFilter>>.Default.GetHashCode(Filters);
-      hashCode = hashCode * -1521134295 + EqualityComparer<List<IndexFilter>>.Default.GetHashCode(Filters);
+      // The filters are hashed by their distinct items regardless of order, so two equal groups
+      // with different list instances get the same hash code.
+      hashCode = hashCode * -1521134295 + (Filters ?? new List<IndexFilter>()).Distinct().Aggregate(0, (h, f) => h ^ (f?.GetHashCode() ?? 0));
       hashCode = hashCode * -1521134295 + PreviousGroupAssociation.GetHashCode();
       hashCode = hashCode * -1521134295 + Type.GetHashCode();
       return hashCode;
