@@ -91,9 +91,9 @@ namespace Hydrogen.Net.Core.Models
                 return false;
             }
 
-            // A null Key or Value on either side throws.
-            if (Key.ToLowerInvariant() == other.Key.ToLowerInvariant() &&
-                Value.ToLowerInvariant() == other.Value.ToLowerInvariant())
+            // A null Key or Value matches only a null on the other side.
+            if (Key?.ToLowerInvariant() == other.Key?.ToLowerInvariant() &&
+                Value?.ToLowerInvariant() == other.Value?.ToLowerInvariant())
             {
                 return true;
             }
@@ -134,7 +134,7 @@ namespace Hydrogen.Net.Core.Models
         {
             // Lowercasing keeps the hash consistent with the case-insensitive Equals; XOR makes
             // ("a","b") and ("b","a") collide.
-            return Key.ToLowerInvariant().GetHashCode() ^ Value.ToLowerInvariant().GetHashCode(); 
+            return (Key?.ToLowerInvariant().GetHashCode() ?? 0) ^ (Value?.ToLowerInvariant().GetHashCode() ?? 0); 
         }
 
         /// <summary>
