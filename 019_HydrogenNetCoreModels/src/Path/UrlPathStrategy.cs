@@ -98,13 +98,13 @@ namespace Hydrogen.Net.Core.Models.Path
             var url = path;
             try
             {
-                // Takes the first line containing "URL=". If the file cannot be read, the path
+                // Takes the first line starting with "URL=". If the file cannot be read, the path
                 // itself is returned.
                 foreach (var line in File.ReadAllLines(path))
                 {
-                    if (line.Contains("URL="))
+                    if (line.StartsWith("URL=", StringComparison.OrdinalIgnoreCase))
                     {
-                        url = line.Replace("URL=", string.Empty);
+                        url = line.Substring("URL=".Length);
                         url = CheckYoutubeUrl(url);
                         break;
                     }
