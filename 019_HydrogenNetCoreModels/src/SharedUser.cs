@@ -189,13 +189,11 @@ namespace Hydrogen.Net.Core.Models
         /// Returns a hash code for this instance.
         /// </summary>
         /// <returns>A hash code for this instance, suitable for use in hashing algorithms and data structures like a hash table.</returns>
-        /// <remarks>The hash code is based on the <see cref="Email" /> &amp; <see cref="Status" /> properties.</remarks>
+        /// <remarks>The hash code is based on the <see cref="Email" /> property alone.</remarks>
         public override int GetHashCode()
         {
-            // The hash uses the raw Email, case-sensitively, plus Status, while Equals ignores
-            // case and Status. Users that compare equal can hash differently, so hashed
-            // collections may miss them. A null Email throws.
-            return Email.GetHashCode() ^ Status.GetHashCode();
+            // The hash uses the Email case-insensitively, matching Equals. A null Email hashes to zero.
+            return Email == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(Email);
         }
 
         /// <summary>
