@@ -27,9 +27,9 @@ namespace Hydrogen.Net.Core.Models
         [JsonIgnore]
         public ICloudService CloudService { get; set; }
         /// <summary>
-        /// Throws when CloudService is null, including during Serialize.
+        /// Null when CloudService is null, including during Serialize.
         /// </summary>
-        public string CloudServiceType { get { return this.CloudService.GetType().AssemblyQualifiedName; } }
+        public string CloudServiceType { get { return this.CloudService?.GetType().AssemblyQualifiedName; } }
 
         /// <summary>
         /// Same folder layout as PublishJob, one folder per JobId.
