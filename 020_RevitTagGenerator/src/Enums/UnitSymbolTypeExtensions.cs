@@ -368,7 +368,7 @@ namespace RevitTagGenerator.Enums
                 UnitSymbolType.UST_NONE :
                 _unitSymbolTypes.FirstOrDefault(x =>
                     x.Value.Equals(unitSymbolString,
-                    System.StringComparison.OrdinalIgnoreCase)).Key;
+                    System.StringComparison.Ordinal)).Key;
             // The result reflects only the exact-match existence check, not the later search.
             // Callers can therefore treat false as "symbol not in table" and ignore the out value.
             return ourUnitSymbolStringExist;
