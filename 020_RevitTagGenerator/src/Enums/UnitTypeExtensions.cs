@@ -139,7 +139,7 @@ namespace RevitTagGenerator.Enums
             { UnitType.UT_HVAC_DuctLiningThickness, "HVAC_DUCT_LINING_THICKNESS" },
 
             /*Piping Group*/
-            { UnitType.UT_PipeInsulationThickness, "PIPE_INSUlATION_THICKNESS" },
+            { UnitType.UT_PipeInsulationThickness, "PIPE_INSULATION_THICKNESS" },
 
             /*HVAC Group*/
             { UnitType.UT_HVAC_ThermalResistance, "HVAC_THERMAL_RESISTANCE" },
