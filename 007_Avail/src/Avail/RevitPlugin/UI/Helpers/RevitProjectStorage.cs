@@ -1,4 +1,6 @@
 using System;
+using System.Security.Cryptography;
+using System.Text;
 using Autodesk.Revit.DB;
 using Avail.RevitPlugin.UI.Extensions;
 using AVAIL.UI.Core.Extensions;
@@ -22,9 +24,9 @@ namespace Avail.RevitPlugin.UI.Helpers
         }
 
         /// <summary>
-        /// Linked documents get a fresh random id on every call, families an IFC project id, cloud
-        /// models the cloud model id, and local projects their creation id. Returns false only for
-        /// a cloud model with no cloud path; name, create and projectId are not read.
+        /// Linked documents get an id derived from their path or title, families an IFC project
+        /// id, cloud models the cloud model id, and local projects their creation id. Returns false
+        /// only for a cloud model with no cloud path; name, create and projectId are not read.
         /// </summary>
         public static bool Get(Document document, string name, out Guid guid, bool create = true, Guid? projectId = null)
         {
@@ -32,7 +34,7 @@ namespace Avail.RevitPlugin.UI.Helpers
             guid = Guid.Empty;
             if (document.IsLinked)
             {
-                guid = Guid.NewGuid();
+                guid = GenerateGuid(string.IsNullOrEmpty(document.PathName) ? document.GetTitle() : document.GetPathName());
                 return true;
             }
 
@@ -54,6 +56,21 @@ namespace Avail.RevitPlugin.UI.Helpers
             }
             guid = document.CreationGUID;
             return true;
+        }
+
+        /// <summary>
+        /// The first 16 bytes of the input's SHA-256 become the Guid, so the same input always
+        /// gives the same Guid.
+        /// </summary>
+        private static Guid GenerateGuid(string input)
+        {
+            var guidBytes = new byte[16];
+            using (var sha = SHA256.Create())
+            {
+                Array.Copy(sha.ComputeHash(Encoding.UTF8.GetBytes(input)), guidBytes, 16);
+            }
+
+            return new Guid(guidBytes);
         }
 
         /// <summary>
