@@ -235,9 +235,9 @@ namespace Hydrogen.Net.Core.Models
 
         /// <summary>
         /// Returns the value of the first claim of the given type, or an empty string when there is
-        /// no such claim; throws if Claims is null.
+        /// no such claim or no Claims at all.
         /// </summary>
-        public virtual string this[string claimType] => Claims.Where(x => x.Type == claimType).FirstOrDefault()?.Value ?? string.Empty;
+        public virtual string this[string claimType] => Claims?.Where(x => x.Type == claimType).FirstOrDefault()?.Value ?? string.Empty;
 
         /// <summary>
         /// Treats two channels as equal only by Id; a null on either side is never equal, even to
