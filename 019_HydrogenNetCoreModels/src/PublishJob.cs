@@ -25,9 +25,9 @@ namespace Hydrogen.Net.Core.Models
         [JsonIgnore]
         public ICloudService CloudService { get; set; }
         /// <summary>
-        /// Throws if CloudService is null, which also stops Serialize.
+        /// Null when CloudService is null, including during Serialize.
         /// </summary>
-        public string CloudServiceType { get { return this.CloudService.GetType().AssemblyQualifiedName; } }
+        public string CloudServiceType { get { return this.CloudService?.GetType().AssemblyQualifiedName; } }
 
         public string PayloadType { get; set; }
         public string SourceChannelName { get; set; }
