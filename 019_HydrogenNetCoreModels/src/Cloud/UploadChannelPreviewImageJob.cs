@@ -39,10 +39,10 @@ namespace Hydrogen.Net.Core.Models.Cloud
         public ICloudService CloudService { get; set; }
 
         /// <summary>
-        /// Assembly-qualified name, so the service type can be found again later. Throws if
+        /// Assembly-qualified name, so the service type can be found again later. Null when
         /// CloudService is null.
         /// </summary>
-        public string CloudServiceType { get { return CloudService.GetType().AssemblyQualifiedName; } }
+        public string CloudServiceType { get { return CloudService?.GetType().AssemblyQualifiedName; } }
 
         public string PayloadType { get; set; }
 
