@@ -588,12 +588,16 @@ public partial class ContentModePresenter : PresenterBase<ContentModeView, Conte
         {
             // The failure handler is attached only while the lists are built.
             application.Application.FailuresProcessing += HideFamilyFailuresProcessing;
-
-            BuildFamilyTypesList(application, document);
-            BuildFamiliesList(application, document);
-            BuildRevitParametersList(document);
-
-            application.Application.FailuresProcessing -= HideFamilyFailuresProcessing;
+            try
+            {
+                BuildFamilyTypesList(application, document);
+                BuildFamiliesList(application, document);
+                BuildRevitParametersList(document);
+            }
+            finally
+            {
+                application.Application.FailuresProcessing -= HideFamilyFailuresProcessing;
+            }
         }
 
         private void InitializeProjectDocument(UIApplication application)
@@ -699,17 +703,21 @@ public partial class ContentModePresenter : PresenterBase<ContentModeView, Conte
             if (!File.Exists(ViewModel.Filepath)) return;
                 
             application.Application.FailuresProcessing += HideFamilyFailuresProcessing;
-
-            BuildFamiliesList(application, document);
-            BuildDraftingViewList(application, document);
-            BuildSheetsList(application, document);
-            BuildSchedulesList(application, document);
-            BuildAssembliesList(application, document);
-            BuildGroupsList(application, document);
-            BuildMaterialsList(application, document);
-            BuildRevitParametersList(document);
-                
-            application.Application.FailuresProcessing -= HideFamilyFailuresProcessing;
+            try
+            {
+                BuildFamiliesList(application, document);
+                BuildDraftingViewList(application, document);
+                BuildSheetsList(application, document);
+                BuildSchedulesList(application, document);
+                BuildAssembliesList(application, document);
+                BuildGroupsList(application, document);
+                BuildMaterialsList(application, document);
+                BuildRevitParametersList(document);
+            }
+            finally
+            {
+                application.Application.FailuresProcessing -= HideFamilyFailuresProcessing;
+            }
         }
     #endregion //HelperMethods
 }
