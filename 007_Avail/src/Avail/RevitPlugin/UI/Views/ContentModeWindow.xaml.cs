@@ -69,7 +69,7 @@ namespace Avail.RevitPlugin.UI.Views
         }
 
         bool _screenSwitched = false;
-        bool _isRemoteSession = false;
+        static bool _isRemoteSession = System.Windows.Forms.SystemInformation.TerminalServerSession;
 
         private readonly Dictionary<string, User32.DEVMODE> _screenMapping = new Dictionary<string, User32.DEVMODE>();
 
@@ -90,13 +90,13 @@ namespace Avail.RevitPlugin.UI.Views
             WindowStartupLocation = WindowStartupLocation.Manual;
             View = view;
             ViewModel = viewModel;
-            // Recorded before Initialize so a change in session type since the saved position can
-            // be detected there and in SessionSwitch.
-            _isRemoteSession = System.Windows.Forms.SystemInformation.TerminalServerSession;
             // Fills the device-name to display-settings map once at construction; a failure is
             // logged and leaves the map partly filled.
             CollectScreenInfo();
             Initialize();
+            // Recorded after Initialize so the next window can tell whether the saved position
+            // came from a different session type; SessionSwitch keeps it current meanwhile.
+            _isRemoteSession = System.Windows.Forms.SystemInformation.TerminalServerSession;
             MainControl.Content = View;
             DataContext = this;
             LocationChanged += ContentModeWindow_LocationChanged;
@@ -167,7 +167,8 @@ namespace Avail.RevitPlugin.UI.Views
             Width = ViewModel.Size == new Size() ? Width : ViewModel.Size.Width;
             Height = ViewModel.Size == new Size() ? Height : ViewModel.Size.Height;
             ScreenName = ViewModel.ScreenName != null ? ViewModel.ScreenName : ScreenName;
-            // Session type changed since the window was built, so the saved position is discarded.
+            // Session type changed since the last window was built, so the saved position is
+            // discarded.
             if (System.Windows.Forms.SystemInformation.TerminalServerSession != _isRemoteSession)
             {
                 ViewModel.Position = new Point();
