@@ -550,10 +550,10 @@ namespace Avail.RevitPlugin.UI.Presenters
               listItem.ItemImage = typeImage;
             }
 
-            // Matched on type name alone, so a project type with the same name under another
-            // system family also marks this item as existing.
+            // Matched on family name and type name, so a project type with the same name under
+            // another system family does not mark this item as existing.
             var projectSystemFamily = projectSystemFamilies.FirstOrDefault(x =>
-              x.Name == item.Name);
+              x.FamilyName == item.FamilyName && x.Name == item.Name);
 
             if (projectSystemFamily != null)
             {
