@@ -54,11 +54,11 @@ namespace Avail.RevitPlugin.UI.Presenters
                 else if (tempItem.ItemType == ItemType.Sheet)
                 {
                     // Sheet titles are split on " - ", and the second part is matched as a
-                    // substring of existing sheet names. A title without that separator leaves
-                    // only one element, so index 1 throws.
+                    // substring of existing sheet names. A title without that separator finds no
+                    // sheet.
                     var sheetTitle = Regex.Split(tempItem.ItemTitle, " - ");
 
-                    loadedView = viewCollector.OfType<ViewSheet>().FirstOrDefault(sheet => sheet.Name.Contains(sheetTitle[1]));
+                    loadedView = sheetTitle.Length < 2 ? null : viewCollector.OfType<ViewSheet>().FirstOrDefault(sheet => sheet.Name.Contains(sheetTitle[1]));
                     if (loadedView != null)
                     {
                         tempItem.CurrentCopiedId = loadedView.Id;
