@@ -241,7 +241,7 @@ namespace Avail.RevitPlugin.UI.ViewModels
             {
                 InstanceItemViewModel model = item as InstanceItemViewModel;
                 // An empty search shows every item.
-                if (string.IsNullOrEmpty(SearchText))
+                if (string.IsNullOrWhiteSpace(SearchText))
                 {
                     foundIt = true;
                 }
