@@ -28,6 +28,7 @@ namespace Avail.RevitPlugin.UI.Views {
         private bool _screenSwitched;
         private bool _isRemoteSession;
         private string _screenDeviceName = string.Empty;
+        private CommandListView _pendingListView;
         private readonly Dictionary<string, User32.DEVMODE> _screenMapping = new Dictionary<string, User32.DEVMODE>();
 
         public InstanceNavigatorViewModel ViewModel {
@@ -248,6 +249,7 @@ namespace Avail.RevitPlugin.UI.Views {
                             this.Dispatcher.BeginInvoke(DispatcherPriority.Render,
                                                         new Action(() => DelayedBringIntoView(listView)));
                         } else {
+                            _pendingListView = listView;
                             listView.ItemContainerGenerator.StatusChanged += ItemContainerGenerator_StatusChanged;
                         }
                     }
@@ -263,7 +265,9 @@ namespace Avail.RevitPlugin.UI.Views {
 
         void ItemContainerGenerator_StatusChanged(object sender, EventArgs e) {
             try {
-                if (sender is CommandListView listView) {
+                // The sender is the item container generator, so the list view is the one kept
+                // when the handler was attached.
+                if (_pendingListView is CommandListView listView) {
                     // Ignores intermediate generator states; the handler stays attached until
                     // generation completes.
                     if (listView.ItemContainerGenerator.Status != GeneratorStatus.ContainersGenerated) return;
