@@ -54,6 +54,23 @@ namespace Avail.Tests.Plugin
             }
         }
 
+        [Fact]
+        public void RecentViewsDropTheLeastRecentlyUsedProjectWhenFull()
+        {
+            var domain = ConfiguredDomain.Create("recent-views-full");
+            try
+            {
+                var kept = domain.CreateInstance<RecentViews>().RecordManyProjects();
+
+                // The first project was used again just before the 26th came in, so the second goes.
+                Assert.Equal(new[] { true, false }, kept);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
         public class RecentViews : MarshalByRefObject
         {
             /// <summary>
@@ -74,6 +91,29 @@ namespace Avail.Tests.Plugin
                 var views = Read(project);
                 Directory.Delete(AVAIL.Infrastructure.Utility.Environment.AvailAppData("AVAIL.Revit", RevitApp.RevitVersion.ToString()), true);
                 return views;
+            }
+
+            /// <summary>
+            /// Fills 25 projects, uses the first again, then adds a 26th; tells whether the first
+            /// and the second project are still kept.
+            /// </summary>
+            public bool[] RecordManyProjects()
+            {
+                RevitApp.RevitVersion = 9000 + new Random().Next(999);
+                var manager = new RecentViewsManager();
+                var projects = Enumerable.Range(0, 26).Select(x => Guid.NewGuid().ToString()).ToList();
+                for (var i = 0; i < 25; i++)
+                {
+                    manager.UpdateRecentView(projects[i], "old-view");
+                    System.Threading.Thread.Sleep(2);
+                }
+
+                manager.UpdateRecentView(projects[0], "new-view");
+                manager.UpdateRecentView(projects[25], "view");
+
+                var kept = new[] { manager.GetRecentViews(projects[0]).Any(), manager.GetRecentViews(projects[1]).Any() };
+                Directory.Delete(AVAIL.Infrastructure.Utility.Environment.AvailAppData("AVAIL.Revit", RevitApp.RevitVersion.ToString()), true);
+                return kept;
             }
 
             public string[] Read(string project)
