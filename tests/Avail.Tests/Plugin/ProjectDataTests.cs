@@ -34,6 +34,15 @@ namespace Avail.Tests.Plugin
         }
 
         [Fact]
+        public void ProjectIdOfALinkedDocumentStaysTheSame()
+        {
+            var link = new Document { Title = "Site", PathName = @"C:\work\Site.rvt", IsLinked = true };
+            Assert.True(RevitProjectStorage.Get(link, "AVAIL", out var linkId));
+            Assert.True(RevitProjectStorage.Get(link, "AVAIL", out var linkIdAgain));
+            Assert.Equal(linkId, linkIdAgain);
+        }
+
+        [Fact]
         public void SearchByCategoryFindsTheElementsOfThatCategory()
         {
             var document = new Document();
