@@ -64,6 +64,19 @@ namespace Avail.Tests.Updater
         }
 
         [Fact]
+        public void DownloadsAgainOverAnInstallerWithoutAVersion()
+        {
+            // A file left without a version resource (a cut-off download) is no local update.
+            WriteFeed("2.1.0.0", "AvailSetup.exe");
+            Directory.CreateDirectory(InstallsFolder());
+            File.WriteAllText(Path.Combine(InstallsFolder(), "AvailSetup.exe"), "partial");
+            var processor = NewProcessor();
+
+            Assert.True(processor.CheckForUpdates("64", ProductGuid, "2.0.5.0"));
+            Assert.False(processor.IsLocalUpdate);
+        }
+
+        [Fact]
         public void RefusesAnInstallerNameOutsideTheInstallsFolder()
         {
             WriteFeed("2.1.0.0", Path.Combine("..", "..", "AvailSetup.exe"));
