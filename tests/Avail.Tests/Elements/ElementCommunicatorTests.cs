@@ -46,6 +46,30 @@ namespace Avail.Tests.Elements
         }
 
         [Fact]
+        public async Task ASubscriberThatAcknowledgedIsNotCalledAgainWhileAnotherRetries()
+        {
+            var config = new BinaryFileStorageConfiguration { BasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()), Capacty = 10, NotificationTime = 100 };
+            var acknowledged = 0;
+            var failures = 0;
+
+            using (var storage = new BinaryFileStorage(config))
+            using (var communicator = new ElementCommunicator(storage))
+            {
+                var file = storage.Save(new PluginProject { Version = "Revit2024" }, new Project { Id = Guid.NewGuid() }, new Element[0], new ElementInstance[0]);
+                communicator.Subscribe((args, ct) => { acknowledged++; return Task.CompletedTask; });
+                // Fails twice, so the file takes three rounds.
+                communicator.Subscribe((args, ct) => failures++ < 2 ? throw new IOException("busy") : Task.CompletedTask);
+
+                await communicator.Process(file);
+
+                Assert.Equal(3, failures);
+                Assert.Equal(1, acknowledged);
+                Assert.False(File.Exists(file));
+            }
+            Directory.Delete(config.BasePath, true);
+        }
+
+        [Fact]
         public void SavingBeyondCapacityDropsTheOldestFile()
         {
             var config = new BinaryFileStorageConfiguration { BasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()), Capacty = 2, NotificationTime = 100 };
