@@ -91,5 +91,16 @@ namespace Avail.Tests.Stream
             Assert.False(mMap.Contains(blues));
             Assert.Equal(Guid.Empty, mMap.FilePathToFRN(@"E:\Music\Blues"));
         }
+
+        [Fact]
+        public void RenamingAFolderMovesTheLookupOfItsSubFoldersToTheNewPath()
+        {
+            mMap.ChangeEntry(mMusic, mRoot, mRoot, "Audio");
+
+            Assert.Equal(mLive, mMap.FilePathToFRN(@"E:\Audio\Rock\Live"));
+            Assert.Equal(mJazz, mMap.FilePathToFRN(@"E:\Audio\Jazz"));
+            Assert.Equal(Guid.Empty, mMap.FilePathToFRN(@"E:\Music\Rock\Live"));
+            Assert.Equal(5, mMap.ReverseLookupCount());
+        }
     }
 }
