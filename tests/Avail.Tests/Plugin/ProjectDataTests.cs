@@ -58,5 +58,28 @@ namespace Avail.Tests.Plugin
             // Without a filter nothing is searched.
             Assert.Empty(RevitService.Search(document, new List<IRevitParameter>()));
         }
+
+        [Fact]
+        public void SearchInViewFindsWhatTheActiveViewShowsAndNotInViewTheRest()
+        {
+            var document = new Document();
+            var plan = document.AddElement(new ViewPlan { Name = "Level 1" });
+            var otherPlan = document.AddElement(new ViewPlan { Name = "Level 2" });
+            document.ActiveView = plan;
+            var wall = document.AddElement(new Element { Name = "Wall 1", Category = new Category(BuiltInCategory.OST_Walls) });
+            var note = document.AddElement(new Element { Name = "Note 1", Category = new Category(BuiltInCategory.OST_GenericAnnotation), OwnerViewId = plan.Id });
+            var otherNote = document.AddElement(new Element { Name = "Note 2", Category = new Category(BuiltInCategory.OST_GenericAnnotation), OwnerViewId = otherPlan.Id });
+
+            List<IRevitParameter> Query(string filterBy) => new List<IRevitParameter>
+            {
+                new RevitParameter(0, "Filter by", filterBy),
+                new QueryableParameter(0, "Category", "Walls", new ElementCategoryFilter(BuiltInCategory.OST_Walls)),
+                new QueryableParameter(0, "Category", "Generic Annotations", new ElementCategoryFilter(BuiltInCategory.OST_GenericAnnotation))
+            };
+
+            // The wall is a model element, shown in every view.
+            Assert.Equal(new[] { wall.Id, note.Id }, RevitService.Search(document, Query("In View")).ToList());
+            Assert.Equal(new[] { otherNote.Id }, RevitService.Search(document, Query("Not In View")).ToList());
+        }
     }
 }
