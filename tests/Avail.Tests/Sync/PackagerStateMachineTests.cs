@@ -55,5 +55,12 @@ namespace Avail.Tests.Sync
             Assert.Empty(refused);
             Assert.Equal(steps.Select(step => step.ToString()), reached);
         }
+
+        [Fact]
+        public void PackagerShutsDownBeforeItWasStarted()
+        {
+            // Shutdown stops the timers and disposes; no timer has been made yet.
+            ((IPackager)new PackageController()).Shutdown();
+        }
     }
 }
