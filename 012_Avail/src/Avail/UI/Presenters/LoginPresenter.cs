@@ -12,6 +12,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
 using System.Security.Principal;
@@ -163,7 +164,7 @@ namespace Avail.UI.Presenters
             {
                 // This error code is excluded from the alert. LaunchLoginErrorAlert also skips its
                 // own excluded code, so neither code ever produces a dialog.
-                if (status != null && status.ErrorCode != "E0000000") LaunchLoginErrorAlert(status);
+                if (status != null && status.ErrorCode != AvailErrorCodes.NoError) LaunchLoginErrorAlert(status);
 
                 if (!_loginService.HasOwnLogin)
                 {
@@ -301,8 +302,7 @@ namespace Avail.UI.Presenters
         /// </summary>
         private bool LaunchLoginErrorAlert(ICallStatus status)
         {
-            const string obsatoAuthErrorStr = "E0000027";
-            if (status.ErrorCode == obsatoAuthErrorStr) return false;
+            if (status.ErrorCode == AvailErrorCodes.UserCancelled) return false;
 
             var FailAlert = new LoginAlertWindow(ErrorCodeMapService, status);
             FailAlert.DataContext = ViewModel;

@@ -1,3 +1,4 @@
+using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Interfaces;
 using System;
 
@@ -9,7 +10,7 @@ namespace Hydrogen.Net.Core.Models
         private bool mSuccess;
 
         public CallStatus()
-            : this("E0000000", "") { }
+            : this(AvailErrorCodes.NoError, "") { }
         public CallStatus(string errorCode)
             : this(errorCode, "") { }
         /// <summary>
@@ -53,7 +54,7 @@ namespace Hydrogen.Net.Core.Models
                 mErrorCode = value;
                 // The comparison ignores case, so "e0000000" also counts as success. Any other
                 // code, including null, marks the call failed.
-                if (string.Compare(mErrorCode, "E0000000", true) != 0)
+                if (string.Compare(mErrorCode, AvailErrorCodes.NoError, true) != 0)
                 {
                     this.Success = false;
                 }
