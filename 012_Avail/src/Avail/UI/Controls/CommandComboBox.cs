@@ -22,7 +22,7 @@ namespace Avail.UI.Controls
 		/// </summary>
 		public static readonly DependencyProperty SelectionChangeCommandProperty =
 			DependencyProperty.Register("Command", typeof(ICommand), typeof(CommandComboBox),
-																new PropertyMetadata((ICommand)null, CommandChanged));
+																new PropertyMetadata(null, CommandChanged));
 
 		EventHandler canExecuteChangedHandler;
 		public ICommand Command

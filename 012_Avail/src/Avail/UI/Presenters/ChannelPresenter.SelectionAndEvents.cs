@@ -288,7 +288,7 @@ namespace Avail.UI.Presenters
             // Published on both paths so listeners learn the selected channel whether content or a
             // key card set was loaded.
             EventAggregator.GetEvent<Hydrogen.Net.Core.Events.ChannelEvents.SelectionChange>().Publish(ViewModel.CurrentChannel.Channel);
-            TrackChannelActivity("View", "Channel", ViewModel.CurrentChannel.Name, (int?) 1);
+            TrackChannelActivity("View", "Channel", ViewModel.CurrentChannel.Name, 1);
         }
 
         private Task<List<ContentViewModel>> BuildContentViewModels(IAdvancedContentSearchResult searchResult)

@@ -50,7 +50,7 @@ namespace Avail.UI.Presenters
         {
             try
             {
-                ViewModel.AddDownload((ContentViewModel)null, args);
+                ViewModel.AddDownload(null, args);
             }
             catch (Exception e)
             {

@@ -126,7 +126,7 @@ namespace Avail.UI.Presenters
         {
             // The principal is set before any refresh, so threads created in this AppDomain after
             // this point get the facade as their current principal.
-            AppDomain.CurrentDomain.SetThreadPrincipal((IPrincipal)CurrentPrincipalFacade.Instance);
+            AppDomain.CurrentDomain.SetThreadPrincipal(CurrentPrincipalFacade.Instance);
 
             var rval = false;
             bool postApplicationShutdown = false;
@@ -158,7 +158,7 @@ namespace Avail.UI.Presenters
                 // Calculate return value whether app start-up should proceed to persist credentials interface.
                 // This is triggered by either absence of persisted settings or persist credentials has been set previously.
                 rval = (Properties.Settings.Default.IsFirstLogin || ApplicationContext.LocalCredentials.IsPersistingLogin)
-                    && ((IIdentity)ApplicationContext.LocalCredentials).IsAuthenticated;
+                    && ApplicationContext.LocalCredentials.IsAuthenticated;
             }
             else
             {

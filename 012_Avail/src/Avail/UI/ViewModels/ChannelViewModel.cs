@@ -626,7 +626,7 @@ namespace Avail.UI.ViewModels
         public ICommand IgnoreChangesCommand => new RelayCommand(OnIgnoreChanges);
 
         public ChannelViewModel()
-            : this((IChannel)null)
+            : this(null)
         {
         }
 

@@ -12,7 +12,7 @@ namespace Avail.UI.ViewModels
     public class ParameterViewModel : ViewModelBase
     {
         public ParameterViewModel() :
-            this(new Parameter() as IParameter)
+            this(new Parameter())
         {
         }
 

@@ -222,7 +222,7 @@ namespace Hydrogen.Net.Services
         /// </summary>
         private static LoginClient LoginClient()
         {
-            return new AvailClient((ILoginService)null).Login;
+            return new AvailClient(null).Login;
         }
 
         private static OidcClientOptions CreateOptions(IBrowser browser)
