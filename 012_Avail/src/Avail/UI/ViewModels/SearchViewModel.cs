@@ -381,11 +381,9 @@ namespace Avail.UI.ViewModels
 
             StaticSearchBoxListCollectionView.IsLiveFiltering = true;
 
-            Predicate<object> f1 = new Predicate<object>(IsListItemMatch);
-            _groupFilter.AddFilter(f1);
+            _groupFilter.AddFilter(IsListItemMatch);
 
-            Predicate<object> f2 = new Predicate<object>(IsItemVisible);
-            _groupFilter.AddFilter(f2);
+            _groupFilter.AddFilter(IsItemVisible);
 
             StaticSearchBoxListCollectionView.Filter = _groupFilter.Filter;
         }

@@ -59,8 +59,6 @@ namespace Avail.UI.Views
                 bool canResize = false;
                 if (this.DataContext is PalettesMainViewModel vm)
                 {
-                    var numCol = vm.Columns;
-
                     // Ctrl+wheel up zooms in by removing a column, never below one; wheel down
                     // adds a column.
                     if ((e.Delta > 0) && (vm.Columns > 1))
