@@ -67,9 +67,9 @@ namespace Avail
             SplashScreenPresenter.ShowDialog();
 
             bool disableUpdateChecker;
-            var temp = ConfigurationManager.AppSettings.Get("DisableUpdater");
+            var disableUpdaterSetting = ConfigurationManager.AppSettings.Get("DisableUpdater");
             // A missing or unparsable setting leaves false, so the update check runs.
-            bool.TryParse(temp, out disableUpdateChecker);
+            bool.TryParse(disableUpdaterSetting, out disableUpdateChecker);
             LaunchUpdater(!disableUpdateChecker);
 
             // Applies to every JsonConvert call made without explicit settings. It is set before

@@ -1105,17 +1105,17 @@ namespace Avail.UI.ViewModels
         {
             if ((image != null) && image.Source != null)
             {
-                var val = (BitmapSource)image.Source;
+                var bitmap = (BitmapSource)image.Source;
                 // A frozen bitmap has already finished loading and raises no DownloadCompleted, so
                 // it is stored straight away. An unfrozen one is stored once its download
                 // completes.
-                if (val.IsFrozen)
+                if (bitmap.IsFrozen)
                 {
-                    this.FastBitmap.Value = val;
+                    this.FastBitmap.Value = bitmap;
                     return;
                 }
 
-                val.DownloadCompleted += this._thumbnailCompletedEventHandler;
+                bitmap.DownloadCompleted += this._thumbnailCompletedEventHandler;
             }
         }
 
