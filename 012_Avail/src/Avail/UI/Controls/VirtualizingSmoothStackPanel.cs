@@ -415,8 +415,7 @@ namespace Avail.UI.Controls
       // offset by half an item; item height itself is not changed here.
       if ((Keyboard.Modifiers & ModifierKeys.Control) > 0)
       {
-        // 132 matches maxItemHeight; the limit is written out rather than using the constant.
-        if (VerticalOffset > 0 && ItemHeight < 132)
+        if (VerticalOffset > 0 && ItemHeight < maxItemHeight)
         {
           Scroll(-1, true);
         }
@@ -442,8 +441,7 @@ namespace Avail.UI.Controls
         }
         else if (VerticalOffset >= 0)
         {
-          // 48 matches minItemHeight.
-          if (ItemHeight > 48)
+          if (ItemHeight > minItemHeight)
           {
             Scroll(1, true);
           }

@@ -37,8 +37,8 @@ namespace Avail.UI.ViewModels
         private SidePanelViewMode _viewMode = SidePanelViewMode.Panel;
         private MainRegionMode _currentRegion;
         private SidePanelItemViewModel _currentItem;
-        private double _width = 40;
-        private double _minWidth = 40;
+        private double _width = CLOSED_MIN_WIDTH;
+        private double _minWidth = CLOSED_MIN_WIDTH;
 
         public ObservableCollection<SidePanelItemViewModel> StaticSidePanelItems { get; } = new ObservableCollection<SidePanelItemViewModel>();
         public ObservableCollection<SidePanelItemViewModel> DynamicSidePanelItems { get; } = new ObservableCollection<SidePanelItemViewModel>();
