@@ -13,9 +13,9 @@ namespace FinalProductThumbnail
     {
         /// <summary>
         /// Keys are lower case because the extension is lowercased before lookup. Every reader must
-        /// match MyFunc and may return null.
+        /// match ThumbnailReader and may return null.
         /// </summary>
-        Dictionary<string, MyFunc> _mappings = new Dictionary<string, MyFunc>
+        Dictionary<string, ThumbnailReader> _mappings = new Dictionary<string, ThumbnailReader>
             {
                 { "rfa", revitThumb.thumbnailGetter },
                 { "rvt", revitThumb.thumbnailGetter },
@@ -99,6 +99,6 @@ namespace FinalProductThumbnail
             return returnString;
         }
 
-        private delegate Image MyFunc(string filepath, bool isSmall);
+        private delegate Image ThumbnailReader(string filepath, bool isSmall);
     }
 }
