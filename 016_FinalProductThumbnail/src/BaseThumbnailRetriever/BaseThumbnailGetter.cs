@@ -27,23 +27,23 @@ namespace BaseThumbnailRetriever
 				DeleteObject(hBitmap);
 			}
 		}
-		private static string getThumbnailFromTemp(string inFilePath)
+		private static string copyToTempFolder(string inFilePath)
 		{
 			// Files are copied into a fixed temp folder so the shell can be asked again on a local
 			// copy.
-			string text = Path.Combine(Path.GetTempPath(), "shell-thumbnails", "tmp");
-			if (!Directory.Exists(text))
+			string tempFolder = Path.Combine(Path.GetTempPath(), "shell-thumbnails", "tmp");
+			if (!Directory.Exists(tempFolder))
 			{
-				Directory.CreateDirectory(text);
+				Directory.CreateDirectory(tempFolder);
 			}
-			string text2 = Path.Combine(text, Path.GetFileName(inFilePath));
+			string tempCopyPath = Path.Combine(tempFolder, Path.GetFileName(inFilePath));
 			// An existing copy is reused, not overwritten. Files with the same name from different
 			// folders share one copy.
-			if (!File.Exists(text2))
+			if (!File.Exists(tempCopyPath))
 			{
-				File.Copy(inFilePath, text2);
+				File.Copy(inFilePath, tempCopyPath);
 			}
-			return text2;
+			return tempCopyPath;
 		}
 
 		/// <summary>
@@ -113,15 +113,15 @@ namespace BaseThumbnailRetriever
 			if (bmp == null)
 			{
 				// The temp copy is tried when the original path gives no thumbnail.
-				string tempThumbnail = getThumbnailFromTemp(filePath);
-                var file2 = ShellFile.FromFilePath(tempThumbnail);
-                file2.Thumbnail.FormatOption = ShellThumbnailFormatOption.ThumbnailOnly;
+				string tempCopyPath = copyToTempFolder(filePath);
+                var tempFile = ShellFile.FromFilePath(tempCopyPath);
+                tempFile.Thumbnail.FormatOption = ShellThumbnailFormatOption.ThumbnailOnly;
 
                 Bitmap tempBmp = null;
 				// try, no Bitmap for 3ds max
 				try
 				{
-					tempBmp = file2.Thumbnail.Bitmap;
+					tempBmp = tempFile.Thumbnail.Bitmap;
 
 				}
 				catch
@@ -133,16 +133,16 @@ namespace BaseThumbnailRetriever
 				{
 					// When the copy also gives nothing, the icon of the original file is used. The
 					// temp copy is deleted on both paths.
-					file2.Thumbnail.FormatOption = ShellThumbnailFormatOption.IconOnly;
+					tempFile.Thumbnail.FormatOption = ShellThumbnailFormatOption.IconOnly;
 					file.Thumbnail.FormatOption = ShellThumbnailFormatOption.IconOnly;
 					Image image = BaseThumbnailGetter.FromIconToBitmap(file.Thumbnail.Icon);
-					File.Delete(tempThumbnail);
+					File.Delete(tempCopyPath);
 					return image;
 
 				}
 				else
 				{
-					File.Delete(tempThumbnail);
+					File.Delete(tempCopyPath);
 					using (tempBmp)
 					{
 						return fromHbitmapCopy(tempBmp);
