@@ -77,10 +77,10 @@ namespace FinalProductThumbnail
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
-                Image image3 = BaseThumbnailGetter.GetThumbnail(filePath, false);
-                if (image3 != null)
+                Image fallbackImage = BaseThumbnailGetter.GetThumbnail(filePath, false);
+                if (fallbackImage != null)
                 {
-                    return ConvertImageTostring(image3);
+                    return ConvertImageTostring(fallbackImage);
                 }
             }
             // Null is returned only when a reader threw and the shell fallback also gave no image.
