@@ -13,7 +13,7 @@ namespace FinalProductThumbnail
         /// These three bytes are the start of the PNG signature. The result is the offset of the
         /// first match, or 0 when there is none, in which case the whole buffer is used.
         /// </summary>
-        static int FindIntInByteArray(byte[] array)
+        static int FindPngSignature(byte[] array)
         {
             const int pngBeginFirst = 137;
             const int PngEndThird = 78;
@@ -43,7 +43,7 @@ namespace FinalProductThumbnail
             {
                 using (MemoryStream ms = new MemoryStream())
                 {
-                    int firstPng = FindIntInByteArray(retBytes);
+                    int firstPng = FindPngSignature(retBytes);
                     // Only the bytes from the PNG signature up to retSize are copied, which drops
                     // any header in front of the image.
                     ms.Write(retBytes, firstPng, retSize - firstPng);
