@@ -44,7 +44,7 @@ namespace FinalProductThumbnail
         /// Unlike Resize, there is no early return here, so images smaller than the limit are
         /// scaled up to it.
         /// </summary>
-        public static Image ResizeImageToBitmapSource(MemoryStream memoryStream, bool isSmall)
+        public static Image ResizeToBitmap(MemoryStream memoryStream, bool isSmall)
         {
             int biggestSide = isSmall ? 256 : 1024;
             using (var tempImg = System.Drawing.Image.FromStream(memoryStream))

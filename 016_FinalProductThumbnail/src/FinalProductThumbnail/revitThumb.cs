@@ -48,7 +48,7 @@ namespace FinalProductThumbnail
                     // any header in front of the image.
                     ms.Write(retBytes, firstPng, retSize - firstPng);
 
-                    return  Resizer.ResizeImageToBitmapSource(ms, small);
+                    return  Resizer.ResizeToBitmap(ms, small);
                 }          
             }
 
