@@ -32,7 +32,6 @@ namespace FinalProductThumbnail
             int newHeight = aspect > 1 ? (int)(biggestSide / aspect) : biggestSide;
             System.Drawing.Bitmap new_image = new System.Drawing.Bitmap(newWidth, newHeight);
             System.Drawing.Graphics gr_dest = System.Drawing.Graphics.FromImage(new_image);
-            System.Drawing.Imaging.ImageAttributes attrs = new System.Drawing.Imaging.ImageAttributes();
             // The white fill means transparent areas come out white rather than transparent in the
             // PNG.
             gr_dest.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.White), 0, 0, newWidth, newHeight);

@@ -32,7 +32,6 @@ namespace FinalProductThumbnail
         }
         public static Image thumbnailGetter(string fileName, bool small)
         {
-            string retStr = string.Empty;
             int retSize = 0;
             CLRThumbnailLibrary clrLib = new CLRThumbnailLibrary();
             byte[] retBytes = null;
