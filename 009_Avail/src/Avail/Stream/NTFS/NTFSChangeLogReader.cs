@@ -149,7 +149,7 @@ namespace Avail.Stream.NTFS
                 // A record whose file is already on the stack is always kept, even if it would now
                 // fail the filters, so that every step of one file's change reaches ParseStack
                 // together.
-                bool inProcess = mRecordStack.FirstOrDefault(x => { return ((USN_RECORD_V3)x.Record).FileReferenceNumber.Equals(record.FileReferenceNumber); }) != null;
+                bool inProcess = mRecordStack.FirstOrDefault(x => { return x.Record.FileReferenceNumber.Equals(record.FileReferenceNumber); }) != null;
                 ReadJournalLOG.DebugFormat("Checking if we care about this record... {0}", usnRecord.IsCreate);
                 ReadJournalLOG.DebugFormat("Checking usn alreadyInProcess {0}", inProcess);
                 ReadJournalLOG.DebugFormat("Checking usn ShouldTrack(usn) {0}", this.ShouldTrack(usnRecord));
@@ -424,7 +424,7 @@ namespace Avail.Stream.NTFS
             if (IsValidFullPath(fullPath, usnRecord.FileName))
             {
                 //create the event parameters from what we know
-                bool isDirectory = (((uint)usnRecord.Record.FileAttributes & (uint)global::System.IO.FileAttributes.Directory) != 0);
+                bool isDirectory = ((usnRecord.Record.FileAttributes & (uint)global::System.IO.FileAttributes.Directory) != 0);
                 var args = new FileSystemWatcherEventArgs(FileSystemWatcherChangeType.Created, fullPath, usnRecord.FileName, isDirectory);
 
                 this.OnCreate?.Invoke(this, args);
@@ -454,7 +454,7 @@ namespace Avail.Stream.NTFS
             if (IsValidFullPath(fullPath, usnRecord.FileName))
             {
                 //create the event parameters from what we know
-                bool isDirectory = (((uint)usnRecord.Record.FileAttributes & (uint)global::System.IO.FileAttributes.Directory) != 0);
+                bool isDirectory = ((usnRecord.Record.FileAttributes & (uint)global::System.IO.FileAttributes.Directory) != 0);
                 var args = new FileSystemWatcherEventArgs(FileSystemWatcherChangeType.Deleted, fullPath, usnRecord.FileName, isDirectory);
 
                 this.OnDelete?.Invoke(this, args);
@@ -483,7 +483,7 @@ namespace Avail.Stream.NTFS
             }
 
             //create the event parameters from what we know
-            bool isDirectory = (((uint)usnRecord.Record.FileAttributes & (uint)global::System.IO.FileAttributes.Directory) != 0);
+            bool isDirectory = ((usnRecord.Record.FileAttributes & (uint)global::System.IO.FileAttributes.Directory) != 0);
             var args = new FileSystemWatcherEventArgs(FileSystemWatcherChangeType.Changed, fullPath, usnRecord.FileName, isDirectory);
 
             this.OnModify?.Invoke(this, args);
