@@ -45,7 +45,7 @@ namespace Avail.Sync.PostingStrategy
 
             mBatch = new BatchBlock<MessageSegment>(1000);
 
-            mWriteBlock = new ActionBlock<IEnumerable<MessageSegment>>((Action<IEnumerable<MessageSegment>>)WriteToFile);
+            mWriteBlock = new ActionBlock<IEnumerable<MessageSegment>>(WriteToFile);
 
             mBuffer.LinkTo(startTimer, options);
             startTimer.LinkTo(mBatch, options);

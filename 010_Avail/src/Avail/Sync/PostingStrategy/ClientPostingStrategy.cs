@@ -21,7 +21,7 @@ namespace Avail.Sync.PostingStrategy
 
         void IPostingStrategy.PostInventory(string agentID, string userID, Guid? objectKey, int sourceVersion)
         {
-            var inventory = new MessageSegment(userID, agentID, SegmentType.Inventory, SegmentStatus.New, objectKey, true, true, sourceVersion, (HashSet<DataStore.RefData.Change>)null);
+            var inventory = new MessageSegment(userID, agentID, SegmentType.Inventory, SegmentStatus.New, objectKey, true, true, sourceVersion, null);
             inventory.Save();
         }
 

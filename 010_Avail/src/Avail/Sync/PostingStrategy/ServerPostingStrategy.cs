@@ -21,7 +21,7 @@ namespace Avail.Sync.PostingStrategy
         }
         void IPostingStrategy.PostInventory(string agentID, string userID, Guid? objectKey, int version)
         {
-            var inventory = new MessageSegment(userID, agentID, SegmentType.Inventory, SegmentStatus.New, objectKey, true, true, 0, (HashSet<DataStore.RefData.Change>)null);
+            var inventory = new MessageSegment(userID, agentID, SegmentType.Inventory, SegmentStatus.New, objectKey, true, true, 0, null);
             inventory.Save();
         }
 
