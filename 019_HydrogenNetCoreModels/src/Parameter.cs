@@ -86,7 +86,7 @@ namespace Hydrogen.Net.Core.Models
         {
             // The cast calls the overloaded operator, which falls through to object.Equals for
             // nulls and so avoids recursion.
-            if (other == (Parameter)null)
+            if (other == null)
             {
                 return false;
             }
@@ -116,7 +116,7 @@ namespace Hydrogen.Net.Core.Models
             }
 
             var parameter = obj as Parameter;
-            if (parameter == (Parameter)null)
+            if (parameter == null)
             {
                 return false;
             }
@@ -190,7 +190,7 @@ namespace Hydrogen.Net.Core.Models
         {
             // Null sorts first. Unlike Equals, the ordering is case-sensitive and culture-based,
             // so CompareTo can be nonzero for equal parameters.
-            if (other == (Parameter)null)
+            if (other == null)
             {
                 return 1;
             }

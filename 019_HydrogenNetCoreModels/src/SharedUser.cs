@@ -145,7 +145,7 @@ namespace Hydrogen.Net.Core.Models
         public bool Equals(SharedUser other)
         {
             // The cast uses the overloaded operator, which handles null without recursion.
-            if (other == (SharedUser)null)
+            if (other == null)
             {
                 return false;
             }
@@ -177,7 +177,7 @@ namespace Hydrogen.Net.Core.Models
             }
 
             var item = obj as SharedUser;
-            if (item == (SharedUser)null)
+            if (item == null)
             {
                 return false;
             }

@@ -39,7 +39,7 @@ namespace Hydrogen.Net.Core.Models
         /// <see cref="User.LastName" /> properties.</remarks>
         public virtual bool Equals(User other)
         {
-            if (other == (User)null)
+            if (other == null)
             {
                 return false;
             }
@@ -72,7 +72,7 @@ namespace Hydrogen.Net.Core.Models
             }
 
             var item = obj as User;
-            if (item == (User)null)
+            if (item == null)
             {
                 return false;
             }

@@ -54,7 +54,7 @@ namespace Hydrogen.Net.Core.Models.Path
                 if (om?.Owner == "365311e3-32da-4d4a-9ff0-16a53cc7ddb3" && ret != null)
                 {
                     System.Threading.Tasks.Task.Run(async () => {
-                        ret = await (System.Threading.Tasks.Task<object>)_content.ThumbnailProvider
+                        ret = await _content.ThumbnailProvider
                             .HandleAsync(_content, ThumbnailType.LargePreview, CancellationToken.None); }).GetAwaiter().GetResult();
                 }
             }
