@@ -56,15 +56,15 @@ namespace Avail.Updater
 
                     case "0.0.0":
                         // Installing subscriptions.config file
-                        var filePath = AVAIL.Infrastructure.Utility.Environment.CommonDataAvail("subscriptions.config");
-                        var filePath2 = AVAIL.Infrastructure.Utility.Environment.AvailAppData("subscriptions.config");
-                        if (!System.IO.File.Exists(filePath))
+                        var commonConfigPath = AVAIL.Infrastructure.Utility.Environment.CommonDataAvail("subscriptions.config");
+                        var userConfigPath = AVAIL.Infrastructure.Utility.Environment.AvailAppData("subscriptions.config");
+                        if (!System.IO.File.Exists(commonConfigPath))
                         {
-                            System.IO.File.WriteAllText(filePath, DBResource.subscriptions);
+                            System.IO.File.WriteAllText(commonConfigPath, DBResource.subscriptions);
                         }
-                        if (!System.IO.File.Exists(filePath2))
+                        if (!System.IO.File.Exists(userConfigPath))
                         {
-                            System.IO.File.WriteAllText(filePath2, DBResource.subscriptions);
+                            System.IO.File.WriteAllText(userConfigPath, DBResource.subscriptions);
                         }
                         break;
                 }
