@@ -150,8 +150,8 @@ namespace AVAIL.Elements.Implementations {
                     // Rounds iterate over a copy so that writing to callbackAttempt does not
                     // disturb the enumeration. Every snapshotted subscriber that has not yet
                     // acknowledged is invoked in each round.
-                    var v = new Dictionary<Func<ElementsRecievedArgs, CancellationToken, Task>, (int, bool)>(callbackAttempt);
-                    foreach (var entry in v) {
+                    var roundSnapshot = new Dictionary<Func<ElementsRecievedArgs, CancellationToken, Task>, (int, bool)>(callbackAttempt);
+                    foreach (var entry in roundSnapshot) {
                         if (entry.Value.Item2) continue;
                         try {
                             var callback = entry.Key;
