@@ -389,7 +389,7 @@ namespace Avail.WebAPI.SDK.Clients
                     });
                     // The refresh waits at most 100000 ms, that is 100 s. The Wait return value is
                     // ignored, and Result blocks anyway if the task is still running.
-                    refreshLoginAccessToken.Wait(100000);
+                    refreshLoginAccessToken.Wait(Configuration.DEFAULT_TIMEOUT);
                     _requestContext.AccessToken = refreshLoginAccessToken.Result;
 
                     var retryRequest = CloneRequest(request, content);
@@ -428,7 +428,7 @@ namespace Avail.WebAPI.SDK.Clients
             {
                 return request.Clone(_requestContext,  content);
             });
-            cloneTask.Wait(100000);
+            cloneTask.Wait(Configuration.DEFAULT_TIMEOUT);
 
             return cloneTask.Result;
         }
@@ -488,7 +488,7 @@ namespace Avail.WebAPI.SDK.Clients
             if(_requestContext.LoginService?.ValidateAccessToken() == false)
             {
                 Task<string> tokenTask = Task.Run( () => { return _requestContext.LoginService.RefreshLoginAsync(); } );
-                tokenTask.Wait(100000);
+                tokenTask.Wait(Configuration.DEFAULT_TIMEOUT);
                 _requestContext.AccessToken = tokenTask.Result;
             }
         }
@@ -543,7 +543,7 @@ namespace Avail.WebAPI.SDK.Clients
                 // The refresh races a 100 s delay. If the delay wins, or ct is cancelled, the old
                 // token is kept and the request goes out with it. Cancellation makes Task.Delay
                 // fault, and WhenAny still returns it.
-                if (await Task.WhenAny(tokenTask, Task.Delay(100000, ct)) == tokenTask)
+                if (await Task.WhenAny(tokenTask, Task.Delay(Configuration.DEFAULT_TIMEOUT, ct)) == tokenTask)
                 {
                     _requestContext.AccessToken = tokenTask.Result;
                 }
