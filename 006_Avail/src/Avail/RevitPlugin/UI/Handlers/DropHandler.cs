@@ -1752,7 +1752,7 @@ namespace Avail.RevitPlugin.UI.Handlers
         {
             // The dialog is modal, so the drop does not continue until the user closes it.
             var view = new FailedPlacementView(family.Name);
-            ((Window)view).ShowDialog();
+            view.ShowDialog();
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Avail.RevitPlugin.UI.Helpers
         {
             try
             {
-                User32.PostMessage((IntPtr)RevitApp.MainWindowHandle, (int)WindowsMessages.WM_MOUSEHOVER, IntPtr.Zero, IntPtr.Zero);
+                User32.PostMessage(RevitApp.MainWindowHandle, (int)WindowsMessages.WM_MOUSEHOVER, IntPtr.Zero, IntPtr.Zero);
             }
             catch
             {
@@ -66,7 +66,7 @@ namespace Avail.RevitPlugin.UI.Helpers
         {
             try
             {
-                var mainWindowPtr = (IntPtr)RevitApp.MainWindowHandle;
+                var mainWindowPtr = RevitApp.MainWindowHandle;
                 Point p;
                 User32.GetCursorPos(out p);
                 // The window under the cursor belongs to this host when its parent is the main

@@ -58,7 +58,7 @@ namespace Avail.RevitPlugin.UI.Models
                 var obj = serializer.Deserialize(reader);
                 if (obj is T pItem)
                 {
-                    return (T)pItem;
+                    return pItem;
                 }
             }
             return default(T);

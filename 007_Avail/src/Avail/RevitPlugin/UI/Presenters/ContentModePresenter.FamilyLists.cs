@@ -207,7 +207,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 ItemType = ItemType.FamilyType,
                 ItemListType = ItemListType.FamilyTypes,
                 Category = "Types In Family",
-                ItemImage = familySymbol != null ? (familySymbol as ElementType).GetPreviewImage(new Size(200, 200)).ToBitmapImage() : null
+                ItemImage = familySymbol != null ? familySymbol.GetPreviewImage(new Size(200, 200)).ToBitmapImage() : null
               };
 
               add = true;

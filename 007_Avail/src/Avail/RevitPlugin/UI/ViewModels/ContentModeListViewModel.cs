@@ -256,7 +256,7 @@ namespace Avail.RevitPlugin.UI.ViewModels
                 }
 
                 _contentModeWindow =
-                    new ContentModeWindow((ContentModeListView)view, this);
+                    new ContentModeWindow(view, this);
 
                 // Closing saves the window placement, releases the popup handle, empties the list
                 // and closes every content-mode document. The items are cleared without being
@@ -386,7 +386,7 @@ namespace Avail.RevitPlugin.UI.ViewModels
                 }
                 finally
                 {
-                    IDisposable disposable = enumerator as IDisposable;
+                    IDisposable disposable = enumerator;
                     if (disposable != null)
                         disposable.Dispose();
                 }

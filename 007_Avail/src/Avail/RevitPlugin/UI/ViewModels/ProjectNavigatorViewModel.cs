@@ -7,7 +7,6 @@ using Helpers;
 using Hydrogen.Net.Services;
 using System;
 using System.Linq;
-using System.Security.Principal;
 
 public class ProjectNavigatorViewModel : ViewModelBase
 {
@@ -19,7 +18,7 @@ public class ProjectNavigatorViewModel : ViewModelBase
     /// This hides the base member and is read straight from the credentials. Nothing raises its
     /// change notification except RefreshAuth.
     /// </summary>
-    public new bool IsAuthenticated => ((IIdentity)ApplicationContext.LocalCredentials).IsAuthenticated;
+    public new bool IsAuthenticated => ApplicationContext.LocalCredentials.IsAuthenticated;
 
     public bool IsAvailInstalled
     {

@@ -84,7 +84,7 @@ namespace Avail.RevitPlugin.UI.Views
             Loaded += ContentModeWindow_Loaded;
             // Owning the window keeps it above the main window and minimises it with it; this
             // assumes the main handle belongs to a WPF root visual.
-            Window mainWpfWindow = ((HwndSource)HwndSource.FromHwnd(_mainWindowHandle)).RootVisual as Window;
+            Window mainWpfWindow = HwndSource.FromHwnd(_mainWindowHandle).RootVisual as Window;
             Owner = mainWpfWindow;
             ShowInTaskbar = true;
             WindowStartupLocation = WindowStartupLocation.Manual;
@@ -277,7 +277,7 @@ namespace Avail.RevitPlugin.UI.Views
             // Forces software rendering for this window only.
             source.CompositionTarget.RenderMode = RenderMode.SoftwareOnly;
 
-            Window mainWpfWindow = ((HwndSource)HwndSource.FromHwnd(_mainWindowHandle)).RootVisual as Window;
+            Window mainWpfWindow = HwndSource.FromHwnd(_mainWindowHandle).RootVisual as Window;
             // Hands focus back to the main window so showing this window does not take it away.
             mainWpfWindow.Activate();
         }

@@ -220,7 +220,7 @@ namespace Avail.RevitPlugin.UI.Views {
         private void InstancesView_Loaded(object sender, RoutedEventArgs e) {
 
             (PresentationSource.FromVisual(this) as HwndSource).CompositionTarget.RenderMode = RenderMode.SoftwareOnly;
-            HwndSource mainWindowSource = (HwndSource) HwndSource.FromHwnd(_mainWindowHandle);
+            HwndSource mainWindowSource = HwndSource.FromHwnd(_mainWindowHandle);
 
             var revitWindow = mainWindowSource.RootVisual as Window;
             revitWindow.Activate();

@@ -141,7 +141,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                     // On the views-on-sheets tab, only the sub-items of the first selected sheet
                     // are used. First() throws when no sheet is selected, and OnLoadDraftingViews
                     // logs that exception.
-                    foreach (var item in ((ItemViewModel)ViewModel.Sheets.SelectedListItems.Cast<ItemViewModel>().First()).SubItemList.SelectedListItems.Cast<ItemViewModel>())
+                    foreach (var item in ViewModel.Sheets.SelectedListItems.Cast<ItemViewModel>().First().SubItemList.SelectedListItems.Cast<ItemViewModel>())
                     {
                         listItems.Add(item);
                     }
