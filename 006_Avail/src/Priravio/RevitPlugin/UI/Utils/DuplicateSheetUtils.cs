@@ -129,8 +129,7 @@ namespace Avail.RevitPlugin.UI.Utils
         {
             // The comparison ignores case, so a guide that differs from the source only in case
             // counts as already present.
-            var sheetGuide = document.GetSheetGuide(x => x.Name.ToLowerInvariant() == guideName.ToLowerInvariant());
-            return sheetGuide;
+            return document.GetSheetGuide(x => x.Name.ToLowerInvariant() == guideName.ToLowerInvariant());
         }
 
         public static List<ElementId> GetViewContents(Document document, View view)

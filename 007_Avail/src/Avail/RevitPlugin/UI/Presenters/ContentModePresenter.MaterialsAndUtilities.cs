@@ -695,9 +695,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                     }
                 }
             }
-            var result = existingDoc ?? detachedDoc;
-
-            return result;
+            return existingDoc ?? detachedDoc;
         }
 
         #endregion

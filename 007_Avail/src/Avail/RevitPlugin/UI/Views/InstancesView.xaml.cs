@@ -190,8 +190,7 @@ namespace Avail.RevitPlugin.UI.Views {
         /// monitor.
         /// </summary>
         public static double GetWindowsScaling() {
-            var g = Screen.PrimaryScreen.Bounds.Width / SystemParameters.PrimaryScreenWidth;
-            return g;
+            return Screen.PrimaryScreen.Bounds.Width / SystemParameters.PrimaryScreenWidth;
         }
 
         private void CollectScreenInfo() {

@@ -173,8 +173,7 @@ namespace Avail.RevitPlugin.UI.Controls
         {
             get
             {
-                var placeholder = $"Search {Mappings.TAB_CONTENT_TYPE_MAPPING[TabContentType]}";
-                return placeholder;
+                return $"Search {Mappings.TAB_CONTENT_TYPE_MAPPING[TabContentType]}";
             }
         }
 
