@@ -750,10 +750,10 @@ namespace Avail.RevitPlugin.UI.Handlers
 
         private void DropDraftingView(UIDocument uiDocument)
         {
-            var tempItems = GetDraggedViews(_draggedItem);
+            var draggedViews = GetDraggedViews(_draggedItem);
 
             var draftingViews =
-                _fromDocument.GetDraftingViews(element => tempItems.Select(o => o.Id).Contains(element.Id));
+                _fromDocument.GetDraftingViews(element => draggedViews.Select(o => o.Id).Contains(element.Id));
 
             // One drafting view can be reused or placed on a sheet. Several views are only
             // duplicated, with no placement.
@@ -762,7 +762,7 @@ namespace Avail.RevitPlugin.UI.Handlers
                 var draftingView = draftingViews.FirstOrDefault();
 
                 // An existing view is matched by name against any selected title, not by id.
-                var activeDraftingView = uiDocument.Document.GetDraftingView(x => tempItems.Select(o => o.ItemTitle).Contains(x.Name));
+                var activeDraftingView = uiDocument.Document.GetDraftingView(x => draggedViews.Select(o => o.ItemTitle).Contains(x.Name));
 
                 if (activeDraftingView != null)
                 {
@@ -851,7 +851,7 @@ namespace Avail.RevitPlugin.UI.Handlers
                                 _viewModel.TryAddNewItemMapping(kvp.Key, kvp.Value);
                             }
 
-                            foreach (var matchingListItem in tempItems)
+                            foreach (var matchingListItem in draggedViews)
                             {
                                 if(results.ContainsKey(matchingListItem.Id))
                                 {
@@ -876,7 +876,7 @@ namespace Avail.RevitPlugin.UI.Handlers
                         _viewModel.TryAddNewItemMapping(kvp.Key, kvp.Value);
                     }
 
-                    foreach (var matchingListItem in tempItems)
+                    foreach (var matchingListItem in draggedViews)
                     {
                         if(results.ContainsKey(matchingListItem.Id))
                         {
@@ -896,7 +896,7 @@ namespace Avail.RevitPlugin.UI.Handlers
 
         private IEnumerable<ItemViewModel> GetDraggedViews(ItemViewModel draggedItem)
         {
-            var tempItems = new List<ItemViewModel>();
+            var draggedViews = new List<ItemViewModel>();
 
             var view = _viewModel.SelectedTab;
 
@@ -922,7 +922,7 @@ namespace Avail.RevitPlugin.UI.Handlers
             {
                 try
                 {
-                    tempItems = _viewModel.Views.ListItems.Where(x => x.IsSelected).ToList();
+                    draggedViews = _viewModel.Views.ListItems.Where(x => x.IsSelected).ToList();
                 }
                 catch (Exception e)
                 {
@@ -933,7 +933,7 @@ namespace Avail.RevitPlugin.UI.Handlers
             {
                 try
                 {
-                    tempItems = _viewModel.Schedules.ListItems.Where(x => x.IsSelected).ToList();
+                    draggedViews = _viewModel.Schedules.ListItems.Where(x => x.IsSelected).ToList();
                 }
                 catch (Exception e)
                 {
@@ -948,7 +948,7 @@ namespace Avail.RevitPlugin.UI.Handlers
                     {
                         // For views on a sheet, the selection comes from the selected children of
                         // the dragged item's parent sheet.
-                        tempItems = ((ItemViewModel)draggedItem.Parent).Children.Where(x => x.IsSelected).ToList();
+                        draggedViews = ((ItemViewModel)draggedItem.Parent).Children.Where(x => x.IsSelected).ToList();
                     }
                     catch (Exception e)
                     {
@@ -959,19 +959,19 @@ namespace Avail.RevitPlugin.UI.Handlers
 
             // Returns an empty list when the tab has no matching list or reading the selection
             // fails.
-            return tempItems;
+            return draggedViews;
         }
 
         private void DropLegend(UIDocument uiDocument)
         {
             var activeView = uiDocument.ActiveView;
 
-            var tempItems = GetDraggedViews(_draggedItem).Where(x => x.ItemType == ItemType.Legend);
+            var draggedLegends = GetDraggedViews(_draggedItem).Where(x => x.ItemType == ItemType.Legend);
 
             // The source legend is found by the dragged item's id. A legend in the target is found
             // by name against any selected legend title.
             var toLegendView = _fromDocument.GetLegend(x => x.Id == _draggedItem.Id);
-            var existingLegendView = uiDocument.Document.GetLegend(x => tempItems.Select(o => o.ItemTitle).Contains(x.Name));
+            var existingLegendView = uiDocument.Document.GetLegend(x => draggedLegends.Select(o => o.ItemTitle).Contains(x.Name));
 
             var activeSheetCanHaveView = false;
             var isNameApplicable = false;
@@ -1145,10 +1145,10 @@ namespace Avail.RevitPlugin.UI.Handlers
 
         private void DropViewTemplate(UIDocument uiDocument)
         {
-            var tempItems = GetDraggedViews(_draggedItem);
+            var draggedViews = GetDraggedViews(_draggedItem);
 
             var viewTemplates =
-                _fromDocument.GetViewTemplates(x => tempItems.Select(o => o.Id).Contains(x.Id));
+                _fromDocument.GetViewTemplates(x => draggedViews.Select(o => o.Id).Contains(x.Id));
 
             if (viewTemplates.Any())
             {
@@ -1169,11 +1169,11 @@ namespace Avail.RevitPlugin.UI.Handlers
 
                     // Example: with three selected templates, the first titled A, the message
                     // reads 'View Template "A" and 2 items successfully loaded!'.
-                    var container = "View Template \"" + tempItems.First().ItemTitle + "\" ";
+                    var container = "View Template \"" + draggedViews.First().ItemTitle + "\" ";
 
                     container +=
-                        tempItems.Count() > 1 ?
-                            $"and {tempItems.Count() - 1} items successfully loaded!" :
+                        draggedViews.Count() > 1 ?
+                            $"and {draggedViews.Count() - 1} items successfully loaded!" :
                             "successfully loaded!";
 
                     var dialog = new TaskDialog("View Templates Import")
@@ -1192,13 +1192,13 @@ namespace Avail.RevitPlugin.UI.Handlers
         {
             var activeView = uiDocument.ActiveView;
 
-            var tempItems = GetDraggedViews(_draggedItem).ToList();
+            var draggedViews = GetDraggedViews(_draggedItem).ToList();
 
-            var existingSchedule = _fromDocument.GetSchedule(x => tempItems.Select(o => o.ItemTitle).Contains(x.Name));
+            var existingSchedule = _fromDocument.GetSchedule(x => draggedViews.Select(o => o.ItemTitle).Contains(x.Name));
 
             // A schedule already in the target with a matching name skips the copy and goes
             // straight to placement.
-            _activeSchedule = uiDocument.Document.GetSchedule(x => tempItems.Select(o => o.ItemTitle).Contains(x.Name));
+            _activeSchedule = uiDocument.Document.GetSchedule(x => draggedViews.Select(o => o.ItemTitle).Contains(x.Name));
 
             bool validSchedule = false;
 
@@ -1298,7 +1298,7 @@ namespace Avail.RevitPlugin.UI.Handlers
 
                 // Looked up again by name because the copy above may have just created the
                 // schedule.
-                _activeSchedule = uiDocument.Document.GetSchedule(x => tempItems.Select(o => o.ItemTitle).Contains(x.Name));
+                _activeSchedule = uiDocument.Document.GetSchedule(x => draggedViews.Select(o => o.ItemTitle).Contains(x.Name));
                 var current = _viewModel.Schedules.FirstOrDefault(x => x.Id == existingSchedule.Id);
                 if (current != null)
                 {
@@ -1379,7 +1379,7 @@ namespace Avail.RevitPlugin.UI.Handlers
 
         private void DropGroup(UIDocument uiDocument)
         {
-            var tempListItem = _viewModel.Groups.SelectedListItems.Cast<ItemViewModel>().FirstOrDefault();
+            var selectedGroupItem = _viewModel.Groups.SelectedListItems.Cast<ItemViewModel>().FirstOrDefault();
             // Only group types that can be copied are candidates. Attached detail group types are
             // copied along with the chosen type.
             var fromGroupTypes = _fromDocument.GetGroups(x => x.CanBeCopied);
@@ -1387,14 +1387,14 @@ namespace Avail.RevitPlugin.UI.Handlers
             var toGroupTypes = uiDocument.Document.GetGroups();
 
             var matchingInDraggedProject = toGroupTypes.FirstOrDefault(g =>
-                g.Id == tempListItem.CurrentCopiedId);
+                g.Id == selectedGroupItem.CurrentCopiedId);
 
             GroupType newGroupType = null;
 
-            if (fromGroupTypes != null && tempListItem != null)
+            if (fromGroupTypes != null && selectedGroupItem != null)
             {
                 var groupType = fromGroupTypes.FirstOrDefault(g =>
-                    tempListItem.Id == g.Id);
+                    selectedGroupItem.Id == g.Id);
 
                 if (groupType != null)
                 {
@@ -1457,9 +1457,9 @@ namespace Avail.RevitPlugin.UI.Handlers
                         // type keeps its earlier state.
                         if (isCopied)
                         {
-                            tempListItem.ItemStatus = ItemStatus.Exists;
-                            tempListItem.CurrentCopiedId = newGroupType.Id;
-                            _viewModel.TryAddNewItemMapping(tempListItem.Id, newGroupType.Id);
+                            selectedGroupItem.ItemStatus = ItemStatus.Exists;
+                            selectedGroupItem.CurrentCopiedId = newGroupType.Id;
+                            _viewModel.TryAddNewItemMapping(selectedGroupItem.Id, newGroupType.Id);
                             Track("Groups", "Place", newGroupType.Name, 1, newGroupType.Name);
                         }
                     }

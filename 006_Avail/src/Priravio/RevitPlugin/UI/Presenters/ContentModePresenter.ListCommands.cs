@@ -595,13 +595,13 @@ namespace Avail.RevitPlugin.UI.Presenters
 
             if (_selectedDragItem.ItemType == ItemType.DraftingView)
             {
-                var tempItems = GetDraggedViews(_selectedDragItem);
+                var draggedViews = GetDraggedViews(_selectedDragItem);
 
                 // Get Drafting View by Id
-                var activeDraftingView = _fromDocument.GetDraftingView(element => tempItems.Select(o => o.Id).Contains(element.Id));
+                var activeDraftingView = _fromDocument.GetDraftingView(element => draggedViews.Select(o => o.Id).Contains(element.Id));
 
                 // Get Drafting View by Name
-                var draftingView = _currentActiveView.Document.GetDraftingView(element => tempItems.Select(o => o.ItemTitle).Contains(element.Name));
+                var draftingView = _currentActiveView.Document.GetDraftingView(element => draggedViews.Select(o => o.ItemTitle).Contains(element.Name));
                 // A drafting view whose name already exists in the target document is dropped
                 // through the handler. This match takes precedence over the id match in the source
                 // file.

@@ -36,35 +36,35 @@ namespace Avail.RevitPlugin.UI.Presenters
 
             View? loadedView = null;
 
-            foreach (var tempItem in GetDraggedViews(_selectedDragItem))
+            foreach (var draggedItem in GetDraggedViews(_selectedDragItem))
             {
-                if (tempItem.ItemType == ItemType.DraftingView)
+                if (draggedItem.ItemType == ItemType.DraftingView)
                 {
                     // Drafting views are matched to existing views by exact name. Only the last
                     // match found in the loop is kept in loadedView, for the reference scan below.
-                    loadedView = viewCollector.OfType<ViewDrafting>().FirstOrDefault(element => tempItem.ItemTitle == element.Name);
+                    loadedView = viewCollector.OfType<ViewDrafting>().FirstOrDefault(element => draggedItem.ItemTitle == element.Name);
                     if (loadedView != null)
                     {
-                        tempItem.CurrentCopiedId = loadedView.Id;
-                        tempItem.ItemStatus = ItemStatus.Exists;
-                        _selectedDragItem = tempItem;
-                        ViewModel.TryAddNewItemMapping(tempItem.Id, loadedView.Id);
+                        draggedItem.CurrentCopiedId = loadedView.Id;
+                        draggedItem.ItemStatus = ItemStatus.Exists;
+                        _selectedDragItem = draggedItem;
+                        ViewModel.TryAddNewItemMapping(draggedItem.Id, loadedView.Id);
                     }
                 }
-                else if (tempItem.ItemType == ItemType.Sheet)
+                else if (draggedItem.ItemType == ItemType.Sheet)
                 {
                     // Sheet titles are split on " - ", and the second part is matched as a
                     // substring of existing sheet names. A title without that separator finds no
                     // sheet.
-                    var sheetTitle = Regex.Split(tempItem.ItemTitle, " - ");
+                    var sheetTitle = Regex.Split(draggedItem.ItemTitle, " - ");
 
                     loadedView = sheetTitle.Length < 2 ? null : viewCollector.OfType<ViewSheet>().FirstOrDefault(sheet => sheet.Name.Contains(sheetTitle[1]));
                     if (loadedView != null)
                     {
-                        tempItem.CurrentCopiedId = loadedView.Id;
-                        tempItem.ItemStatus = ItemStatus.Exists;
-                        _selectedDragItem = tempItem;
-                        ViewModel.TryAddNewItemMapping(tempItem.Id, loadedView.Id);
+                        draggedItem.CurrentCopiedId = loadedView.Id;
+                        draggedItem.ItemStatus = ItemStatus.Exists;
+                        _selectedDragItem = draggedItem;
+                        ViewModel.TryAddNewItemMapping(draggedItem.Id, loadedView.Id);
                     }
                 }
             }

@@ -20,7 +20,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
-using Logger2 = Common.Logging.LogManager;
+using LogManager = Common.Logging.LogManager;
 
 namespace Avail.RevitPlugin.UI.Presenters
 {

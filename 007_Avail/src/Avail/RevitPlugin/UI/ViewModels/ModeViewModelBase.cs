@@ -396,15 +396,15 @@ public class ModeViewModelBase : ContentViewModel
     public ItemViewModel FindMatchingListItem(string itemTitle)
     {
         // search all types
-        var tempList = GetAllItems()
+        var allItems = GetAllItems()
             .OrderByDescending(o => o.ItemListType);
 
         // find type or sub type
-        var item = tempList.FirstOrDefault(x => x.ItemTitle == itemTitle);
+        var item = allItems.FirstOrDefault(x => x.ItemTitle == itemTitle);
 
         if (item == null)
         {
-            item = tempList.FirstOrDefault(x => x.UniqueId == itemTitle);
+            item = allItems.FirstOrDefault(x => x.UniqueId == itemTitle);
 
             if (item != null)
             {

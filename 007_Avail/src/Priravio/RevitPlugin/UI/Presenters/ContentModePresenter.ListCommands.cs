@@ -620,14 +620,14 @@ namespace Avail.RevitPlugin.UI.Presenters
 
                 if (_selectedDragItem.ItemType == ItemType.DraftingView)
                 {
-                    List<ItemViewModel> tempItems = GetDraggedViews(_selectedDragItem);
-                    ViewDrafting draftingView = _fromDocument.GetDraftingView(element => tempItems.Select(o => o.Id).Contains(element.Id));
+                    List<ItemViewModel> draggedViews = GetDraggedViews(_selectedDragItem);
+                    ViewDrafting draftingView = _fromDocument.GetDraftingView(element => draggedViews.Select(o => o.Id).Contains(element.Id));
 
                     // Drafting views already in the target document are matched by name, not by
                     // id, because ids from the source document mean nothing there.
                     ViewDrafting activeDraftingView = _currentActiveView.Document
                         .GetDraftingView(
-                            element => tempItems.Select(o => o.ItemTitle).Contains(element.Name));
+                            element => draggedViews.Select(o => o.ItemTitle).Contains(element.Name));
 
                     if (activeDraftingView != null)
                     {

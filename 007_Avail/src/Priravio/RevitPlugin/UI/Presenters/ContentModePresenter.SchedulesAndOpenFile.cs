@@ -44,38 +44,38 @@ public partial class ContentModePresenter : PresenterBase<ContentModeView, Conte
 
         List<ItemViewModel> draggedItems = GetDraggedViews(_selectedDragItem);
 
-        foreach (var tempItem in draggedItems)
+        foreach (var draggedItem in draggedItems)
         {
-            if (tempItem.ItemType == ItemType.DraftingView)
+            if (draggedItem.ItemType == ItemType.DraftingView)
             {
                 loadedView = allDraftingViews.OfType<ViewDrafting>()
-                .FirstOrDefault(element => tempItem.ItemTitle == element.Name);
+                .FirstOrDefault(element => draggedItem.ItemTitle == element.Name);
 
                 if (loadedView != null)
                 {
-                    tempItem.CurrentCopiedId = loadedView.Id;
-                    tempItem.ItemStatus = ItemStatus.Exists;
-                    _selectedDragItem = tempItem;
+                    draggedItem.CurrentCopiedId = loadedView.Id;
+                    draggedItem.ItemStatus = ItemStatus.Exists;
+                    _selectedDragItem = draggedItem;
 
-                    ViewModel.TryAddNewItemMapping(tempItem.Id, loadedView.Id);
+                    ViewModel.TryAddNewItemMapping(draggedItem.Id, loadedView.Id);
                 }
             }
-            else if (tempItem.ItemType == ItemType.Sheet)
+            else if (draggedItem.ItemType == ItemType.Sheet)
             {
                 // Sheet titles are expected as "number - name"; only the part after the first " -
                 // " is matched, by substring, against sheet names. For "A101 - Floor Plan" the
                 // lookup text is "Floor Plan". A title without the separator finds no sheet.
-                string[] sheetTitle = System.Text.RegularExpressions.Regex.Split(tempItem.ItemTitle, " - ");
+                string[] sheetTitle = System.Text.RegularExpressions.Regex.Split(draggedItem.ItemTitle, " - ");
                 loadedView = sheetTitle.Length < 2 ? null : allDraftingViews.OfType<ViewSheet>()
                     .FirstOrDefault(sheet => sheet.Name.Contains(sheetTitle[1]));
 
                 if (loadedView != null)
                 {
-                    tempItem.CurrentCopiedId = loadedView.Id;
-                    tempItem.ItemStatus = ItemStatus.Exists;
-                    _selectedDragItem = tempItem;
+                    draggedItem.CurrentCopiedId = loadedView.Id;
+                    draggedItem.ItemStatus = ItemStatus.Exists;
+                    _selectedDragItem = draggedItem;
 
-                    ViewModel.TryAddNewItemMapping(tempItem.Id, loadedView.Id);
+                    ViewModel.TryAddNewItemMapping(draggedItem.Id, loadedView.Id);
                 }
             }
         }
