@@ -86,14 +86,14 @@ namespace Hydrogen.Net.Core.Models
         {
             // The cast calls the overloaded operator, which falls through to object.Equals for
             // nulls and so avoids recursion.
-            if (other == (Parameter)null)
+            if (other == null)
             {
                 return false;
             }
 
-            // A null Key or Value on either side throws.
-            if (Key.ToLowerInvariant() == other.Key.ToLowerInvariant() &&
-                Value.ToLowerInvariant() == other.Value.ToLowerInvariant())
+            // A null Key or Value matches only a null on the other side.
+            if (Key?.ToLowerInvariant() == other.Key?.ToLowerInvariant() &&
+                Value?.ToLowerInvariant() == other.Value?.ToLowerInvariant())
             {
                 return true;
             }
@@ -116,7 +116,7 @@ namespace Hydrogen.Net.Core.Models
             }
 
             var parameter = obj as Parameter;
-            if (parameter == (Parameter)null)
+            if (parameter == null)
             {
                 return false;
             }
@@ -134,7 +134,7 @@ namespace Hydrogen.Net.Core.Models
         {
             // Lowercasing keeps the hash consistent with the case-insensitive Equals; XOR makes
             // ("a","b") and ("b","a") collide.
-            return Key.ToLowerInvariant().GetHashCode() ^ Value.ToLowerInvariant().GetHashCode(); 
+            return (Key?.ToLowerInvariant().GetHashCode() ?? 0) ^ (Value?.ToLowerInvariant().GetHashCode() ?? 0); 
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace Hydrogen.Net.Core.Models
         {
             // Null sorts first. Unlike Equals, the ordering is case-sensitive and culture-based,
             // so CompareTo can be nonzero for equal parameters.
-            if (other == (Parameter)null)
+            if (other == null)
             {
                 return 1;
             }

@@ -58,6 +58,7 @@ namespace Autodesk.Revit.DB
         public BoundingBoxXYZ Extent { get; set; }
         public BoundingBoxXYZ get_BoundingBox(View view) => Extent;
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
+        public bool IsValidObject => Document != null && Document.IsValidObject && Document.GetElement(Id) == this;
         public ParameterSet Parameters => new ParameterSet(_parameters);
         public ParameterMap ParametersMap => new ParameterMap(_parameters);
 
@@ -172,6 +173,7 @@ namespace Autodesk.Revit.DB
         public bool IsModelInCloud { get; set; }
         public bool IsModified { get; set; }
         public bool IsValidObject { get; private set; } = true;
+        public bool IsModifiable => OpenTransaction != null;
         public Guid CreationGUID { get; } = Guid.NewGuid();
         public View ActiveView { get; set; }
         public Family OwnerFamily { get; set; }
@@ -576,6 +578,19 @@ namespace Autodesk.Revit.DB
         private readonly ElementId _viewId;
         public ElementOwnerViewFilter(ElementId viewId, bool inverted) : base(inverted) { _viewId = viewId; }
         protected override bool Matches(Element element) => element.OwnerViewId == _viewId;
+    }
+
+    public class ElementIsElementTypeFilter : ElementQuickFilter
+    {
+        public ElementIsElementTypeFilter(bool inverted) : base(inverted) { }
+        protected override bool Matches(Element element) => element is ElementType;
+    }
+
+    public class ExclusionFilter : ElementQuickFilter
+    {
+        private readonly ICollection<ElementId> _ids;
+        public ExclusionFilter(ICollection<ElementId> ids) : base(false) { _ids = ids; }
+        protected override bool Matches(Element element) => !_ids.Contains(element.Id);
     }
 
     public class LogicalOrFilter : ElementLogicalFilter

@@ -32,7 +32,6 @@ namespace FinalProductThumbnail
             int newHeight = aspect > 1 ? (int)(biggestSide / aspect) : biggestSide;
             System.Drawing.Bitmap new_image = new System.Drawing.Bitmap(newWidth, newHeight);
             System.Drawing.Graphics gr_dest = System.Drawing.Graphics.FromImage(new_image);
-            System.Drawing.Imaging.ImageAttributes attrs = new System.Drawing.Imaging.ImageAttributes();
             // The white fill means transparent areas come out white rather than transparent in the
             // PNG.
             gr_dest.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.White), 0, 0, newWidth, newHeight);
@@ -44,7 +43,7 @@ namespace FinalProductThumbnail
         /// Unlike Resize, there is no early return here, so images smaller than the limit are
         /// scaled up to it.
         /// </summary>
-        public static Image ResizeImageToBitmapSource(MemoryStream memoryStream, bool isSmall)
+        public static Image ResizeToBitmap(MemoryStream memoryStream, bool isSmall)
         {
             int biggestSide = isSmall ? 256 : 1024;
             using (var tempImg = System.Drawing.Image.FromStream(memoryStream))

@@ -13,9 +13,9 @@ namespace FinalProductThumbnail
     {
         /// <summary>
         /// Keys are lower case because the extension is lowercased before lookup. Every reader must
-        /// match MyFunc and may return null.
+        /// match ThumbnailReader and may return null.
         /// </summary>
-        Dictionary<string, MyFunc> _mappings = new Dictionary<string, MyFunc>
+        Dictionary<string, ThumbnailReader> _mappings = new Dictionary<string, ThumbnailReader>
             {
                 { "rfa", revitThumb.thumbnailGetter },
                 { "rvt", revitThumb.thumbnailGetter },
@@ -77,10 +77,10 @@ namespace FinalProductThumbnail
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
-                Image image3 = BaseThumbnailGetter.GetThumbnail(filePath, false);
-                if (image3 != null)
+                Image fallbackImage = BaseThumbnailGetter.GetThumbnail(filePath, false);
+                if (fallbackImage != null)
                 {
-                    return ConvertImageTostring(image3);
+                    return ConvertImageTostring(fallbackImage);
                 }
             }
             // Null is returned only when a reader threw and the shell fallback also gave no image.
@@ -99,6 +99,6 @@ namespace FinalProductThumbnail
             return returnString;
         }
 
-        private delegate Image MyFunc(string filepath, bool isSmall);
+        private delegate Image ThumbnailReader(string filepath, bool isSmall);
     }
 }

@@ -21,7 +21,7 @@ namespace Avail.Sync.PostingStrategy
 
         void IPostingStrategy.PostInventory(string agentID, string userID, Guid? objectKey, int sourceVersion)
         {
-            var inventory = new MessageSegment(userID, agentID, SegmentType.Inventory, SegmentStatus.New, objectKey, true, true, sourceVersion, (HashSet<DataStore.RefData.Change>)null);
+            var inventory = new MessageSegment(userID, agentID, SegmentType.Inventory, SegmentStatus.New, objectKey, true, true, sourceVersion, null);
             inventory.Save();
         }
 
@@ -81,7 +81,12 @@ namespace Avail.Sync.PostingStrategy
             catch (Exception ex)
             {
                 LOG.Warn(ex);
-                (this as IPostingStrategy).PostChanges(agentID, userID, objectKey, sourceVersion, changes, action, transactionID, sequence, transactionCount, status);
+                if (segments != null)
+                {
+                    segments.Remove(temp);
+                    MessageSegment.MarkStatus(segments, SegmentStatus.New);
+                }
+                throw;
             }
             if (segments != null)
             {

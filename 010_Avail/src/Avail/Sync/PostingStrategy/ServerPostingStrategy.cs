@@ -21,7 +21,7 @@ namespace Avail.Sync.PostingStrategy
         }
         void IPostingStrategy.PostInventory(string agentID, string userID, Guid? objectKey, int version)
         {
-            var inventory = new MessageSegment(userID, agentID, SegmentType.Inventory, SegmentStatus.New, objectKey, true, true, 0, (HashSet<DataStore.RefData.Change>)null);
+            var inventory = new MessageSegment(userID, agentID, SegmentType.Inventory, SegmentStatus.New, objectKey, true, true, 0, null);
             inventory.Save();
         }
 
@@ -79,7 +79,7 @@ namespace Avail.Sync.PostingStrategy
             catch (Exception ex)
             {
                 LOG.Warn(ex);
-                (this as IPostingStrategy).PostChanges(agentID, userID, objectKey, sourceVersion, changes, action, transactionID, sequence, transactionCount, status);
+                throw;
             }
             if (segments != null)
             {

@@ -12,6 +12,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using AVAIL.Infrastructure;
 using AVAIL.Infrastructure.Events;
 using AVAIL.Infrastructure.Interfaces;
 using System.Security.Principal;
@@ -125,7 +126,7 @@ namespace Avail.UI.Presenters
         {
             // The principal is set before any refresh, so threads created in this AppDomain after
             // this point get the facade as their current principal.
-            AppDomain.CurrentDomain.SetThreadPrincipal((IPrincipal)CurrentPrincipalFacade.Instance);
+            AppDomain.CurrentDomain.SetThreadPrincipal(CurrentPrincipalFacade.Instance);
 
             var rval = false;
             bool postApplicationShutdown = false;
@@ -157,13 +158,13 @@ namespace Avail.UI.Presenters
                 // Calculate return value whether app start-up should proceed to persist credentials interface.
                 // This is triggered by either absence of persisted settings or persist credentials has been set previously.
                 rval = (Properties.Settings.Default.IsFirstLogin || ApplicationContext.LocalCredentials.IsPersistingLogin)
-                    && ((IIdentity)ApplicationContext.LocalCredentials).IsAuthenticated;
+                    && ApplicationContext.LocalCredentials.IsAuthenticated;
             }
             else
             {
                 // This error code is excluded from the alert. LaunchLoginErrorAlert also skips its
                 // own excluded code, so neither code ever produces a dialog.
-                if (status?.ErrorCode != "E0000000") LaunchLoginErrorAlert(status);
+                if (status != null && status.ErrorCode != AvailErrorCodes.NoError) LaunchLoginErrorAlert(status);
 
                 if (!_loginService.HasOwnLogin)
                 {
@@ -301,8 +302,7 @@ namespace Avail.UI.Presenters
         /// </summary>
         private bool LaunchLoginErrorAlert(ICallStatus status)
         {
-            const string obsatoAuthErrorStr = "E0000027";
-            if (status.ErrorCode == obsatoAuthErrorStr) return false;
+            if (status.ErrorCode == AvailErrorCodes.UserCancelled) return false;
 
             var FailAlert = new LoginAlertWindow(ErrorCodeMapService, status);
             FailAlert.DataContext = ViewModel;
@@ -387,9 +387,9 @@ namespace Avail.UI.Presenters
 
         /// <summary>
         /// Runs on every ExpiredToken event, but only the first event after a reset triggers a
-        /// refresh. Later events just count up; on the 15th counted event both fields reset, so the
-        /// next expired-token event refreshes again. A refresh that throws leaves handled false, so
-        /// the next event retries it.
+        /// refresh. Later events just count up; on the 15th counted event, or the first one after
+        /// it, both fields reset, so the next expired-token event refreshes again. A refresh that
+        /// throws leaves handled false, so the next event retries it.
         /// </summary>
         private async void ExpiredTokenHandler(EventArgs args)
         {
@@ -405,9 +405,9 @@ namespace Avail.UI.Presenters
                 {
                     // queueTracker counts every event since the last reset, including the one that
                     // did the refresh, so the reset happens on the 15th event overall. The count
-                    // only matches 15 exactly, so a change to the reset path must keep it from
-                    // skipping past 15.
-                    if (queueTracker == 15)
+                    // is compared with 15 or more, so events counted while a refresh was failing
+                    // or pending cannot carry it past the reset.
+                    if (queueTracker >= 15)
                     {
                         handled = false;
                         queueTracker = 0;

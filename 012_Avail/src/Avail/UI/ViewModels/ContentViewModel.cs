@@ -1004,14 +1004,21 @@ namespace Avail.UI.ViewModels
         /// <param name="locations">collection of locations to add for this entity</param>
         public void SetLocations(IList<ILocation> locations)
         {
-            // Null keeps the current locations. Note that this path, unlike the constructor, does
-            // not expand environment variables.
+            // Null keeps the current locations. Environment variables are expanded in place, as in
+            // the constructor.
             if (locations == null)
             {
                 return;
             }
 
             this.Locations = locations.ToArray();
+            for (int i = 0; i < this.Locations.Length; i++)
+            {
+                if (this.Locations[i].Value != null)
+                {
+                    this.Locations[i].Value = System.Environment.ExpandEnvironmentVariables(this.Locations[i].Value);
+                }
+            }
             SetFirstAccessibleLocation();
         }
 
@@ -1098,17 +1105,17 @@ namespace Avail.UI.ViewModels
         {
             if ((image != null) && image.Source != null)
             {
-                var val = (BitmapSource)image.Source;
+                var bitmap = (BitmapSource)image.Source;
                 // A frozen bitmap has already finished loading and raises no DownloadCompleted, so
                 // it is stored straight away. An unfrozen one is stored once its download
                 // completes.
-                if (val.IsFrozen)
+                if (bitmap.IsFrozen)
                 {
-                    this.FastBitmap.Value = val;
+                    this.FastBitmap.Value = bitmap;
                     return;
                 }
 
-                val.DownloadCompleted += this._thumbnailCompletedEventHandler;
+                bitmap.DownloadCompleted += this._thumbnailCompletedEventHandler;
             }
         }
 

@@ -59,8 +59,6 @@ namespace Avail.UI.Views
                 bool canResize = false;
                 if (this.DataContext is PalettesMainViewModel vm)
                 {
-                    var numCol = vm.Columns;
-
                     // Ctrl+wheel up zooms in by removing a column, never below one; wheel down
                     // adds a column.
                     if ((e.Delta > 0) && (vm.Columns > 1))
@@ -106,12 +104,13 @@ namespace Avail.UI.Views
                 var itemWidth = (int)this.ActualWidth / cols;
                 if (itemWidth > MAX_CARD_WIDTH)
                 {
-                    itemWidth = (int)this.ActualWidth / cols++;
+                    itemWidth = (int)this.ActualWidth / ++cols;
                 }
-                if (itemWidth < MIN_CARD_WIDTH)
+                if (itemWidth < MIN_CARD_WIDTH && cols > 1)
                 {
-                    itemWidth = (int)this.ActualWidth / cols--;
+                    itemWidth = (int)this.ActualWidth / --cols;
                 }
+                vm.Columns = cols;
                 var newWidth = itemWidth - 32;
                 var newHeight = 9 * newWidth / 16; // 16 by 9 Aspect Ration
                 vm.IconItemHeight = newHeight;
@@ -148,12 +147,13 @@ namespace Avail.UI.Views
                 var itemWidth = (int)this.ActualWidth / cols;
                 if (itemWidth > MAX_CARD_WIDTH)
                 {
-                    itemWidth = (int)this.ActualWidth / cols++;
+                    itemWidth = (int)this.ActualWidth / ++cols;
                 }
-                if (itemWidth < MIN_CARD_WIDTH)
+                if (itemWidth < MIN_CARD_WIDTH && cols > 1)
                 {
-                    itemWidth = (int)this.ActualWidth / cols--;
+                    itemWidth = (int)this.ActualWidth / --cols;
                 }
+                vm.Columns = cols;
 
                 //when this changes we need to resize the thumbnails
                 var newWidth = itemWidth - 32;

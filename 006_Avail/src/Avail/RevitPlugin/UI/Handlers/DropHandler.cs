@@ -59,8 +59,8 @@ namespace Avail.RevitPlugin.UI.Handlers
                     _viewModel = dataObjects[0] as ContentModeViewModel;
                     _fromDocument = dataObjects[1] as Document;
                     _draggedItem = dataObjects[2] as ItemViewModel;
-                    // IsBusy is reset only on the normal path. If a drop method throws, the catch
-                    // below logs the error and IsBusy stays true.
+                    // IsBusy is reset on the normal path. If a drop method throws, the catch
+                    // below logs the error and resets IsBusy.
                     _viewModel.IsBusy = true;
                     // Elements added while IsPromptingForFamily is true are collected in
                     // AddedElementIds. Clearing the list here makes the "Place" counts reflect
@@ -139,6 +139,7 @@ namespace Avail.RevitPlugin.UI.Handlers
             catch (Exception e)
             {
                 LOG.Error(e);
+                if (_viewModel != null) _viewModel.IsBusy = false;
             }
         }
 
@@ -208,14 +209,14 @@ namespace Avail.RevitPlugin.UI.Handlers
             var isNew = FamilyUtils.InsertFamilySymbols(uiDocument.Application, _fromDocument, _viewModel.SubItemList, _viewModel.HasTypeCatalog);
 
             var placedFam = uiDocument.Document.GetExistingFamilyInProjectByFilename(_viewModel.Filename);
-            var previouslyPlacedSymbol = placedFam.FindMatchingFamilySymbol(_draggedItem.ItemTitle);
+            var previouslyPlacedSymbol = placedFam?.FindMatchingFamilySymbol(_draggedItem.ItemTitle);
             // With one selected type, the analytics label is that type's name. With more, it is
             // "Multiple Types" and the value carries the count, for example 4.
-            if (_viewModel.SubItemList.SelectedListItems.Count == 1)
+            if (placedFam != null && _viewModel.SubItemList.SelectedListItems.Count == 1)
             {
-                Track("Families", "Load", previouslyPlacedSymbol.Name, 1, placedFam.Name, null, true, placedFam.Id.ToString());
+                Track("Families", "Load", previouslyPlacedSymbol?.Name, 1, placedFam.Name, null, true, placedFam.Id.ToString());
             }
-            else
+            else if (placedFam != null)
             {
                 Track("Families", "Load", "Multiple Types", _viewModel.SubItemList.SelectedListItems.Count, placedFam.Name, null, true, placedFam.Id.ToString());
             }
@@ -749,10 +750,10 @@ namespace Avail.RevitPlugin.UI.Handlers
 
         private void DropDraftingView(UIDocument uiDocument)
         {
-            var tempItems = GetDraggedViews(_draggedItem);
+            var draggedViews = GetDraggedViews(_draggedItem);
 
             var draftingViews =
-                _fromDocument.GetDraftingViews(element => tempItems.Select(o => o.Id).Contains(element.Id));
+                _fromDocument.GetDraftingViews(element => draggedViews.Select(o => o.Id).Contains(element.Id));
 
             // One drafting view can be reused or placed on a sheet. Several views are only
             // duplicated, with no placement.
@@ -761,7 +762,7 @@ namespace Avail.RevitPlugin.UI.Handlers
                 var draftingView = draftingViews.FirstOrDefault();
 
                 // An existing view is matched by name against any selected title, not by id.
-                var activeDraftingView = uiDocument.Document.GetDraftingView(x => tempItems.Select(o => o.ItemTitle).Contains(x.Name));
+                var activeDraftingView = uiDocument.Document.GetDraftingView(x => draggedViews.Select(o => o.ItemTitle).Contains(x.Name));
 
                 if (activeDraftingView != null)
                 {
@@ -850,7 +851,7 @@ namespace Avail.RevitPlugin.UI.Handlers
                                 _viewModel.TryAddNewItemMapping(kvp.Key, kvp.Value);
                             }
 
-                            foreach (var matchingListItem in tempItems)
+                            foreach (var matchingListItem in draggedViews)
                             {
                                 if(results.ContainsKey(matchingListItem.Id))
                                 {
@@ -875,7 +876,7 @@ namespace Avail.RevitPlugin.UI.Handlers
                         _viewModel.TryAddNewItemMapping(kvp.Key, kvp.Value);
                     }
 
-                    foreach (var matchingListItem in tempItems)
+                    foreach (var matchingListItem in draggedViews)
                     {
                         if(results.ContainsKey(matchingListItem.Id))
                         {
@@ -895,7 +896,7 @@ namespace Avail.RevitPlugin.UI.Handlers
 
         private IEnumerable<ItemViewModel> GetDraggedViews(ItemViewModel draggedItem)
         {
-            var tempItems = new List<ItemViewModel>();
+            var draggedViews = new List<ItemViewModel>();
 
             var view = _viewModel.SelectedTab;
 
@@ -921,7 +922,7 @@ namespace Avail.RevitPlugin.UI.Handlers
             {
                 try
                 {
-                    tempItems = _viewModel.Views.ListItems.Where(x => x.IsSelected).ToList();
+                    draggedViews = _viewModel.Views.ListItems.Where(x => x.IsSelected).ToList();
                 }
                 catch (Exception e)
                 {
@@ -932,7 +933,7 @@ namespace Avail.RevitPlugin.UI.Handlers
             {
                 try
                 {
-                    tempItems = _viewModel.Schedules.ListItems.Where(x => x.IsSelected).ToList();
+                    draggedViews = _viewModel.Schedules.ListItems.Where(x => x.IsSelected).ToList();
                 }
                 catch (Exception e)
                 {
@@ -947,7 +948,7 @@ namespace Avail.RevitPlugin.UI.Handlers
                     {
                         // For views on a sheet, the selection comes from the selected children of
                         // the dragged item's parent sheet.
-                        tempItems = ((ItemViewModel)draggedItem.Parent).Children.Where(x => x.IsSelected).ToList();
+                        draggedViews = ((ItemViewModel)draggedItem.Parent).Children.Where(x => x.IsSelected).ToList();
                     }
                     catch (Exception e)
                     {
@@ -958,19 +959,19 @@ namespace Avail.RevitPlugin.UI.Handlers
 
             // Returns an empty list when the tab has no matching list or reading the selection
             // fails.
-            return tempItems;
+            return draggedViews;
         }
 
         private void DropLegend(UIDocument uiDocument)
         {
             var activeView = uiDocument.ActiveView;
 
-            var tempItems = GetDraggedViews(_draggedItem).Where(x => x.ItemType == ItemType.Legend);
+            var draggedLegends = GetDraggedViews(_draggedItem).Where(x => x.ItemType == ItemType.Legend);
 
             // The source legend is found by the dragged item's id. A legend in the target is found
             // by name against any selected legend title.
             var toLegendView = _fromDocument.GetLegend(x => x.Id == _draggedItem.Id);
-            var existingLegendView = uiDocument.Document.GetLegend(x => tempItems.Select(o => o.ItemTitle).Contains(x.Name));
+            var existingLegendView = uiDocument.Document.GetLegend(x => draggedLegends.Select(o => o.ItemTitle).Contains(x.Name));
 
             var activeSheetCanHaveView = false;
             var isNameApplicable = false;
@@ -1144,10 +1145,10 @@ namespace Avail.RevitPlugin.UI.Handlers
 
         private void DropViewTemplate(UIDocument uiDocument)
         {
-            var tempItems = GetDraggedViews(_draggedItem);
+            var draggedViews = GetDraggedViews(_draggedItem);
 
             var viewTemplates =
-                _fromDocument.GetViewTemplates(x => tempItems.Select(o => o.Id).Contains(x.Id));
+                _fromDocument.GetViewTemplates(x => draggedViews.Select(o => o.Id).Contains(x.Id));
 
             if (viewTemplates.Any())
             {
@@ -1168,11 +1169,11 @@ namespace Avail.RevitPlugin.UI.Handlers
 
                     // Example: with three selected templates, the first titled A, the message
                     // reads 'View Template "A" and 2 items successfully loaded!'.
-                    var container = "View Template \"" + tempItems.First().ItemTitle + "\" ";
+                    var container = "View Template \"" + draggedViews.First().ItemTitle + "\" ";
 
                     container +=
-                        tempItems.Count() > 1 ?
-                            $"and {tempItems.Count() - 1} items successfully loaded!" :
+                        draggedViews.Count() > 1 ?
+                            $"and {draggedViews.Count() - 1} items successfully loaded!" :
                             "successfully loaded!";
 
                     var dialog = new TaskDialog("View Templates Import")
@@ -1191,13 +1192,13 @@ namespace Avail.RevitPlugin.UI.Handlers
         {
             var activeView = uiDocument.ActiveView;
 
-            var tempItems = GetDraggedViews(_draggedItem).ToList();
+            var draggedViews = GetDraggedViews(_draggedItem).ToList();
 
-            var existingSchedule = _fromDocument.GetSchedule(x => tempItems.Select(o => o.ItemTitle).Contains(x.Name));
+            var existingSchedule = _fromDocument.GetSchedule(x => draggedViews.Select(o => o.ItemTitle).Contains(x.Name));
 
             // A schedule already in the target with a matching name skips the copy and goes
             // straight to placement.
-            _activeSchedule = uiDocument.Document.GetSchedule(x => tempItems.Select(o => o.ItemTitle).Contains(x.Name));
+            _activeSchedule = uiDocument.Document.GetSchedule(x => draggedViews.Select(o => o.ItemTitle).Contains(x.Name));
 
             bool validSchedule = false;
 
@@ -1297,7 +1298,7 @@ namespace Avail.RevitPlugin.UI.Handlers
 
                 // Looked up again by name because the copy above may have just created the
                 // schedule.
-                _activeSchedule = uiDocument.Document.GetSchedule(x => tempItems.Select(o => o.ItemTitle).Contains(x.Name));
+                _activeSchedule = uiDocument.Document.GetSchedule(x => draggedViews.Select(o => o.ItemTitle).Contains(x.Name));
                 var current = _viewModel.Schedules.FirstOrDefault(x => x.Id == existingSchedule.Id);
                 if (current != null)
                 {
@@ -1378,7 +1379,7 @@ namespace Avail.RevitPlugin.UI.Handlers
 
         private void DropGroup(UIDocument uiDocument)
         {
-            var tempListItem = _viewModel.Groups.SelectedListItems.Cast<ItemViewModel>().FirstOrDefault();
+            var selectedGroupItem = _viewModel.Groups.SelectedListItems.Cast<ItemViewModel>().FirstOrDefault();
             // Only group types that can be copied are candidates. Attached detail group types are
             // copied along with the chosen type.
             var fromGroupTypes = _fromDocument.GetGroups(x => x.CanBeCopied);
@@ -1386,14 +1387,14 @@ namespace Avail.RevitPlugin.UI.Handlers
             var toGroupTypes = uiDocument.Document.GetGroups();
 
             var matchingInDraggedProject = toGroupTypes.FirstOrDefault(g =>
-                g.Id == tempListItem.CurrentCopiedId);
+                g.Id == selectedGroupItem.CurrentCopiedId);
 
             GroupType newGroupType = null;
 
-            if (fromGroupTypes != null && tempListItem != null)
+            if (fromGroupTypes != null && selectedGroupItem != null)
             {
                 var groupType = fromGroupTypes.FirstOrDefault(g =>
-                    tempListItem.Id == g.Id);
+                    selectedGroupItem.Id == g.Id);
 
                 if (groupType != null)
                 {
@@ -1456,9 +1457,9 @@ namespace Avail.RevitPlugin.UI.Handlers
                         // type keeps its earlier state.
                         if (isCopied)
                         {
-                            tempListItem.ItemStatus = ItemStatus.Exists;
-                            tempListItem.CurrentCopiedId = newGroupType.Id;
-                            _viewModel.TryAddNewItemMapping(tempListItem.Id, newGroupType.Id);
+                            selectedGroupItem.ItemStatus = ItemStatus.Exists;
+                            selectedGroupItem.CurrentCopiedId = newGroupType.Id;
+                            _viewModel.TryAddNewItemMapping(selectedGroupItem.Id, newGroupType.Id);
                             Track("Groups", "Place", newGroupType.Name, 1, newGroupType.Name);
                         }
                     }
@@ -1603,14 +1604,17 @@ namespace Avail.RevitPlugin.UI.Handlers
 
                             var currAsset = uiDocument.Document.GetElement(oldIds) as AppearanceAssetElement;
 
-                            var newAsset = currAsset.Duplicate(currAsset.Name);
+                            var newAsset = currAsset?.Duplicate(selectedItemModel.ItemTitle + " (1)");
 
                             // Uses the first id returned by the copy as the new material.
                             var newMat = uiDocument.Document.GetElement(newMaterialIds.First()) as Material;
 
                             newMat.Name = selectedItemModel.ItemTitle + " (1)";
 
-                            newMat.AppearanceAssetId = newAsset.Id;
+                            if (newAsset != null)
+                            {
+                                newMat.AppearanceAssetId = newAsset.Id;
+                            }
                         }
 
                         subT.Commit();
@@ -1748,7 +1752,7 @@ namespace Avail.RevitPlugin.UI.Handlers
         {
             // The dialog is modal, so the drop does not continue until the user closes it.
             var view = new FailedPlacementView(family.Name);
-            ((Window)view).ShowDialog();
+            view.ShowDialog();
         }
     }
 }

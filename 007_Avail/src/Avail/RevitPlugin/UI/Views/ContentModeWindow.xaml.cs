@@ -69,7 +69,7 @@ namespace Avail.RevitPlugin.UI.Views
         }
 
         bool _screenSwitched = false;
-        bool _isRemoteSession = false;
+        static bool _isRemoteSession = System.Windows.Forms.SystemInformation.TerminalServerSession;
 
         private readonly Dictionary<string, User32.DEVMODE> _screenMapping = new Dictionary<string, User32.DEVMODE>();
 
@@ -84,19 +84,19 @@ namespace Avail.RevitPlugin.UI.Views
             Loaded += ContentModeWindow_Loaded;
             // Owning the window keeps it above the main window and minimises it with it; this
             // assumes the main handle belongs to a WPF root visual.
-            Window mainWpfWindow = ((HwndSource)HwndSource.FromHwnd(_mainWindowHandle)).RootVisual as Window;
+            Window mainWpfWindow = HwndSource.FromHwnd(_mainWindowHandle).RootVisual as Window;
             Owner = mainWpfWindow;
             ShowInTaskbar = true;
             WindowStartupLocation = WindowStartupLocation.Manual;
             View = view;
             ViewModel = viewModel;
-            // Recorded before Initialize so a change in session type since the saved position can
-            // be detected there and in SessionSwitch.
-            _isRemoteSession = System.Windows.Forms.SystemInformation.TerminalServerSession;
             // Fills the device-name to display-settings map once at construction; a failure is
             // logged and leaves the map partly filled.
             CollectScreenInfo();
             Initialize();
+            // Recorded after Initialize so the next window can tell whether the saved position
+            // came from a different session type; SessionSwitch keeps it current meanwhile.
+            _isRemoteSession = System.Windows.Forms.SystemInformation.TerminalServerSession;
             MainControl.Content = View;
             DataContext = this;
             LocationChanged += ContentModeWindow_LocationChanged;
@@ -167,7 +167,8 @@ namespace Avail.RevitPlugin.UI.Views
             Width = ViewModel.Size == new Size() ? Width : ViewModel.Size.Width;
             Height = ViewModel.Size == new Size() ? Height : ViewModel.Size.Height;
             ScreenName = ViewModel.ScreenName != null ? ViewModel.ScreenName : ScreenName;
-            // Session type changed since the window was built, so the saved position is discarded.
+            // Session type changed since the last window was built, so the saved position is
+            // discarded.
             if (System.Windows.Forms.SystemInformation.TerminalServerSession != _isRemoteSession)
             {
                 ViewModel.Position = new Point();
@@ -276,7 +277,7 @@ namespace Avail.RevitPlugin.UI.Views
             // Forces software rendering for this window only.
             source.CompositionTarget.RenderMode = RenderMode.SoftwareOnly;
 
-            Window mainWpfWindow = ((HwndSource)HwndSource.FromHwnd(_mainWindowHandle)).RootVisual as Window;
+            Window mainWpfWindow = HwndSource.FromHwnd(_mainWindowHandle).RootVisual as Window;
             // Hands focus back to the main window so showing this window does not take it away.
             mainWpfWindow.Activate();
         }

@@ -28,6 +28,7 @@ namespace Avail.RevitPlugin.UI.Views {
         private bool _screenSwitched;
         private bool _isRemoteSession;
         private string _screenDeviceName = string.Empty;
+        private CommandListView _pendingListView;
         private readonly Dictionary<string, User32.DEVMODE> _screenMapping = new Dictionary<string, User32.DEVMODE>();
 
         public InstanceNavigatorViewModel ViewModel {
@@ -189,8 +190,7 @@ namespace Avail.RevitPlugin.UI.Views {
         /// monitor.
         /// </summary>
         public static double GetWindowsScaling() {
-            var g = Screen.PrimaryScreen.Bounds.Width / SystemParameters.PrimaryScreenWidth;
-            return g;
+            return Screen.PrimaryScreen.Bounds.Width / SystemParameters.PrimaryScreenWidth;
         }
 
         private void CollectScreenInfo() {
@@ -219,7 +219,7 @@ namespace Avail.RevitPlugin.UI.Views {
         private void InstancesView_Loaded(object sender, RoutedEventArgs e) {
 
             (PresentationSource.FromVisual(this) as HwndSource).CompositionTarget.RenderMode = RenderMode.SoftwareOnly;
-            HwndSource mainWindowSource = (HwndSource) HwndSource.FromHwnd(_mainWindowHandle);
+            HwndSource mainWindowSource = HwndSource.FromHwnd(_mainWindowHandle);
 
             var revitWindow = mainWindowSource.RootVisual as Window;
             revitWindow.Activate();
@@ -248,6 +248,7 @@ namespace Avail.RevitPlugin.UI.Views {
                             this.Dispatcher.BeginInvoke(DispatcherPriority.Render,
                                                         new Action(() => DelayedBringIntoView(listView)));
                         } else {
+                            _pendingListView = listView;
                             listView.ItemContainerGenerator.StatusChanged += ItemContainerGenerator_StatusChanged;
                         }
                     }
@@ -263,7 +264,9 @@ namespace Avail.RevitPlugin.UI.Views {
 
         void ItemContainerGenerator_StatusChanged(object sender, EventArgs e) {
             try {
-                if (sender is CommandListView listView) {
+                // The sender is the item container generator, so the list view is the one kept
+                // when the handler was attached.
+                if (_pendingListView is CommandListView listView) {
                     // Ignores intermediate generator states; the handler stays attached until
                     // generation completes.
                     if (listView.ItemContainerGenerator.Status != GeneratorStatus.ContainersGenerated) return;

@@ -207,7 +207,7 @@ namespace Avail.RevitPlugin.UI.Presenters
                 ItemType = ItemType.FamilyType,
                 ItemListType = ItemListType.FamilyTypes,
                 Category = "Types In Family",
-                ItemImage = familySymbol != null ? (familySymbol as ElementType).GetPreviewImage(new Size(200, 200)).ToBitmapImage() : null
+                ItemImage = familySymbol != null ? familySymbol.GetPreviewImage(new Size(200, 200)).ToBitmapImage() : null
               };
 
               add = true;
@@ -550,10 +550,10 @@ namespace Avail.RevitPlugin.UI.Presenters
               listItem.ItemImage = typeImage;
             }
 
-            // Matched on type name alone, so a project type with the same name under another
-            // system family also marks this item as existing.
+            // Matched on family name and type name, so a project type with the same name under
+            // another system family does not mark this item as existing.
             var projectSystemFamily = projectSystemFamilies.FirstOrDefault(x =>
-              x.Name == item.Name);
+              x.FamilyName == item.FamilyName && x.Name == item.Name);
 
             if (projectSystemFamily != null)
             {

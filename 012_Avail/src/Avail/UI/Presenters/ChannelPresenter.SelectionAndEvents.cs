@@ -288,7 +288,7 @@ namespace Avail.UI.Presenters
             // Published on both paths so listeners learn the selected channel whether content or a
             // key card set was loaded.
             EventAggregator.GetEvent<Hydrogen.Net.Core.Events.ChannelEvents.SelectionChange>().Publish(ViewModel.CurrentChannel.Channel);
-            TrackChannelActivity("View", "Channel", ViewModel.CurrentChannel.Name, (int?) 1);
+            TrackChannelActivity("View", "Channel", ViewModel.CurrentChannel.Name, 1);
         }
 
         private Task<List<ContentViewModel>> BuildContentViewModels(IAdvancedContentSearchResult searchResult)
@@ -315,7 +315,7 @@ namespace Avail.UI.Presenters
                     // Content is enabled when the channel has no disabled-content entries at all;
                     // otherwise the IsDisabled lookup decides. Changing either operand changes
                     // which items the user can act on for every channel in the map.
-                    contentViewModel.IsEnabled = !DisabledContentMap.HasDisabledContent(ViewModel.CurrentChannel.Id) || DisabledContentMap.IsDisabled(ViewModel.CurrentChannel.Id, content.Id);
+                    contentViewModel.IsEnabled = !DisabledContentMap.HasDisabledContent(ViewModel.CurrentChannel.Id) || !DisabledContentMap.IsDisabled(ViewModel.CurrentChannel.Id, content.Id);
                     contentViewModel.DoubleClickCommand = _doubleClickCommand;
                     contentViewModel.OpenLocationCommand = _openLocationCommand;
                     contentViewModel.DownloadCommand = _downloadCommand;
