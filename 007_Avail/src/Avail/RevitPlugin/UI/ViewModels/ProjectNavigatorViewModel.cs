@@ -127,8 +127,6 @@ public class ProjectNavigatorViewModel : ViewModelBase
             {
                 _activeProjects.Remove(item);
             }
-
-            _activeProjects.Add(projectViewModel);
         }
         else if (_activeProjects.Any(x => x.Name == document.Title))
         {
@@ -138,14 +136,9 @@ public class ProjectNavigatorViewModel : ViewModelBase
             {
                 _activeProjects.Remove(item);
             }
-
-            _activeProjects.Add(projectViewModel);
-        }
-        else
-        {
-            _activeProjects.Add(projectViewModel);
         }
 
+        _activeProjects.Add(projectViewModel);
         CurrentProject = projectViewModel;
     }
 
