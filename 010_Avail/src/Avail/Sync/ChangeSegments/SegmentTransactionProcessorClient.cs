@@ -138,14 +138,6 @@ namespace Avail.Sync.ChangeSegments
 
             }
 
-            if (hasConflict)
-            {
-                // Local segments return to the status they held before this batch.
-                var heldSegments = removedSegments.SelectMany(l => l).ToList();
-                MessageSegment.MarkStatus(heldSegments.Except(pendingSegments).ToList(), SegmentStatus.New);
-                MessageSegment.MarkStatus(pendingSegments, SegmentStatus.Pending);
-            }
-
             if (!hasConflict)
             {
                 // Changes are applied in ascending sequence order inside the coordinator before
@@ -168,6 +160,13 @@ namespace Avail.Sync.ChangeSegments
                     item.Sequence = -1;
                     item.Save();
                 }
+            }
+            else
+            {
+                // Local segments return to the status they held before this batch.
+                var heldSegments = removedSegments.SelectMany(l => l).ToList();
+                MessageSegment.MarkStatus(heldSegments.Except(pendingSegments).ToList(), SegmentStatus.New);
+                MessageSegment.MarkStatus(pendingSegments, SegmentStatus.Pending);
             }
         }
     }
