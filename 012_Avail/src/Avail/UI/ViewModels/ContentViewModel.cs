@@ -134,13 +134,7 @@ namespace Avail.UI.ViewModels
             // same instances held by content.Locations, so the content model is changed too. This
             // runs after Locations is copied and before the first accessible location is chosen,
             // so paths such as %USERPROFILE%\x are checked in expanded form.
-            for (int i = 0; i < this.Locations.Length; i++)
-            {
-                if (this.Locations[i].Value != null)
-                {
-                    this.Locations[i].Value = System.Environment.ExpandEnvironmentVariables(this.Locations[i].Value);
-                }
-            }            
+            ExpandLocationVariables();
 
             SetFirstAccessibleLocation();
 
@@ -1012,6 +1006,12 @@ namespace Avail.UI.ViewModels
             }
 
             this.Locations = locations.ToArray();
+            ExpandLocationVariables();
+            SetFirstAccessibleLocation();
+        }
+
+        private void ExpandLocationVariables()
+        {
             for (int i = 0; i < this.Locations.Length; i++)
             {
                 if (this.Locations[i].Value != null)
@@ -1019,7 +1019,6 @@ namespace Avail.UI.ViewModels
                     this.Locations[i].Value = System.Environment.ExpandEnvironmentVariables(this.Locations[i].Value);
                 }
             }
-            SetFirstAccessibleLocation();
         }
 
         /// <summary>
