@@ -84,8 +84,8 @@ namespace Hydrogen.Net.Core.Models
         /// case insensitive</remarks>
         public virtual bool Equals(Parameter other)
         {
-            // The cast calls the overloaded operator, which falls through to object.Equals for
-            // nulls and so avoids recursion.
+            // The comparison calls the overloaded operator, which falls through to object.Equals
+            // for nulls and so avoids recursion.
             if (other == null)
             {
                 return false;

@@ -144,7 +144,7 @@ namespace Hydrogen.Net.Core.Models
         /// the only property to be evaluated is the <see cref="SharedUser.Email" />.</remarks>
         public bool Equals(SharedUser other)
         {
-            // The cast uses the overloaded operator, which handles null without recursion.
+            // The comparison uses the overloaded operator, which handles null without recursion.
             if (other == null)
             {
                 return false;

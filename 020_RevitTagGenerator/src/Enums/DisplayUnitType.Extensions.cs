@@ -13,9 +13,9 @@ namespace RevitTagGenerator.Enums
 
         public static bool TryGetFromCatalogString(this string catalogString, out DisplayUnitType displayUnitType)
         {
-            // Stored catalog codes and the input are both upper-cased before matching, so lookup ignores
-            // the caller's case; a null string throws here. If several units share a code, the
-            // first one enumerated wins.
+            // Stored catalog codes and the input are both upper-cased before matching, so lookup
+            // ignores the caller's case; a null string throws here. If several units share a code,
+            // the first one enumerated wins.
             var us = _dutToCatalog?.Where(u => u.Value.ToUpperInvariant().Equals(catalogString.ToUpperInvariant())).Select(x => x.Key).ToList();
             var result = us != null && us.Any();
             displayUnitType = result ? us.FirstOrDefault() : DisplayUnitType.DUT_UNDEFINED;
