@@ -27,7 +27,6 @@ namespace Avail.RevitPlugin.UI.Views
 
             mErrorCodeMapService = errorCodeMapService;
             DataContextClass dataContextClass = new DataContextClass() { Message = mErrorCodeMapService.LookupMessage(authResult.ErrorCode) };
-            DataContext = dataContextClass;
             // Flag takes the numeric value of the alert type, presumably so the markup can pick
             // what to show from that number.
             dataContextClass.Flag = (int)authResult.AlertType;
@@ -54,7 +53,8 @@ namespace Avail.RevitPlugin.UI.Views
                     break;
 
             }
-   
+            // Set last: the holder raises no change notification, so the bindings read it once.
+            DataContext = dataContextClass;
         }
 
         private void cancel_Button(object sender, RoutedEventArgs e)

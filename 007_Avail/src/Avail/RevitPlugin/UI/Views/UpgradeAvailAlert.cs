@@ -34,7 +34,6 @@ namespace Avail.RevitPlugin.UI.Views
             {
                 Message = this.mErrorCodeMapService.LookupMessage(authResult.ErrorCode)
             };
-            this.DataContext = dataClass;
             // Flag keeps the numeric value of AlertType, so the XAML can switch on it. Renumbering
             // AlertTypes changes what Flag holds.
             dataClass.Flag = (int)authResult.AlertType;
@@ -57,6 +56,7 @@ namespace Avail.RevitPlugin.UI.Views
                     break;
                 default: break;
             }
+            this.DataContext = dataClass;
         }
         private void cancel_Button(object sender, RoutedEventArgs e)
         {
@@ -65,7 +65,7 @@ namespace Avail.RevitPlugin.UI.Views
     }
     /// <summary>
     /// A plain holder with no change notification. Bindings read its values once, so every value
-    /// must be set before the window is shown, as both constructors do.
+    /// must be set before it becomes the DataContext, as both constructors do.
     /// </summary>
     public class DataContextClass
     {
