@@ -29,7 +29,7 @@ namespace Avail.RevitPlugin.UI.Views
         private Size _size;
 
         private bool _screenSwitched = false;
-        private bool _isRemoteSession = false;
+        private static bool _isRemoteSession = SystemInformation.TerminalServerSession;
         private CommandListView _pendingSelector;
 
         public InstanceNavigatorViewModel ViewModel { get => _viewModel; set => Set(ref _viewModel, value); }
@@ -67,14 +67,14 @@ namespace Avail.RevitPlugin.UI.Views
             WindowStartupLocation = WindowStartupLocation.Manual;
 
             _viewModel = viewModel;            
-            // Records the session type at open time so Initialize can tell whether a saved
-            // position came from the other kind of session.
-            _isRemoteSession = SystemInformation.TerminalServerSession;
 
             // Screen info is gathered before Initialize and before the size and location handlers
             // are attached, so initial placement does not overwrite the stored values.
             CollectScreenInfo();
             Initialize();
+            // Records the session type after Initialize so the next window can tell whether a
+            // saved position came from the other kind of session.
+            _isRemoteSession = SystemInformation.TerminalServerSession;
                                            
             DataContext = this;
             LocationChanged += InstancesView_LocationChanged;
@@ -132,8 +132,8 @@ namespace Avail.RevitPlugin.UI.Views
             Height = ViewModel.Size == new Size() ? Height : ViewModel.Size.Height;
             ScreenName = ViewModel.ScreenName != null ? ViewModel.ScreenName : ScreenName;
 
-            // The remote state at this point is the one recorded in the constructor, so this check
-            // compares against the current session.
+            // The remote state at this point is the one recorded by the last window or session
+            // switch, so this check compares it against the current session.
             if(SystemInformation.TerminalServerSession != _isRemoteSession)
             {
                 ViewModel.Position = new Point();

@@ -26,7 +26,7 @@ namespace Avail.RevitPlugin.UI.Views {
         private Point _position;
         private Size _size;
         private bool _screenSwitched;
-        private bool _isRemoteSession;
+        private static bool _isRemoteSession = SystemInformation.TerminalServerSession;
         private string _screenDeviceName = string.Empty;
         private CommandListView _pendingListView;
         private readonly Dictionary<string, User32.DEVMODE> _screenMapping = new Dictionary<string, User32.DEVMODE>();
@@ -71,13 +71,13 @@ namespace Avail.RevitPlugin.UI.Views {
 
             _viewModel = viewModel;
 
-            // Records the session kind at construction; Initialize compares it with the live
-            // value, and SessionSwitch keeps it current afterwards.
-            _isRemoteSession = SystemInformation.TerminalServerSession;
             // Screen info is collected before Initialize so the screen mapping is filled before
             // the window is placed.
             CollectScreenInfo();
             Initialize();
+            // Records the session kind after Initialize, which compares the live value with the
+            // one the last window recorded; SessionSwitch keeps it current afterwards.
+            _isRemoteSession = SystemInformation.TerminalServerSession;
 
             DataContext = this;
 
@@ -129,8 +129,8 @@ namespace Avail.RevitPlugin.UI.Views {
             Height = ViewModel.Size != new Size() ? ViewModel.Size.Height : Height;
             ScreenName = ViewModel.ScreenName != null ? ViewModel.ScreenName : ScreenName;
 
-            // This is true when the live session kind equals the recorded one; in that case the
-            // saved position is discarded.
+            // This is true when the live session kind differs from the recorded one; in that case
+            // the saved position is discarded.
             if (!SystemInformation.TerminalServerSession == _isRemoteSession) {
                 ViewModel.Position = new Point();
             }
