@@ -146,13 +146,14 @@ namespace Avail.Stream.NTFS
 
             while (!mToken.IsCancellationRequested)
             {
-                // The lock is held across the sleep and the read, so AddPath and RemovePath wait
-                // for a full pass and never change the map while the journal is read.
+                // Polls the journal about every 300 ms plus the time each read takes. The sleep is
+                // outside the lock, so AddPath and RemovePath get it between passes.
+                Thread.Sleep(300);
+
+                // The lock is held across the read, so AddPath and RemovePath never change the map
+                // while the journal is read.
                 lock (mLocker)
                 {
-                    // Polls the journal about every 300 ms plus the time each read takes.
-                    Thread.Sleep(300);
-
                     ChangeLogReader.Read();
                 }
             }
