@@ -62,6 +62,12 @@ namespace Avail.Tests.Sync
         }
 
         [Fact]
+        public void EachSegmentTypeParsesBackFromItsStoredKey()
+        {
+            Assert.All(SegmentType.Items, type => Assert.Same(type, SegmentType.Parse(type.DatabaseKey)));
+        }
+
+        [Fact]
         public void NoConflictIsLoadedForAnObjectWhileAnotherObjectsChangesAreQueued()
         {
             mDomain.Runner.PostChange("Content", mUser, Guid.NewGuid(), "Name", "Chair");

@@ -87,7 +87,7 @@ namespace Avail.Sync.DataStore.RefData
             UnRegister = new RefData<SegmentType>(Guid.Parse("9F5B23B5-840D-E611-B7D8-000C29EC5F0A"), "UnRegister");
             itemsPrivate.Add(UnRegister);
 
-            EndOfSequence = new RefData<SegmentType>(Guid.Parse("9F5B23B5-840D-E611-B7D8-000C29EC5F0A"), "EndOfSequence");
+            EndOfSequence = new RefData<SegmentType>(Guid.Parse("A15B23B5-840D-E611-B7D8-000C29EC5F0A"), "EndOfSequence");
             itemsPrivate.Add(EndOfSequence);
 
             // These last three keys follow a different pattern from the ones above. Any value
