@@ -282,8 +282,9 @@ namespace Avail.UI.Presenters
         }
 
         /// <summary>
-        /// Builds a patch containing only the fields that changed. Only the display title is
-        /// compared, so a call with an unchanged title sends no request at all.
+        /// Builds a patch containing only the fields that changed: the display title, and the
+        /// thumbnail when a path is pending (an empty path removes it). With neither, no request
+        /// is sent.
         /// </summary>
         private async Task SaveContent(CancellationToken ct = default(CancellationToken))
         {
@@ -302,6 +303,16 @@ namespace Avail.UI.Presenters
                 // to the full title until the refreshed content arrives.
                 if (string.IsNullOrEmpty(ViewModel.DisplayTitle))
                     ViewModel.DisplayTitle = ViewModel.Content.Title;
+            }
+
+            if (ViewModel.ThumbnailImagePath != null) // Thumbnail
+            {
+                contentRequest.AddPatch(new ContentPreviewJsonPatchDocument(OperationType.Replace, new ContentPreviewJsonPatch
+                {
+                    SmallPreview = new AVAIL.Infrastructure.Models.Requests.Image { Value = ConvertedThumbnail(ViewModel.ThumbnailImagePath, ThumbnailType.Full) },
+                    LargePreview = new AVAIL.Infrastructure.Models.Requests.Image { Value = ConvertedThumbnail(ViewModel.ThumbnailImagePath, ThumbnailType.LargePreview) }
+                }));
+                contentChanged = true;
             }
 
             if (contentChanged)

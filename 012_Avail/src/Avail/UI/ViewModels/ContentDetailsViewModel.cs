@@ -63,7 +63,7 @@ namespace Avail.UI.ViewModels
             // Editing is allowed exactly when the content's edit control would be visible, so this
             // flag and that visibility rule can never disagree.
             IsEditable = _content.EditVisibility() == Visibility.Visible;
-            ThumbnailImagePath = string.Empty;
+            ThumbnailImagePath = null;
             // The previous thumbnail load is cancelled before being replaced, so a slow fetch for
             // the old item cannot finish after the new item is shown.
             SmallPreview?.CancelLoading();
@@ -94,7 +94,7 @@ namespace Avail.UI.ViewModels
             _content = null;
             _id = Guid.Empty;
             _displayTitle = string.Empty;
-            ThumbnailImagePath = string.Empty;
+            ThumbnailImagePath = null;
 
             Parameters.Clear();
             Channels.Clear();
