@@ -293,16 +293,17 @@ namespace Avail.UI.Presenters
     {
       try
       {
-        // Toggles between Half and Panel; a view in any other mode goes to Half.
+        // Toggles between Half and Panel; a view in any other mode goes to Half. The widths
+        // are those OnSelectionChange gives: half for Panel, a quarter for Half.
         if (View.ViewMode == SidePanelViewMode.Half)
         {
           View.ViewMode = SidePanelViewMode.Panel;
-          ViewModel.Width = (int)CalculateQuarterWidth();
+          ViewModel.Width = (int)CalculateHalfWidth();
         }
         else
         {
           View.ViewMode = SidePanelViewMode.Half;
-          ViewModel.Width = (int)CalculateHalfWidth();
+          ViewModel.Width = (int)CalculateQuarterWidth();
         }
       }
       catch (Exception exc)
