@@ -18,9 +18,10 @@ namespace Avail.UI.Views
         public ConsumeContentAlert(string message)
         {
             InitializeComponent();
-            // The XAML binds to Message on this window itself.
-            DataContext = this;
             _message = message;
+            // The XAML binds to Message on this window itself; the message is set first, as the
+            // binding reads it once.
+            DataContext = this;
         }
 
         private void okButton_Click(object sender, RoutedEventArgs e)
