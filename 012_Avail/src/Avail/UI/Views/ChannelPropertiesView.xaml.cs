@@ -95,6 +95,8 @@ namespace Avail.UI.Views
             storyboard.Children.Add(opacityAnimation);
             storyboard.Children.Add(animation);
 
+            Storyboard.SetTarget(opacityAnimation, this.ClipboardGrid);
+            Storyboard.SetTarget(animation, this.ClipboardGrid);
             Storyboard.SetTargetProperty(opacityAnimation, new PropertyPath("Opacity"));
             Storyboard.SetTargetProperty(animation, new PropertyPath("Opacity"));
 
