@@ -366,8 +366,9 @@ namespace Avail.WebAPI.SDK
 
         public static string GetThumbnailCloudInfo(Guid accountId, Guid channelId)
         {
-            // The account id fills the first segment and the channel id the second.
-            return string.Format(GET_CLOUD_INFO, accountId, channelId);
+            // The channel id fills the channel segment, as in every "channels/{0}" path, and the
+            // account id the last one.
+            return string.Format(GET_CLOUD_INFO, channelId, accountId);
         }
 
         public static string UpdateChannelPreviewPath(string channelId)
