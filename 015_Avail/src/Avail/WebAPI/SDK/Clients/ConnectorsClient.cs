@@ -8,7 +8,6 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Web;
 
 namespace Avail.WebAPI.SDK.Clients
 {
@@ -60,17 +59,14 @@ namespace Avail.WebAPI.SDK.Clients
         }
 
         /// <summary>
-        /// Username and password are URL-encoded before they go into the request path, so reserved
-        /// characters do not break the URI.
+        /// Username and password are URL-encoded once, by the path builder, so reserved characters
+        /// do not break the URI.
         /// </summary>
         public async Task<bool> AuthorizeConnectorWithCredentialsAsync(Guid connectorId, string username, string password, CancellationToken ct = new CancellationToken())
         {
-            var encodedUsername = HttpUtility.UrlEncode(username);
-            var encodedPassword = HttpUtility.UrlEncode(password);
-
             var request = new V1HttpRequest
             {
-                Uri = ConnectorPaths.GetAuthorizeWithCredentialsPath(connectorId, encodedUsername, encodedPassword)
+                Uri = ConnectorPaths.GetAuthorizeWithCredentialsPath(connectorId, username, password)
             };
 
             var response = await GetAsync<bool>(request, ct).ConfigureAwait(false);
