@@ -8,7 +8,9 @@ using System.Threading.Tasks;
 using Avail.WebAPI.SDK;
 using Avail.WebAPI.SDK.Clients;
 using Avail.WebAPI.SDK.Exceptions;
+using AvailWebApi;
 using Hydrogen.Net.Core.Models;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Avail.Tests.WebApi
@@ -32,9 +34,7 @@ namespace Avail.Tests.WebApi
 
             // The stand-in takes the version segment off without a trace, so the request is
             // watched on its way out of the client's own pipeline.
-            var recorder = new RecordingHandler();
-            typeof(AvailClientBase).GetField("_client", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(users, new HttpClient(recorder) { BaseAddress = Configuration.AVAIL_WEB_SERVICE });
+            var recorder = RecordingHandler.Record(users);
 
             var user = await users.GetUser(credentials.AvailUserId);
 
@@ -69,6 +69,47 @@ namespace Avail.Tests.WebApi
             Assert.Equal(HttpStatusCode.NotFound, error.StatusCode);
         }
 
+        [Fact]
+        public async Task ConnectorSignInSendsTheLoginAndPasswordEncodedOnce()
+        {
+            var identity = await mApi.LoginAsync("barbara@example.com");
+            var connectorId = Guid.NewGuid();
+            mApi.Server.Store.Put(AvailWebApiServer.ConnectorsCollection, connectorId.ToString(), JObject.FromObject(new { id = connectorId, title = "Drive" }));
+            var connectors = new AvailClient(new TestLoginService(identity), identity).Connectors;
+            var recorder = RecordingHandler.Record(connectors);
+
+            Assert.True(await connectors.AuthorizeConnectorWithCredentialsAsync(connectorId, "ada", "p&ss"));
+
+            Assert.EndsWith("?login=ada&password=p%26ss", Assert.Single(recorder.Requests).RequestUri.Query);
+        }
+
+        [Fact]
+        public async Task CloudInfoIsAskedOfTheChannelForTheAccount()
+        {
+            var identity = await mApi.LoginAsync("john@example.com");
+            var channels = new AvailClient(new TestLoginService(identity), identity).Channels.V1Channel;
+            var recorder = RecordingHandler.Record(channels);
+            Guid accountId = Guid.NewGuid(), channelId = Guid.NewGuid();
+
+            await Assert.ThrowsAsync<AvailWebException>(() => channels.GetThumbnailCloudInfoAsync(accountId, channelId));
+
+            Assert.Equal($"/v1/channels/{channelId}/cloudinfo/{accountId}", Assert.Single(recorder.Requests).RequestUri.AbsolutePath);
+        }
+
+        [Fact]
+        public async Task V2ClientsLeaveTheSharedContextsAddressToTheV1Clients()
+        {
+            var identity = await mApi.LoginAsync("ken@example.com");
+            var client = new AvailClient(new TestLoginService(identity), identity);
+            var v1Address = new Uri("http://v1.example/");
+            client.RequestContext.BaseAddress = v1Address;
+
+            _ = client.ChannelGroups;
+            _ = client.Content.V2Content;
+
+            Assert.Equal(v1Address, client.RequestContext.BaseAddress);
+        }
+
         /// <summary>
         /// A login whose access token is already past its exp, so the stand-in answers 401.
         /// </summary>
@@ -93,6 +134,17 @@ namespace Avail.Tests.WebApi
             }
 
             public List<HttpRequestMessage> Requests { get; } = new List<HttpRequestMessage>();
+
+            /// <summary>
+            /// Puts a recorder in the client's own pipeline, in front of the stand-in.
+            /// </summary>
+            public static RecordingHandler Record(AvailClientBase client)
+            {
+                var recorder = new RecordingHandler();
+                typeof(AvailClientBase).GetField("_client", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(client, new HttpClient(recorder) { BaseAddress = Configuration.AVAIL_WEB_SERVICE });
+                return recorder;
+            }
 
             protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {

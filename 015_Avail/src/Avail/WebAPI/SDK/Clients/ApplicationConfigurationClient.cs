@@ -15,9 +15,6 @@ namespace Avail.WebAPI.SDK.Clients
         public ApplicationConfigurationClient(RequestContext context)
             : base(new System.Net.Http.HttpClient { BaseAddress = Configuration.GetV2BaseAddress() }, context)
         {
-            // This overwrites BaseAddress on the shared context, which affects every other client
-            // that uses the same context.
-            context.BaseAddress = Configuration.GetV2BaseAddress();
         }
 
         /// <summary>

@@ -17,12 +17,10 @@ namespace Avail.WebAPI.SDK.Clients
     public class ApplicationsClient : AvailClient
     {
         /// <summary>
-        /// Writes the V2 base address into the shared context as well as the HttpClient, like the
-        /// other V2 clients.
+        /// Sets the V2 base address on its HttpClient, like the other V2 clients.
         /// </summary>
         public ApplicationsClient(RequestContext context) : base(new System.Net.Http.HttpClient { BaseAddress = Configuration.GetV2BaseAddress() }, context)
         {
-            context.BaseAddress = Configuration.GetV2BaseAddress();
         }
 
         #region Applications

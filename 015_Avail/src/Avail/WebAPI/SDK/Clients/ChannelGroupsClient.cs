@@ -14,14 +14,11 @@ namespace Avail.WebAPI.SDK.Clients
     public class ChannelGroupsClient : AvailClient
     {
         /// <summary>
-        /// The HttpClient and the shared context both get the V2 base address, so requests sent
-        /// through either one go to the same host.
+        /// The HttpClient gets the V2 base address; the shared context keeps its own for the other
+        /// clients built from it.
         /// </summary>
         public ChannelGroupsClient(RequestContext context) : base(new HttpClient { BaseAddress = Configuration.GetV2BaseAddress() }, context)
         {
-            // This changes the RequestContext passed in, so any other client that shares that
-            // context also gets the V2 base address from here on.
-            context.BaseAddress = Configuration.GetV2BaseAddress();
         }
 
         public async Task<IEnumerable<ChannelGroup>> GetChannelGroupsAsync(CancellationToken ct = new CancellationToken())

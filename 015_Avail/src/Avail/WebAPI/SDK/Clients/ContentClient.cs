@@ -212,13 +212,11 @@ namespace Avail.WebAPI.SDK.Clients
     public class ElementClient : AvailClient
     {
         /// <summary>
-        /// The same V2 base address is set on the HttpClient and written into the shared context.
-        /// The context write changes the base address seen by any other client that holds this
-        /// context.
+        /// The V2 base address is set on the HttpClient only; the shared context keeps the address
+        /// the V1 clients that hold it send to.
         /// </summary>
         public ElementClient(RequestContext context) : base(new HttpClient { BaseAddress = Configuration.GetV2BaseAddress() }, context)
         {
-            context.BaseAddress = Configuration.GetV2BaseAddress();
         }
 
         public Task<GetProjectsResponse> GetProjectsAsync(GetProjectsRequest request, CancellationToken ct = default)
@@ -293,12 +291,10 @@ namespace Avail.WebAPI.SDK.Clients
     public class CategoriesClient : AvailClient
     {
         /// <summary>
-        /// Same V2 base-address setup as ElementClient, including the write into the shared
-        /// context.
+        /// Same V2 base-address setup as ElementClient.
         /// </summary>
         public CategoriesClient(RequestContext context) : base(new HttpClient { BaseAddress = Configuration.GetV2BaseAddress() }, context)
         {
-            context.BaseAddress = Configuration.GetV2BaseAddress();
         }
 
         public async Task<AVAIL.Infrastructure.Models.GetCategoriesResponse> GetRelatedContentCategoriesAsync(CancellationToken ct = default)

@@ -12,12 +12,11 @@ namespace Avail.WebAPI.SDK.Clients
     public class PaletteClient : AvailClient
     {
         /// <summary>
-        /// Sets the V2 base address on both the HttpClient and the shared context, so other clients
-        /// holding this context see it too.
+        /// Sets the V2 base address on its own HttpClient; the shared context keeps its address for
+        /// the other clients holding it.
         /// </summary>
         public PaletteClient(RequestContext context) : base(new System.Net.Http.HttpClient { BaseAddress = Configuration.GetV2BaseAddress() }, context)
         {
-            context.BaseAddress = Configuration.GetV2BaseAddress();
         }
 
         #region Content

@@ -4,8 +4,8 @@ using AVAIL.Infrastructure.Interfaces;
 namespace Avail.WebAPI.SDK.Clients.Internal
 {
     /// <summary>
-    /// Authentication and addressing state shared by the clients built from it. V2 clients
-    /// overwrite BaseAddress.
+    /// Authentication and addressing state shared by the clients built from it. V2 clients set
+    /// their own base address on their HttpClient and leave BaseAddress as it is.
     /// </summary>
     public class RequestContext
     {

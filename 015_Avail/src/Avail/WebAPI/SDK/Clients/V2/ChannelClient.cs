@@ -20,8 +20,6 @@ namespace Avail.WebAPI.SDK.Clients.V2
         public ChannelClient(RequestContext context)
             : base(new System.Net.Http.HttpClient { BaseAddress = Configuration.GetV2BaseAddress() },context)
         {
-            // This overwrites the shared context's base address with the v2 address.
-            context.BaseAddress = Configuration.GetV2BaseAddress();
         }
 
         /// <summary>

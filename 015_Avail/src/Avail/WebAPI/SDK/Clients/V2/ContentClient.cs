@@ -25,8 +25,6 @@ namespace Avail.WebAPI.SDK.Clients.V2
                 BaseAddress = Configuration.GetV2BaseAddress()
             }, context)
         {
-            // This points the shared context at the v2 address as well.
-            context.BaseAddress = Configuration.GetV2BaseAddress();
         }
 
         /// <summary>

@@ -10,9 +10,6 @@ namespace Avail.WebAPI.SDK.Clients.V2
         public LoginClient(RequestContext context)
             : base(new System.Net.Http.HttpClient() {BaseAddress = Configuration.GetV2AuthBaseAddress()}, context)
         {
-            // This sets the shared context's base address to the auth address, replacing whatever
-            // address another client set.
-            context.BaseAddress = Configuration.GetV2AuthBaseAddress();
         }
     }
 }
