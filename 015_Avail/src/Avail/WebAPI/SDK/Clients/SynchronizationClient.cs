@@ -42,12 +42,17 @@ namespace Avail.WebAPI.SDK.Clients
                                     CancellationToken ct = default(CancellationToken))
         {
             // The sequence is recorded before the connection is made and the POST is sent, so a
-            // "Finished" notice that arrives quickly can still be matched against it.
-            _sequences.Add(syncSequence);
+            // "Finished" notice that arrives quickly can still be matched against it. Both happen
+            // under the hub lock, so a notice that empties the list cannot shut the connection
+            // down between them.
+            lock (mHubLock)
+            {
+                _sequences.Add(syncSequence);
 
-            // This call blocks until the hub connection starts, so the listener is in place before
-            // the job is kicked off.
-            SetupHubConnection();
+                // This call blocks until the hub connection starts, so the listener is in place
+                // before the job is kicked off.
+                SetupHubConnection();
+            }
             var request = new V1HttpRequest
             {
                 Uri     = SynchronizationPaths.SaveSynchronizationSequencePath(),
@@ -127,13 +132,17 @@ namespace Avail.WebAPI.SDK.Clients
         internal void RemoveSequence(SynchronizationSequence syncSequence)
         {
             // A sequence is matched by both SequenceId and AvailUserId. Every matching entry is
-            // removed, including duplicates.
-            _sequences.RemoveAll(seq => seq.SequenceId == syncSequence.SequenceId &&
-                                        seq.AvailUserId == syncSequence.AvailUserId);
-            // If nothing is left pending, the connection is closed.
-            if (_sequences.Count == 0)
+            // removed, including duplicates. The hub lock keeps SaveAsync from changing the list
+            // meanwhile.
+            lock (mHubLock)
             {
-                ShutdownHubConnection();
+                _sequences.RemoveAll(seq => seq.SequenceId == syncSequence.SequenceId &&
+                                            seq.AvailUserId == syncSequence.AvailUserId);
+                // If nothing is left pending, the connection is closed.
+                if (_sequences.Count == 0)
+                {
+                    ShutdownHubConnection();
+                }
             }
         }
 
