@@ -43,20 +43,12 @@ namespace Hydrogen.Net.Core.Models
         }
         
         /// <summary>
-        /// Hashes every field, so two icons equal by ImageData can still hash apart when Url, size
-        /// or Error differ; this does not line up with Equals for hashed collections.
+        /// Hashes ImageData alone, by reference, as Equals compares it, so icons equal by their data
+        /// hash alike in the icon cache.
         /// </summary>
         public override int GetHashCode()
         {
-            return 
-            ((((((unchecked(-749323800 * -1521134295) +
-            EqualityComparer<string>.Default.GetHashCode(Url)) * -1521134295 +
-            Width.GetHashCode()) * -1521134295 +
-            Height.GetHashCode()) * -1521134295 +
-            EqualityComparer<ImageFormat>.Default.GetHashCode(Format)) * -1521134295 +
-            EqualityComparer<string>.Default.GetHashCode(Error)) * -1521134295 +
-            Bytes.GetHashCode()) * -1521134295 +
-            EqualityComparer<byte[]>.Default.GetHashCode(ImageData);
+            return EqualityComparer<byte[]>.Default.GetHashCode(ImageData);
         }
 
         /// <summary>
