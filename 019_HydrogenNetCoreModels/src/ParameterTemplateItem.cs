@@ -22,5 +22,19 @@ namespace Hydrogen.Net.Core.Models
                 IsShared = this.IsShared
             };
         }
+
+        /// <summary>
+        /// Items are equal by value, so a template equals its copy and one read back from JSON.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            var other = obj as ParameterTemplateItem;
+            return other != null && Key == other.Key && SortOrder == other.SortOrder && IsShared == other.IsShared;
+        }
+
+        public override int GetHashCode()
+        {
+            return Key?.GetHashCode() ?? 0;
+        }
     }
 }
