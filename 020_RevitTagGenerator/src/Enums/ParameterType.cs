@@ -15,6 +15,7 @@ namespace RevitTagGenerator.Enums
         HVACEnergy,
         HVACFriction,
         HVACPower,
+        HVACPowerDensity,
         HVACPressure,
         HVACTemperature,
         HVACVelocity,

@@ -374,7 +374,7 @@ namespace RevitTagGenerator.Enums
             { UnitType.UT_HVAC_Energy, ParameterType.HVACEnergy},
             { UnitType.UT_HVAC_Friction, ParameterType.HVACFriction},
             { UnitType.UT_HVAC_Power, ParameterType.HVACPower},
-            { UnitType.UT_HVAC_Power_Density, ParameterType.HVACPower},
+            { UnitType.UT_HVAC_Power_Density, ParameterType.HVACPowerDensity},
             { UnitType.UT_HVAC_Pressure, ParameterType.HVACPressure},
             { UnitType.UT_HVAC_Temperature, ParameterType.HVACTemperature},
             { UnitType.UT_HVAC_Velocity, ParameterType.HVACVelocity},
@@ -625,10 +625,9 @@ namespace RevitTagGenerator.Enums
             // A miss returns false and leaves parameterType at default(ParameterType), whatever
             // that enum's zero member is. The three temperature difference types (HVAC, piping and
             // electrical) have catalog text and a group but no entry in _parameterTypes, so this
-            // method returns false for them. The mapping is many to one: UT_HVAC_Power and
-            // UT_HVAC_Power_Density both give HVACPower, UT_Length, UT_SheetLength,
-            // UT_DecSheetLength and UT_Pipe_Dimension all give Length, and the five scale types
-            // and UT_Number all give Number. A ParameterType therefore cannot be turned back into
+            // method returns false for them. The mapping is many to one: UT_Length,
+            // UT_SheetLength, UT_DecSheetLength and UT_Pipe_Dimension all give Length, and the
+            // five scale types and UT_Number all give Number. A ParameterType therefore cannot be turned back into
             // a single UnitType from this table.
             return _parameterTypes.TryGetValue(unitType, out parameterType);
         }

@@ -4,6 +4,7 @@ using System.Text;
 using System.Xml;
 using OpenMcdf;
 using RevitTagGenerator;
+using RevitTagGenerator.Enums;
 using RevitTagGenerator.Helpers;
 using Xunit;
 
@@ -11,6 +12,13 @@ namespace Avail.Tests.Libraries
 {
     public class RevitTagGeneratorTests
     {
+        [Fact]
+        public void HvacPowerDensityHasItsOwnParameterType()
+        {
+            Assert.True(UnitType.UT_HVAC_Power_Density.TryGetParameterType(out var parameterType));
+            Assert.Equal(ParameterType.HVACPowerDensity, parameterType);
+        }
+
         [Fact]
         public void PartAtomMetadataIsReadFromTheCompoundFile()
         {
