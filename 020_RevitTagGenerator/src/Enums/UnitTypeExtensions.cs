@@ -627,8 +627,8 @@ namespace RevitTagGenerator.Enums
             // electrical) have catalog text and a group but no entry in _parameterTypes, so this
             // method returns false for them. The mapping is many to one: UT_Length,
             // UT_SheetLength, UT_DecSheetLength and UT_Pipe_Dimension all give Length, and the
-            // five scale types and UT_Number all give Number. A ParameterType therefore cannot be turned back into
-            // a single UnitType from this table.
+            // five scale types and UT_Number all give Number. A ParameterType therefore cannot be
+            // turned back into a single UnitType from this table.
             return _parameterTypes.TryGetValue(unitType, out parameterType);
         }
     }

@@ -66,8 +66,8 @@ namespace Avail.WebAPI.SDK.Clients
         /// </summary>
         internal void SetupHubConnection()
         {
-            // This flag is cleared outside the lock, so that a Closed event arriving later
-            // triggers a restart again.
+            // This flag is cleared before the connection is reused or made, so that a Closed event
+            // arriving later triggers a restart again. SaveAsync already holds the hub lock here.
             _shuttingDown = false;
             
             lock (mHubLock)
