@@ -51,7 +51,18 @@ namespace Avail.WebAPI.SDK.Clients
 
                 // This call blocks until the hub connection starts, so the listener is in place
                 // before the job is kicked off.
-                SetupHubConnection();
+                try
+                {
+                    SetupHubConnection();
+                }
+                catch
+                {
+                    // A hub that did not start is not kept, nor is the sequence, so the next save
+                    // starts a new connection.
+                    _sequences.Remove(syncSequence);
+                    ShutdownHubConnection();
+                    throw;
+                }
             }
             var request = new V1HttpRequest
             {
@@ -79,9 +90,9 @@ namespace Avail.WebAPI.SDK.Clients
                 }
 
                 _hubConnection = new HubConnection(Configuration.AVAIL_WEB_SIGNALR);
-                // The token is sent in a header named "Bearer". It is mAccessToken, which this
-                // class never assigns, not the context's AccessToken.
-                _hubConnection.Headers.Add("Bearer", mAccessToken);
+                // The hub is given the signed-in user's current token, as the other requests are.
+                mAccessToken = _requestContext.AccessToken;
+                _hubConnection.Headers.Add("Authorization", "Bearer " + mAccessToken);
                 _hubConnection.TraceLevel = TraceLevels.All;
                 _hubConnection.Error              += MHubConnection_Error;
                 _hubConnection.Received           += MHubConnection_Received;
@@ -119,9 +130,9 @@ namespace Avail.WebAPI.SDK.Clients
 
         /// <summary>
         /// When a connection closes without a requested shutdown, it is restarted and the call is
-        /// not awaited.
+        /// not awaited. A restart that fails shuts the connection, so the next save makes a new one.
         /// </summary>
-        private void MHubConnection_Closed() { if (_shuttingDown == false) _hubConnection.Start(); }
+        private void MHubConnection_Closed() { if (_shuttingDown == false) _hubConnection.Start().ContinueWith(t => ShutdownHubConnection(), TaskContinuationOptions.OnlyOnFaulted); }
         private void MHubConnection_ConnectionSlow()          { }
         private void MHubConnection_StateChanged(StateChange obj) { }
         private void MHubConnection_Reconnecting() { }
