@@ -434,9 +434,8 @@ namespace Avail.WebAPI.SDK.Clients
         }
 
         /// <summary>
-        /// Unlike DeserializeAsync, the sync path never throws on an error status. For anything
-        /// other than 200 or 204, the body is written to the console and default(T) is returned, so
-        /// callers must expect null.
+        /// For anything other than 200 or 204, the body is logged and AvailWebException is thrown,
+        /// as DeserializeAsync does for an error status.
         /// </summary>
         private T Deserialize<T>(HttpResponseMessage response)
         {
@@ -477,8 +476,8 @@ namespace Avail.WebAPI.SDK.Clients
                 return response.Content.ReadAsStringAsync();
             });
             readResult.Wait();
-            System.Console.WriteLine(readResult.Result);
-            return default(T);
+            LOG.Debug(readResult.Result);
+            throw new AvailWebException(response);
         }
 
         private void ValidateToken()
