@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -67,6 +68,56 @@ namespace Avail.Tests.WebApi
             var error = await Assert.ThrowsAsync<AvailWebException>(() => users.GetUser(Guid.NewGuid()));
 
             Assert.Equal(HttpStatusCode.NotFound, error.StatusCode);
+
+            // The blocking path reports it the same way.
+            var channels = new AvailClient(new TestLoginService(identity), identity).Channels;
+            error = Assert.Throws<AvailWebException>(() => channels.GetClaims(new Channel { Id = Guid.NewGuid() }));
+
+            Assert.Equal(HttpStatusCode.NotFound, error.StatusCode);
+        }
+
+        [Fact]
+        public async Task AHubThatFailsToStartIsTriedAgainWithTheUsersToken()
+        {
+            var identity = await mApi.LoginAsync("radia@example.com");
+            var sync = new AvailClient(new TestLoginService(identity), identity).Synchronizations;
+            var port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            var hubAddress = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/signalr/";
+            port.Stop();
+
+            // A hub that refuses every negotiation, and notes the token each one brings.
+            var tokens = new List<string>();
+            var hub = new HttpListener();
+            hub.Prefixes.Add(hubAddress);
+            hub.Start();
+            _ = Task.Run(() =>
+            {
+                while (hub.IsListening)
+                {
+                    var context = hub.GetContext();
+                    tokens.Add(context.Request.Headers["Authorization"]);
+                    context.Response.StatusCode = 500;
+                    context.Response.Close();
+                }
+            });
+            var signalr = Configuration.AVAIL_WEB_SIGNALR;
+            Configuration.AVAIL_WEB_SIGNALR = hubAddress;
+            try
+            {
+                var sequence = new SynchronizationSequence { Id = Guid.NewGuid() };
+                await Assert.ThrowsAnyAsync<Exception>(() => sync.SaveAsync(sequence));
+                var firstTries = tokens.Count;
+                await Assert.ThrowsAnyAsync<Exception>(() => sync.SaveAsync(sequence));
+                Assert.True(tokens.Count > firstTries);
+            }
+            finally
+            {
+                Configuration.AVAIL_WEB_SIGNALR = signalr;
+                hub.Close();
+            }
+
+            Assert.All(tokens, token => Assert.Equal("Bearer " + new LocalCredentials(identity).AccessToken, token));
         }
 
         [Fact]
