@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Avail.Sync.DataStore.RefData;
 using Xunit;
@@ -40,6 +41,14 @@ namespace Avail.Tests.Sync
             Assert.Equal(written.Select(s => s.Changes.Single()), read.Select(s => s.Changes.Single()));
             Assert.All(read, s => Assert.Equal(account, s.AccountId));
             Assert.All(read, s => Assert.False(s.IsOutbound));
+        }
+
+        [Fact]
+        public void AMissingFileIsReportedWhenOpened()
+        {
+            var path = Path.Combine(mDomain.Folder, Guid.NewGuid() + ".dcs");
+
+            Assert.Throws<FileNotFoundException>(() => mDomain.Runner.UnpackFile(path, Guid.NewGuid()));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Linq;
 
 namespace Avail.Sync.Packaging
@@ -108,10 +109,12 @@ namespace Avail.Sync.Packaging
             string        path,
             string        fileName)
         {
-            // If the file does not exist, the stream comes back with no file open and reading from
-            // it will fail.
+            // A file that does not exist is reported here, not by the first read.
             DCSFileStream result = new DCSFileStream(path, fileName);
-            result.OpenFile();
+            if (!result.OpenFile())
+            {
+                throw new FileNotFoundException("The file to read does not exist.", fileName);
+            }
             return result;
         }
 
