@@ -64,8 +64,8 @@ namespace Avail.Sync.ChangeSegments
 
                 //. Mark as processing to avoid segments being fetched
                 MessageSegment.MarkStatus(segs, SegmentStatus.Processing);
-                // Local segments are merged newest first; a Delete anywhere in them makes the
-                // composite a Delete with no changes.
+                // Local segments are merged newest first, down to the newest Delete; the composite
+                // is a Delete when the newest of them is.
                 var outboundCompSegment = _container.CompMasterOutboundStrategy.CompositeSegments(segs);
 
                  

@@ -26,6 +26,13 @@ namespace Avail.Sync.ChangeSegments
                     continue;
                 }
 
+                // Once a Delete is found, it and the older segments no longer matter, so the loop
+                // stops with the newer segments' changes and action.
+                if (item.ChangeAction == ActionType.Delete)
+                {
+                    break;
+                }
+
                 //Merge
                 compSegment.Changes = compSegment.Changes.Union(item.Changes, item1 => item1.Key).ToHashSet();
 
@@ -34,15 +41,6 @@ namespace Avail.Sync.ChangeSegments
                 if (item.ChangeAction == ActionType.Create && compSegment.ChangeAction != ActionType.Delete)
                 {
                     compSegment.ChangeAction = item.ChangeAction;
-                }
-
-                // Once a Delete is found, older segments no longer matter, so their changes are
-                // cleared and the loop stops.
-                if (item.ChangeAction == ActionType.Delete)
-                {
-                    compSegment.ChangeAction = ActionType.Delete;
-                    compSegment.Changes = new HashSet<Change>();
-                    break;
                 }
 
                 // The first transaction found among the segments, newest first, supplies the
