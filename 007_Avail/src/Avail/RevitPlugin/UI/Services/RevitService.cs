@@ -116,7 +116,7 @@ namespace Avail.RevitPlugin.UI.Services
                             elementFilters.Add(qp.Query);
                             break;
                         case "Space":
-                            filter = new FilterElementIdRule(new ParameterValueProvider(new ElementId(BuiltInParameter.ROOM_ID)), new FilterNumericEquals(), new ElementId(param.Id));
+                            filter = new FilterElementIdRule(new ParameterValueProvider(new ElementId((BuiltInParameter)(-1114172))), new FilterNumericEquals(), new ElementId(param.Id));
                             elementFilters.Add(new ElementParameterFilter(filter));
                             break;
                         case "Zone":

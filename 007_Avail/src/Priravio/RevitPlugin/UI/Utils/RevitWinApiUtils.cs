@@ -246,8 +246,8 @@ namespace Avail.RevitPlugin.UI.Utils
         }
 
         /// <summary>
-        /// Clears all checks, then toggles the check of every item matching a selected name, using
-        /// a substring match, and returns the indexes it toggled.
+        /// Clears all checks, then toggles the check of every item whose text is a selected name,
+        /// and returns the indexes it toggled.
         /// </summary>
         private static List<int> GetListBoxContents(IntPtr insertViewHandle, IntPtr listBoxHwnd)
         {
@@ -277,7 +277,7 @@ namespace Avail.RevitPlugin.UI.Utils
                 StringBuilder sbListBoxText = new StringBuilder(Math.Max(256, textLength + 1));
                 User32.SendMessage(listBoxHwnd, LB_GETTEXT, (IntPtr)i, sbListBoxText);
                 var listBoxItemText = sbListBoxText.ToString();
-                if (SelectedItems.Any(item => (listBoxItemText == item || listBoxItemText.Contains(item))))
+                if (SelectedItems.Any(item => listBoxItemText == item))
                 {
                     selectedIndexes.Add(i);
                     User32.SendMessage(listBoxHwnd, LB_SETCURSEL, (IntPtr)i, null);
