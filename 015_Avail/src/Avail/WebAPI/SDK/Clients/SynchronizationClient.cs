@@ -19,7 +19,6 @@ namespace Avail.WebAPI.SDK.Clients
         public event JobFinished OnJobFinished;
 
         internal object        mHubLock = new object();
-        private  string        mAccessToken   = string.Empty;
         internal HubConnection _hubConnection;
         internal IHubProxy     _hubProxy;
         private  bool          _shuttingDown;
@@ -91,8 +90,7 @@ namespace Avail.WebAPI.SDK.Clients
 
                 _hubConnection = new HubConnection(Configuration.AVAIL_WEB_SIGNALR);
                 // The hub is given the signed-in user's current token, as the other requests are.
-                mAccessToken = _requestContext.AccessToken;
-                _hubConnection.Headers.Add("Authorization", "Bearer " + mAccessToken);
+                _hubConnection.Headers.Add("Authorization", "Bearer " + _requestContext.AccessToken);
                 _hubConnection.TraceLevel = TraceLevels.All;
                 _hubConnection.Error              += MHubConnection_Error;
                 _hubConnection.Received           += MHubConnection_Received;
