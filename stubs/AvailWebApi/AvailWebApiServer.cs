@@ -143,7 +143,7 @@ namespace AvailWebApi
             RegisterElementRoutes();
         }
 
-        private static int FindFreePort()
+        public static int FindFreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -81,10 +80,7 @@ namespace Avail.Tests.WebApi
         {
             var identity = await mApi.LoginAsync("radia@example.com");
             var sync = new AvailClient(new TestLoginService(identity), identity).Synchronizations;
-            var port = new TcpListener(IPAddress.Loopback, 0);
-            port.Start();
-            var hubAddress = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/signalr/";
-            port.Stop();
+            var hubAddress = $"http://127.0.0.1:{AvailWebApiServer.FindFreePort()}/signalr/";
 
             // A hub that refuses every negotiation, and notes the token each one brings.
             var tokens = new List<string>();
